@@ -1,0 +1,11 @@
+namespace ShuntingYard
+{
+    public enum TokenType
+    {
+        None,
+        Integer,
+        Double,
+        Symbol,
+        String
+    }
+}

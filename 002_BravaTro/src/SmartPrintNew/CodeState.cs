@@ -1,0 +1,8 @@
+namespace BravaTro
+{
+    public struct CodeState
+    {
+        public string qr;
+        public string dataMatrix;
+    }
+}
