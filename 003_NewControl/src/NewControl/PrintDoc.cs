@@ -10,7 +10,7 @@ namespace NewControl
         public static List<MainForm.PrintElement[]> Print(Document doc, Database DB,
                                                           PrintPageEventArgs e, float hardMarginX, float hardMarginY)
         {
-            DocDetail[] docDetails = DB.SelectDocDetailsByDocId(doc.ExtId);
+            DocDetail[] docDetails = DB.SelectDocDetailsByDocId(doc.ExtId).ToArray();
 
             int docDetailCount = docDetails.Length;
 

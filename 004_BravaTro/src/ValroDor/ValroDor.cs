@@ -387,6 +387,22 @@ namespace ValroDor
             else
                 return docHistoryRecords.FindAll(x => x.IdDocDetail == docDetail.ExtId);
         }
+
+        //Выборка из базы без списка в памяти (NewControl)
+        public List<DocHistory> SelectDocHistoryRecordsByDocId(Document doc)
+        {
+            return DocHistory.SelectDocHistoryRecordsByDocId(Connection, doc.ExtId);
+        }
+
+        public List<DocHistory> SelectDocHistoryRecordsByDocDetailId(DocDetail docDetail)
+        {
+            return DocHistory.SelectDocHistoryRecordsByDocDetailId(Connection, docDetail.ExtId);
+        }
+
+        public void DeleteDocumentDetail(DocHistory docHistoryRecord)
+        {
+            docHistoryRecord.Delete(Connection);
+        }
         
         public bool DeleteAllDocHistoryRecords(out string error)
         {
@@ -738,6 +754,16 @@ namespace ValroDor
         public UserFieldDescription SelectUserFieldByTableAndNumber(UserFieldDescription.Table table, int number)
         {
             return UserFieldDescription.SelectByTableAndNumber(Connection, table, number);
+        }
+
+        //Удаление описаний пользовательских полей (база выгрузки настроек не должна менять поля устройства)
+        public void ClearUserFields()
+        {
+            using (SqliteCommand sqliteCommand = Connection.CreateCommand())
+            {
+                sqliteCommand.CommandText = "DELETE FROM USER_FIELD";
+                sqliteCommand.ExecuteNonQuery();
+            }
         }
 
         public GlobalField CreateGlobalField(string ext_id)

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ValroDor;
-using NewControl.Controls;
 using NewControl.Forms;
 using NewControl.Properties;
 using NewControl.Utils;

@@ -93,13 +93,13 @@ namespace NewControl
         }
 
 
-        public static List <GlobalField> GlobalFieldList()
+        public static List <ValroDor.GlobalField> GlobalFieldList()
         {
-            if (MainForm.dbControl == null )     return new List<GlobalField>();
-            if (MainForm.dbControl.globalField == null) return new List<GlobalField>();
-            if (MainForm.dbControl.globalField.source == null) return new List<GlobalField>();
+            if (MainForm.dbControl == null )     return new List<ValroDor.GlobalField>();
+            if (MainForm.dbControl.globalField == null) return new List<ValroDor.GlobalField>();
+            if (MainForm.dbControl.globalField.source == null) return new List<ValroDor.GlobalField>();
 
-            return MainForm.dbControl.globalField.source.Cast<GlobalField>().ToList();
+            return MainForm.dbControl.globalField.source.Cast<ValroDor.GlobalField>().ToList();
         }
         public static void RemoveGlobalField(int index)
         {

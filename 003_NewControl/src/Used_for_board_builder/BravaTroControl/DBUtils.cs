@@ -46,7 +46,7 @@ namespace NewControl
                                      Barcode.Fields,
                                      User.Fields,
                                      UserFieldDescription.Fields,
-                                     GlobalField.Fields
+                                     ValroDor.GlobalField.Fields
                                  };
 
         public static void UpdateCommonDataBase(string DBPath, Database DB)

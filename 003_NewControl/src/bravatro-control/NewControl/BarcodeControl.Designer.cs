@@ -89,7 +89,6 @@ namespace NewControl
             this.CreateButton.FlatAppearance.CheckedBackColor = Color.White;
             this.CreateButton.FlatAppearance.MouseDownBackColor = Color.White;
             this.CreateButton.FlatAppearance.MouseOverBackColor = Color.White;
-            this.CreateButton.Click += this.AddButton_Click;
             // 
             // DeleteButton
             // 

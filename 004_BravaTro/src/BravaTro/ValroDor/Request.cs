@@ -123,5 +123,19 @@ namespace ValroDor
 			result = result.Substring (0, result.Length - 2) + " FROM " + tableFrom;
 			return result;
 		}
+
+		/// <summary>
+		/// Формирует строку для добавления из присоединённой базы SYNC записей, которых ещё нет в таблице
+		/// string Result = "INSERT INTO DOCS (number, ext_id) SELECT number, ext_id FROM SYNC.DOCS WHERE ext_id NOT IN (SELECT ext_id FROM DOCS)";
+		/// </summary>
+		public static string InsertFromSyncBase (string table, Field[] fields)
+		{
+			string names = "";
+			foreach (Field field in fields)
+				names += field.Name + ", ";
+			names = names.Substring (0, names.Length - 2);
+			return "INSERT INTO " + table + " (" + names + ") SELECT " + names + " FROM SYNC." + table +
+				" WHERE ext_id NOT IN (SELECT ext_id FROM " + table + ")";
+		}
 	}
 }
