@@ -10,7 +10,7 @@ using Mono.Data.Sqlite;
 
 namespace ValroDor
 {
-    public class DatabaseFactory
+    public partial class DatabaseFactory
     {
         public Database CreateDatabase(bool settings)
         {
