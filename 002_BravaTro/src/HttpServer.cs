@@ -56,7 +56,7 @@ namespace BravaTro
                 {
                     client = listener.AcceptTcpClient();
                 }
-                catch (SocketException)
+                catch (Exception)
                 {
                     break;                                  //сервер остановлен
                 }
