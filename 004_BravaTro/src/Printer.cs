@@ -1,6 +1,6 @@
 using System;
-using RequestBuilder;
-using System.Data.SQLite;
+using static ValroDor.RequestBuilder;
+using Mono.Data.Sqlite;
 
 namespace ValroDor
 {
@@ -64,51 +64,51 @@ namespace ValroDor
         public bool DisableBackfeed { get; set; }
 
         //Method         
-        internal override void Add(SQLiteConnection connection)
+        internal override void Add(SqliteConnection connection)
         {
         }
 
-        internal override void Update(SQLiteConnection connection)
+        internal override void Update(SqliteConnection connection)
         {
         }
 
-        internal override void Delete(SQLiteConnection connection)
+        internal override void Delete(SqliteConnection connection)
         {
         }
 
-        internal static Printer[] Select(SQLiteConnection connection)
+        internal static Printer[] Select(SqliteConnection connection)
         {
             return null;
         }
 
-        internal static Printer SelectByExtId(SQLiteConnection connection, string ExtId)
+        internal static Printer SelectByExtId(SqliteConnection connection, string ExtId)
         {
             return null;
         }
 
-        internal static Printer SelectByManufacturer(SQLiteConnection connection, Manufacturers manufacturer)
+        internal static Printer SelectByManufacturer(SqliteConnection connection, Manufacturers manufacturer)
         {
             return null;
         }
 
-        private SQLiteParameter[] SetPrinter()
+        private SqliteParameter[] SetPrinter()
         {
-            return new SQLiteParameter[] { 
-                new SQLiteParameter("@" + Fields[0].Name, Manufacturer),
-                new SQLiteParameter("@" + Fields[1].Name, UsbPort),
-                new SQLiteParameter("@" + Fields[2].Name, Speed),
-                new SQLiteParameter("@" + Fields[3].Name, Density),
-                new SQLiteParameter("@" + Fields[4].Name, Xoffset),
-                new SQLiteParameter("@" + Fields[5].Name, Yoffset),
-                new SQLiteParameter("@" + Fields[6].Name, Dpi),
-                new SQLiteParameter("@" + Fields[7].Name, UseSeparator),
-                new SQLiteParameter("@" + Fields[8].Name, UseThermalTransfer),
-                new SQLiteParameter("@" + Fields[9].Name, ExtId),
-                new SQLiteParameter("@" + Fields[10].Name, DisableBackfeed)
+            return new SqliteParameter[] { 
+                new SqliteParameter("@" + Fields[0].Name, Manufacturer),
+                new SqliteParameter("@" + Fields[1].Name, UsbPort),
+                new SqliteParameter("@" + Fields[2].Name, Speed),
+                new SqliteParameter("@" + Fields[3].Name, Density),
+                new SqliteParameter("@" + Fields[4].Name, Xoffset),
+                new SqliteParameter("@" + Fields[5].Name, Yoffset),
+                new SqliteParameter("@" + Fields[6].Name, Dpi),
+                new SqliteParameter("@" + Fields[7].Name, UseSeparator),
+                new SqliteParameter("@" + Fields[8].Name, UseThermalTransfer),
+                new SqliteParameter("@" + Fields[9].Name, ExtId),
+                new SqliteParameter("@" + Fields[10].Name, DisableBackfeed)
             };
         }
 
-        private static Printer GetPrinter(SQLiteDataReader reader)
+        private static Printer GetPrinter(SqliteDataReader reader)
         {
             return new Printer()
             {

@@ -7,7 +7,8 @@ namespace ValroDor
 {
 	public class UserFieldDescription : DatabaseRecord
 	{
-		public enum Table { Document = 1, DocumentDetail, Item, Barcode };
+		//ext_id поля = таблица*100+10+номер; поля журнала (DocHistory) хранятся под кодом 2, глобальные поля не хранятся здесь
+		public enum Table { Document = 1, DocumentDetail, Item, Barcode, GlobalField, DocHistory = DocumentDetail, Operations = DocumentDetail, Product = Item, Barcodes = Barcode, ОписаниеПолейШтриходов = Barcode, Dictionary = GlobalField };
 		public Table CurrentTable {get;set;}
 		public int Number {get;set;}
 		public string Name {get;set;}
