@@ -72,7 +72,9 @@ namespace NewControl
         internal abstract bool UserAccept();
 
         /// <summary>Запись изменённого значения ячейки в базу</summary>
-        internal abstract void MainDataGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e);
+        internal virtual void MainDataGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+        }
 
         /// <summary>Сортировка source по столбцу</summary>
         internal abstract void SortList(int columnIndex, bool smallerFirst);
