@@ -21,20 +21,6 @@ namespace ValroDor
             new Field() { Name = "disable_backfeed", NotNull = true, Type = DBType.BOOL, DefaultValue = "" }
         };
 
-        public enum Manufacturers
-        {
-            Proton = 0,
-            Zebra,
-            DataMax,
-            Toshiba,
-            Godex,
-            Citizen,
-            TSC,
-            Honeywell,
-            Sato,
-            cab
-        }
-
         public enum ThermalTransfer
         {
             Default = 0,

@@ -94,24 +94,6 @@ namespace ValroDor
             };
 
         /// <summary>
-        /// Производители принтеров (тот же порядок, что Printer.Manufacturers)
-        /// </summary>
-        public enum Manufacturers
-        {
-            Proton = 0,
-            Zebra,
-            Datamax,
-            Toshiba,
-            Godex,
-            Citizen,
-            TSC,
-            Honeywell,
-            SATO,
-            CAB,
-            Argox
-        }
-
-        /// <summary>
         /// Правило округления веса
         /// </summary>
         public enum RoundRules

@@ -219,6 +219,28 @@ namespace ValroDor
         internal abstract void Update(SqliteConnection connection);
         internal abstract void Delete(SqliteConnection connection);
 
+        //Производители принтеров: Printer.Manufacturers и Setting.Manufacturers - одно перечисление,
+        //версии программ пишут часть имён по-разному, такие имена дают одно значение
+        public enum Manufacturers
+        {
+            Proton = 0,
+            Zebra,
+            DataMax,
+            Toshiba,
+            Godex,
+            Citizen,
+            TSC,
+            Honeywell,
+            Sato,
+            cab,
+            Argox,
+            Datamax = DataMax,
+            Tsc = TSC,
+            SATO = Sato,
+            Cab = cab,
+            CAB = cab
+        }
+
         internal DatabaseRecord()
         {
         }
