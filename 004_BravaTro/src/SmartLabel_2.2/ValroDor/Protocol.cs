@@ -224,6 +224,23 @@ namespace ValroDor
         }
 
         public string ExtId { get; set; }
+
+        //Коды таблиц в DELETED_OBJECTS (obj_type)
+        public static class ObjectTypes
+        {
+            public const int ufields = 0;
+            public const int templates = 3;
+            public const int items = 4;
+            public const int docs = 5;
+            public const int dhistories = 6;
+            public const int barcodes = 7;
+            public const int users = 8;
+            public const int ddetails = 9;
+            public const int weighters = 10;
+            public const int settings = 11;
+            public const int nconfigs = 12;
+            public const int gfields = 13;
+        }
     }
 
     public class Document : DatabaseRecord
