@@ -29,6 +29,7 @@ namespace NewControl.Forms
         private Size _resizeStartSize;
         private bool _resizeRight;   // тянется правый край
         private bool _resizeBottom;  // тянется нижний край
+        private int _captionWidth;   // ширина окна, под которую расставлены кнопки заголовка
 
         public MetroForm()
         {
@@ -61,7 +62,6 @@ namespace NewControl.Forms
             //
             // MovePanel
             //
-            MovePanel.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             MovePanel.BackColor = Color.DodgerBlue;
             MovePanel.Controls.Add(CaptionLabel);
             MovePanel.Location = new Point(2, 2);
@@ -97,6 +97,7 @@ namespace NewControl.Forms
             //
             BackColor = Color.DodgerBlue;
             ClientSize = new Size(300, 200);
+            _captionWidth = Width;
             Controls.Add(BorderPanel);
             FormBorderStyle = FormBorderStyle.None;
             StartPosition = FormStartPosition.CenterScreen;
@@ -108,7 +109,6 @@ namespace NewControl.Forms
 
         private static void SetCaptionButton(Button button, string name, string text, int left)
         {
-            button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             button.BackgroundImageLayout = ImageLayout.Zoom;
             button.FlatStyle = FlatStyle.Flat;
             button.Font = new Font("Segoe UI", 11F, FontStyle.Bold, GraphicsUnit.Point, 204);
@@ -119,6 +119,22 @@ namespace NewControl.Forms
             button.TabStop = false;
             button.Text = text;
             button.UseVisualStyleBackColor = false;
+        }
+
+        /// <summary>
+        /// Кнопки заголовка остаются у правого края, MovePanel тянется до них
+        /// </summary>
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            if (CloseButton == null || Width == _captionWidth)
+                return;
+            var delta = Width - _captionWidth;
+            _captionWidth = Width;
+            CloseButton.Left += delta;
+            MaximizeButton.Left += delta;
+            MinimizeButton.Left += delta;
+            MovePanel.Width += delta;
         }
 
         #region Кнопки заголовка
