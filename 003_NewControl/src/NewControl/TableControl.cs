@@ -367,8 +367,6 @@ namespace NewControl
             //
             // TableControl
             //
-            AutoScaleDimensions = new SizeF(6F, 13F);
-            AutoScaleMode = AutoScaleMode.Font;
             BackColor = Color.White;
             Controls.Add(MainDataGridView);
             Controls.Add(CreateButton);

@@ -79,9 +79,9 @@ namespace NewControl.MainControls
             var label = new Label
                 {
                     AutoSize = false,
-                    Font = new Font("Segoe UI Semibold", 10F, FontStyle.Bold, GraphicsUnit.Point, 204),
-                    Location = new Point(MenuPanel.Controls.Count * 115, 0),
-                    Size = new Size(115, 36),
+                    Font = new Font("Segoe UI Semibold", 9F, FontStyle.Bold, GraphicsUnit.Point, 204),
+                    Location = new Point(MenuPanel.Controls.Count * 110, 0),
+                    Size = new Size(110, 36),
                     Tag = control,
                     Text = caption,
                     TextAlign = ContentAlignment.MiddleCenter
@@ -116,6 +116,7 @@ namespace NewControl.MainControls
             //
             DeviceLabel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             DeviceLabel.AutoSize = true;
+            DeviceLabel.BackColor = Color.DodgerBlue;
             DeviceLabel.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold, GraphicsUnit.Point, 204);
             DeviceLabel.ForeColor = Color.White;
             DeviceLabel.Location = new Point(700, 7);
