@@ -32,7 +32,11 @@ namespace ValroDor
             TSC,
             Honeywell,
             Sato,
-            cab
+            cab,
+            //имена другой версии
+            Datamax = DataMax,
+            Tsc = TSC,
+            Cab = cab
         }
 
         public enum ThermalTransfer

@@ -725,6 +725,16 @@ namespace ValroDor
             userField.Update(Connection);
         }
 
+        //Очистка описаний пользовательских полей (в базе для выгрузки на устройство только настроек)
+        public void ClearUserFields()
+        {
+            using (SqliteCommand sqliteCommand = Connection.CreateCommand())
+            {
+                sqliteCommand.CommandText = "DELETE FROM USER_FIELD";
+                sqliteCommand.ExecuteNonQuery();
+            }
+        }
+
         public UserFieldDescription[] SelectUserFields()
         {
             return UserFieldDescription.Select(Connection);
