@@ -137,6 +137,29 @@ namespace BravaTro.Tests
         }
 
         [Fact]
+        public void OpenFromFileAddsColumnsOfOlderDatabase()
+        {
+            var factory = new DatabaseFactory();
+            var db = factory.CreateDatabase(true);
+            var barcode = db.CreateBarcode("1");
+            barcode.PrintCount = 3;
+            db.AddBarcode(barcode);
+            using (var command = db.Connection.CreateCommand())
+            {
+                command.CommandText = "ALTER TABLE ITEM_BARCODES DROP COLUMN print_count; ALTER TABLE ITEM_BARCODES DROP COLUMN f30; " +
+                                      "ALTER TABLE SETTINGS DROP COLUMN host_name; ALTER TABLE SETTINGS DROP COLUMN sync_date_time_when_exchanging";
+                command.ExecuteNonQuery();
+            }
+            string file = Path.GetTempFileName();
+            factory.SaveToFile(db, file);
+            db.Close();
+            var opened = factory.OpenFromFile(file);
+            Assert.Equal(1, opened.SelectBarcodeByBarcode("1").PrintCount);
+            Assert.Equal(("BravaTro", false), (opened.SelectActiveSettings().HostName, opened.SelectActiveSettings().SyncDateTimeWhenExchanging));
+            opened.Close();
+        }
+
+        [Fact]
         public void CheckTheDataBaseRejectsFileWithoutTables()
         {
             string file = Path.GetTempFileName();
