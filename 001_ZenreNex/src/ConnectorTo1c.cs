@@ -82,35 +82,41 @@ namespace ZenreNex
 
         private void ProcessMSG()
         {
-            while(runProc)
+            try
             {
-                if (!ConnectTo1C())
+                while(runProc)
                 {
-                    Thread.Sleep(30000);
-                    continue;
-                }
-
-                List<string[]> msgPullTmp;
-                lock (_lock)
-                {
-                    msgPullTmp = new List<string[]>(msgPull);
-                    msgPull.Clear();
-                }
-
-                foreach(string[] data in msgPullTmp)
-                {
-                    string docId = "";
-                    if(!sendBarcodeTo1C(data, out docId))
+                    if (!ConnectTo1C())
                     {
-                        lock (_lock)
+                        Thread.Sleep(30000);
+                        continue;
+                    }
+
+                    List<string[]> msgPullTmp;
+                    lock (_lock)
+                    {
+                        msgPullTmp = new List<string[]>(msgPull);
+                        msgPull.Clear();
+                    }
+
+                    foreach(string[] data in msgPullTmp)
+                    {
+                        string docId = "";
+                        if(!sendBarcodeTo1C(data, out docId))
                         {
-                            if (!msgErrorPull.Contains(data[1]))
-                                msgErrorPull.Add(data[1]);
+                            lock (_lock)
+                            {
+                                if (!msgErrorPull.Contains(data[1]))
+                                    msgErrorPull.Add(data[1]);
+                            }
                         }
                     }
-                }
 
-                Thread.Sleep(1000);
+                    Thread.Sleep(1000);
+                }
+            }
+            catch (ThreadInterruptedException) //служба остановлена во время ожидания (Thread.Sleep), выходим из потока
+            {
             }
             runProc = true;
             return;

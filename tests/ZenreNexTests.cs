@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Xunit;
+using ZenreNex;
+
+namespace BravaTro.Tests
+{
+    // Сервер для PSP запускается так же, как его запускает служба (OnStart), и закрывается как в OnStop.
+    public class ZenreNexServer : IDisposable
+    {
+        public readonly string appPath = Path.GetDirectoryName(typeof(ServerFromPSP).Assembly.Location);
+        public readonly ServerFromPSP server;
+
+        public ZenreNexServer()
+        {
+            // служба читает appPath\1CSettings.xml, appPath - папка сборки (у xunit теневая копия): без MONO_IOMAP
+            // File.Exists ищет файл с '\' в имени, а XmlReader (путь как URI) - appPath/1CSettings.xml
+            foreach (var path in new[] { Path.Combine(appPath, "1CSettings.xml"), appPath + "\\1CSettings.xml" })
+                if (!File.Exists(path))
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "1CSettings.xml"), path);
+            server = new ServerFromPSP();
+        }
+
+        public void Dispose() => server.ServerFromPSPClose();
+    }
+
+    [Collection("Port6011")]
+    public class ZenreNexTests : IClassFixture<ZenreNexServer>
+    {
+        const string Error = "Ошибка, см. лог на ПК";
+        readonly ZenreNexServer fixture;
+
+        public ZenreNexTests(ZenreNexServer fixture) => this.fixture = fixture;
+
+        // запрос устройства: [int32 длина][текст cp1251], подтверждение int32 1, ответ в том же виде
+        static string Request(string text)
+        {
+            TcpClient client = null;
+            for (int i = 0; client == null; i++) // поток сервера мог ещё не начать слушать порт
+                try { client = new TcpClient("127.0.0.1", 6011); } catch (SocketException) when (i < 50) { Thread.Sleep(100); }
+            using (client)
+            using (var stream = client.GetStream())
+            {
+                var reader = new BinaryReader(stream);
+                var msg = Encoding.GetEncoding(1251).GetBytes(text);
+                stream.Write(BitConverter.GetBytes(msg.Length), 0, 4);
+                stream.Write(msg, 0, msg.Length);
+                Assert.Equal(1, reader.ReadInt32());
+                var answer = reader.ReadBytes(reader.ReadInt32());
+                stream.Write(BitConverter.GetBytes(1), 0, 4);
+                return Encoding.GetEncoding(1251).GetString(answer);
+            }
+        }
+
+        [Fact]
+        public void GetTimeAnswersPcTime()
+        {
+            var answer = Request("{getTime}{~}PSP1");
+            Assert.StartsWith("{OK}", answer);
+            var time = DateTime.ParseExact(answer.Substring(4), "MMddHHmmyyyy", CultureInfo.InvariantCulture);
+            Assert.True(Math.Abs((DateTime.Now - time).TotalMinutes) < 2);
+        }
+
+        [Fact]
+        public void AddRowInTxtDataAppendsRow()
+        {
+            var file = fixture.appPath + "\\TxtData\\PSP1_TXT.txt";
+            File.Delete(file);
+            Assert.Equal("{OK}", Request("{addRowInTxtData}{~}PSP1_TXT{~}4600000000001;1,5"));
+            Assert.Equal("{OK}", Request("{addRowInTxtData}{~}PSP1_TXT{~}Строка 2"));
+            Assert.Equal("4600000000001;1,5" + Environment.NewLine + "Строка 2" + Environment.NewLine, File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void AddRowInTxtDataWithoutRowIsError()
+        {
+            Assert.Equal(Error, Request("{addRowInTxtData}{~}PSP1_TXT"));
+        }
+
+        [Fact]
+        public void SendBarcodeTo1CQueuesBarcode()
+        {
+            Assert.Equal("{OK}", Request("{sendBarcodeTo1C}{~}PSP1{~}4600000000001{~}"));
+        }
+
+        [Fact]
+        public void SendBarcodeTo1COpenDocumentWithout1CIsError()
+        {
+            // пустой шк: документ создаётся сразу (createOnOpen), а соединения с 1С нет
+            Assert.Equal(Error, Request("{sendBarcodeTo1C}{~}PSP1{~}{~}"));
+        }
+
+        [Fact]
+        public void StopWhileConnectorWaitsFor1CEndsThread()
+        {
+            var settings = new SettingsServer();
+            settings.settings1C.doc1CPSPList = new List<Doc1CPSP>();
+            var connector = new ConnectorTo1c(settings);
+            Thread.Sleep(500); // 1С недоступна: поток ждёт 30 с до новой попытки
+            connector.stop();
+            // поток, вышедший из цикла штатно, возвращает runProc = true (его ждёт stop); ThreadInterruptedException уронил бы процесс службы
+            Assert.True((bool)typeof(ConnectorTo1c).GetField("runProc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connector));
+        }
+
+        [Fact]
+        public void UnknownRequestIsError()
+        {
+            Assert.Equal(Error, Request("{getPrice}{~}PSP1"));
+        }
+    }
+}
