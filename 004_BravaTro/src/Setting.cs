@@ -187,6 +187,7 @@ namespace ValroDor
         public string TimeZone { get; set; }
         public bool SyncDateTimeWhenExchanging { get; set; }
         public PrinterSetting[] PrinterSettings { get; set; }
+        //имена другой версии программы настроек
         public bool ControlDbSize { get { return ControlDBSize; } set { ControlDBSize = value; } }
         public int MaxDbSize { get { return MaxDBSize; } set { MaxDBSize = value; } }
 
@@ -249,6 +250,7 @@ namespace ValroDor
             return result;
         }
 
+        //Столбцы, добавленные в новых версиях: при открытии старой базы добавляются со значением по умолчанию
         internal static void AddHostNameSetting(SqliteConnection connection)
         {
             using (var command = connection.CreateCommand())
