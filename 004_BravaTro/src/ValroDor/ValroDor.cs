@@ -741,6 +741,16 @@ namespace ValroDor
             userField.Update(Connection);
         }
 
+        //Очистка описаний пользовательских полей (в базе для выгрузки на устройство только настроек)
+        public void ClearUserFields()
+        {
+            using (SqliteCommand sqliteCommand = Connection.CreateCommand())
+            {
+                sqliteCommand.CommandText = "DELETE FROM USER_FIELD";
+                sqliteCommand.ExecuteNonQuery();
+            }
+        }
+
         public UserFieldDescription[] SelectUserFields()
         {
             return UserFieldDescription.Select(Connection);
@@ -754,16 +764,6 @@ namespace ValroDor
         public UserFieldDescription SelectUserFieldByTableAndNumber(UserFieldDescription.Table table, int number)
         {
             return UserFieldDescription.SelectByTableAndNumber(Connection, table, number);
-        }
-
-        //Удаление описаний пользовательских полей (база выгрузки настроек не должна менять поля устройства)
-        public void ClearUserFields()
-        {
-            using (SqliteCommand sqliteCommand = Connection.CreateCommand())
-            {
-                sqliteCommand.CommandText = "DELETE FROM USER_FIELD";
-                sqliteCommand.ExecuteNonQuery();
-            }
         }
 
         public GlobalField CreateGlobalField(string ext_id)
