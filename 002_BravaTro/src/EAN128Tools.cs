@@ -1,7 +1,7 @@
 using System;
 using Mono.Data.Sqlite;
 using ValroDor;
-using DatabaseAccess;
+using static BravaTro.DatabaseAccess;
 namespace BravaTro
 {
     public class EAN128Tools                    

@@ -341,7 +341,7 @@ namespace BravaTro
 
                                 string errorMessage;
                                 string commandLine;
-                                if (!Print.PrintLabel(histories[0], template, singleItem, singleBarcode, out errorMessage, out commandLine))
+                                if (!Print.PrintLabel(histories[0], template, singleItem, singleBarcode, out errorMessage, out commandLine, 1))
                                 {
                                     // ошибка в Global.ErrorMessage
                                     DisplayTypes.UpdateScreen();

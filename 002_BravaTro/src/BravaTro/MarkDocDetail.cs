@@ -1,6 +1,6 @@
 using System;
 using ValroDor;
-using DatabaseAccess;
+using static BravaTro.DatabaseAccess;
 
 namespace BravaTro
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using DatabaseAccess;
+using static BravaTro.DatabaseAccess;
 namespace BravaTro
 {
     public class PacketMode

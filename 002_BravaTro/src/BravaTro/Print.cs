@@ -1,4 +1,4 @@
-using DatabaseAccess;
+using static BravaTro.DatabaseAccess;
 using BravaTro;
 using BravaTro.Utils.Benchmarking;
 using BravaTro.Utils.Logging;

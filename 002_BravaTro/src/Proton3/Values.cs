@@ -5,7 +5,7 @@ using System.Text;
 
 using ValroDor;
 
-using DatabaseAccess;
+using static BravaTro.DatabaseAccess;
 using ShuntingYard;
 using BravaTro.Utils.Calculation;
 using System.Globalization;

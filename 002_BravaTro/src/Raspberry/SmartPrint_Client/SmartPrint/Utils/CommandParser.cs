@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
-using BravaTro.Display;
+using static BravaTro.Display;
 
 namespace BravaTro.Utils
 {

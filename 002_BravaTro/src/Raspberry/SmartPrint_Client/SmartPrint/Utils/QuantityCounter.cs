@@ -77,10 +77,10 @@ namespace BravaTro.Utils
                 bool success = WeightTools.GetWeight(out weight, out status);
                 if (!success && status != 1)
                 {
-                    int lastDisplayType = BravaTro.Display.DisplayTypes.GetLastType();
+                    int lastDisplayType = BravaTro.DisplayTypes.GetLastType();
                     if (lastDisplayType != 62 && lastDisplayType != 2)
                     {
-                        BravaTro.Display.DisplayTypes.ShowCantGetWeight();
+                        BravaTro.DisplayTypes.ShowCantGetWeight();
                     }
                     Thread.Sleep(1000);
                     continue;
@@ -120,7 +120,7 @@ namespace BravaTro.Utils
                 }
                 _currentQuantity = quantity;
 
-                BravaTro.Display.DisplayTypes.ShowPiecesQuantity(quantity);
+                BravaTro.DisplayTypes.ShowPiecesQuantity(quantity);
                 Global.singleDocHistoryRecord.F[0] = quantity.ToString();
             }
         }
