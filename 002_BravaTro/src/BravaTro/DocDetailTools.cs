@@ -1,9 +1,9 @@
 using System;
 using ValroDor;
-using static BravaTro.DatabaseAccess;
 
 namespace BravaTro
 {
+    using static BravaTro.DatabaseAccess; //Database - это DatabaseAccess.Database, а не тип ValroDor.Database
     public class DocDetailTools
     {
         public static DocHistory FillDocHistoryRecord(Item scannedItem, Barcode docDetailBarcode, DocDetail docDetail)

@@ -1,8 +1,8 @@
 using System;
 using ValroDor;
-using static BravaTro.DatabaseAccess;
 namespace BravaTro
 {
+    using static BravaTro.DatabaseAccess; //Database - это DatabaseAccess.Database, а не тип ValroDor.Database
     public class EAN13Tools
     {
         public static bool CheckEAN13(string barcode)

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using static BravaTro.DatabaseAccess;
 namespace BravaTro
 {
+    using static BravaTro.DatabaseAccess; //Database - это DatabaseAccess.Database, а не тип ValroDor.Database
     public class PacketMode
     {
         public static void parseBarcode(string scanner_string)

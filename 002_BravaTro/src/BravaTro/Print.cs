@@ -1,4 +1,3 @@
-using static BravaTro.DatabaseAccess;
 using BravaTro;
 using BravaTro.Utils.Benchmarking;
 using BravaTro.Utils.Logging;
@@ -14,6 +13,7 @@ using System.Xml.Linq;
 
 namespace BravaTro
 {
+	using static BravaTro.DatabaseAccess; //Database - это DatabaseAccess.Database, а не тип ValroDor.Database
 	public static class Print
 	{
 		[DllImport("/home/pi/apps/libHexagonLabelPrinterDriver.so.3.3.1")]

@@ -148,7 +148,7 @@ namespace BravaTro
                     break;
             }
 
-            return ReadFrame();
+            return ReadFrame(protocol == "1");
         }
 
         private static void Write(byte[] data)
@@ -157,8 +157,8 @@ namespace BravaTro
             _stream.Flush();
         }
 
-        //строка до перевода строки или EOT, с весом в ней
-        private static string ReadFrame()
+        //строка до перевода строки с весом в ней; кадр CAS - байты от STX до ETX без контрольного BCC
+        private static string ReadFrame(bool casFrame)
         {
             var sb = new StringBuilder();
             var sw = Stopwatch.StartNew();
@@ -167,13 +167,17 @@ namespace BravaTro
                 int b = _stream.ReadByte();
                 if (b == -1)
                     throw new IOException("Weighter connection closed");
-                if (b == 0x0A || b == 0x04)
+                if (casFrame && b == 0x02)
+                    sb.Clear();
+                else if (casFrame ? b == 0x03 : b == 0x0A)
                 {
+                    if (casFrame && sb.Length > 0)
+                        sb.Length--;
                     if (Regex.IsMatch(sb.ToString(), @"\d"))
                         return sb.ToString();
                     sb.Clear();
                 }
-                else if (b >= 0x20)
+                else if (casFrame || b >= 0x20)
                     sb.Append((char)b);
             }
             throw new TimeoutException("No frame from weighter");

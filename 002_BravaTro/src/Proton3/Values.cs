@@ -5,13 +5,13 @@ using System.Text;
 
 using ValroDor;
 
-using static BravaTro.DatabaseAccess;
 using ShuntingYard;
 using BravaTro.Utils.Calculation;
 using System.Globalization;
 
 namespace BravaTro
 {
+    using static BravaTro.DatabaseAccess; //Database - это DatabaseAccess.Database, а не тип ValroDor.Database
     public static class Values
     {
         public struct Expression

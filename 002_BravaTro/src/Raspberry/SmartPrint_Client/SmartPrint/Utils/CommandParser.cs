@@ -102,7 +102,7 @@ namespace BravaTro.Utils
             }
 
             for (int i = 0; i < 4; i++) DisplayUpdateEvent.WaitOne(100);
-            _lastDisplayState = Display.Display.CurrentState;
+            _lastDisplayState = Display.CurrentState;
         }
 
         public byte[] GetExecutionResult()
