@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
-using BravaTro.Display;
+using static BravaTro.Display;
 
 namespace BravaTro.Utils
 {
@@ -102,7 +102,7 @@ namespace BravaTro.Utils
             }
 
             for (int i = 0; i < 4; i++) DisplayUpdateEvent.WaitOne(100);
-            _lastDisplayState = Display.Display.CurrentState;
+            _lastDisplayState = Display.CurrentState;
         }
 
         public byte[] GetExecutionResult()
