@@ -1,14 +1,21 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 
 namespace NewControl
 {
     /// <summary>
-    /// Штрих-код Code 128 для шрифта Barcode.ttf: символ значения v пишется как (v + 32) при v &lt; 95, иначе (v + 100);
+    /// Штрих-код Code 128 для шрифта Barcode.ttf (Libre Barcode 128): значение 0 - Â (194), v от 1 до 94 - символ (v + 32), от 95 - (v + 100);
     /// старт B - Ì (204), старт C - Í (205), переход в C - Ç (199), переход в B - È (200), стоп - Î (206)
     /// </summary>
     public static class Code128
     {
+        private const int CodeC = 99;
+        private const int CodeB = 100;
+        private const int StartB = 104;
+        private const int StartC = 105;
+        private const int Stop = 106;
+
         /// <summary>
         /// Строка для печати шрифтом Barcode.ttf: старт, данные (цифровые участки набором C), контрольный символ, стоп
         /// </summary>
@@ -22,7 +29,7 @@ namespace NewControl
                     return "";
             }
 
-            var result = new StringBuilder();
+            var values = new List<int>();
             var tableB = true;
             var i = 0;
             while (i < text.Length)
@@ -32,43 +39,44 @@ namespace NewControl
                     // в набор C переходим, если дальше 4 цифры (в начале и в конце строки) или 6 цифр
                     if (IsDigits(text, i, (i == 0 || i + 4 == text.Length) ? 4 : 6))
                     {
-                        result.Append(i == 0 ? (char)205 : (char)199);
+                        values.Add(i == 0 ? StartC : CodeC);
                         tableB = false;
                     }
                     else if (i == 0)
                     {
-                        result.Append((char)204);
+                        values.Add(StartB);
                     }
                 }
                 if (!tableB)
                 {
                     if (IsDigits(text, i, 2))
                     {
-                        result.Append(ValueChar(Convert.ToInt32(text.Substring(i, 2))));
+                        values.Add(Convert.ToInt32(text.Substring(i, 2)));
                         i += 2;
                     }
                     else
                     {
-                        result.Append((char)200);
+                        values.Add(CodeB);
                         tableB = true;
                     }
                 }
                 if (tableB)
                 {
-                    result.Append(text[i]);
+                    values.Add(text[i] - 32);
                     i++;
                 }
             }
 
             // контрольная сумма: значение старта + сумма (позиция * значение) по модулю 103
-            var checksum = 0;
-            for (var j = 0; j < result.Length; j++)
-            {
-                var value = result[j] < 127 ? result[j] - 32 : result[j] - 100;
-                checksum = j == 0 ? value : (checksum + j * value) % 103;
-            }
-            result.Append(ValueChar(checksum));
-            result.Append((char)206);
+            var checksum = values[0];
+            for (var j = 1; j < values.Count; j++)
+                checksum = (checksum + j * values[j]) % 103;
+            values.Add(checksum);
+            values.Add(Stop);
+
+            var result = new StringBuilder();
+            foreach (var value in values)
+                result.Append(ValueChar(value));
             return result.ToString();
         }
 
@@ -96,9 +104,10 @@ namespace NewControl
             return true;
         }
 
+        // значение 0 - Â (пробел шрифт тоже знает, но при выводе текста он может потеряться)
         private static char ValueChar(int value)
         {
-            return (char)(value < 95 ? value + 32 : value + 100);
+            return (char)(value == 0 ? 194 : value < 95 ? value + 32 : value + 100);
         }
     }
 }
