@@ -1,15 +1,50 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using BravaTro.Utils.Logging;
 using ValroDor;
 using Xunit;
 
 namespace BravaTro.Tests
 {
-    // Удалённое управление: запросы DatabaseFactory (NewControl) к серверу BravaTro на 127.0.0.1
-    public class RemoteTests
+    // BravaTro на 127.0.0.1 с тестовой базой устройства (лицензия не нужна: запросы идут после её проверки)
+    public class RemoteDevice : IDisposable
     {
-        static int FreePort()
+        public readonly HttpServer Server;
+
+        public RemoteDevice()
+        {
+            DatabaseAccess.Database = new DatabaseFactory().CreateDatabase(true);
+            Global.setting = DatabaseAccess.Database.SelectActiveSettings();
+            Global.Version = "BravaTro v1.0.0.0";
+            HttpServer.Address = IPAddress.Loopback;
+            HttpServer.Port = RemoteTests.FreePort();
+            Server = new HttpServer();
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+
+    // Удалённое управление: запросы DatabaseFactory (NewControl) к серверу BravaTro на 127.0.0.1
+    [Collection("BravaTro device")]
+    public class RemoteTests : IClassFixture<RemoteDevice>
+    {
+        const string Ip = "127.0.0.1";
+        static int Port { get { return HttpServer.Port; } }
+        readonly DatabaseFactory factory = new DatabaseFactory();
+
+        public RemoteTests(RemoteDevice device)
+        {
+        }
+
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -18,12 +53,131 @@ namespace BravaTro.Tests
             return port;
         }
 
+        // запрос так, как его шлют RemoteControlForm (ответ с размером) и ControlControl.SendRequest (ответ без размера)
+        static string RawRequest(string request, bool framed)
+        {
+            using (var client = new TcpClient(Ip, Port))
+            {
+                var stream = client.GetStream();
+                var bytes = Encoding.GetEncoding(1251).GetBytes(request);
+                stream.Write(bytes, 0, bytes.Length);
+                var answer = new MemoryStream();
+                var buffer = new byte[4096];
+                int read;
+                while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    answer.Write(buffer, 0, read);
+                    if (framed && answer.Length >= 6 && answer.Length == BitConverter.ToInt32(answer.ToArray(), 0) + 6)
+                    {
+                        stream.Write(BitConverter.GetBytes(1), 0, 4);
+                        return Encoding.GetEncoding(1251).GetString(answer.ToArray(), 6, (int)answer.Length - 6);
+                    }
+                }
+                return Encoding.GetEncoding(1251).GetString(answer.ToArray());
+            }
+        }
+
+        static Item NewItem(string name)
+        {
+            var item = DatabaseAccess.Database.CreateItem(Guid.NewGuid().ToString());
+            item.PrinterName = name;
+            return item;
+        }
+
+        [Fact]
+        public void StatusComesFromDevice()
+        {
+            var status = factory.GetStatus(Ip, Port);
+            Assert.Equal(Global.setting.ExtId, status.ID);
+            Assert.Equal(Global.setting.ProtonName, status.ProtonName);
+            Assert.Equal("CLOSE", status.DocumentState);
+            Assert.Equal(Port, status.Port);
+        }
+
+        [Fact]
+        public void RenameChangesDeviceName()
+        {
+            Assert.True(factory.RenameProton(Ip, Port, "Линия упаковки"));
+            Assert.Equal("Линия упаковки", DatabaseAccess.Database.SelectActiveSettings().ProtonName);
+        }
+
+        [Fact]
+        public void LogFileComesFromDevice()
+        {
+            Global.logger.AddSink(SinkType.File, Path.GetTempFileName(), Severity.Info, true);
+            Global.logger.AddInfo("Запись для NewControl");
+            Global.logger.FlushQueue();
+            Assert.Contains("Запись для NewControl", factory.GetLogFromPrinter(Ip, Port));
+        }
+
+        [Fact]
+        public void SettingsGoBackToDevice()
+        {
+            var settingsDb = factory.DownloadFromPrinter(Ip, Port, false);
+            var setting = settingsDb.SelectActiveSettings();
+            Assert.Equal(Global.setting.ExtId, setting.ExtId);
+            setting.MaxWeight = 25;
+            settingsDb.UpdateSettings(setting);
+            factory.StartDeployToPrinter(settingsDb, Ip, Port);
+            SpinWait.SpinUntil(() => factory.GetSocketStatus() == "OK" || factory.GetSocketStatus().StartsWith("Error:"), 30000);
+            Assert.Equal("OK", factory.GetSocketStatus());
+            Assert.Equal(25, DatabaseAccess.Database.SelectActiveSettings().MaxWeight);
+        }
+
+        [Fact]
+        public void DatabaseDownloadsAndUploads()
+        {
+            DatabaseAccess.Database.AddItem(NewItem("Сыр"));
+            factory.StartDownloadFromPrinter(Ip, Port, true);
+            SpinWait.SpinUntil(() => factory.GetSocketStatus() == "Finish" || factory.GetSocketStatus().StartsWith("Error:"), 30000);
+            var db = factory.GetDownloadDB();
+            Assert.Contains(db.SelectItems(), x => x.PrinterName == "Сыр");
+
+            db.AddItem(NewItem("Масло"));
+            factory.StartDeployToPrinter(db, Ip, Port);
+            SpinWait.SpinUntil(() => factory.GetSocketStatus() == "OK" || factory.GetSocketStatus().StartsWith("Error:"), 30000);
+            Assert.Equal("OK", factory.GetSocketStatus());
+            Assert.Contains(DatabaseAccess.Database.SelectItems(), x => x.PrinterName == "Масло");
+        }
+
+        [Fact]
+        public void ClearDeletesChosenTables()
+        {
+            DatabaseAccess.Database.AddItem(NewItem("Хлеб"));
+            factory.StartClearDB(Ip, Port, true, false, false, false, false, false, false, false);
+            SpinWait.SpinUntil(() => factory.GetSocketStatus() == "OK" || factory.GetSocketStatus().StartsWith("Error:"), 30000);
+            Assert.Equal("OK", factory.GetSocketStatus());
+            Assert.Empty(DatabaseAccess.Database.SelectItems());
+            Assert.NotNull(DatabaseAccess.Database.SelectActiveSettings());
+        }
+
+        [Fact]
+        public void RemoteCommandRunsAsScanAndDisplayComesBack()
+        {
+            bool scanned = false;
+            new Thread(() =>
+            {
+                // цикл сканирования устройства получает команду как строку сканера и показывает ошибку
+                scanned = SpinWait.SpinUntil(() => MainClass.scannedString == "PrintNetConfig", 10000);
+                DisplayTypes.ClearError();
+                DisplayTypes.ShowError("Нет принтера", false);
+            }).Start();
+            var lines = RawRequest("/commands:PrintNetConfig", true).Split(Convert.ToChar(0x1C));
+            Assert.True(scanned);
+            Assert.Equal(5, lines.Length);
+        }
+
+        [Fact]
+        public void DateRequestBeforeUpdateAnsweredOK()
+        {
+            Assert.Equal("OK", RawRequest("/update_firmware," + DateTime.Now.ToString("MMddHHmmyyyy"), false));
+        }
+
         [Fact]
         public void RequestToSilentDeviceGivesConnectionError()
         {
-            var factory = new DatabaseFactory();
             int port = FreePort();
-            Assert.ThrowsAny<Exception>(() => factory.GetStatus("127.0.0.1", port));
+            Assert.ThrowsAny<Exception>(() => factory.GetStatus(Ip, port));
             Assert.Equal("Не удалось открыть соединение: 127.0.0.1:" + port, factory.GetError());
         }
     }
