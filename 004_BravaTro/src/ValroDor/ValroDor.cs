@@ -387,6 +387,22 @@ namespace ValroDor
             else
                 return docHistoryRecords.FindAll(x => x.IdDocDetail == docDetail.ExtId);
         }
+
+        //Выборка из базы без списка в памяти (NewControl)
+        public List<DocHistory> SelectDocHistoryRecordsByDocId(Document doc)
+        {
+            return DocHistory.SelectDocHistoryRecordsByDocId(Connection, doc.ExtId);
+        }
+
+        public List<DocHistory> SelectDocHistoryRecordsByDocDetailId(DocDetail docDetail)
+        {
+            return DocHistory.SelectDocHistoryRecordsByDocDetailId(Connection, docDetail.ExtId);
+        }
+
+        public void DeleteDocumentDetail(DocHistory docHistoryRecord)
+        {
+            docHistoryRecord.Delete(Connection);
+        }
         
         public bool DeleteAllDocHistoryRecords(out string error)
         {
