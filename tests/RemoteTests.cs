@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using BravaTro.Utils.Logging;
+using NewControl.Utils;
 using ValroDor;
 using Xunit;
 
@@ -53,27 +54,15 @@ namespace BravaTro.Tests
             return port;
         }
 
-        // запрос так, как его шлют RemoteControlForm (ответ с размером) и ControlControl.SendRequest (ответ без размера)
-        static string RawRequest(string request, bool framed)
+        // запрос так, как его шлёт ControlControl.SendRequest: ответ без размера
+        static string RawRequest(string request)
         {
             using (var client = new TcpClient(Ip, Port))
             {
                 var stream = client.GetStream();
-                var bytes = Encoding.GetEncoding(1251).GetBytes(request);
+                var bytes = Encoding.ASCII.GetBytes(request);
                 stream.Write(bytes, 0, bytes.Length);
-                var answer = new MemoryStream();
-                var buffer = new byte[4096];
-                int read;
-                while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
-                {
-                    answer.Write(buffer, 0, read);
-                    if (framed && answer.Length >= 6 && answer.Length == BitConverter.ToInt32(answer.ToArray(), 0) + 6)
-                    {
-                        stream.Write(BitConverter.GetBytes(1), 0, 4);
-                        return Encoding.GetEncoding(1251).GetString(answer.ToArray(), 6, (int)answer.Length - 6);
-                    }
-                }
-                return Encoding.GetEncoding(1251).GetString(answer.ToArray());
+                return new StreamReader(stream, Encoding.GetEncoding(1251)).ReadToEnd();
             }
         }
 
@@ -162,7 +151,14 @@ namespace BravaTro.Tests
                 DisplayTypes.ClearError();
                 DisplayTypes.ShowError("Нет принтера", false);
             }).Start();
-            var lines = RawRequest("/commands:PrintNetConfig", true).Split(Convert.ToChar(0x1C));
+            // как RemoteControlForm: команды, ответ с размером, подтверждение int32 1
+            var connection = new AsynchronousConnection(new IPEndPoint(IPAddress.Loopback, Port));
+            Assert.True(connection.Connect(5000));
+            connection.Send(Encoding.GetEncoding(1251).GetBytes("/commands:PrintNetConfig"), 5000);
+            Assert.True(connection.Receive(15000));
+            connection.Send(BitConverter.GetBytes(1), 1000);
+            connection.Close(1000);
+            var lines = connection.CommState.Buffer.ToString().Split(Convert.ToChar(0x1C));
             Assert.True(scanned);
             Assert.Equal(5, lines.Length);
         }
@@ -170,7 +166,7 @@ namespace BravaTro.Tests
         [Fact]
         public void DateRequestBeforeUpdateAnsweredOK()
         {
-            Assert.Equal("OK", RawRequest("/update_firmware," + DateTime.Now.ToString("MMddHHmmyyyy"), false));
+            Assert.Equal("OK", RawRequest("/update_firmware," + DateTime.Now.ToString("MMddHHmmyyyy")));
         }
 
         [Fact]
