@@ -50,7 +50,7 @@ namespace NewControl.ProtonSettings
             TimeZoneComboBox.DropDownStyle = ComboBoxStyle.DropDown;
             OneBarcodeCheckBox = FormLayout.CheckBox(this, "Режим одного штрих-кода", 10, 82, 455);
             SaveDocDetailsCheckBox = FormLayout.CheckBox(this, "Сохранять журнал документов", 10, 118, 455);
-            ControlDBSizeCheckBox = FormLayout.CheckBox(this, "Ограничить журнал, записей:", 10, 154, 270);
+            ControlDBSizeCheckBox = FormLayout.CheckBox(this, "Ограничить журнал:", 10, 154, 270);
             MaxDBSizeMaskedTextBox = FormLayout.TextBox(this, 300, 154, 160);
             MaxDBSizeMaskedTextBox.TextChanged += (s, e) => MaxDBSizeMaskedTextBox.Text = TestValue.TestInt(MaxDBSizeMaskedTextBox.Text);
             UseConnectionToControl = FormLayout.CheckBox(this, "Связь с ПК, IP:", 10, 190, 270);

@@ -63,7 +63,7 @@ namespace NewControl.ProtonSettings
             CommonoPrinterLabel.ForeColor = Color.White;
             SwitchButton = FormLayout.ImageButton(this, Properties.Resources.SwitchLeft, 186, 10);
             SwitchButton.Size = new Size(54, 27);
-            FewPrintersPanel = FormLayout.Place(this, new Panel { BackColor = Color.White, Height = 27 }, 246, 10, 200);
+            FewPrintersPanel = FormLayout.Place(this, new Panel { BackColor = Color.White, Height = 27 }, 246, 10, 215);
             FewPrintersLabel = FormLayout.Label(FewPrintersPanel, "Несколько принтеров", 5, 0);
 
             label1 = FormLayout.Label(this, "Производитель", 10, 50);

@@ -78,9 +78,9 @@ namespace NewControl.ProtonSettings
                 };
             FormLayout.Label(this, "Знаков после запятой", 10, 262);
             PrecisionMaskedTextBox = FormLayout.MaskedTextBox(this, "0", 250, 262, 210);
-            UseCommonMinWeightCheckBox = FormLayout.CheckBox(this, "Общий минимальный вес", 10, 298, 235);
+            UseCommonMinWeightCheckBox = FormLayout.CheckBox(this, "Общий мин. вес", 10, 298, 235);
             MinWeightTextBox = FormLayout.TextBox(this, 250, 298, 210);
-            UseCommonMaxWeightCheckBox = FormLayout.CheckBox(this, "Общий максимальный вес", 10, 334, 235);
+            UseCommonMaxWeightCheckBox = FormLayout.CheckBox(this, "Общий макс. вес", 10, 334, 235);
             MaxWeightTextBox = FormLayout.TextBox(this, 250, 334, 210);
             PrintOnStableCheckBox = FormLayout.CheckBox(this, "Печать по стабильному весу", 10, 370, 455);
             PrintOnStableIfNullCheckBox = FormLayout.CheckBox(this, "Печать по стабильному весу после нуля", 10, 406, 455);
