@@ -425,6 +425,8 @@ namespace NewControl
 					}
 					currentItem.PrefixWeight = Convert.ToInt32(MainDataGridView[e.ColumnIndex, e.RowIndex].Value.ToString());
 					break;
+				case 4: // единицы срока годности записывает BestbeforeUnitComboBox
+					return;
 				default:
 					var value = MainDataGridView[e.ColumnIndex, e.RowIndex].Value == null ? "" :
 						MainDataGridView[e.ColumnIndex, e.RowIndex].Value.ToString();
