@@ -7,6 +7,13 @@
  *                      пишет задание принтера /home/pi/temp.txt (ZPL: поля text/barcode/Record по порядку, ^PQ - копии)
  *                      и возвращает 1; при ошибке пишет текст ошибки UTF-16LE в /home/pi/error.txt и возвращает 0.
  * 10- и 11-аргументный вызовы (RePrint.cs без disableForwardWait) приходят в одну функцию.
+ * Та же библиотека - заглушка дизайнера этикеток HexagonLabelPrinterDriver.dll для NewControl (ValroDor LabelDesigner.ShowDesigner;
+ * Mono находит её как libHexagonLabelPrinterDriver.so рядом с ValroDor.dll). Настоящий дизайнер - окно изготовителя, в котором
+ * правят этикетку; заглушка ничего не правит:
+ *   Init(locale, len)     - тот же Init, возвращает true;
+ *   OpenDesigner(...)     - возвращает в OutXml (UTF-16) XML этикетки, который ей передали, без того, что ShowDesigner добавил
+ *                           для дизайнера (атрибут BravaTro="<DRIVER_KEY>" и список полей UserField); пустой XML - ошибка;
+ *   Get_Last_Error(...)   - текст последней ошибки (UTF-16) и её код.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -88,4 +95,52 @@ int Render(int count, int useSeparator, int useKnife, int dpi, int vid, int ther
 	fclose(out);
 	free(xml);
 	return 1;
+}
+
+/* дизайнер этикеток NewControl (строки UTF-16) */
+static unsigned short last_error[256];
+static int last_error_code;
+
+static int starts(const unsigned short *p, const unsigned short *end, const char *ascii)
+{
+	for (; *ascii; ascii++, p++)
+		if (p >= end || *p != (unsigned char)*ascii) return 0;
+	return 1;
+}
+
+int OpenDesigner(const unsigned short *xml, int xmlLength, const unsigned short *dpi, int dpiLength,
+	unsigned short *outXml, int *outLength)
+{
+	const unsigned short *p = xml, *end = xml + (xmlLength > 0 ? xmlLength : 0);
+	unsigned short *w = outXml;
+	if (!xml || xmlLength <= 0) {
+		const unsigned char *m = (const unsigned char *)"Пустой XML этикетки"; /* UTF-8, кириллица из двух байт */
+		int n = 0;
+		while (*m) { unsigned int c = *m++; if (c >= 0xC0 && *m) c = ((c & 0x1F) << 6) | (*m++ & 0x3F); last_error[n++] = c; }
+		last_error[n] = 0;
+		last_error_code = 1;
+		return 0;
+	}
+	while (p < end) {
+		if (starts(p, end, " BravaTro=\"")) { /* ключ драйвера */
+			for (p += 11; p < end && *p != '"'; p++) ;
+			p++;
+		} else if (starts(p, end, "<UserField")) { /* поля для списка дизайнера */
+			while (w > outXml && (w[-1] == ' ' || w[-1] == '\t' || w[-1] == '\n' || w[-1] == '\r')) w--;
+			for (; p < end && !starts(p, end, "/>"); p++) ;
+			p += 2;
+		} else
+			*w++ = *p++;
+	}
+	*w = 0;
+	*outLength = (int)(w - outXml);
+	return 1;
+}
+
+int Get_Last_Error(unsigned short *errorString, int *errorLength)
+{
+	int n = 0;
+	while ((errorString[n] = last_error[n])) n++;
+	*errorLength = n;
+	return last_error_code;
 }

@@ -72,7 +72,7 @@ namespace BravaTro.Tests
                 if (dialogs.TryGetValue(form.GetType(), out act))
                 {
                     dialogs.Remove(form.GetType());
-                    act(form);
+                    ui.BeginInvoke(act, form); // не в Tick: окна-сообщения из действия закроет следующий Tick
                 }
                 else if (form.GetType().Name == "MessageBoxForm")
                 {
@@ -194,6 +194,190 @@ namespace BravaTro.Tests
                 Assert.Empty(MainForm.DB.SelectBarcodes());
                 Assert.Empty(MainForm.DB.SelectDocDetails());
                 Assert.Equal(3, Count("SELECT COUNT(*) FROM DELETED_OBJECTS WHERE (ext_id = '" + id + "' AND obj_type = 4) OR (ext_id = 'B1' AND obj_type = 7) OR (ext_id = 'D1' AND obj_type = 9)"));
+            });
+        }
+
+        [Fact]
+        public void TemplatesAddThroughDesignerRenameUsbCopyEditDelete()
+        {
+            // заглушка дизайнера изготовителя (stubs/hexagon_driver.c) рядом с ValroDor.dll
+            var so = Path.Combine(Path.GetDirectoryName(typeof(LabelDesigner).Assembly.Location), "libHexagonLabelPrinterDriver.so");
+            var src = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../stubs/hexagon_driver.c");
+            System.Diagnostics.Process.Start("gcc", "-shared -fPIC -o " + so + " " + src).WaitForExit();
+            Ui(() =>
+            {
+                var templates = MainForm.dbControl.templateControl;
+                Click(templates, "CreateButton");
+                var template = MainForm.DB.SelectTemplates().Single();
+                Assert.Equal("Новый шаблон", template.Name);
+                var xml = System.Xml.Linq.XDocument.Parse(template.Xml).Element("Data");
+                Assert.Equal("80", xml.Element("Formatting").Attribute("Height").Value);
+                Assert.Empty(xml.Descendants("UserField"));
+
+                Cell(templates, template.ExtId, 1).Value = "Этикетка 60x80";
+                CellClick(templates, template.ExtId, 2);
+                Get<ComboBox>(templates, "USBPortComboBox").SelectedIndex = 2;
+                Assert.Equal("USB2", Cell(templates, template.ExtId, 2).Value);
+                Grid(templates).ClearSelection();
+                Cell(templates, template.ExtId, 1).Selected = true;
+                Call(Grid(templates), "OnSelectionChanged", EventArgs.Empty);
+                Click(templates, "ChangeButton");
+                Click(templates, "CopyButton");
+                var all = MainForm.DB.SelectTemplates().OrderBy(x => x.Name).ToArray();
+                Assert.Equal(new[] { "Этикетка 60x80", "Этикетка 60x80_1" }, all.Select(x => x.Name));
+                Assert.Equal(2, all[0].USBPort);
+                Assert.Equal(all[0].Xml, all[1].Xml);
+                Assert.Equal(template.Xml, all[0].Xml);
+
+                // удаление вместе со штрих-кодом шаблона и строками документа
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B1", Code = "4600000000017", IdTemplate = template.ExtId });
+                MainForm.dbControl.barcodeControl.Init();
+                MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D1", Barcode = "2000000000008", TemplateId = template.ExtId, IdDoc = "doc" });
+                Delete(templates, template.ExtId);
+                Assert.Equal(all[1].ExtId, MainForm.DB.SelectTemplates().Single().ExtId);
+                Assert.Empty(MainForm.DB.SelectBarcodes());
+                Assert.Empty(MainForm.DB.SelectDocDetails());
+                Assert.Equal(3, Count("SELECT COUNT(*) FROM DELETED_OBJECTS WHERE obj_type IN (3, 7, 9)"));
+            });
+        }
+
+        // номенклатура и шаблон для штрих-кодов и документов
+        static (Item, Template) ItemAndTemplate(string name)
+        {
+            var item = new Item { ExtId = Guid.NewGuid().ToString(), PrinterName = name, BestBeforeUnit = "DAY" };
+            var template = new Template { ExtId = Guid.NewGuid().ToString(), Name = "Шаблон " + name, Xml = "" };
+            MainForm.DB.AddItem(item);
+            MainForm.DB.AddTemplate(template);
+            MainForm.dbControl.itemControl.Init();
+            MainForm.dbControl.templateControl.Init();
+            return (item, template);
+        }
+
+        [Fact]
+        public void BarcodesAddRulesFlagsFieldsFiltersDelete()
+        {
+            Ui(() =>
+            {
+                var (cheese, label) = ItemAndTemplate("Сыр");
+                var (milk, _) = ItemAndTemplate("Молоко");
+                var field = MainForm.DB.SelectUserFieldsByTable(UserFieldDescription.Table.Barcode).First(x => x.Number == 1);
+                field.Name = "Партия";
+                field.Enable = true;
+                MainForm.DB.UpdateUserField(field);
+                var barcodes = MainForm.dbControl.barcodeControl;
+                OnDialog<NewControl.AddForms.AddBarcode>(f =>
+                {
+                    Get<TextBox>(f, "BarcodeTextBox").Text = "4600000000017";
+                    Get<CheckBox>(f, "PacketCheckBox").Checked = true;
+                    Get<CheckBox>(f, "MainBarcodeCheckBox").Checked = true;
+                    Get<ComboBox>(f, "PacketTypeComboBox").SelectedIndex = 1;
+                    Get<ComboBox>(f, "CountRuleComboBox").SelectedIndex = 3;
+                    Get<TextBox>(f, "MinCountTextBox").Text = "2";
+                    Get<TextBox>(f, "MaxCountTextBox").Text = "6";
+                    Get<ComboBox>(f, "WeightRuleComboBox").SelectedIndex = 4;
+                    Get<TextBox>(f, "MinWeightTextBox").Text = "2";
+                    Get<TextBox>(f, "MinWeightAccuracyTextBox").Text = "5";
+                    var fields = Get<ComboBox>(f, "UserFieldComboBox");
+                    fields.SelectedIndex = 0;
+                    Get<TextBox>(f, "UserFieldValue").Text = "П-17";
+                    Click(f, "CreateButton");
+                });
+                Click(barcodes, "CreateButton");
+                var barcode = MainForm.DB.SelectBarcodeByBarcode("4600000000017");
+                Assert.Equal((cheese.ExtId, label.ExtId, true, true, Barcode.PacketTypes.EAN13, 1), (barcode.ItemId, barcode.IdTemplate, barcode.Packet, barcode.MainBarcode, barcode.PacketType, barcode.PrintCount));
+                Assert.Equal((Barcode.ValueRule.Rule, 2, 6), (barcode.CountRule, barcode.MinPacketCount, barcode.MaxPacketCount));
+                Assert.Equal((Barcode.ValueRule.Rule, 1.9, 2.1), (barcode.WeightRule, Math.Round(barcode.MinWeight, 3), Math.Round(barcode.MaxWeight, 3)));
+                Assert.Equal("П-17", barcode.F1);
+
+                // правило веса "не меньше", флаг упаковки, второй главный штрих-код товара, количество печати, поле F1
+                OnDialog<NewControl.AddForms.AddRule>(f =>
+                {
+                    Get<ComboBox>(f, "RuleComboBox").SelectedIndex = 1;
+                    Get<TextBox>(f, "MinValueTextBox").Text = "3";
+                    Get<TextBox>(f, "MinValueAccuracyTextBox").Text = "10";
+                    Click(f, "CreateButton");
+                });
+                CellClick(barcodes, barcode.ExtId, 8);
+                CellClick(barcodes, barcode.ExtId, 4, "CellContentClick");
+                Cell(barcodes, barcode.ExtId, 9).Value = "3";
+                Cell(barcodes, barcode.ExtId, 10).Value = "П-18";
+                var second = new Barcode { ExtId = "B2", Code = "4600000000024", ItemId = cheese.ExtId, IdTemplate = label.ExtId };
+                MainForm.DB.AddBarcode(second);
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B3", Code = "4600000000031", ItemId = milk.ExtId, IdTemplate = label.ExtId });
+                barcodes.Init();
+                CellClick(barcodes, "B2", 6, "CellContentClick");
+                Thread.Sleep(300);
+                barcode = MainForm.DB.SelectBarcodeByBarcode("4600000000017");
+                Assert.Equal((Barcode.ValueRule.Control, 2.7, false, false, 3, "П-18"), (barcode.WeightRule, Math.Round(barcode.MinWeight, 3), barcode.Packet, barcode.MainBarcode, barcode.PrintCount, barcode.F1));
+                Assert.True(MainForm.DB.SelectBarcodeByBarcode("4600000000024").MainBarcode);
+
+                // фильтр по номенклатуре и поиск по наименованию
+                barcodes.ReloadFilterComboBox();
+                Get<ComboBox>(barcodes, "ItemFilterComboBox").SelectedIndex = 2;
+                Assert.Equal(new[] { "B3" }, barcodes.source.Cast<Barcode>().Select(x => x.ExtId));
+                Get<ComboBox>(barcodes, "ItemFilterComboBox").SelectedIndex = 0;
+                Get<TextBox>(barcodes, "SearchTextBox").Text = "сыр";
+                Click(barcodes, "SearchButton");
+                Assert.Equal(2, Grid(barcodes).RowCount);
+
+                MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D1", Barcode = "4600000000024", IdDoc = "doc" });
+                Delete(barcodes, "B2");
+                Assert.Null(MainForm.DB.SelectBarcodeByBarcode("4600000000024"));
+                Assert.Empty(MainForm.DB.SelectDocDetails());
+                Assert.Equal(2, Count("SELECT COUNT(*) FROM DELETED_OBJECTS WHERE (ext_id = 'B2' AND obj_type = 7) OR (ext_id = 'D1' AND obj_type = 9)"));
+            });
+        }
+
+        [Fact]
+        public void UsersAddRefuseDuplicateEditDelete()
+        {
+            Ui(() =>
+            {
+                var users = MainForm.dbControl.usersControl;
+                foreach (var name in new[] { "Иванов Иван", "Петров Петр" })
+                {
+                    OnDialog<NewControl.AddForms.AddUser>(f =>
+                    {
+                        Get<TextBox>(f, "NameTextBox").Text = name;
+                        Get<TextBox>(f, "UserIdTextBox").Text = "100200";
+                        Click(f, "CreateButton");
+                        if (!f.IsDisposed)
+                            f.Close();
+                    });
+                    Click(users, "CreateButton");
+                }
+                Assert.Equal(new[] { "Пользователь с таким ИД уже присутствует в БД!" }, messages);
+                var user = MainForm.DB.SelectUsers().Single();
+                Assert.Equal(("Иванов Иван", "100200"), (user.Name, user.UserID));
+
+                Cell(users, user.ExtId, 1).Value = "Иванов Иван Иванович";
+                Cell(users, user.ExtId, 2).Value = "100300";
+                user = MainForm.DB.SelectUsersByExtId(user.ExtId);
+                Assert.Equal(("Иванов Иван Иванович", "100300"), (user.Name, user.UserID));
+                Delete(users, user.ExtId);
+                Assert.Empty(MainForm.DB.SelectUsers());
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM DELETED_OBJECTS WHERE ext_id = '" + user.ExtId + "' AND obj_type = 8"));
+            });
+        }
+
+        [Fact]
+        public void GlobalFieldsAddEditFlagsDelete()
+        {
+            Ui(() =>
+            {
+                var fields = MainForm.dbControl.globalField;
+                Click(fields, "CreateButton");
+                Click(fields, "CreateButton");
+                var id = ((ValroDor.GlobalField)fields.source[0]).ExtId;
+                Cell(fields, id, 1).Value = "Смена";
+                Cell(fields, id, 2).Value = "F2";
+                Cell(fields, id, 3).Value = "Ночная";
+                foreach (var col in new[] { 4, 5, 6 })
+                    CellClick(fields, id, col, "CellContentClick");
+                var field = MainForm.DB.SelectGlobalField().Single(x => x.ExtId == id);
+                Assert.Equal(("Смена", "F2", "Ночная", true, true, true), (field.Name, field.KeyInput, field.Value, field.InputDocOpen, field.InputItemSet, field.Upload));
+                Delete(fields, id);
+                Assert.Equal(new[] { "Поле 1" }, MainForm.DB.SelectGlobalField().Select(x => x.Name));
             });
         }
     }

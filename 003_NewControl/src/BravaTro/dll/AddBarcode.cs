@@ -205,23 +205,23 @@ namespace NewControl.AddForms
 				break;
 			case 1:
 				barcode.WeightRule = Barcode.ValueRule.НеМеньше;
-				barcode.MinWeight = Convert.ToDouble(MinWeightTextBox.Text) - Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text);
+				barcode.MinWeight = Convert.ToDouble(MinWeightTextBox.Text) - Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text) / 100;
 				barcode.MaxWeight = 0.0;
 				break;
 			case 2:
 				barcode.WeightRule = Barcode.ValueRule.Диапазон;
 				barcode.MinWeight = 0.0;
-				barcode.MaxWeight = Convert.ToDouble(MinWeightTextBox.Text) + Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text);
+				barcode.MaxWeight = Convert.ToDouble(MinWeightTextBox.Text) + Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text) / 100;
 				break;
 			case 3:
 				barcode.WeightRule = Barcode.ValueRule.Диапазон;
-				barcode.MinWeight = Convert.ToDouble(MinWeightTextBox.Text) - Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text);
-				barcode.MaxWeight = Convert.ToDouble(MaxWeightTextBox.Text) + Convert.ToDouble(MaxWeightTextBox.Text) * Convert.ToDouble(MaxWeightAccuracyTextBox.Text);
+				barcode.MinWeight = Convert.ToDouble(MinWeightTextBox.Text) - Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text) / 100;
+				barcode.MaxWeight = Convert.ToDouble(MaxWeightTextBox.Text) + Convert.ToDouble(MaxWeightTextBox.Text) * Convert.ToDouble(MaxWeightAccuracyTextBox.Text) / 100;
 				break;
 			case 4:
 				barcode.WeightRule = Barcode.ValueRule.Диапазон;
-				barcode.MinWeight = Convert.ToDouble(MinWeightTextBox.Text) - Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text);
-				barcode.MaxWeight = Convert.ToDouble(MinWeightTextBox.Text) + Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text);
+				barcode.MinWeight = Convert.ToDouble(MinWeightTextBox.Text) - Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text) / 100;
+				barcode.MaxWeight = Convert.ToDouble(MinWeightTextBox.Text) + Convert.ToDouble(MinWeightTextBox.Text) * Convert.ToDouble(MinWeightAccuracyTextBox.Text) / 100;
 				break;
 			}
 			if (barcode.Packet)
