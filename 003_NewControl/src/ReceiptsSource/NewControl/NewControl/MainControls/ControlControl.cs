@@ -277,6 +277,7 @@ namespace NewControl.MainControls
 
         private void contextMenuStrip1_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
+            if(e.ClickedItem == RemoteControlToolStripMenuItem) return; // своё событие Click (под Mono оно теряется, если здесь скрыть меню)
             contextMenuStrip1.Visible = false;
             Application.DoEvents();
 
