@@ -92,7 +92,7 @@ namespace RalneRo
 			
 										if (process [6] == 'a' || process [6] == 'b') {
 
-												break;
+												continue;
 
 										}
 
