@@ -10,14 +10,15 @@ using Xunit;
 
 namespace BravaTro.Tests
 {
-    // окно NewControl запускается не параллельно с другими тестами (его запуск под Mono занимает процессор на секунды)
-    [CollectionDefinition("Desktop", DisableParallelization = true)]
-    public class DesktopCollection
+    // тесты NewControl делят статическое состояние MainForm и идут не параллельно с другими
+    // (запуск окна под Mono занимает процессор на секунды)
+    [CollectionDefinition("NewControlMainForm", DisableParallelization = true)]
+    public class NewControlMainFormCollection
     {
     }
 
     // NewControl: главное окно на чистом профиле и слияние с общей базой
-    [Collection("Desktop")]
+    [Collection("NewControlMainForm")]
     public class NewControlTests
     {
         [Fact]
