@@ -651,7 +651,7 @@ namespace NewControl.MainControls
             var answer = "";
             foreach(var currentPath in path)
             {
-                var currentPathArray = currentPath.Split('\\');
+                var currentPathArray = currentPath.Split('\\', '/');
                 MainForm.mainForm.progressBar1.caption = currentPathArray[currentPathArray.Length - 1];
                 MainForm.mainForm.progressBar1.Value = Convert.ToInt32((Convert.ToDouble(k) / path.Length) * 100);
                 Application.DoEvents();
@@ -848,7 +848,7 @@ namespace NewControl.MainControls
             try
             {
                 var masFiles = new string[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" };
-                var streamFiles = new DirectoryInfo(filesToCopy).GetFiles().Select(fileInfo => fileInfo.ToString());
+                var streamFiles = new DirectoryInfo(filesToCopy).GetFiles().Select(fileInfo => fileInfo.Name);
                 var masUsedFiles = masFiles.Intersect(streamFiles).ToArray();
                 if(!masUsedFiles.Any())
                 {
