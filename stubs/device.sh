@@ -21,7 +21,7 @@ while [ $# -gt 0 ]; do
 		--pty) PTY=1 ;;
 		--flash) FLASH=$(readlink -f "$2"); shift ;;
 		--) shift; break ;;
-		*) DIRS+=("$(readlink -f "$1")") ;;
+		*) [ -d "$1" ] || { echo "device.sh: нет каталога $1" >&2; exit 2; }; DIRS+=("$(readlink -f "$1")") ;;
 	esac
 	shift
 done
