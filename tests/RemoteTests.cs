@@ -167,6 +167,8 @@ namespace BravaTro.Tests
         public void DateRequestBeforeUpdateAnsweredOK()
         {
             Assert.Equal("OK", RawRequest("/update_firmware," + DateTime.Now.ToString("MMddHHmmyyyy")));
+            // программа закрывается, новую версию после "/end" запустит BravaTro_update
+            Assert.Equal("CloseProgram", MainClass.scannedString);
         }
 
         [Fact]

@@ -77,9 +77,15 @@ namespace BravaTro
 
                 if (text.StartsWith("/update_firmware,"))
                 {
-                    //запрос ControlControl.SendRequest перед обновлением: ответ без размера, "OK" или текст ошибки
-                    byte[] answer = encoding.GetBytes(SetDateTime(text.Split(',')[1]));
+                    //запрос ControlControl.SendRequest перед обновлением: ответ без размера, "OK" или текст ошибки;
+                    //после "OK" программа закрывается командой CloseProgram, новую версию запустит BravaTro_update после "/end"
+                    string result = SetDateTime(text.Split(',')[1]);
+                    byte[] answer = encoding.GetBytes(result);
                     stream.Write(answer, 0, answer.Length);
+                    if (result == "OK")
+                    {
+                        MainClass.scannedString = "CloseProgram";
+                    }
                     return;
                 }
 
