@@ -88,6 +88,34 @@ namespace BravaTro.Tests
             dialogs[typeof(T)] = f => act((T)f);
         }
 
+        // стандартный диалог Mono (папка, файл, принтер): выбор пользователя в самом диалоге и OK
+        static void OnCommonDialog(Action<CommonDialog> choose = null)
+        {
+            dialogs[typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic)] = f =>
+            {
+                choose?.Invoke(Get<CommonDialog>(f, "owner"));
+                f.DialogResult = DialogResult.OK;
+            };
+        }
+
+        static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                var found = c is T t && match(t) ? t : Find(c, match);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        static void Select(object control, string extId)
+        {
+            Grid(control).ClearSelection();
+            Cell(control, extId, 1).Selected = true;
+            Call(Grid(control), "OnSelectionChanged", EventArgs.Empty);
+        }
+
         static object Field(object o, string name)
         {
             for (var t = o.GetType(); t != null; t = t.BaseType)
@@ -137,11 +165,10 @@ namespace BravaTro.Tests
         // выделение строк записей и удаление кнопкой (подтверждение - через UserAccept экрана)
         static void Delete(object control, params string[] extIds)
         {
-            var grid = Grid(control);
-            grid.ClearSelection();
+            Grid(control).ClearSelection();
             foreach (var id in extIds)
                 Cell(control, id, 1).Selected = true;
-            Call(grid, "OnSelectionChanged", EventArgs.Empty);
+            Call(Grid(control), "OnSelectionChanged", EventArgs.Empty);
             Assert.Equal(extIds, ((TableControl)control).CurrentExtId.ToArray());
             Call(control, "DeleteFromBD");
             Call(control, "FillTable");
@@ -218,9 +245,7 @@ namespace BravaTro.Tests
                 CellClick(templates, template.ExtId, 2);
                 Get<ComboBox>(templates, "USBPortComboBox").SelectedIndex = 2;
                 Assert.Equal("USB2", Cell(templates, template.ExtId, 2).Value);
-                Grid(templates).ClearSelection();
-                Cell(templates, template.ExtId, 1).Selected = true;
-                Call(Grid(templates), "OnSelectionChanged", EventArgs.Empty);
+                Select(templates, template.ExtId);
                 Click(templates, "ChangeButton");
                 Click(templates, "CopyButton");
                 var all = MainForm.DB.SelectTemplates().OrderBy(x => x.Name).ToArray();
@@ -378,6 +403,73 @@ namespace BravaTro.Tests
                 Assert.Equal(("Смена", "F2", "Ночная", true, true, true), (field.Name, field.KeyInput, field.Value, field.InputDocOpen, field.InputItemSet, field.Upload));
                 Delete(fields, id);
                 Assert.Equal(new[] { "Поле 1" }, MainForm.DB.SelectGlobalField().Select(x => x.Name));
+            });
+        }
+
+        [Fact]
+        public void DocumentsDetailsHistoryExportDelete()
+        {
+            Ui(() =>
+            {
+                var (cheese, label) = ItemAndTemplate("Сыр");
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B1", Code = "4600000000017", ItemId = cheese.ExtId, IdTemplate = label.ExtId });
+                MainForm.dbControl.barcodeControl.Init();
+                var docs = MainForm.dbControl.docControl;
+                Click(docs, "CreateButton");
+                var doc = MainForm.DB.SelectDocuments().Single();
+                Cell(docs, doc.ExtId, 1).Value = "Д-15";
+                Select(docs, doc.ExtId);
+
+                // деталь плана документа: добавление, план и факт
+                Click(docs, "DetailsButton");
+                OnDialog<NewControl.AddForms.AddDocDetail>(f =>
+                {
+                    Get<ComboBox>(f, "ItemComboBox").SelectedIndex = 0;
+                    Get<TextBox>(f, "PlanTextBox").Text = "5";
+                    Click(f, "CreateButton");
+                });
+                Click(DetailsForm.docDetailControl, "CreateButton");
+                var detail = MainForm.DB.SelectDocDetailsByDocId(doc.ExtId).Single();
+                Assert.Equal(("4600000000017", label.ExtId, 5), (detail.Barcode, detail.TemplateId, detail.Plan));
+                Cell(DetailsForm.docDetailControl, detail.ExtId, 3).Value = "6";
+                Cell(DetailsForm.docDetailControl, detail.ExtId, 4).Value = "2";
+                DetailsForm.detailsForm.Close();
+                detail = MainForm.DB.SelectDocDetailsByDocId(doc.ExtId).Single();
+                Assert.Equal((6, 2), (detail.Plan, detail.Fact));
+                Assert.Equal("1", Cell(docs, doc.ExtId, 4).Value);
+
+                // журнал напечатанных этикеток (пишет устройство): показ по выделенной детали, удаление записи
+                foreach (var weight in new[] { 1.25, 1.5 })
+                    MainForm.DB.AddDocHistoryRecordToDocument(doc, new DocHistory { ExtId = "H" + weight, IdDocDetail = detail.ExtId, IdItem = cheese.ExtId, WeightBrutto = weight,
+                        ItemBarcode = "4600000000017", PrinterBarcode = "2100000012500", PrintDateTime = DateTime.Now, BestBefore = DateTime.Today, PacketId = "", F = new string[10] }, new List<DocHistory>(), new Setting { SaveDocDetails = true });
+                Click(docs, "DetailsButton");
+                var history = DetailsForm.docHistoryControl;
+                Select(DetailsForm.docDetailControl, detail.ExtId);
+                Click(history, "SwitchButton");
+                Assert.Equal(new[] { "1.25", "1.5" }, Grid(history).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[2].Value));
+                Delete(history, "H1.5");
+                Assert.Equal(new[] { "H1.25" }, MainForm.DB.SelectDocHistoryRecordsByDocId(doc).Select(x => x.ExtId));
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM DELETED_OBJECTS WHERE ext_id = 'H1.5' AND obj_type = 6"));
+                DetailsForm.detailsForm.Close();
+
+                // выгрузка в Excel в папку данных программы
+                var file = Path.Combine(MainForm.AppDataPath, "Д-15_" + DateTime.Today.ToString("yyMMdd") + ".xlsx");
+                File.Delete(file);
+                OnCommonDialog(d => ((FolderBrowserDialog)d).SelectedPath = MainForm.AppDataPath);
+                Click(docs, "ExportButton");
+                using (var package = new OfficeOpenXml.ExcelPackage(new FileInfo(file)))
+                {
+                    var details = package.Workbook.Worksheets["Детали"];
+                    Assert.Equal(new object[] { "Д-15", "Сыр", "4600000000017", "6", "2" }, new[] { details.Cells[1, 2].Value, details.Cells[3, 1].Value, details.Cells[3, 2].Value, details.Cells[3, 3].Value, details.Cells[3, 4].Value });
+                    var printed = package.Workbook.Worksheets["История"];
+                    Assert.Equal(new object[] { "Сыр", "1.25", "1" }, new[] { printed.Cells[2, 1].Value, printed.Cells[2, 2].Value, printed.Cells[3, 2].Value });
+                }
+
+                Delete(docs, doc.ExtId);
+                Assert.Empty(MainForm.DB.SelectDocuments());
+                Assert.Empty(MainForm.DB.SelectDocDetails());
+                Assert.Empty(MainForm.DB.SelectDocHistoryRecordsByDocId(doc));
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM DELETED_OBJECTS WHERE ext_id = '" + doc.ExtId + "' AND obj_type = 5"));
             });
         }
     }

@@ -371,7 +371,7 @@ namespace NewControl
       foreach (var extId in CurrentExtId)
       {
         var currentDoc = DBList.DocumentList().Find(x => x.ExtId == extId);
-        var filePatch = dialog.SelectedPath + "\\" + currentDoc.Number + "_" + currentDoc.Date.ToString("yyMMdd");
+        var filePatch = Path.Combine(dialog.SelectedPath, currentDoc.Number + "_" + currentDoc.Date.ToString("yyMMdd"));
         var fileName = filePatch + ".xlsx";
         var i = 0;
         while (File.Exists(fileName))
