@@ -67,7 +67,7 @@ namespace NewControl.ProtonSettings
             FewPrintersLabel = FormLayout.Label(FewPrintersPanel, "Несколько принтеров", 5, 0);
 
             label1 = FormLayout.Label(this, "Производитель", 10, 50);
-            ProducerComboBox = FormLayout.ComboBox(this, 200, 50, 260, Enum.GetNames(typeof(Printer.Manufacturers)));
+            ProducerComboBox = FormLayout.ComboBox(this, 200, 50, 260, ManufacturerNames);
             label2 = FormLayout.Label(this, "Скорость", 10, 86);
             SpeedComboBox = FormLayout.ComboBox(this, 200, 86, 260, Speeds());
             label3 = FormLayout.Label(this, "Плотность", 10, 122);
