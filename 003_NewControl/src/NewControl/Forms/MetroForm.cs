@@ -29,7 +29,6 @@ namespace NewControl.Forms
         private Size _resizeStartSize;
         private bool _resizeRight;   // тянется правый край
         private bool _resizeBottom;  // тянется нижний край
-        private int _captionWidth;   // ширина окна, под которую расставлены кнопки заголовка
 
         public MetroForm()
         {
@@ -97,7 +96,6 @@ namespace NewControl.Forms
             //
             BackColor = Color.DodgerBlue;
             ClientSize = new Size(300, 200);
-            _captionWidth = Width;
             Controls.Add(BorderPanel);
             FormBorderStyle = FormBorderStyle.None;
             StartPosition = FormStartPosition.CenterScreen;
@@ -122,19 +120,28 @@ namespace NewControl.Forms
         }
 
         /// <summary>
-        /// Кнопки заголовка остаются у правого края, MovePanel тянется до них
+        /// Кнопки заголовка у правого края окна (закрыть, развернуть, свернуть), MovePanel тянется до них
         /// </summary>
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
-            if (CloseButton == null || Width == _captionWidth)
+            PlaceCaptionButtons();
+        }
+
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            base.OnLayout(levent);
+            PlaceCaptionButtons(); // после масштабирования под шрифт
+        }
+
+        private void PlaceCaptionButtons()
+        {
+            if (CloseButton == null)
                 return;
-            var delta = Width - _captionWidth;
-            _captionWidth = Width;
-            CloseButton.Left += delta;
-            MaximizeButton.Left += delta;
-            MinimizeButton.Left += delta;
-            MovePanel.Width += delta;
+            CloseButton.Left = BorderPanel.Width - 2 - CloseButton.Width;
+            MaximizeButton.Left = CloseButton.Left - MaximizeButton.Width;
+            MinimizeButton.Left = MaximizeButton.Left - MinimizeButton.Width;
+            MovePanel.Width = MinimizeButton.Left - 2;
         }
 
         #region Кнопки заголовка
