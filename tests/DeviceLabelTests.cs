@@ -104,13 +104,61 @@ namespace BravaTro.Tests
         static List<DocHistory> History() =>
             DatabaseAccess.Database.SelectDocHistoryRecordsByDocId(Global.document, Global.docHistoryRecords, Global.setting);
 
+        // документ, товар, упаковка с открытым документом, как их делает MainClass (Print/+ печатает одну этикетку товара)
+        static void OpenDocument(Action<Setting> change)
+        {
+            Settings(change);
+            DocumentTools.CreateDocument("*1");
+            Assert.True(Global.state.Document, Global.ErrorMessage);
+        }
+
+        [Fact]
+        public void DocumentIsCreatedWithIdLabelAndReopenedById()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            OpenDocument(s => { s.UseScales = false; s.PrintDocumenIdWhenItIsCreated = true; });
+            string id = Global.document.ExtId;
+            Assert.Equal("1", Global.document.Number);
+            Assert.Contains("^FD" + id + "^FS", Printed());
+            DocumentTools.CloseDocument();
+            Assert.False(Global.state.Document);
+            DocumentTools.CreateDocument(id.Replace("-", ""));
+            Assert.True(Global.state.Document, Global.ErrorMessage);
+            Assert.Equal(id, Global.document.ExtId);
+            DocumentTools.CloseDocument();
+            DocumentTools.CreateDocument("нет такого");
+            Assert.Equal("Ошибка: нет документа с таким ID", Global.ErrorMessage);
+        }
+
+        [Fact]
+        public void ScannedItemIsShownAndUnknownBarcodeShowsError()
+        {
+            if (OnHost()) return;
+            new Thread(Display.Job).Start();
+            AddBarcode("Сыр", "2000000000015");
+            OpenDocument(s => s.UseScales = false);
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            DisplayTypes.UpdateScreen();
+            Thread.Sleep(3000);
+            Assert.Equal(("Сыр", "0/0/--"), (Display.CurrentState.line1, Display.CurrentState.line2));
+            Assert.False(GetObject.GetItemObjectComplect("2000000000022", out _, out _, out _, out _));
+            DisplayTypes.UpdateScreen();
+            Thread.Sleep(1000);
+            Assert.Equal("В БАЗЕ ДАННЫХ НЕТ ТОВАРА С ТАКИМ ШТРИХКОДОМ!", Display.CurrentState.line3 + Display.CurrentState.line4);
+        }
+
         [Fact]
         public void PrintFillsTheLabelFromScannedItemAndWritesHistory()
         {
             if (OnHost()) return;
-            AddBarcode("Сыр", "2000000000015");
-            Settings(s => s.UseScales = false);
-            DocumentTools.CreateDocument("*1");
+            AddBarcode("Сыр", "2000000000015", xml: Label.Replace("</Formatting>", "<text fieldname=\"Date\" static=\"false\" " +
+                "value=\"DocHistory.BestBefore{dd.MM.yyyy}\"/><text fieldname=\"Sum\" static=\"false\" value=\"[int]Item.BestBefore+T(1)*T(2)\"/></Formatting>"));
+            var item = DatabaseAccess.Database.SelectItemByExtId("Сыр");
+            item.BestBefore = 5;
+            item.BestBeforeUnit = "DAY";
+            DatabaseAccess.Database.UpdateItem(item);
+            OpenDocument(s => { s.UseScales = false; s.PrintCopy = true; });
             Assert.True(DocDetailTools.FillSingle("2000000000015"));
             Print.PrintDetail(1);
             Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
@@ -118,8 +166,14 @@ namespace BravaTro.Tests
             Assert.Contains("^FDСыр^FS", label);
             Assert.Contains("^FD1^FS", label);
             Assert.Contains("^BCN,60^FD2000000000015^FS", label);
-            Assert.Equal("2000000000015", History().Single().ItemBarcode);
-            Assert.Equal(1, DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single().Fact);
+            Assert.Contains("^FD" + DateTime.Now.AddDays(5).ToString("dd.MM.yyyy") + "^FS", label);
+            Assert.Contains("^FD7^FS", label);
+            Assert.Contains("^PQ1", label);
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(3); // *10 с печатью копий
+            Assert.Contains("^PQ3", Printed());
+            Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
+            Assert.Equal(2, DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single().Fact);
         }
     }
 }
