@@ -175,5 +175,53 @@ namespace BravaTro.Tests
             Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
             Assert.Equal(2, DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single().Fact);
         }
+
+        const string WeightLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
+            "value=\"Item.PrinterName\"/><text fieldname=\"Weight\" static=\"false\" value=\"DocHistory.WeightBrutto\"/></Formatting><Labels/></Data>";
+
+        // вес на заглушке весов (stubs/scale.py на /dev/ttyAMA0): "1.234" - стабильный, "1.234 U" - нет
+        static void Scale(string weight) => File.WriteAllText("/home/scale.txt", weight);
+
+        [Fact]
+        public void WeightedLabelTakesScaleWeightWithinMinMax()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: WeightLabel);
+            OpenDocument(s => { s.UseScales = true; s.MinWeight = 1; s.MaxWeight = 2; });
+            Scale("2.500");
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.Equal("Вес больше максимального!", Global.ErrorMessage);
+            Scale("0.500");
+            Print.PrintDetail(1);
+            Assert.Equal("Вес меньше минимального!", Global.ErrorMessage);
+            Assert.Equal("", Printed());
+            Scale("1.250");
+            Global.ErrorMessage = "";
+            Print.PrintDetail(1);
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            Assert.Contains(1.25, History().Select(h => h.WeightBrutto));
+            Assert.Matches("\\^FD1[.,]250?\\^FS", Printed());
+        }
+
+        [Fact]
+        public void PrintOnStablePrintsWhenScaleWeightIsStable()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: WeightLabel);
+            Scale("0");
+            OpenDocument(s => { s.UseScales = true; s.PrintOnStable = true; s.MaxWeight = 1; });
+            new Thread(PrintOnStable.Print_on_stable).Start();
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Thread.Sleep(1500);
+            Scale("0.750 U");
+            Thread.Sleep(1500);
+            Assert.Equal("", Printed());
+            Scale("0.750");
+            for (int i = 0; i < 50 && History().Count == 0; i++)
+                Thread.Sleep(100);
+            Assert.Equal(0.75, History().Single().WeightBrutto);
+            Assert.Contains("^FDСыр^FS", Printed());
+        }
     }
 }
