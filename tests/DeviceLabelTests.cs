@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using BravaTro.Utils;
 using ValroDor;
 using Xunit;
 
@@ -222,6 +223,92 @@ namespace BravaTro.Tests
                 Thread.Sleep(100);
             Assert.Equal(0.75, History().Single().WeightBrutto);
             Assert.Contains("^FDСыр^FS", Printed());
+        }
+
+        const string PacketLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
+            "value=\"Item.PrinterName\"/><text fieldname=\"Count\" static=\"false\" value=\"TotalCount\"/></Formatting><Labels/></Data>";
+
+        // упаковка товара name: штрихкод code, правило количества min..max
+        static Barcode AddPacket(string name, string code, int min, int max)
+        {
+            var packet = AddBarcode(name, code, true, PacketLabel);
+            packet.CountRule = Barcode.ValueRule.Rule;
+            packet.MinPacketCount = min;
+            packet.MaxPacketCount = max;
+            DatabaseAccess.Database.UpdateBarcode(packet);
+            return packet;
+        }
+
+        // ввод на запросы устройства (штрихкод этикетки, упаковки, значение поля) - как его передаёт удалённая команда
+        static void Input(params string[] values)
+        {
+            RemoteCommand.TryParse("Input(" + string.Join(",", values) + ")", out Global.RemoteCmd);
+            Global.ExecutingRemoteCommand = true;
+        }
+
+        [Fact]
+        public void PacketLabelIsPrintedWhenPacketCountRuleIsMet()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddPacket("Сыр", "4600000000008", 2, 2);
+            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; s.PrintPacketControl = true; });
+            Assert.True(DocDetailTools.FillPacket("4600000000008"));
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.Contains("^FD2000000000015^FS", Printed());
+            Global.currentCommand = "*3";
+            Assert.True(Print.PrintPacketState());
+            Assert.Contains("^FD1^FS", Printed());
+            Print.PrintDetail(1);
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            Assert.Contains("^FD2^FS", Printed());
+            var packet = History().Single(h => h.ExtId == h.PacketId && !h.BadDocDetail);
+            Assert.Equal(2, History().Count(h => h.PacketId == packet.ExtId && h.ExtId != h.PacketId));
+            Assert.Equal(0, Global.TotalCount);
+        }
+
+        [Fact]
+        public void PacketModeParsesWeightEan13AndItf14IntoPacket()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "00123");
+            AddBarcode("Сыр", "2000000000015");
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            OpenDocument(s => s.UseScales = false);
+            Global.state.Parse = true; // CreatePacket, *9
+            string ean13 = "2200123" + "01234" + Values.EAN13_check("220012301234");
+            PacketMode.parseBarcode(ean13);
+            Assert.True(Global.state.Packet, Global.ErrorMessage);
+            string itf14 = "1200000000001" + Values.GetGTINCheckDigit("1200000000001");
+            PacketMode.parseBarcode(itf14);
+            Assert.Equal(2, Global.TotalCount);
+            var packed = History().FindAll(h => h.PacketId == Global.packetDocHistoryRecord.ExtId && h.ExtId != h.PacketId);
+            Assert.Equal(new[] { ean13, itf14 }, packed.Select(h => h.PrinterBarcode));
+            Assert.Equal(12.34, packed[0].WeightBrutto); // вес 01234 при точности весов по умолчанию 2
+            PacketMode.parseBarcode("4600000000008");
+            Assert.Contains("^FD2^FS", Printed());
+        }
+
+        [Fact]
+        public void AddToPacketMovesLabelAndRemovePacketEmptiesIt()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.True(DocDetailTools.FillPacket("4600000000008"));
+            Input("2000000000015", "000");
+            AddToPacket.Add();
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            string packetId = Global.packetDocHistoryRecord.ExtId;
+            Assert.Equal(packetId, History().Single(h => h.ItemBarcode == "2000000000015").PacketId);
+            DeletePacket.RemovePacket();
+            Assert.False(Global.state.Packet);
+            Assert.Equal("", History().Single(h => h.ItemBarcode == "2000000000015").PacketId);
+            Assert.DoesNotContain(History(), h => h.ExtId == packetId);
         }
     }
 }
