@@ -97,6 +97,8 @@ namespace BravaTro.Tests
         // что дошло до принтера (и очистка для следующей этикетки)
         static string Printed()
         {
+            for (int i = 0; i < 20 && new FileInfo("/dev/usb/lp0").Length == 0; i++)
+                Thread.Sleep(100); // RePrint не ждёт копирования задания
             string job = File.ReadAllText("/dev/usb/lp0");
             File.WriteAllText("/dev/usb/lp0", "");
             return job;
@@ -309,6 +311,75 @@ namespace BravaTro.Tests
             Assert.False(Global.state.Packet);
             Assert.Equal("", History().Single(h => h.ItemBarcode == "2000000000015").PacketId);
             Assert.DoesNotContain(History(), h => h.ExtId == packetId);
+        }
+
+        const string RandomLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
+            "value=\"Item.PrinterName\"/><barcode fieldname=\"Code\" static=\"false\" value=\"Code128:DocHistory.ItemBarcode,Random.6\"/></Formatting><Labels/></Data>";
+
+        // печать count этикеток товара code (Print/+), штрихкоды этикеток
+        static List<string> PrintLabels(string code, int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Assert.True(DocDetailTools.FillSingle(code), Global.ErrorMessage);
+                Print.PrintDetail(1);
+            }
+            return History().FindAll(h => h.ItemBarcode == code).Select(h => h.PrinterBarcode).ToList();
+        }
+
+        [Fact]
+        public void DeleteRejectAndDeleteLastMarkLabelsAndCountFactDown()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: RandomLabel);
+            OpenDocument(s => s.UseScales = false);
+            var labels = PrintLabels("2000000000015", 3);
+            Input(labels[0]);
+            MarkDocDetail.Mark("DeleteDocDetail");
+            Input(labels[1]);
+            MarkDocDetail.Mark("Reject");
+            MarkDocDetail.Mark("DeleteDocDetail", true);
+            var history = History().OrderBy(h => labels.IndexOf(h.PrinterBarcode)).ToList();
+            Assert.Equal(new[] { (true, false), (false, true), (true, false) }, history.Select(h => (h.BadDocDetail, h.Reject)));
+            Assert.Equal(0, DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single().Fact);
+            Input(labels[0]);
+            MarkDocDetail.Mark("Reject");
+            Assert.Equal("Этикетка уже удалена!", Global.ErrorMessage);
+        }
+
+        [Fact]
+        public void RePrintPrintsLastOrScannedLabelAgain()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: RandomLabel);
+            OpenDocument(s => { s.UseScales = false; s.PrintLastLabel = true; });
+            var labels = PrintLabels("2000000000015", 2);
+            string last = Printed();
+            RePrint.Reprint();
+            Assert.Equal(last, Printed());
+            Settings(s => s.PrintLastLabel = false);
+            Input(labels[0]);
+            RePrint.Reprint();
+            Assert.Contains("^FD" + labels[0] + "^FS", Printed());
+            Global.docHistoryRecords.ForEach(h => h.PrinterLabel = h.PrinterLabel.Replace("Quantity=\"1\"", "Quantity=\"0\"")); // ошибка драйвера
+            Settings(s => s.PrintLastLabel = true);
+            RePrint.Reprint();
+            Assert.Equal("Неверное количество этикеток", Global.ErrorMessage);
+        }
+
+        [Fact]
+        public void CloseDocumentPrintsPalletLabelOfItem()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddBarcode("Сыр", "PALLET1", true, PacketLabel);
+            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
+            PrintLabels("2000000000015", 2);
+            var document = Global.document;
+            DocumentTools.CloseDocument();
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            Assert.Contains("^FDСыр^FS\n^FO20,60^A0N,30,30^FD2^FS", Printed());
+            Assert.Equal(1, DatabaseAccess.Database.SelectDocumentByExtId(document.ExtId).State);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace BravaTro
 	public class RePrint
 	{
 		[System.Runtime.InteropServices.DllImport("/home/pi/apps/libHexagonLabelPrinterDriver.so.3.3.1", EntryPoint = "Render")]
-		static extern int Render(int Count, bool useSeparator, bool useKnife, int dpi, int VID, int useThermalTransferPrinting, int printSpeed, int density, int xOffset, int yOffset);
+		static extern int Render(int Count, bool useSeparator, bool useKnife, int dpi, int VID, int useThermalTransferPrinting, int printSpeed, int density, int xOffset, int yOffset, bool disableForwardWait);
 
 		private static void ReprintLast()
 		{
@@ -51,7 +51,7 @@ namespace BravaTro
 
 				try
 				{
-					error = Render(docHistory.PrinterLabel.Length * 2, printerInfo.setting.UseSeparator ,false ,printerInfo.setting.DPI, printerInfo.VID, printerInfo.setting.PrintingType, printerInfo.setting.Speed, printerInfo.setting.Density, printerInfo.setting.XOffset,printerInfo.setting.YOffset);
+					error = Render(docHistory.PrinterLabel.Length * 2, printerInfo.setting.UseSeparator ,false ,printerInfo.setting.DPI, printerInfo.VID, printerInfo.setting.PrintingType, printerInfo.setting.Speed, printerInfo.setting.Density, printerInfo.setting.XOffset,printerInfo.setting.YOffset, printerInfo.setting.Manufacturer == Setting.Manufacturers.Godex && printerInfo.setting.DisableForwardWait);
 				}
 				catch(Exception ex)
 				{
@@ -64,8 +64,8 @@ namespace BravaTro
 				{
 					using(FileStream fs = new FileStream("/home/pi/error.txt", FileMode.Open))
 					{
-						byte[] buffer = new byte[error * 2];
-						fs.Read(buffer, 0, (error * 2));
+						byte[] buffer = new byte[fs.Length];
+						fs.Read(buffer, 0, buffer.Length);
 
 						Global.ErrorMessage = System.Text.Encoding.Unicode.GetString(buffer);
 					}
@@ -146,7 +146,7 @@ namespace BravaTro
 
 					try
 					{
-						error = Render(docHistory.PrinterLabel.Length * 2, printerInfo.setting.UseSeparator ,false ,printerInfo.setting.DPI, printerInfo.VID, printerInfo.setting.PrintingType, printerInfo.setting.Speed, printerInfo.setting.Density, printerInfo.setting.XOffset,printerInfo.setting.YOffset);
+						error = Render(docHistory.PrinterLabel.Length * 2, printerInfo.setting.UseSeparator ,false ,printerInfo.setting.DPI, printerInfo.VID, printerInfo.setting.PrintingType, printerInfo.setting.Speed, printerInfo.setting.Density, printerInfo.setting.XOffset,printerInfo.setting.YOffset, printerInfo.setting.Manufacturer == Setting.Manufacturers.Godex && printerInfo.setting.DisableForwardWait);
 					}
 					catch(Exception ex)
 					{
@@ -159,8 +159,8 @@ namespace BravaTro
 					{
 						using(FileStream fs = new FileStream("/home/pi/error.txt", FileMode.Open))
 						{
-							byte[] buffer = new byte[error * 2];
-							fs.Read(buffer, 0, (error * 2));
+							byte[] buffer = new byte[fs.Length];
+							fs.Read(buffer, 0, buffer.Length);
 
 							Global.ErrorMessage = System.Text.Encoding.Unicode.GetString(buffer);
 						}
