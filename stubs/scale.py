@@ -63,7 +63,11 @@ def serve(recv, send):
 def serve_tcp(port):
     server = socket.socket()
     server.setsockopt(socket.SOL_SOCKET, socket.SO_REUSEADDR, 1)
-    server.bind(('127.0.0.1', port))
+    try:
+        server.bind(('127.0.0.1', port))
+    except OSError as e:  # порт занят другим запуском
+        sys.stderr.write('scale.py: 127.0.0.1:%d: %s\n' % (port, e.strerror))
+        return
     server.listen(5)
     while True:
         conn, _ = server.accept()

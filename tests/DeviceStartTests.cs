@@ -1,15 +1,301 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using ValroDor;
 using Xunit;
 
 namespace BravaTro.Tests
 {
-    // Программа устройства BravaTro (002): задания, которые запускает MainClass
+    // Программа устройства BravaTro (002): задания, которые запускает MainClass.
+    // BravaTro.exe идёт на заглушке устройства stubs/device.sh (root, unshare) под псевдотерминалом: строки вводятся
+    // как со сканера, дисплей виден строками "N:текст"; флешка - временная папка, в .out/ после выхода копируются
+    // журнал sudo, база, PSP_log и /etc/network/interfaces устройства. Лицензии нет.
     public class DeviceStartTests
     {
+        static readonly Lazy<string> Apps = new Lazy<string>(() =>
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "bravatro-apps")).FullName;
+            foreach (string name in new[] { "BravaTro.exe", "ValroDor.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(dir, name), true);
+            return dir;
+        });
+
+        sealed class Device : IDisposable
+        {
+            readonly Process process;
+            readonly StringBuilder output = new StringBuilder();
+            int mark;
+            public readonly string Flash = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "bravatro-flash-" + Guid.NewGuid().ToString("N"))).FullName;
+
+            public Device(Action<Database> prepareDb = null, string script = "mono BravaTro.exe")
+            {
+                if (prepareDb != null)
+                {
+                    var factory = new DatabaseFactory();
+                    Database db = factory.CreateDatabase(true);
+                    prepareDb(db);
+                    factory.SaveToFile(db, Path.Combine(Flash, "prepared.sqlite"));
+                    db.Close();
+                    script = "mv /home/pi/Flash/prepared.sqlite /home/pi/sw_database.sqlite; " + script;
+                }
+                string root = AppDomain.CurrentDomain.BaseDirectory;
+                while (!System.IO.File.Exists(Path.Combine(root, "stubs", "device.sh")))
+                    root = Path.GetDirectoryName(root.TrimEnd('/'));
+                script += "; mkdir -p /home/pi/Flash/.out; cp /home/sudo.log /home/pi/sw_database.sqlite /home/pi/apps/PSP_log /etc/network/interfaces /home/pi/Flash/.out/";
+                process = new Process
+                {
+                    StartInfo = new ProcessStartInfo("bash", $"{root}/stubs/device.sh --pty --flash {Flash} {Apps.Value} -- bash -c \"{script}\"")
+                    {
+                        UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+                        StandardOutputEncoding = Encoding.UTF8
+                    }
+                };
+                process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.Start();
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+                Expect("0:Откройте документ!");
+            }
+
+            public string Output { get { lock (output) return output.ToString(); } }
+
+            // ждёт текст на консоли после прошлого найденного
+            public void Expect(string text, int seconds = 40)
+            {
+                for (var sw = Stopwatch.StartNew(); sw.Elapsed.TotalSeconds < seconds; Thread.Sleep(100))
+                {
+                    int i = Output.IndexOf(text, mark, StringComparison.Ordinal);
+                    if (i >= 0) { mark = i + text.Length; return; }
+                }
+                throw new Xunit.Sdk.XunitException($"Нет \"{text}\" на консоли:\n{Output}");
+            }
+
+            public void Type(string line)
+            {
+                Thread.Sleep(300);
+                process.StandardInput.Write(line + "\r");
+                process.StandardInput.Flush();
+            }
+
+            // CloseProgram (если нужно) и ожидание конца; файлы устройства из .out/
+            public void Finish(bool close = true)
+            {
+                if (close) Type("CloseProgram");
+                Assert.True(process.WaitForExit(60000), "BravaTro не завершилась:\n" + Output);
+            }
+
+            public string File(string name) => System.IO.File.ReadAllText(Path.Combine(Flash, ".out", name), Encoding.GetEncoding(1251));
+
+            public T Read<T>(Func<Database, T> read)
+            {
+                Database db = new DatabaseFactory().OpenFromFile(Path.Combine(Flash, ".out", "sw_database.sqlite"));
+                try { return read(db); } finally { db.Close(); }
+            }
+
+            public void Dispose()
+            {
+                if (!process.HasExited) process.Kill();
+                Directory.Delete(Flash, true);
+            }
+        }
+
         [Fact]
         public void FormulaOfValueKeepsArithmeticPrecedence()
         {
             Assert.True(Values.Expression_Value("[double]T(2)+T(3)*T(4)", null, null, null, out string result, "F", false));
             Assert.Equal("14", result);
+        }
+
+        [Fact]
+        public void StartCreatesDatabaseDrawsDisplayAndSecondStartReusesIt()
+        {
+            using (var device = new Device(script: "mono BravaTro.exe; mono BravaTro.exe"))
+            {
+                device.Expect("1:Всего документов:0");
+                device.Type("CloseProgram");
+                device.Expect("0:Откройте документ!");
+                device.Finish();
+                Assert.Single(device.File("sudo.log").Split('\n'), l => l.Contains("sudo chmod a+r+w /home/pi/sw_database.sqlite"));
+                Assert.Contains("sudo echo 17", device.File("sudo.log")); // экспорт GPIO дисплея
+                Assert.Equal(2, device.File("PSP_log").Split('\n').Count(l => l.Contains("ПО BravaTro успешно запущено")));
+            }
+        }
+
+        [Fact]
+        public void WithoutLicenceDocumentIsRefused()
+        {
+            using (var device = new Device(db => { var s = db.SelectActiveSettings(); s.CreateDocumentOnStart = true; db.UpdateSettings(s); }))
+            {
+                Assert.Contains("Нет лицензии!", device.Output);
+                device.Type("DOC1");
+                device.Expect("Не могу прочитать лицензию");
+                device.Finish();
+                Assert.Empty(device.Read(db => db.SelectDocuments()));
+            }
+        }
+
+        [Fact]
+        public void PrintNetConfigShowsNetwork()
+        {
+            using (var device = new Device())
+            {
+                device.Type("*11");
+                device.Expect("1:DHCP:");
+                device.Expect("3:МАС:");
+                device.Finish();
+            }
+        }
+
+        [Fact]
+        public void ChangeProtonNameSavesNewName()
+        {
+            using (var device = new Device())
+            {
+                device.Type("*25");
+                device.Expect("0:Введите новое имя устройства: ");
+                device.Type("LINE7");
+                device.Expect("0:Откройте документ!");
+                device.Finish();
+                Assert.Equal("LINE7", device.Read(db => db.SelectActiveSettings().ProtonName));
+            }
+        }
+
+        [Fact]
+        public void SetCurrentDateTimeReachesOnlySudo()
+        {
+            using (var device = new Device())
+            {
+                device.Type("*26");
+                device.Expect("0:Введите дату в формате ДДММГГГГ ЧЧММ");
+                device.Type("31122026 2359");
+                device.Expect("0:Откройте документ!");
+                device.Finish();
+                Assert.Contains("sudo date 123123592026", device.File("sudo.log"));
+            }
+        }
+
+        [Fact]
+        public void ClearStaticIPReturnsToDhcp()
+        {
+            using (var device = new Device(db =>
+            {
+                var net = db.SelectNetworkConfigs()[0];
+                net.EthernetType = "STATIC IP";
+                net.IpAdress = new byte[] { 10, 0, 0, 5 };
+                db.UpdateNetworkConfig(net);
+            }))
+            {
+                device.Type("*13");
+                device.Finish();
+                Assert.Equal("DHCP", device.Read(db => db.SelectNetworkConfigs()[0].EthernetType));
+                Assert.Contains("iface eth0 inet dhcp", device.File("interfaces"));
+            }
+        }
+
+        [Fact]
+        public void DownloadDBCopiesDatabaseToFlash()
+        {
+            using (var device = new Device())
+            {
+                device.Type("*14");
+                device.Expect("0:БД сохранена на USB");
+                device.Finish();
+                Assert.Equal(new FileInfo(Path.Combine(device.Flash, ".out", "sw_database.sqlite")).Length, new FileInfo(Path.Combine(device.Flash, "sw_database.sqlite")).Length);
+            }
+        }
+
+        [Fact]
+        public void UploadDBMergesFlashDatabase()
+        {
+            using (var device = new Device())
+            {
+                var factory = new DatabaseFactory();
+                Database flashDb = factory.CreateDatabase(true);
+                var item = flashDb.CreateItem("I77");
+                item.PrinterName = "Сыр";
+                flashDb.AddItem(item);
+                factory.SaveToFile(flashDb, Path.Combine(device.Flash, "sw_database.sqlite"));
+                flashDb.Close();
+                device.Type("*15");
+                device.Expect("0:БД загружена с USB", 90);
+                device.Finish();
+                Assert.Equal("Сыр", device.Read(db => db.SelectItemByExtId("I77").PrinterName));
+            }
+        }
+
+        [Fact]
+        public void UploadDBWithEmptyFlashShowsError()
+        {
+            using (var device = new Device())
+            {
+                device.Type("*15");
+                device.Expect("База данных на флешке не обнаружена");
+                device.Finish();
+            }
+        }
+
+        [Fact]
+        public void ClearDBDeletesDocuments()
+        {
+            using (var device = new Device(db => { var doc = db.CreateDocument("D1"); doc.Number = "1"; doc.Date = DateTime.Now; db.AddDocument(doc); }))
+            {
+                device.Type("*16");
+                device.Expect("0:Идет очистка...");
+                device.Expect("1:Всего документов:0");
+                device.Finish();
+                Assert.Empty(device.Read(db => db.SelectDocuments()));
+            }
+        }
+
+        [Fact]
+        public void SetUserIDAcceptsOnlyUserFromDatabase()
+        {
+            using (var device = new Device(db =>
+            {
+                var s = db.SelectActiveSettings(); s.FindUseridInBd = true; db.UpdateSettings(s);
+                var user = db.CreateUser("U1"); user.UserID = "4242"; user.Name = "Иванов"; db.AddUserID(user);
+            }))
+            {
+                device.Type("*17");
+                device.Expect("1:пользователя из БД!");
+                device.Type("1111");
+                device.Expect("Неправильный ID пользователя");
+                device.Type("4242");
+                device.Expect("0:Откройте документ!");
+                device.Finish();
+            }
+        }
+
+        [Fact]
+        public void GlobalFieldKeyAsksForItsValue()
+        {
+            using (var device = new Device(db => { var f = db.CreateGlobalField("G1"); f.Name = "Партия"; f.KeyInput = "LOT"; f.Value = ""; db.AddGlobalField(f); }))
+            {
+                device.Type("LOT");
+                device.Expect("0:Заполните поле");
+                device.Expect("1:Партия");
+                device.Type("A15");
+                device.Expect("0:Откройте документ!");
+                device.Finish();
+                Assert.Equal("A15", device.Read(db => db.SelectGlobalFieldByExtId("G1").Value));
+            }
+        }
+
+        [Fact]
+        public void UpdateLeavesFlagForUpdaterAndEnds()
+        {
+            using (var device = new Device())
+            {
+                Directory.CreateDirectory(Path.Combine(device.Flash, "BravaTro"));
+                device.Type("*12");
+                device.Finish(close: false);
+                Assert.True(File.Exists(Path.Combine(device.Flash, "BravaTro", "Update.txt")));
+                Assert.DoesNotContain("Программа будет закрыта", device.File("PSP_log"));
+            }
         }
     }
 }
