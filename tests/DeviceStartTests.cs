@@ -84,6 +84,7 @@ namespace BravaTro.Tests
             // CloseProgram (если нужно) и ожидание конца; файлы устройства из .out/
             public void Finish(bool close = true)
             {
+                Thread.Sleep(1000); // прошлая строка уже взята главным циклом
                 if (close) Type("CloseProgram");
                 Assert.True(process.WaitForExit(60000), "BravaTro не завершилась:\n" + Output);
             }
