@@ -26,7 +26,8 @@ namespace BravaTro.Tests
         {
             try
             {
-                typeof(DeviceLabelTests).GetMethod(Environment.GetEnvironmentVariable(JobVariable)).Invoke(new DeviceLabelTests(), null);
+                MethodInfo job = typeof(DeviceLabelTests).Assembly.GetTypes().Select(t => t.GetMethod(Environment.GetEnvironmentVariable(JobVariable))).First(m => m != null);
+                job.Invoke(Activator.CreateInstance(job.DeclaringType), null); // тесты этого класса и LineModesTests
                 Environment.Exit(0);
             }
             catch (Exception ex)

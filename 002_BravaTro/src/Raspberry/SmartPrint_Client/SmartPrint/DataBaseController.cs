@@ -220,6 +220,8 @@ namespace BravaTro
 
         void Process()
         {
+            try //Stop() прерывает ожидание потока
+            {
             while (run)
             {
                 List<CodeState> codesNeedAdd;
@@ -240,7 +242,7 @@ namespace BravaTro
                     boxD = boxData;
                     boxData = "";
                 }
-                string webData_ = "";
+                string webData_ = webData; //страница показывает последний короб, пока не придёт следующий
                 if (!string.IsNullOrEmpty(boxD))
                 {
                     var arr = ParseBoxDataString(boxD, out webData_);
@@ -252,6 +254,8 @@ namespace BravaTro
                 Thread.Sleep(1000);
 
             }
+            }
+            catch (ThreadInterruptedException) { }
         }
     }
 }

@@ -64,6 +64,8 @@ namespace BravaTro
             Console.WriteLine("Listening...");
 
             // Note: The GetContext method blocks while waiting for a request. 
+            try //Stop() прерывает ожидание потока
+            {
             while(run)
             {
                  
@@ -81,6 +83,8 @@ namespace BravaTro
                 // You must close the output stream.
                 output.Close();
             }
+            }
+            catch (ThreadInterruptedException) { }
             listener.Close();
         }
     }

@@ -157,6 +157,8 @@ namespace BravaTro
             listener = new TcpListener(IPAddress.Any, 6099);
             listener.Start();
 
+            try //Stop() прерывает ожидание потока
+            {
             while (run)
             {
                 TcpClient client = listener.AcceptTcpClient();
@@ -164,6 +166,8 @@ namespace BravaTro
                 t.Start(client);
                 MainClass.egaisConveyor.EditCountScannerConnect(1);
             }
+            }
+            catch (SocketException) { }
         }
     }
 }

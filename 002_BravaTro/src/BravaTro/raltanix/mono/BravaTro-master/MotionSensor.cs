@@ -49,16 +49,22 @@ namespace BravaTro
 
         void MotionSensorIn()
         {
+            try //Stop() прерывает ожидание потока
+            {
             while (run)
             {
                 readChangePin(pinIN);
                 Global.logger.AddInfoFormat("MotionSensorIn {0}", DateTime.Now);
                 MainClass.egaisConveyor.AddCellFromAlcoBarcode();
             }
+            }
+            catch (ThreadInterruptedException) { }
         }
 
         void MotionSensorOut()
         {
+            try //Stop() прерывает ожидание потока
+            {
             while (run)
             {
                 readChangePin(pinOut);
@@ -72,6 +78,8 @@ namespace BravaTro
                 }
                 MainClass.egaisConveyor.AddCodeStateInListDataBase(codeState);
             }
+            }
+            catch (ThreadInterruptedException) { }
         }
 
         public void Start()

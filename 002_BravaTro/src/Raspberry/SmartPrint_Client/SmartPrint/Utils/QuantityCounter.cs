@@ -104,7 +104,7 @@ namespace BravaTro.Utils
                 {
                     string errorMessage = string.Format(
                         "Failed to parse weight value \"{0}\" of one piece for item \"{1}\"",
-                        Global.singleItem.F1,
+                        Global.singleItem.F5,
                         Global.singleItem.PrinterName);
                     Global.logger.AddError(errorMessage);
                     _hasError = true;
