@@ -381,5 +381,44 @@ namespace BravaTro.Tests
             Assert.Contains("^FDСыр^FS\n^FO20,60^A0N,30,30^FD2^FS", Printed());
             Assert.Equal(1, DatabaseAccess.Database.SelectDocumentByExtId(document.ExtId).State);
         }
+
+        [Fact]
+        public void CurrentPacketHistoryAndPalletLabelsArePrinted()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            AddBarcode("Сыр", "PALLET", true);
+            var pallet = DatabaseAccess.Database.SelectTemplateByExtId("TPALLET");
+            pallet.Name = "PALLET";
+            DatabaseAccess.Database.UpdateTemplate(pallet);
+            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
+            Assert.True(GetObject.GetPacketIfAutoPacket("2000000000015"), Global.ErrorMessage); // AutoPackeges: упаковка товара, кроме PALLET
+            PrintLabels("2000000000015", 3);
+            Assert.True(Print.PrintPacket(true), Global.ErrorMessage); // PrintCurrentPacket, *4
+            string packetLabel = Printed();
+            Assert.Contains("^FD3^FS", packetLabel);
+            var packet = History().Single(h => h.ExtId == h.PacketId && !h.BadDocDetail);
+            Assert.True(Print.PrintXml(packet.PrinterLabel), Global.ErrorMessage); // PrintAllPacketHistory, *34
+            Assert.Equal(packetLabel, Printed());
+            Assert.True(Print.PrintPalletTeamplate(), Global.ErrorMessage); // PrintPallet, *35
+            Assert.Contains("^FDСыр^FS", Printed());
+        }
+
+        [Fact]
+        public void QuatavelScanFieldsReachTheLabel()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: Label.Replace("</Formatting>", "<text fieldname=\"Lot\" static=\"false\" value=\"DocHistory.F1\"/>" +
+                "<text fieldname=\"Box\" static=\"false\" value=\"DocHistory.F2\"/><text fieldname=\"Code\" static=\"false\" value=\"DocHistory.F3\"/></Formatting>"));
+            OpenDocument(s => { s.UseScales = false; s.ProtonName = "QUATAVEL"; });
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            string scan = "123456" + "00042" + "4600000000008"; // 24 знака: поля F1, F2, F3, как их делит MainClass
+            Global.singleDocHistoryRecord.F[0] = scan.Substring(0, 6);
+            Global.singleDocHistoryRecord.F[1] = scan.Substring(6, 5);
+            Global.singleDocHistoryRecord.F[2] = scan.Substring(11, 13);
+            Print.PrintDetail(1, -1);
+            Assert.Contains("^FD123456^FS\n^FO20,230^A0N,30,30^FD00042^FS\n^FO20,270^A0N,30,30^FD4600000000008^FS", Printed());
+        }
     }
 }
