@@ -189,6 +189,7 @@ namespace BravaTro.Tests
             StartMain();
             OpenDocument();
             Scan("2000000000015");
+            Until(() => Display.CurrentState.line3 == "Положите товар"); // печать по стабилизации видела 0
             Scale("1.500");
             var accept = receiver.AcceptTcpClientAsync();
             Assert.True(accept.Wait(30000));
