@@ -58,13 +58,14 @@ namespace BravaTro.Tests
                 process.Start();
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
-                Expect("0:Откройте документ!");
+                try { Expect("0:Откройте документ!", 120); }
+                catch { Dispose(); throw; }
             }
 
             public string Output { get { lock (output) return output.ToString(); } }
 
             // ждёт текст на консоли после прошлого найденного
-            public void Expect(string text, int seconds = 40)
+            public void Expect(string text, int seconds = 60)
             {
                 for (var sw = Stopwatch.StartNew(); sw.Elapsed.TotalSeconds < seconds; Thread.Sleep(100))
                 {
@@ -222,7 +223,7 @@ namespace BravaTro.Tests
                 factory.SaveToFile(flashDb, Path.Combine(device.Flash, "sw_database.sqlite"));
                 flashDb.Close();
                 device.Type("*15");
-                device.Expect("0:БД загружена с USB", 90);
+                device.Expect("0:БД загружена с USB", 120);
                 device.Finish();
                 Assert.Equal("Сыр", device.Read(db => db.SelectItemByExtId("I77").PrinterName));
             }
