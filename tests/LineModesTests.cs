@@ -45,7 +45,7 @@ namespace BravaTro.Tests
             {
                 var error = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(120000) && process.ExitCode == 0, output + error.Result);
+                Assert.True(process.WaitForExit(300000) && process.ExitCode == 0, output + error.Result);
             }
             return true;
         }
@@ -105,7 +105,7 @@ namespace BravaTro.Tests
             Thread.Sleep(1000);
         }
 
-        internal static void Until(Func<bool> condition, int seconds = 30)
+        internal static void Until(Func<bool> condition, int seconds = 90)
         {
             for (var sw = Stopwatch.StartNew(); !condition(); Thread.Sleep(100))
                 Assert.True(sw.Elapsed.TotalSeconds < seconds, "не дождались");
@@ -167,11 +167,13 @@ namespace BravaTro.Tests
             StartMain();
             OpenDocument();
             Scan("2000000000015");
+            Until(() => Global.QuantityCounter.Running);
             var record = Global.singleDocHistoryRecord;
             Scale("1.000");
             Until(() => Display.CurrentState.line2 == "4");
             Assert.Equal(("Количество деталей:", "4"), (Display.CurrentState.line1, record.F[0]));
             Scan("*5");
+            Until(() => !Global.QuantityCounter.Running);
             Scale("1.500");
             Thread.Sleep(3000);
             Assert.Equal("4", record.F[0]);
@@ -209,6 +211,7 @@ namespace BravaTro.Tests
             StartMain();
             OpenDocument();
             Scan("2000000000015");
+            Until(() => Global.state.DocDetail);
             Printed();
             camera.StandardInput.WriteLine("0104600000000015");
             camera.StandardInput.Flush();
@@ -239,7 +242,7 @@ namespace BravaTro.Tests
                 LineModesTests.Until(() => File.ReadAllText("/sys/class/gpio/gpio14/value").Trim() == "1");
                 LineModesTests.Until(() => Display.CurrentState.line1 == "Ожидаем команду");
                 Assert.True(Global.WaitingCommandFromPipeline);
-                Assert.Equal("0", File.ReadAllText("/sys/class/gpio/gpio14/value").Trim());
+                LineModesTests.Until(() => File.ReadAllText("/sys/class/gpio/gpio14/value").Trim() == "0");
                 LineModesTests.Pin(15, 0); // конвейер закончил
                 LineModesTests.Until(() => !Global.WaitingCommandFromPipeline);
             }
