@@ -208,6 +208,27 @@ namespace BravaTro.Tests
         }
 
         [Fact]
+        public void PacketWeightRuleRefusesItemOverPacketMaximum()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: WeightLabel);
+            var packet = AddPacket("Сыр", "4600000000008", 0, 0);
+            packet.CountRule = Barcode.ValueRule.Ignore;
+            packet.WeightRule = Barcode.ValueRule.Rule;
+            packet.MaxWeight = 2;
+            DatabaseAccess.Database.UpdateBarcode(packet);
+            OpenDocument(s => { s.UseScales = true; s.MaxWeight = 5; s.OneBarcode = true; });
+            Assert.True(DocDetailTools.FillPacket("4600000000008"));
+            Scale("1.500");
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.Equal(1.5, Global.packetDocHistoryRecord.WeightBrutto);
+            Print.PrintDetail(1);
+            Assert.Equal("Вес слишком велик для упаковки!", Global.ErrorMessage);
+            Assert.Equal(1, Global.TotalCount);
+        }
+
+        [Fact]
         public void PrintOnStablePrintsWhenScaleWeightIsStable()
         {
             if (OnHost()) return;
@@ -276,6 +297,7 @@ namespace BravaTro.Tests
             if (OnHost()) return;
             AddBarcode("Сыр", "00123");
             AddBarcode("Сыр", "2000000000015");
+            AddBarcode("Сыр", "02000000000015");
             AddPacket("Сыр", "4600000000008", 0, 5);
             OpenDocument(s => s.UseScales = false);
             Global.state.Parse = true; // CreatePacket, *9
@@ -284,12 +306,14 @@ namespace BravaTro.Tests
             Assert.True(Global.state.Packet, Global.ErrorMessage);
             string itf14 = "1200000000001" + Values.GetGTINCheckDigit("1200000000001");
             PacketMode.parseBarcode(itf14);
-            Assert.Equal(2, Global.TotalCount);
+            PacketMode.parseBarcode("01" + "02000000000015" + "3302" + "001250"); // GS1-128: GTIN, вес брутто
+            PacketMode.parseBarcode("01" + "02000000000015"); // GS1 omnidirectional
+            Assert.Equal(4, Global.TotalCount);
             var packed = History().FindAll(h => h.PacketId == Global.packetDocHistoryRecord.ExtId && h.ExtId != h.PacketId);
-            Assert.Equal(new[] { ean13, itf14 }, packed.Select(h => h.PrinterBarcode));
-            Assert.Equal(12.34, packed[0].WeightBrutto); // вес 01234 при точности весов по умолчанию 2
+            Assert.Equal(new[] { ean13, itf14, "01020000000000153302001250", "0102000000000015" }, packed.Select(h => h.PrinterBarcode));
+            Assert.Equal(new[] { 12.34, 0, 12.5, 0 }, packed.Select(h => h.WeightBrutto)); // точность весов по умолчанию 2 знака
             PacketMode.parseBarcode("4600000000008");
-            Assert.Contains("^FD2^FS", Printed());
+            Assert.Contains("^FD4^FS", Printed());
         }
 
         [Fact]
