@@ -472,5 +472,161 @@ namespace BravaTro.Tests
                 Assert.Equal(1, Count("SELECT COUNT(*) FROM DELETED_OBJECTS WHERE ext_id = '" + doc.ExtId + "' AND obj_type = 5"));
             });
         }
+
+        [Fact]
+        public void SettingsUserFieldsSwitchDbImportExport()
+        {
+            Ui(() =>
+            {
+                var settings = MainForm.settingControl;
+                OnDialog<NewControl.AddForms.AddUserField>(f =>
+                {
+                    Get<ComboBox>(f, "TableComboBox").SelectedIndex = 3;
+                    Get<TextBox>(f, "NameTextBox").Text = "Сорт";
+                    Click(f, "CreateButton");
+                });
+                Click(settings, "CreateButton");
+                var row = Grid(settings).Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[2].Value == "Сорт");
+                row.Cells[2].Value = "Сорт сыра";
+                var field = MainForm.DB.SelectUserFieldsByTable(UserFieldDescription.Table.Item).Single(x => x.Enable);
+                Assert.Equal((1, "Сорт сыра"), (field.Number, field.Name));
+                Grid(settings).ClearSelection();
+                row.Cells[2].Selected = true;
+                Call(settings, "DeleteFromBD");
+                Assert.DoesNotContain(MainForm.DB.SelectUserFieldsByTable(UserFieldDescription.Table.Item), x => x.Enable);
+
+                // выгрузка справочников текущей базы и загрузка в локальную базу устройства (за диалогом файла), разделитель - из settings.xml
+                MainForm.DB.AddItem(new Item { ExtId = "I1", PrinterName = "Сыр", Price = 350, BestBeforeUnit = "DAY" });
+                var file = Path.Combine(Path.GetTempPath(), "screens_export.txt");
+                settings._importExport.Export(file);
+                Assert.Contains("Сыр" + MainForm.separatorFromImportExport, File.ReadAllText(file));
+                var common = MainForm.DB;
+                Click(settings, "SwitchButton");
+                Assert.False(MainForm.useCommonDB);
+                Assert.NotSame(common, MainForm.DB);
+                Assert.Contains("empty.sqlite", MainForm.DB.Connection.ConnectionString);
+                settings._importExport.Import(file);
+                Assert.Equal("Сыр", MainForm.DB.SelectItemByExtId("I1").PrinterName);
+                MainForm.DB.DeleteItem(MainForm.DB.SelectItemByExtId("I1"));
+                Click(settings, "SwitchButton");
+                Assert.True(MainForm.useCommonDB);
+                Assert.Contains("sw_database.sqlite", MainForm.DB.Connection.ConnectionString);
+            });
+        }
+
+        [Fact]
+        public void DeviceSettingsOfflineReadWriteDefault()
+        {
+            Ui(() =>
+            {
+                var control = MainForm.controlControl;
+                control.source.Add(new Status { ID = "dev1", ProtonName = "Линия 1", IP = "127.0.0.1", Port = 6001 });
+                control.FillTable();
+                Call(Grid(control), "OnCellMouseDown", new DataGridViewCellMouseEventArgs(1, control.source.Count - 1, 0, 0, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0)));
+                var defaults = new DatabaseFactory().CreateDatabase(true).SelectActiveSettings();
+                OnDialog<ProtonSettingsForm>(f =>
+                {
+                    var other = Get<NewControl.ProtonSettings.OtherSettings>(f, "_otherSettings");
+                    var document = Get<NewControl.ProtonSettings.DocumentSettings>(f, "_documentSettings");
+                    var weighter = Get<NewControl.ProtonSettings.WeighterSettings>(f, "_weighterSettings");
+                    Assert.Equal(defaults.ProtonName, other.ProtonNameTextBox.Text);
+                    Assert.Equal(defaults.AllowToMakeMore, document.AllowToMakeMoreCheckBox.Checked);
+                    document.AllowToMakeMoreCheckBox.Checked = !defaults.AllowToMakeMore;
+                    other.ProtonNameTextBox.Text = "Черновик";
+                    Click(other.DefaultButton);
+                    Assert.Equal((defaults.ProtonName, defaults.AllowToMakeMore), (other.ProtonNameTextBox.Text, document.AllowToMakeMoreCheckBox.Checked));
+                    other.ProtonNameTextBox.Text = "Линия 2";
+                    document.AllowToCreateNewDocumentCheckBox.Checked = !defaults.AllowToCreateNewDocument;
+                    weighter.MaxWeightTextBox.Text = "15";
+                    OnCommonDialog(); // файл настроек не сохраняется: под Mono диалог файла, закрытый не кнопкой, - отмена
+                    Click(f, "CreateButton");
+                });
+                Call(control, "contextMenuStrip1_ItemClicked", new object[] { null, new ToolStripItemClickedEventArgs(Get<ContextMenuStrip>(control, "contextMenuStrip1").Items.Cast<ToolStripItem>().Single(x => x.Text == "Настроить оффлайн")) });
+                var written = ProtonSettingsForm.UploadDb.SelectActiveSettings();
+                Assert.Equal(("Линия 2", !defaults.AllowToCreateNewDocument, defaults.AllowToMakeMore, 15.0), (written.ProtonName, written.AllowToCreateNewDocument, written.AllowToMakeMore, written.MaxWeight));
+                Assert.Equal(defaults.WeightersId, written.WeightersId);
+                Assert.NotEmpty(ProtonSettingsForm.UploadDb.SelectNetworkConfigs());
+            });
+        }
+
+        // задание, которое CUPS (принтер PDF, cups-pdf) записал в ~/PDF: текст страниц
+        static string Printed(Action print)
+        {
+            var dir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+            var before = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf") : new string[0];
+            dialogs[typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic)] = f =>
+            {
+                Click(f.Controls.Cast<Control>().First(c => c is Button && (c.Text == "OK" || c.Text == "Print")));
+            };
+            print();
+            for (int i = 0; i < 100; i++, Thread.Sleep(200))
+            {
+                var pdf = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf").Except(before).FirstOrDefault() : null;
+                if (pdf == null)
+                    continue;
+                Thread.Sleep(500);
+                var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", "-q -sDEVICE=txtwrite -o - \"" + pdf + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
+                return gs.StandardOutput.ReadToEnd();
+            }
+            throw new TimeoutException("Нет файла печати в " + dir);
+        }
+
+        [Fact]
+        public void PrintingUsersBarcodesDocumentToPdfPrinter()
+        {
+            Ui(() =>
+            {
+                var users = MainForm.dbControl.usersControl;
+                MainForm.DB.AddUserID(new User { ExtId = "U1", Name = "Ivanov Ivan", UserID = "100200" });
+                users.Init();
+                Select(users, "U1");
+                var text = Printed(() => Click(users, "PrintButton"));
+                Assert.Contains("Ivanov Ivan", text);
+                Assert.Contains("100200", text);
+            });
+        }
+
+        [Fact]
+        public void MainFormKeepsSettingsXmlAndCompactsDatabaseOnClose()
+        {
+            var settingsXml = Path.Combine(MainForm.AppDataPath, "settings.xml");
+            string dbFile = null;
+            long before = 0;
+            Ui(() =>
+            {
+                MainForm.controlControl.source.Add(new Status { ID = "dev1", ProtonName = "Линия 1", IP = "127.0.0.1", Port = 6001 });
+                MainForm.separatorFromImportExport = "|";
+                Click(MainForm.mainForm, "DBLabel");
+                MainForm.mainForm.Size = new System.Drawing.Size(1100, 800);
+                MainForm.DB.StartTransaction();
+                for (int i = 0; i < 2000; i++)
+                    MainForm.DB.AddItem(new Item { ExtId = "I" + i, PrinterName = new string('x', 200), BestBeforeUnit = "DAY" });
+                MainForm.DB.CommitTransaction();
+                Count("DELETE FROM ITEMS; SELECT 0");
+                dbFile = MainForm.DB.Connection.ConnectionString.Split(';').First(x => x.Trim().StartsWith("Data Source", StringComparison.OrdinalIgnoreCase)).Split('=')[1].Trim();
+                before = new FileInfo(dbFile).Length;
+                MainForm.mainForm.Close();
+            });
+            try
+            {
+                Assert.True(new FileInfo(dbFile).Length < before / 4);
+                var xml = System.Xml.Linq.XDocument.Load(settingsXml).Element("Settings");
+                Assert.Equal(("1100", "800", "2", "true", "|"), (xml.Element("Window").Attribute("Width").Value, xml.Element("Window").Attribute("Height").Value,
+                    xml.Element("TabConrol").Attribute("Selection").Value, xml.Element("CommonDB").Attribute("Use").Value.ToLower(), xml.Element("ImportExport").Attribute("SeparatorFromTxt").Value));
+                Assert.Contains(xml.Elements("Proton"), x => x.Attribute("Name").Value == "Линия 1" && x.Attribute("IP").Value == "127.0.0.1" && x.Attribute("ID").Value == "dev1");
+                // новый запуск читает их обратно
+                Ui(() =>
+                {
+                    Assert.Equal((1100, "|"), (MainForm.mainForm.Width, MainForm.settingControl._importExport.Separator));
+                    Assert.True(MainForm.dbControl.Visible && !MainForm.controlControl.Visible);
+                    Assert.Contains(DBList.StatusList(), x => x.ProtonName == "Линия 1" && x.Port == 6001);
+                });
+            }
+            finally
+            {
+                File.Delete(settingsXml);
+                MainForm.separatorFromImportExport = ";";
+            }
+        }
     }
 }

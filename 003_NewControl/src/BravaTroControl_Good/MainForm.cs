@@ -576,6 +576,8 @@ namespace NewControl
             {
                 PrintElement[] arr = elements[i]; // Получаем элемент печати
                 e.HasMorePages = false; // По умолчанию новой страницы нет
+                foreach (PrintElement element in arr.Where(x => x.SF != null)) // Mono (libgdiplus) на принтере отсекает текст в прямоугольнике целиком
+                    element.SF.FormatFlags |= StringFormatFlags.NoClip;
                 for (int k = 0; k < arr.Count(); k++) // В элементе печати ищем Элемент для печати. Номер k.
                 {
                     if (arr[k].DrawRect) // Если нужно рисовать границы,
