@@ -18,6 +18,7 @@ namespace BravaTro.Tests
         static Control ui;
         static readonly Dictionary<Type, Action<Form>> dialogs = new Dictionary<Type, Action<Form>>();
         static readonly List<string> messages = new List<string>();
+        static Exception dialogError;
 
         // поток окон: MainForm на базе в новом файле; окна-сообщения закрываются, записав текст в messages
         static void Ui(Action action)
@@ -53,6 +54,7 @@ namespace BravaTro.Tests
                     MainForm.useCommonDB = true;
                     MainForm.SetCurrentDb(Path.Combine(Path.GetTempPath(), "screens_" + Guid.NewGuid().ToString("N") + ".sqlite"));
                     messages.Clear();
+                    dialogError = null;
                     action();
                 }
                 catch (Exception e)
@@ -61,7 +63,7 @@ namespace BravaTro.Tests
                 }
                 dialogs.Clear();
             }));
-            Assert.True(error == null, error?.ToString());
+            Assert.True(error == null && dialogError == null, (error ?? dialogError)?.ToString());
         }
 
         static void PumpDialogs()
@@ -72,7 +74,12 @@ namespace BravaTro.Tests
                 if (dialogs.TryGetValue(form.GetType(), out act))
                 {
                     dialogs.Remove(form.GetType());
-                    ui.BeginInvoke(act, form); // не в Tick: окна-сообщения из действия закроет следующий Tick
+                    // не в Tick: окна-сообщения из действия закроет следующий Tick
+                    ui.BeginInvoke((Action)(() =>
+                    {
+                        try { act(form); }
+                        catch (Exception e) { dialogError = e; form.Close(); }
+                    }));
                 }
                 else if (form.GetType().Name == "MessageBoxForm")
                 {
