@@ -23,7 +23,7 @@ namespace BravaTro.Tests
             return dir;
         });
 
-        sealed class Device : IDisposable
+        internal sealed class Device : IDisposable
         {
             readonly Process process;
             readonly StringBuilder output = new StringBuilder();

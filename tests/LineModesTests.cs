@@ -21,15 +21,12 @@ namespace BravaTro.Tests
     public class LineModesTests
     {
         internal static readonly bool OnDevice = Environment.GetEnvironmentVariable("BRAVATRO_DEVICE_JOB") != null;
-        static string root;
+        static readonly string exe = new Uri(typeof(LineModesTests).Assembly.CodeBase).LocalPath, root = Root(Path.GetDirectoryName(exe));
+        static string Root(string dir) => File.Exists(Path.Combine(dir, "stubs", "device.sh")) ? dir : Root(Path.GetDirectoryName(dir));
 
         // true - тест на этой машине (он запущен на заглушке и прошёл); false - это запуск на заглушке, тело теста идёт дальше
         internal static bool OnHost([CallerMemberName] string job = "")
         {
-            string exe = new Uri(typeof(LineModesTests).Assembly.CodeBase).LocalPath, dir = Path.GetDirectoryName(exe);
-            while (!File.Exists(Path.Combine(dir, "stubs", "device.sh")))
-                dir = Path.GetDirectoryName(dir);
-            root = dir;
             if (OnDevice)
             {
                 MainClass._continue = true;
@@ -76,12 +73,15 @@ namespace BravaTro.Tests
             }
         }
 
-        internal static void Settings(string device, Action<Setting> change)
+        internal static void Settings(string device, Action<Setting> change) => Settings(DatabaseAccess.Database, device, change);
+
+        static void Settings(Database db, string device, Action<Setting> change = null)
         {
-            var setting = DatabaseAccess.Database.SelectActiveSettings();
+            var setting = db.SelectActiveSettings();
             setting.ProtonName = device;
-            change(setting);
-            DatabaseAccess.Database.UpdateSettings(setting);
+            setting.UseScales = false;
+            change?.Invoke(setting);
+            db.UpdateSettings(setting);
         }
 
         // запуск программы устройства; возвращается, когда главный цикл MainClass взял первую строку
@@ -174,6 +174,7 @@ namespace BravaTro.Tests
             Assert.Equal(("Количество деталей:", "4"), (Display.CurrentState.line1, record.F[0]));
             Scan("*5");
             Until(() => !Global.QuantityCounter.Running);
+            Thread.Sleep(2000); // шаг счёта, начатый до отмены
             Scale("1.500");
             Thread.Sleep(3000);
             Assert.Equal("4", record.F[0]);
@@ -218,6 +219,14 @@ namespace BravaTro.Tests
             Until(() => History().Count == 1);
             Assert.Contains("^FDСыр^FS", Printed());
             Assert.Equal("0104600000000015", Global.currentCommand);
+        }
+
+        // COGNEX без весов: порт камеры открыт с запуска, CloseProgram всё равно завершает программу
+        [Fact]
+        public void CognexDeviceEndsOnCloseProgram()
+        {
+            using (var device = new DeviceStartTests.Device(db => Settings(db, "COGNEX"), $"\"{root}/stubs/line_net.sh\" mono BravaTro.exe"))
+                device.Finish();
         }
     }
 

@@ -21,7 +21,7 @@ namespace BravaTro
                 string lastBarcode = "";
                 
                 NetworkStream stream = Client.GetStream();
-                while (Client != null && Client.Connected && stream.CanRead && stream.CanWrite)
+                while (Client != null && Client.Connected && stream.CanRead && stream.CanWrite && MainClass._continue) //сканер читается, пока работает программа
                 {
                     Global.logger.AddInfoFormat("Ждем пакет {0}", tmpID);
                     string[] msg = redMsgFromScanner(stream, tmpID);

@@ -37,7 +37,7 @@ namespace BravaTro
 
         private void dataReadProcess()
         {
-            while (continuedataRead)
+            while (continuedataRead && MainClass._continue) //порт читается, пока работает программа
             {
                 Stopwatch stopWatch = new Stopwatch();
                 stopWatch.Start();
