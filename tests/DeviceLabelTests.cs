@@ -97,11 +97,19 @@ namespace BravaTro.Tests
         // что дошло до принтера (и очистка для следующей этикетки)
         static string Printed()
         {
-            for (int i = 0; i < 20 && new FileInfo("/dev/usb/lp0").Length == 0; i++)
+            for (int i = 0; i < 100 && new FileInfo("/dev/usb/lp0").Length == 0; i++)
                 Thread.Sleep(100); // RePrint не ждёт копирования задания
             string job = File.ReadAllText("/dev/usb/lp0");
             File.WriteAllText("/dev/usb/lp0", "");
             return job;
+        }
+
+        // строки дисплея, когда поток дисплея (Display.Job) их вывел
+        static string Screen(Func<Display.DisplayState, string> lines, string expected)
+        {
+            for (int i = 0; i < 300 && lines(Display.CurrentState) != expected; i++)
+                Thread.Sleep(100);
+            return lines(Display.CurrentState);
         }
 
         static List<DocHistory> History() =>
@@ -143,12 +151,11 @@ namespace BravaTro.Tests
             OpenDocument(s => s.UseScales = false);
             Assert.True(DocDetailTools.FillSingle("2000000000015"));
             DisplayTypes.UpdateScreen();
-            Thread.Sleep(3000);
-            Assert.Equal(("Сыр", "0/0/--"), (Display.CurrentState.line1, Display.CurrentState.line2));
+            Assert.Equal("Сыр\n0/0/--", Screen(d => d.line1 + "\n" + d.line2, "Сыр\n0/0/--"));
             Assert.False(GetObject.GetItemObjectComplect("2000000000022", out _, out _, out _, out _));
             DisplayTypes.UpdateScreen();
-            Thread.Sleep(1000);
-            Assert.Equal("В БАЗЕ ДАННЫХ НЕТ ТОВАРА С ТАКИМ ШТРИХКОДОМ!", Display.CurrentState.line3 + Display.CurrentState.line4);
+            string error = "В БАЗЕ ДАННЫХ НЕТ ТОВАРА С ТАКИМ ШТРИХКОДОМ!";
+            Assert.Equal(error, Screen(d => d.line3 + d.line4, error));
         }
 
         [Fact]
@@ -242,7 +249,7 @@ namespace BravaTro.Tests
             Thread.Sleep(1500);
             Assert.Equal("", Printed());
             Scale("0.750");
-            for (int i = 0; i < 50 && History().Count == 0; i++)
+            for (int i = 0; i < 300 && History().Count == 0; i++)
                 Thread.Sleep(100);
             Assert.Equal(0.75, History().Single().WeightBrutto);
             Assert.Contains("^FDСыр^FS", Printed());
