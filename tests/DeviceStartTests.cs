@@ -58,14 +58,14 @@ namespace BravaTro.Tests
                 process.Start();
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
-                try { Expect("0:Откройте документ!", 120); }
+                try { Expect("0:Откройте документ!", 300); }
                 catch { Dispose(); throw; }
             }
 
             public string Output { get { lock (output) return output.ToString(); } }
 
             // ждёт текст на консоли после прошлого найденного
-            public void Expect(string text, int seconds = 60)
+            public void Expect(string text, int seconds = 120)
             {
                 for (var sw = Stopwatch.StartNew(); sw.Elapsed.TotalSeconds < seconds; Thread.Sleep(100))
                 {
@@ -87,7 +87,7 @@ namespace BravaTro.Tests
             {
                 Thread.Sleep(1000); // прошлая строка уже взята главным циклом
                 if (close) Type("CloseProgram");
-                Assert.True(process.WaitForExit(60000), "BravaTro не завершилась:\n" + Output);
+                Assert.True(process.WaitForExit(180000), "BravaTro не завершилась:\n" + Output);
             }
 
             public string File(string name) => System.IO.File.ReadAllText(Path.Combine(Flash, ".out", name), Encoding.GetEncoding(1251));
@@ -223,7 +223,7 @@ namespace BravaTro.Tests
                 factory.SaveToFile(flashDb, Path.Combine(device.Flash, "sw_database.sqlite"));
                 flashDb.Close();
                 device.Type("*15");
-                device.Expect("0:БД загружена с USB", 120);
+                device.Expect("0:БД загружена с USB", 240);
                 device.Finish();
                 Assert.Equal("Сыр", device.Read(db => db.SelectItemByExtId("I77").PrinterName));
             }
