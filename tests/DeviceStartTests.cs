@@ -13,6 +13,7 @@ namespace BravaTro.Tests
     // BravaTro.exe идёт на заглушке устройства stubs/device.sh (root, unshare) под псевдотерминалом: строки вводятся
     // как со сканера, дисплей виден строками "N:текст"; флешка - временная папка, в .out/ после выхода копируются
     // журнал sudo, база, PSP_log и /etc/network/interfaces устройства. Лицензии нет.
+    [Collection("Port6011")] // не вместе с BravaTro_update, который запускает свой BravaTro.exe (порт HttpServer 6010)
     public class DeviceStartTests
     {
         static readonly Lazy<string> Apps = new Lazy<string>(() =>
