@@ -1,0 +1,449 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using BravaTro.Utils;
+using ValroDor;
+using Xunit;
+
+namespace BravaTro.Tests
+{
+    // Задания устройства BravaTro (002), которые MainClass выполняет после License.Check: документ, товар, этикетка, упаковки.
+    // Пути устройства (/home/pi, драйвер печати, /dev/usb) есть только на заглушке устройства, поэтому каждый тест
+    // запускает эту сборку заново внутри stubs/device.sh (от root) с принтером stubs/printer.sh, и там выполняется тело теста.
+    public class DeviceLabelTests
+    {
+        const string JobVariable = "BRAVATRO_DEVICE_JOB";
+        const string Label = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Data><Formatting Height=\"40\" Width=\"60\">" +
+            "<text fieldname=\"Name\" static=\"false\" value=\"Item.PrinterName\"/><text fieldname=\"Doc\" static=\"false\" value=\"Doc.Number\"/>" +
+            "<barcode fieldname=\"Code\" static=\"false\" value=\"Code128:DocHistory.ItemBarcode\"/></Formatting><Labels/></Data>";
+
+        public static void Main()
+        {
+            try
+            {
+                MethodInfo job = typeof(DeviceLabelTests).Assembly.GetTypes().Select(t => t.GetMethod(Environment.GetEnvironmentVariable(JobVariable))).First(m => m != null);
+                job.Invoke(Activator.CreateInstance(job.DeclaringType), null); // тесты этого класса и LineModesTests
+                Environment.Exit(0);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.InnerException ?? ex);
+                Environment.Exit(1);
+            }
+        }
+
+        // true - тест на этой машине (он запущен на заглушке и прошёл); false - это запуск на заглушке, тело теста идёт дальше
+        static bool OnHost([CallerMemberName] string job = "")
+        {
+            if (Environment.GetEnvironmentVariable(JobVariable) == job)
+            {
+                MainClass._continue = true;
+                Global.printers = new List<Global.PrinterInfo>();
+                Global.rand = new Random();
+                Assert.True(Initialize.Start());
+                return false;
+            }
+            string exe = new Uri(typeof(DeviceLabelTests).Assembly.CodeBase).LocalPath, root = Path.GetDirectoryName(exe);
+            while (!File.Exists(Path.Combine(root, "stubs", "device.sh")))
+                root = Path.GetDirectoryName(root);
+            var info = new ProcessStartInfo("bash", $"\"{root}/stubs/device.sh\" -- \"{root}/stubs/printer.sh\" mono --debug \"{exe}\"")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            info.EnvironmentVariables[JobVariable] = job;
+            using (var process = Process.Start(info))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                string output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(120000) && process.ExitCode == 0, output + error.Result);
+            }
+            return true;
+        }
+
+        // настройки устройства в базе и то, что из них делает SettingsTools.FillSettings (как перед открытием документа в MainClass)
+        static void Settings(Action<Setting> change)
+        {
+            var setting = DatabaseAccess.Database.SelectActiveSettings();
+            change(setting);
+            DatabaseAccess.Database.UpdateSettings(setting);
+            Assert.True(SettingsTools.FillSettings(true, true));
+        }
+
+        // штрихкод товара (товар с именем name, шаблон этикетки xml)
+        static Barcode AddBarcode(string name, string code, bool packet = false, string xml = Label)
+        {
+            var db = DatabaseAccess.Database;
+            if (db.SelectItemByExtId(name) == null)
+            {
+                var item = db.CreateItem(name);
+                item.PrinterName = name;
+                db.AddItem(item);
+            }
+            var template = db.CreateTemplate("T" + code);
+            template.Name = "T" + code;
+            template.Xml = xml;
+            db.AddTemplate(template);
+            var barcode = db.CreateBarcode(code);
+            barcode.ItemId = name;
+            barcode.IdTemplate = template.ExtId;
+            barcode.Packet = packet;
+            barcode.PrintCount = 1;
+            db.AddBarcode(barcode);
+            return barcode;
+        }
+
+        // что дошло до принтера (и очистка для следующей этикетки)
+        static string Printed()
+        {
+            for (int i = 0; i < 20 && new FileInfo("/dev/usb/lp0").Length == 0; i++)
+                Thread.Sleep(100); // RePrint не ждёт копирования задания
+            string job = File.ReadAllText("/dev/usb/lp0");
+            File.WriteAllText("/dev/usb/lp0", "");
+            return job;
+        }
+
+        static List<DocHistory> History() =>
+            DatabaseAccess.Database.SelectDocHistoryRecordsByDocId(Global.document, Global.docHistoryRecords, Global.setting);
+
+        // документ, товар, упаковка с открытым документом, как их делает MainClass (Print/+ печатает одну этикетку товара)
+        static void OpenDocument(Action<Setting> change)
+        {
+            Settings(change);
+            DocumentTools.CreateDocument("*1");
+            Assert.True(Global.state.Document, Global.ErrorMessage);
+        }
+
+        [Fact]
+        public void DocumentIsCreatedWithIdLabelAndReopenedById()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            OpenDocument(s => { s.UseScales = false; s.PrintDocumenIdWhenItIsCreated = true; });
+            string id = Global.document.ExtId;
+            Assert.Equal("1", Global.document.Number);
+            Assert.Contains("^FD" + id + "^FS", Printed());
+            DocumentTools.CloseDocument();
+            Assert.False(Global.state.Document);
+            DocumentTools.CreateDocument(id.Replace("-", ""));
+            Assert.True(Global.state.Document, Global.ErrorMessage);
+            Assert.Equal(id, Global.document.ExtId);
+            DocumentTools.CloseDocument();
+            DocumentTools.CreateDocument("нет такого");
+            Assert.Equal("Ошибка: нет документа с таким ID", Global.ErrorMessage);
+        }
+
+        [Fact]
+        public void ScannedItemIsShownAndUnknownBarcodeShowsError()
+        {
+            if (OnHost()) return;
+            new Thread(Display.Job).Start();
+            AddBarcode("Сыр", "2000000000015");
+            OpenDocument(s => s.UseScales = false);
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            DisplayTypes.UpdateScreen();
+            Thread.Sleep(3000);
+            Assert.Equal(("Сыр", "0/0/--"), (Display.CurrentState.line1, Display.CurrentState.line2));
+            Assert.False(GetObject.GetItemObjectComplect("2000000000022", out _, out _, out _, out _));
+            DisplayTypes.UpdateScreen();
+            Thread.Sleep(1000);
+            Assert.Equal("В БАЗЕ ДАННЫХ НЕТ ТОВАРА С ТАКИМ ШТРИХКОДОМ!", Display.CurrentState.line3 + Display.CurrentState.line4);
+        }
+
+        [Fact]
+        public void PrintFillsTheLabelFromScannedItemAndWritesHistory()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: Label.Replace("</Formatting>", "<text fieldname=\"Date\" static=\"false\" " +
+                "value=\"DocHistory.BestBefore{dd.MM.yyyy}\"/><text fieldname=\"Sum\" static=\"false\" value=\"[int]Item.BestBefore+T(1)*T(2)\"/></Formatting>"));
+            var item = DatabaseAccess.Database.SelectItemByExtId("Сыр");
+            item.BestBefore = 5;
+            item.BestBeforeUnit = "DAY";
+            DatabaseAccess.Database.UpdateItem(item);
+            OpenDocument(s => { s.UseScales = false; s.PrintCopy = true; });
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            string label = Printed();
+            Assert.Contains("^FDСыр^FS", label);
+            Assert.Contains("^FD1^FS", label);
+            Assert.Contains("^BCN,60^FD2000000000015^FS", label);
+            Assert.Contains("^FD" + DateTime.Now.AddDays(5).ToString("dd.MM.yyyy") + "^FS", label);
+            Assert.Contains("^FD7^FS", label);
+            Assert.Contains("^PQ1", label);
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(3); // *10 с печатью копий
+            Assert.Contains("^PQ3", Printed());
+            Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
+            Assert.Equal(2, DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single().Fact);
+        }
+
+        const string WeightLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
+            "value=\"Item.PrinterName\"/><text fieldname=\"Weight\" static=\"false\" value=\"DocHistory.WeightBrutto\"/></Formatting><Labels/></Data>";
+
+        // вес на заглушке весов (stubs/scale.py на /dev/ttyAMA0): "1.234" - стабильный, "1.234 U" - нет
+        static void Scale(string weight) => File.WriteAllText("/home/scale.txt", weight);
+
+        [Fact]
+        public void WeightedLabelTakesScaleWeightWithinMinMax()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: WeightLabel);
+            OpenDocument(s => { s.UseScales = true; s.MinWeight = 1; s.MaxWeight = 2; });
+            Scale("2.500");
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.Equal("Вес больше максимального!", Global.ErrorMessage);
+            Scale("0.500");
+            Print.PrintDetail(1);
+            Assert.Equal("Вес меньше минимального!", Global.ErrorMessage);
+            Assert.Equal("", Printed());
+            Scale("1.250");
+            Global.ErrorMessage = "";
+            Print.PrintDetail(1);
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            Assert.Contains(1.25, History().Select(h => h.WeightBrutto));
+            Assert.Matches("\\^FD1[.,]250?\\^FS", Printed());
+        }
+
+        [Fact]
+        public void PacketWeightRuleRefusesItemOverPacketMaximum()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: WeightLabel);
+            var packet = AddPacket("Сыр", "4600000000008", 0, 0);
+            packet.CountRule = Barcode.ValueRule.Ignore;
+            packet.WeightRule = Barcode.ValueRule.Rule;
+            packet.MaxWeight = 2;
+            DatabaseAccess.Database.UpdateBarcode(packet);
+            OpenDocument(s => { s.UseScales = true; s.MaxWeight = 5; s.OneBarcode = true; });
+            Assert.True(DocDetailTools.FillPacket("4600000000008"));
+            Scale("1.500");
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.Equal(1.5, Global.packetDocHistoryRecord.WeightBrutto);
+            Print.PrintDetail(1);
+            Assert.Equal("Вес слишком велик для упаковки!", Global.ErrorMessage);
+            Assert.Equal(1, Global.TotalCount);
+        }
+
+        [Fact]
+        public void PrintOnStablePrintsWhenScaleWeightIsStable()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: WeightLabel);
+            Scale("0");
+            OpenDocument(s => { s.UseScales = true; s.PrintOnStable = true; s.MaxWeight = 1; });
+            new Thread(PrintOnStable.Print_on_stable).Start();
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Thread.Sleep(1500);
+            Scale("0.750 U");
+            Thread.Sleep(1500);
+            Assert.Equal("", Printed());
+            Scale("0.750");
+            for (int i = 0; i < 50 && History().Count == 0; i++)
+                Thread.Sleep(100);
+            Assert.Equal(0.75, History().Single().WeightBrutto);
+            Assert.Contains("^FDСыр^FS", Printed());
+        }
+
+        const string PacketLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
+            "value=\"Item.PrinterName\"/><text fieldname=\"Count\" static=\"false\" value=\"TotalCount\"/></Formatting><Labels/></Data>";
+
+        // упаковка товара name: штрихкод code, правило количества min..max
+        static Barcode AddPacket(string name, string code, int min, int max)
+        {
+            var packet = AddBarcode(name, code, true, PacketLabel);
+            packet.CountRule = Barcode.ValueRule.Rule;
+            packet.MinPacketCount = min;
+            packet.MaxPacketCount = max;
+            DatabaseAccess.Database.UpdateBarcode(packet);
+            return packet;
+        }
+
+        // ввод на запросы устройства (штрихкод этикетки, упаковки, значение поля) - как его передаёт удалённая команда
+        static void Input(params string[] values)
+        {
+            RemoteCommand.TryParse("Input(" + string.Join(",", values) + ")", out Global.RemoteCmd);
+            Global.ExecutingRemoteCommand = true;
+        }
+
+        [Fact]
+        public void PacketLabelIsPrintedWhenPacketCountRuleIsMet()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddPacket("Сыр", "4600000000008", 2, 2);
+            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; s.PrintPacketControl = true; });
+            Assert.True(DocDetailTools.FillPacket("4600000000008"));
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.Contains("^FD2000000000015^FS", Printed());
+            Global.currentCommand = "*3";
+            Assert.True(Print.PrintPacketState());
+            Assert.Contains("^FD1^FS", Printed());
+            Print.PrintDetail(1);
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            Assert.Contains("^FD2^FS", Printed());
+            var packet = History().Single(h => h.ExtId == h.PacketId && !h.BadDocDetail);
+            Assert.Equal(2, History().Count(h => h.PacketId == packet.ExtId && h.ExtId != h.PacketId));
+            Assert.Equal(0, Global.TotalCount);
+        }
+
+        [Fact]
+        public void PacketModeParsesWeightEan13AndItf14IntoPacket()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "00123");
+            AddBarcode("Сыр", "2000000000015");
+            AddBarcode("Сыр", "02000000000015");
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            OpenDocument(s => s.UseScales = false);
+            Global.state.Parse = true; // CreatePacket, *9
+            string ean13 = "2200123" + "01234" + Values.EAN13_check("220012301234");
+            PacketMode.parseBarcode(ean13);
+            Assert.True(Global.state.Packet, Global.ErrorMessage);
+            string itf14 = "1200000000001" + Values.GetGTINCheckDigit("1200000000001");
+            PacketMode.parseBarcode(itf14);
+            PacketMode.parseBarcode("01" + "02000000000015" + "3302" + "001250"); // GS1-128: GTIN, вес брутто
+            PacketMode.parseBarcode("01" + "02000000000015"); // GS1 omnidirectional
+            Assert.Equal(4, Global.TotalCount);
+            var packed = History().FindAll(h => h.PacketId == Global.packetDocHistoryRecord.ExtId && h.ExtId != h.PacketId);
+            Assert.Equal(new[] { ean13, itf14, "01020000000000153302001250", "0102000000000015" }, packed.Select(h => h.PrinterBarcode));
+            Assert.Equal(new[] { 12.34, 0, 12.5, 0 }, packed.Select(h => h.WeightBrutto)); // точность весов по умолчанию 2 знака
+            PacketMode.parseBarcode("4600000000008");
+            Assert.Contains("^FD4^FS", Printed());
+        }
+
+        [Fact]
+        public void AddToPacketMovesLabelAndRemovePacketEmptiesIt()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.True(DocDetailTools.FillPacket("4600000000008"));
+            Input("2000000000015", "000");
+            AddToPacket.Add();
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            string packetId = Global.packetDocHistoryRecord.ExtId;
+            Assert.Equal(packetId, History().Single(h => h.ItemBarcode == "2000000000015").PacketId);
+            DeletePacket.RemovePacket();
+            Assert.False(Global.state.Packet);
+            Assert.Equal("", History().Single(h => h.ItemBarcode == "2000000000015").PacketId);
+            Assert.DoesNotContain(History(), h => h.ExtId == packetId);
+        }
+
+        const string RandomLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
+            "value=\"Item.PrinterName\"/><barcode fieldname=\"Code\" static=\"false\" value=\"Code128:DocHistory.ItemBarcode,Random.6\"/></Formatting><Labels/></Data>";
+
+        // печать count этикеток товара code (Print/+), штрихкоды этикеток
+        static List<string> PrintLabels(string code, int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Assert.True(DocDetailTools.FillSingle(code), Global.ErrorMessage);
+                Print.PrintDetail(1);
+            }
+            return History().FindAll(h => h.ItemBarcode == code).Select(h => h.PrinterBarcode).ToList();
+        }
+
+        [Fact]
+        public void DeleteRejectAndDeleteLastMarkLabelsAndCountFactDown()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: RandomLabel);
+            OpenDocument(s => s.UseScales = false);
+            var labels = PrintLabels("2000000000015", 3);
+            Input(labels[0]);
+            MarkDocDetail.Mark("DeleteDocDetail");
+            Input(labels[1]);
+            MarkDocDetail.Mark("Reject");
+            MarkDocDetail.Mark("DeleteDocDetail", true);
+            var history = History().OrderBy(h => labels.IndexOf(h.PrinterBarcode)).ToList();
+            Assert.Equal(new[] { (true, false), (false, true), (true, false) }, history.Select(h => (h.BadDocDetail, h.Reject)));
+            Assert.Equal(0, DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single().Fact);
+            Input(labels[0]);
+            MarkDocDetail.Mark("Reject");
+            Assert.Equal("Этикетка уже удалена!", Global.ErrorMessage);
+        }
+
+        [Fact]
+        public void RePrintPrintsLastOrScannedLabelAgain()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: RandomLabel);
+            OpenDocument(s => { s.UseScales = false; s.PrintLastLabel = true; });
+            var labels = PrintLabels("2000000000015", 2);
+            string last = Printed();
+            RePrint.Reprint();
+            Assert.Equal(last, Printed());
+            Settings(s => s.PrintLastLabel = false);
+            Input(labels[0]);
+            RePrint.Reprint();
+            Assert.Contains("^FD" + labels[0] + "^FS", Printed());
+            Global.docHistoryRecords.ForEach(h => h.PrinterLabel = h.PrinterLabel.Replace("Quantity=\"1\"", "Quantity=\"0\"")); // ошибка драйвера
+            Settings(s => s.PrintLastLabel = true);
+            RePrint.Reprint();
+            Assert.Equal("Неверное количество этикеток", Global.ErrorMessage);
+        }
+
+        [Fact]
+        public void CloseDocumentPrintsPalletLabelOfItem()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddBarcode("Сыр", "PALLET1", true, PacketLabel);
+            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
+            PrintLabels("2000000000015", 2);
+            var document = Global.document;
+            DocumentTools.CloseDocument();
+            Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
+            Assert.Contains("^FDСыр^FS\n^FO20,60^A0N,30,30^FD2^FS", Printed());
+            Assert.Equal(1, DatabaseAccess.Database.SelectDocumentByExtId(document.ExtId).State);
+        }
+
+        [Fact]
+        public void CurrentPacketHistoryAndPalletLabelsArePrinted()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            AddBarcode("Сыр", "PALLET", true);
+            var pallet = DatabaseAccess.Database.SelectTemplateByExtId("TPALLET");
+            pallet.Name = "PALLET";
+            DatabaseAccess.Database.UpdateTemplate(pallet);
+            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
+            Assert.True(GetObject.GetPacketIfAutoPacket("2000000000015"), Global.ErrorMessage); // AutoPackeges: упаковка товара, кроме PALLET
+            PrintLabels("2000000000015", 3);
+            Assert.True(Print.PrintPacket(true), Global.ErrorMessage); // PrintCurrentPacket, *4
+            string packetLabel = Printed();
+            Assert.Contains("^FD3^FS", packetLabel);
+            var packet = History().Single(h => h.ExtId == h.PacketId && !h.BadDocDetail);
+            Assert.True(Print.PrintXml(packet.PrinterLabel), Global.ErrorMessage); // PrintAllPacketHistory, *34
+            Assert.Equal(packetLabel, Printed());
+            Assert.True(Print.PrintPalletTeamplate(), Global.ErrorMessage); // PrintPallet, *35
+            Assert.Contains("^FDСыр^FS", Printed());
+        }
+
+        [Fact]
+        public void QuatavelScanFieldsReachTheLabel()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: Label.Replace("</Formatting>", "<text fieldname=\"Lot\" static=\"false\" value=\"DocHistory.F1\"/>" +
+                "<text fieldname=\"Box\" static=\"false\" value=\"DocHistory.F2\"/><text fieldname=\"Code\" static=\"false\" value=\"DocHistory.F3\"/></Formatting>"));
+            OpenDocument(s => { s.UseScales = false; s.ProtonName = "QUATAVEL"; });
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            string scan = "123456" + "00042" + "4600000000008"; // 24 знака: поля F1, F2, F3, как их делит MainClass
+            Global.singleDocHistoryRecord.F[0] = scan.Substring(0, 6);
+            Global.singleDocHistoryRecord.F[1] = scan.Substring(6, 5);
+            Global.singleDocHistoryRecord.F[2] = scan.Substring(11, 13);
+            Print.PrintDetail(1, -1);
+            Assert.Contains("^FD123456^FS\n^FO20,230^A0N,30,30^FD00042^FS\n^FO20,270^A0N,30,30^FD4600000000008^FS", Printed());
+        }
+    }
+}
