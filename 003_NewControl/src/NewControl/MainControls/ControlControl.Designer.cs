@@ -19,7 +19,6 @@ namespace NewControl.MainControls
         private System.Windows.Forms.Timer timer1;
         private ToolStripMenuItem toolStripMenuItem6;
         private ToolStripMenuItem RemoteControlToolStripMenuItem;
-        private ToolStripMenuItem ClearDBToolStripMenuItem;
 
         /// <summary>
         /// Clean up any resources being used.
@@ -54,7 +53,6 @@ namespace NewControl.MainControls
             this.PrintButton = new System.Windows.Forms.Button();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.RemoteControlToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.ClearDBToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.contextMenuStrip1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -84,8 +82,7 @@ namespace NewControl.MainControls
             this.toolStripMenuItem5,
             this.toolStripMenuItem3,
             this.toolStripMenuItem4,
-            this.RemoteControlToolStripMenuItem,
-            this.ClearDBToolStripMenuItem});
+            this.RemoteControlToolStripMenuItem});
             this.contextMenuStrip1.Name = "contextMenuStrip1";
             this.contextMenuStrip1.Size = new System.Drawing.Size(256, 208);
             this.contextMenuStrip1.Text = "Обновить статус";
@@ -160,12 +157,6 @@ namespace NewControl.MainControls
             this.RemoteControlToolStripMenuItem.Size = new System.Drawing.Size(255, 26);
             this.RemoteControlToolStripMenuItem.Text = "Удалённое управление";
             this.RemoteControlToolStripMenuItem.Click += new System.EventHandler(this.RemoteControlToolStripMenuItem_Click);
-            // 
-            // ClearDBToolStripMenuItem
-            // 
-            this.ClearDBToolStripMenuItem.Name = "ClearDBToolStripMenuItem";
-            this.ClearDBToolStripMenuItem.Size = new System.Drawing.Size(255, 26);
-            this.ClearDBToolStripMenuItem.Text = "Очистить базу данных";
             // 
             // ControlControl
             // 

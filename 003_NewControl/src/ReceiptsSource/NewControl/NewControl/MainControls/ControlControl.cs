@@ -309,11 +309,6 @@ namespace NewControl.MainControls
             {
                 SetLicense();
             }
-            else if(e.ClickedItem.Text.ToUpper().Contains("ОЧИСТИТЬ"))
-            {
-                var ipPort = MainDataGridView.Rows[_selectedRow].Cells[2].Value.ToString().Split(':');
-                new ClearForm(ipPort[0], Convert.ToInt32(ipPort[1])).ShowDialog();
-            }
             
             contextMenuStrip1.Visible = true;
         }
