@@ -10,7 +10,8 @@ using Xunit;
 namespace BravaTro.Tests
 {
     // Программа устройства BravaTro (002): задания, которые запускает MainClass.
-    // BravaTro.exe идёт на заглушке устройства stubs/device.sh (root, unshare) под псевдотерминалом: строки вводятся
+    // BravaTro.exe идёт на заглушке устройства stubs/device.sh (root, unshare) в своей сети stubs/line_net.sh (порт
+    // HttpServer 6010 свой) под псевдотерминалом: строки вводятся
     // как со сканера, дисплей виден строками "N:текст"; флешка - временная папка, в .out/ после выхода копируются
     // журнал sudo, база, PSP_log и /etc/network/interfaces устройства. Лицензии нет.
     [Collection("Port6011")] // не вместе с BravaTro_update, который запускает свой BravaTro.exe (порт HttpServer 6010)
@@ -48,7 +49,7 @@ namespace BravaTro.Tests
                 script += "; mkdir -p /home/pi/Flash/.out; cp /home/sudo.log /home/pi/sw_database.sqlite /home/pi/apps/PSP_log /etc/network/interfaces /home/pi/Flash/.out/";
                 process = new Process
                 {
-                    StartInfo = new ProcessStartInfo("bash", $"{root}/stubs/device.sh --pty --flash {Flash} {Apps.Value} -- bash -c \"{script}\"")
+                    StartInfo = new ProcessStartInfo("bash", $"{root}/stubs/device.sh --pty --flash {Flash} {Apps.Value} -- {root}/stubs/line_net.sh bash -c \"{script}\"")
                     {
                         UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
                         StandardOutputEncoding = Encoding.UTF8
