@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using ValroDor;
 using Xunit;
@@ -254,6 +255,26 @@ namespace BravaTro.Tests
                 LineModesTests.Until(() => File.ReadAllText("/sys/class/gpio/gpio14/value").Trim() == "0");
                 LineModesTests.Pin(15, 0); // конвейер закончил
                 LineModesTests.Until(() => !Global.WaitingCommandFromPipeline);
+            }
+        }
+
+        // UseConnectionToControl: время с ПК при запуске (date через sudo), строка каждой этикетки устройства _TXT - в TxtData ZenreNex
+        [Fact]
+        public void DeviceGetsTimeAndSendsRowsToZenreNex()
+        {
+            if (LineModesTests.OnHost()) return;
+            using (var zenreNex = new ZenreNexServer())
+            {
+                string rows = zenreNex.appPath + "\\TxtData\\PSP1_TXT.txt";
+                File.Delete(rows);
+                LineModesTests.Item("Кирпич", "4600000000008");
+                LineModesTests.Settings("PSP1_TXT", s => { s.UseConnectionToControl = true; s.IpToControl = "127.0.0.1"; });
+                LineModesTests.StartMain();
+                LineModesTests.Until(() => Regex.IsMatch(File.ReadAllText("/home/sudo.log"), @"sudo date \d{12}"));
+                LineModesTests.OpenDocument();
+                LineModesTests.Scan("4600000000008");
+                LineModesTests.Scan("+");
+                LineModesTests.Until(() => File.Exists(rows) && File.ReadAllText(rows).Length > 0);
             }
         }
     }
