@@ -12,6 +12,9 @@ using System.Threading;
 using ValroDor;
 using Xunit;
 
+// тесты идут по одному: программы устройства на заглушке делят статические Global, порты и процессор
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BravaTro.Tests
 {
     // Режимы производственной линии BravaTro (002), которые MainClass включает по имени устройства (Setting.ProtonName).
