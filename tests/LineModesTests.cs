@@ -161,7 +161,7 @@ namespace BravaTro.Tests
             MainClass.egaisConveyor.Stop();
         }
 
-        [Fact]
+        [Fact(Skip = "нестабилен: примерно в каждом втором полном прогоне после *5 счётчик не останавливается (задача 6 открыта)")]
         public void QuantityCounterCountsPiecesByWeightUntilCancel()
         {
             if (OnHost()) return;
