@@ -88,11 +88,13 @@ namespace BravaTro.Tests
             db.UpdateSettings(setting);
         }
 
-        // запуск программы устройства; возвращается, когда главный цикл MainClass взял первую строку
+        // запуск программы устройства; возвращается, когда главный цикл MainClass взял первую строку и поток дисплея
+        // вывел её экран (после InitDisplay поток один раз вызывает UpdateScreen: позже он переписал бы экран теста)
         internal static void StartMain()
         {
             new Thread(() => MainClass.Main(new string[0])) { IsBackground = true }.Start();
             Scan("*11");
+            Until(() => Display.CurrentState.line1 != "");
         }
 
         internal static void OpenDocument()
@@ -161,7 +163,7 @@ namespace BravaTro.Tests
             MainClass.egaisConveyor.Stop();
         }
 
-        [Fact(Skip = "нестабилен: примерно в каждом втором полном прогоне после *5 счётчик не останавливается (задача 6 открыта)")]
+        [Fact]
         public void QuantityCounterCountsPiecesByWeightUntilCancel()
         {
             if (OnHost()) return;
@@ -171,7 +173,7 @@ namespace BravaTro.Tests
             StartMain();
             OpenDocument();
             Scan("2000000000015");
-            Until(() => Global.QuantityCounter.Running);
+            Until(() => Display.CurrentState.line1 == "Гвозди"); // экран товара: главный цикл закончил строку, счёт идёт
             var record = Global.singleDocHistoryRecord;
             Scale("1.000");
             Until(() => Display.CurrentState.line2 == "4");
@@ -182,6 +184,11 @@ namespace BravaTro.Tests
             Scale("1.500");
             Thread.Sleep(3000);
             Assert.Equal("4", record.F[0]);
+            // снова товар: счёт идёт до закрытия документа (*2)
+            Scan("2000000000015");
+            Until(() => Global.singleDocHistoryRecord?.F[0] == "6");
+            Scan("*2");
+            Until(() => !Global.QuantityCounter.Running && !Global.state.Document);
         }
 
         [Fact]
