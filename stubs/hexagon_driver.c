@@ -6,7 +6,7 @@
  *   Render(...)      - читает Count байт UTF-16LE из /home/pi/xml.txt (<Data><Formatting>...<Labels><Label Quantity>),
  *                      пишет задание принтера /home/pi/temp.txt (ZPL: поля text/barcode/Record по порядку, ^PQ - копии)
  *                      и возвращает 1; при ошибке пишет текст ошибки UTF-16LE в /home/pi/error.txt и возвращает 0.
- * 10- и 11-аргументный вызовы (RePrint.cs без disableForwardWait) приходят в одну функцию.
+ * Print.cs и RePrint.cs вызывают Render с 11 аргументами (последний - disableForwardWait, заглушке он не нужен).
  * Та же библиотека - заглушка дизайнера этикеток HexagonLabelPrinterDriver.dll для NewControl (ValroDor LabelDesigner.ShowDesigner;
  * Mono находит её как libHexagonLabelPrinterDriver.so рядом с ValroDor.dll). Настоящий дизайнер - окно изготовителя, в котором
  * правят этикетку; заглушка ничего не правит:
