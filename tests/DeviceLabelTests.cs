@@ -437,20 +437,121 @@ namespace BravaTro.Tests
             Assert.Contains("^FDСыр^FS", Printed());
         }
 
-        [Fact]
-        public void QuatavelScanFieldsReachTheLabel()
+        // ниже - ветви главного цикла MainClass: MainClass.Main идёт в потоке на заглушке в сети линии, как в LineModesTests
+
+        // команда, которая спрашивает значение на дисплее (DisplayTypes.ShowGetField), и ответ на запрос
+        static void Answer(string command, string value)
         {
-            if (OnHost()) return;
-            AddBarcode("Сыр", "2000000000015", xml: Label.Replace("</Formatting>", "<text fieldname=\"Lot\" static=\"false\" value=\"DocHistory.F1\"/>" +
-                "<text fieldname=\"Box\" static=\"false\" value=\"DocHistory.F2\"/><text fieldname=\"Code\" static=\"false\" value=\"DocHistory.F3\"/></Formatting>"));
-            OpenDocument(s => { s.UseScales = false; s.ProtonName = "QUATAVEL"; });
-            Assert.True(DocDetailTools.FillSingle("2000000000015"));
-            string scan = "123456" + "00042" + "4600000000008"; // 24 знака: поля F1, F2, F3, как их делит MainClass
-            Global.singleDocHistoryRecord.F[0] = scan.Substring(0, 6);
-            Global.singleDocHistoryRecord.F[1] = scan.Substring(6, 5);
-            Global.singleDocHistoryRecord.F[2] = scan.Substring(11, 13);
-            Print.PrintDetail(1, -1);
-            Assert.Contains("^FD123456^FS\n^FO20,230^A0N,30,30^FD00042^FS\n^FO20,270^A0N,30,30^FD4600000000008^FS", Printed());
+            MainClass.scannedString = command;
+            LineModesTests.Until(() => DisplayTypes.needValueInsert);
+            DisplayTypes.valueInsert = value;
+        }
+
+        // запуск MainClass.Main и документ; дальше дисплей уже запущен (Display.Job показал первый экран и не перекроет следующие)
+        static void StartMain(Action<Setting> change)
+        {
+            LineModesTests.Settings("PSP1", change);
+            LineModesTests.StartMain();
+            LineModesTests.Until(() => Display.CurrentState.line1 != "");
+            LineModesTests.OpenDocument();
+        }
+
+        // план по штрихкоду товара code в открытом документе
+        static void Plan(string code, int plan) => DatabaseAccess.Database.AddDocDetail(new DocDetail
+            { IdDoc = Global.document.ExtId, Plan = plan, Barcode = code, TemplateId = "T" + code, ExtId = Guid.NewGuid().ToString() });
+
+        static int Fact(string code = "2000000000015") => DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single(d => d.Barcode == code).Fact;
+
+        [Fact]
+        public void SecondItemIsRefusedAndCancelDropsSelectionAndEmptyPacket()
+        {
+            if (LineModesTests.OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddBarcode("Масло", "2000000000022");
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            StartMain(s => { });
+            foreach (string code in new[] { "4600000000008", "2000000000015", "2000000000022" })
+                LineModesTests.Scan(code);
+            Assert.Equal("ТОВАР УЖЕ ВЫБРАН!", Screen(d => d.line3 + d.line4, "ТОВАР УЖЕ ВЫБРАН!"));
+            Assert.Equal("Сыр", Global.singleItem.ExtId);
+            string packetId = Global.packetDocHistoryRecord.ExtId;
+            LineModesTests.Scan("*5"); // Cancel: выбор товара и упаковки снят, пустая упаковка удалена
+            Assert.Equal((false, false, null, null), (Global.state.DocDetail, Global.state.Packet, Global.singleItem, Global.packetDocHistoryRecord));
+            Assert.DoesNotContain(History(), h => h.ExtId == packetId);
+            LineModesTests.Scan("2000000000022");
+            Assert.Equal("Масло", Global.singleItem.ExtId);
+        }
+
+        [Fact]
+        public void ServiceDataPrintsAskedNumberOfLabelsOfSelectedItem()
+        {
+            if (LineModesTests.OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            StartMain(s => s.OneBarcode = true);
+            LineModesTests.Scan("CreateServiseDataInDoc");
+            Assert.Equal("ВЫБЕРИТЕ ТОВАР!", Screen(d => d.line3 + d.line4, "ВЫБЕРИТЕ ТОВАР!"));
+            LineModesTests.Scan("2000000000015");
+            Answer("CreateServiseDataInDoc", "3");
+            LineModesTests.Until(() => Fact() == 3);
+            Assert.Equal(3, History().Count);
+            Assert.Contains("^FDСыр^FS", Printed());
+        }
+
+        [Fact]
+        public void PacketSetCommandsFillPacketsUpToPlan()
+        {
+            if (LineModesTests.OnHost()) return;
+            AddBarcode("Сыр", "2000000000015");
+            AddPacket("Сыр", "4600000000008", 2, 2);
+            StartMain(s => { s.OneBarcode = true; s.PrintPacketControl = true; });
+            Plan("2000000000015", 6);
+            LineModesTests.Scan("4600000000008");
+            LineModesTests.Scan("2000000000015");
+            Func<int> packets = () => History().Count(h => h.ExtId == h.PacketId && !h.BadDocDetail);
+            LineModesTests.Scan("*31"); // упаковка: этикетки товара, пока не напечатана этикетка упаковки
+            LineModesTests.Until(() => packets() == 1);
+            Assert.Contains("^FD2^FS", Printed());
+            LineModesTests.Scan("*33"); // то же без этикеток товара
+            LineModesTests.Until(() => packets() == 2);
+            Assert.Contains("^FD2^FS", Printed());
+            LineModesTests.Scan("*32"); // товар до плана
+            LineModesTests.Until(() => Fact() == 6);
+            var items = History().FindAll(h => h.ExtId != h.PacketId);
+            Assert.Equal((6, 2, 3), (items.Count, items.Count(h => h.PrinterLabel.Contains("Quantity=\"0\"")), packets()));
+        }
+
+        static readonly string FieldsLabel = Label.Replace("</Formatting>", "<text fieldname=\"F1\" static=\"false\" value=\"DocHistory.F1\"/>" +
+            "<text fieldname=\"F2\" static=\"false\" value=\"DocHistory.F2\"/><text fieldname=\"F3\" static=\"false\" value=\"DocHistory.F3\"/></Formatting>");
+
+        // режимы по имени устройства: код со сканера делится на поля этикетки; ПЕЧАТЬ_ печатает план товара при его выборе
+        // (циклы печати MainClass, как у *31, *32 и CreateServiseDataInDoc, ждут, что товар после этикетки остаётся выбранным: OneBarcode)
+        [Fact]
+        public void DeviceNameModesPrintFieldsOfScannedCode()
+        {
+            if (LineModesTests.OnHost()) return;
+            AddBarcode("Сыр", "2000000000015", xml: FieldsLabel);
+            var item = DatabaseAccess.Database.SelectItemByExtId("Сыр");
+            item.F1 = "6"; // MELSATIA: длина СН
+            DatabaseAccess.Database.UpdateItem(item);
+            AddBarcode("Сыр", "2000000000022");
+            StartMain(s => s.OneBarcode = true);
+            LineModesTests.Scan("2000000000015");
+            string qr = new string('1', 34), dataMatrix = new string('2', 68);
+            foreach (var (device, scans, fields) in new[] { ("QUATAVEL", new[] { "123456000424600000000008" }, new[] { "123456", "00042", "4600000000008" }),
+                ("MELSATIA", new[] { "K12.345678" }, new[] { "K12", "345678" }), ("EGAISV3", new[] { qr, dataMatrix }, new[] { qr, dataMatrix }) })
+            {
+                Global.setting.ProtonName = device;
+                foreach (string scan in scans)
+                    LineModesTests.Scan(scan);
+                string label = Printed();
+                Assert.All(fields, f => Assert.Contains("^FD" + f + "^FS", label));
+            }
+            LineModesTests.Scan("*5");
+            Global.setting.ProtonName = "ПЕЧАТЬ_";
+            Plan("2000000000022", 2);
+            LineModesTests.Scan("2000000000022");
+            LineModesTests.Until(() => Fact("2000000000022") == 2 && !Global.state.DocDetail); // план напечатан, товар снят
+            Assert.Contains("^FDСыр^FS", Printed());
         }
     }
 }
