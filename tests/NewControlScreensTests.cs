@@ -597,6 +597,7 @@ namespace BravaTro.Tests
         public void MainFormKeepsSettingsXmlAndCompactsDatabaseOnClose()
         {
             var settingsXml = Path.Combine(MainForm.AppDataPath, "settings.xml");
+            var deviceDbFile = Path.Combine(MainForm.AppDataPath, "dev1.sqlite");
             string dbFile = null;
             long before = 0;
             Ui(() =>
@@ -621,17 +622,26 @@ namespace BravaTro.Tests
                 Assert.Equal(("1100", "800", "2", "true", "|"), (xml.Element("Window").Attribute("Width").Value, xml.Element("Window").Attribute("Height").Value,
                     xml.Element("TabConrol").Attribute("Selection").Value, xml.Element("CommonDB").Attribute("Use").Value.ToLower(), xml.Element("ImportExport").Attribute("SeparatorFromTxt").Value));
                 Assert.Contains(xml.Elements("Proton"), x => x.Attribute("Name").Value == "Линия 1" && x.Attribute("IP").Value == "127.0.0.1" && x.Attribute("ID").Value == "dev1");
+                // база устройства dev1 в папке данных с отметкой удаления: новый запуск очищает её (ControlControl)
+                var factory = new DatabaseFactory();
+                var deviceDb = factory.CreateDatabase(false);
+                deviceDb.MarkObjectRemoval("I1", 4);
+                factory.SaveToFile(deviceDb, deviceDbFile);
+                deviceDb.Close();
                 // новый запуск читает их обратно
                 Ui(() =>
                 {
                     Assert.Equal((1100, "|"), (MainForm.mainForm.Width, MainForm.settingControl._importExport.Separator));
                     Assert.True(MainForm.dbControl.Visible && !MainForm.controlControl.Visible);
                     Assert.Contains(DBList.StatusList(), x => x.ProtonName == "Линия 1" && x.Port == 6001);
+                    MainForm.SetCurrentDb(deviceDbFile);
+                    Assert.Equal(0, Count("SELECT COUNT(*) FROM DELETED_OBJECTS"));
                 });
             }
             finally
             {
                 File.Delete(settingsXml);
+                File.Delete(deviceDbFile);
                 MainForm.separatorFromImportExport = ";";
             }
         }

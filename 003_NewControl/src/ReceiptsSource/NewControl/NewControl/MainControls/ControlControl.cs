@@ -61,7 +61,7 @@ namespace NewControl.MainControls
                 });
                 if(protons[i].Attribute("ID") !=null)
                 {
-                    var id = protons[i].Attribute("ID").Value;
+                    var id = Path.Combine(MainForm.AppDataPath, protons[i].Attribute("ID").Value); // базы устройств - в папке данных, как у MainForm
                     if(File.Exists(id + ".sqlite"))
                     {
                         var db = new DatabaseFactory().OpenFromFile(id + ".sqlite");
