@@ -39,7 +39,9 @@ namespace BravaTro.Tests
                 Assert.True(Initialize.Start());
                 return false;
             }
-            var info = new ProcessStartInfo("bash", $"\"{root}/stubs/device.sh\" -- \"{root}/stubs/line_net.sh\" \"{root}/stubs/printer.sh\" mono --debug \"{exe}\"")
+            // под псевдотерминалом, как на устройстве: без терминала Console.ReadKey потока сканера MainClass под Mono
+            // не ждёт клавиш, строка потока растёт без конца, и сборка мусора останавливает процесс десятки раз в секунду
+            var info = new ProcessStartInfo("bash", $"\"{root}/stubs/device.sh\" --pty -- \"{root}/stubs/line_net.sh\" \"{root}/stubs/printer.sh\" mono --debug \"{exe}\"")
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             info.EnvironmentVariables["BRAVATRO_DEVICE_JOB"] = job;
             using (var process = Process.Start(info))
