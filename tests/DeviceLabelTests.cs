@@ -524,7 +524,6 @@ namespace BravaTro.Tests
             "<text fieldname=\"F2\" static=\"false\" value=\"DocHistory.F2\"/><text fieldname=\"F3\" static=\"false\" value=\"DocHistory.F3\"/></Formatting>");
 
         // режимы по имени устройства: код со сканера делится на поля этикетки; ПЕЧАТЬ_ печатает план товара при его выборе
-        // (циклы печати MainClass, как у *31, *32 и CreateServiseDataInDoc, ждут, что товар после этикетки остаётся выбранным: OneBarcode)
         [Fact]
         public void DeviceNameModesPrintFieldsOfScannedCode()
         {
@@ -534,24 +533,24 @@ namespace BravaTro.Tests
             item.F1 = "6"; // MELSATIA: длина СН
             DatabaseAccess.Database.UpdateItem(item);
             AddBarcode("Сыр", "2000000000022");
-            StartMain(s => s.OneBarcode = true);
-            LineModesTests.Scan("2000000000015");
+            StartMain(s => { }); // OneBarcode выключен: после этикетки товар снят
             string qr = new string('1', 34), dataMatrix = new string('2', 68);
             foreach (var (device, scans, fields) in new[] { ("QUATAVEL", new[] { "123456000424600000000008" }, new[] { "123456", "00042", "4600000000008" }),
                 ("MELSATIA", new[] { "K12.345678" }, new[] { "K12", "345678" }), ("EGAISV3", new[] { qr, dataMatrix }, new[] { qr, dataMatrix }) })
             {
                 Global.setting.ProtonName = device;
+                LineModesTests.Scan("2000000000015");
                 foreach (string scan in scans)
                     LineModesTests.Scan(scan);
                 string label = Printed();
                 Assert.All(fields, f => Assert.Contains("^FD" + f + "^FS", label));
             }
-            LineModesTests.Scan("*5");
             Global.setting.ProtonName = "ПЕЧАТЬ_";
             Plan("2000000000022", 2);
             LineModesTests.Scan("2000000000022");
             LineModesTests.Until(() => Fact("2000000000022") == 2 && !Global.state.DocDetail); // план напечатан, товар снят
             Assert.Contains("^FDСыр^FS", Printed());
+            LineModesTests.Scan("*5"); // главный цикл работает дальше
         }
     }
 }

@@ -1188,7 +1188,7 @@ namespace BravaTro
 														
 													//если был открыт товар и его надо распечатать
 													if ( Global.state.DocDetail && Global.setting.ProtonName.ToUpper().Contains("ПЕЧАТЬ_") && docDetail.Plan > 0 ) {
-														for (int i = 0; i < docDetail.Plan; i++) {
+														for (int i = 0; i < docDetail.Plan && (Global.state.DocDetail || DocDetailTools.FillSingle(barcode.Code)); i++) { //без OneBarcode этикетка снимает товар: выбираем его снова
 															Print.PrintDetail(1); 									//печатаем
 														}
 														Global.singleDocHistoryRecord = null;
