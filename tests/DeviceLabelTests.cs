@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using BravaTro.Utils;
@@ -28,12 +29,36 @@ namespace BravaTro.Tests
             {
                 MethodInfo job = typeof(DeviceLabelTests).Assembly.GetTypes().Select(t => t.GetMethod(Environment.GetEnvironmentVariable(JobVariable))).First(m => m != null);
                 job.Invoke(Activator.CreateInstance(job.DeclaringType), null); // тесты этого класса и LineModesTests
-                Environment.Exit(0);
+                Exit(0);
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.InnerException ?? ex);
-                Environment.Exit(1);
+                Exit(1);
+            }
+        }
+
+        // Environment.Exit под Mono иногда зависает, останавливая потоки программы (сокеты, дисплей): выход сразу
+        [DllImport("libc")]
+        static extern void _exit(int code);
+
+        static void Exit(int code)
+        {
+            Console.Out.Flush();
+            _exit(code);
+        }
+
+        // запуск задания на заглушке устройства; зависший запуск снимается, и тест падает
+        internal static void RunOnDevice(ProcessStartInfo info, int milliseconds)
+        {
+            using (var process = Process.Start(info))
+            {
+                var output = process.StandardOutput.ReadToEndAsync();
+                var error = process.StandardError.ReadToEndAsync();
+                if (!process.WaitForExit(milliseconds))
+                    process.Kill();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, output.Result + error.Result);
             }
         }
 
@@ -54,12 +79,7 @@ namespace BravaTro.Tests
             var info = new ProcessStartInfo("bash", $"\"{root}/stubs/device.sh\" -- \"{root}/stubs/printer.sh\" mono --debug \"{exe}\"")
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             info.EnvironmentVariables[JobVariable] = job;
-            using (var process = Process.Start(info))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(120000) && process.ExitCode == 0, output + error.Result);
-            }
+            RunOnDevice(info, 120000);
             return true;
         }
 

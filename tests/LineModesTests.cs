@@ -42,12 +42,7 @@ namespace BravaTro.Tests
             var info = new ProcessStartInfo("bash", $"\"{root}/stubs/device.sh\" -- \"{root}/stubs/line_net.sh\" \"{root}/stubs/printer.sh\" mono --debug \"{exe}\"")
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             info.EnvironmentVariables["BRAVATRO_DEVICE_JOB"] = job;
-            using (var process = Process.Start(info))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(300000) && process.ExitCode == 0, output + error.Result);
-            }
+            DeviceLabelTests.RunOnDevice(info, 300000);
             return true;
         }
 
