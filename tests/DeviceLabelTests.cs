@@ -48,22 +48,13 @@ namespace BravaTro.Tests
             _exit(code);
         }
 
-        // запуск задания на заглушке устройства; зависший запуск снимается, и тест падает
-        internal static void RunOnDevice(ProcessStartInfo info, int milliseconds)
-        {
-            using (var process = Process.Start(info))
-            {
-                var output = process.StandardOutput.ReadToEndAsync();
-                var error = process.StandardError.ReadToEndAsync();
-                if (!process.WaitForExit(milliseconds))
-                    process.Kill();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, output.Result + error.Result);
-            }
-        }
-
         // true - тест на этой машине (он запущен на заглушке и прошёл); false - это запуск на заглушке, тело теста идёт дальше
-        static bool OnHost([CallerMemberName] string job = "")
+        static bool OnHost([CallerMemberName] string job = "") => OnHost(job, false);
+
+        // line - режимы линии (LineModesTests): своя сеть линии stubs/line_net.sh и псевдотерминал, как на устройстве: без терминала
+        // Console.ReadKey потока сканера MainClass под Mono не ждёт клавиш, строка потока растёт без конца, и сборка мусора
+        // останавливает процесс десятки раз в секунду
+        internal static bool OnHost(string job, bool line)
         {
             if (Environment.GetEnvironmentVariable(JobVariable) == job)
             {
@@ -73,13 +64,19 @@ namespace BravaTro.Tests
                 Assert.True(Initialize.Start());
                 return false;
             }
-            string exe = new Uri(typeof(DeviceLabelTests).Assembly.CodeBase).LocalPath, root = Path.GetDirectoryName(exe);
-            while (!File.Exists(Path.Combine(root, "stubs", "device.sh")))
-                root = Path.GetDirectoryName(root);
-            var info = new ProcessStartInfo("bash", $"\"{root}/stubs/device.sh\" -- \"{root}/stubs/printer.sh\" mono --debug \"{exe}\"")
+            string root = LineModesTests.root, stand = line ? $"--pty -- \"{root}/stubs/line_net.sh\"" : "--";
+            var info = new ProcessStartInfo("bash", $"\"{root}/stubs/device.sh\" {stand} \"{root}/stubs/printer.sh\" mono --debug \"{LineModesTests.exe}\"")
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             info.EnvironmentVariables[JobVariable] = job;
-            RunOnDevice(info, 120000);
+            using (var process = Process.Start(info))
+            {
+                var output = process.StandardOutput.ReadToEndAsync();
+                var error = process.StandardError.ReadToEndAsync();
+                if (!process.WaitForExit(line ? 300000 : 120000))
+                    process.Kill(); // зависший запуск снимается, и тест падает
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, output.Result + error.Result);
+            }
             return true;
         }
 

@@ -24,29 +24,11 @@ namespace BravaTro.Tests
     // а строки сканера идут в MainClass.scannedString (как у ExecuteRemoteCommand).
     public class LineModesTests
     {
-        internal static readonly bool OnDevice = Environment.GetEnvironmentVariable("BRAVATRO_DEVICE_JOB") != null;
-        static readonly string exe = new Uri(typeof(LineModesTests).Assembly.CodeBase).LocalPath, root = Root(Path.GetDirectoryName(exe));
+        internal static readonly string exe = new Uri(typeof(LineModesTests).Assembly.CodeBase).LocalPath, root = Root(Path.GetDirectoryName(exe));
         static string Root(string dir) => File.Exists(Path.Combine(dir, "stubs", "device.sh")) ? dir : Root(Path.GetDirectoryName(dir));
 
         // true - тест на этой машине (он запущен на заглушке и прошёл); false - это запуск на заглушке, тело теста идёт дальше
-        internal static bool OnHost([CallerMemberName] string job = "")
-        {
-            if (OnDevice)
-            {
-                MainClass._continue = true;
-                Global.printers = new List<Global.PrinterInfo>();
-                Global.rand = new Random();
-                Assert.True(Initialize.Start());
-                return false;
-            }
-            // под псевдотерминалом, как на устройстве: без терминала Console.ReadKey потока сканера MainClass под Mono
-            // не ждёт клавиш, строка потока растёт без конца, и сборка мусора останавливает процесс десятки раз в секунду
-            var info = new ProcessStartInfo("bash", $"\"{root}/stubs/device.sh\" --pty -- \"{root}/stubs/line_net.sh\" \"{root}/stubs/printer.sh\" mono --debug \"{exe}\"")
-                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            info.EnvironmentVariables["BRAVATRO_DEVICE_JOB"] = job;
-            DeviceLabelTests.RunOnDevice(info, 300000);
-            return true;
-        }
+        internal static bool OnHost([CallerMemberName] string job = "") => DeviceLabelTests.OnHost(job, true);
 
         // товар name со штрихкодом товара code (и упаковкой на count штук packet); этикетки: имя товара (и количество в упаковке)
         internal static void Item(string name, string code, string packet = null, int count = 0, string f5 = null)
