@@ -17,11 +17,11 @@ namespace BravaTro.Tests
     {
         static Control ui;
         static readonly Dictionary<Type, Action<Form>> dialogs = new Dictionary<Type, Action<Form>>();
-        static readonly List<string> messages = new List<string>();
+        internal static readonly List<string> messages = new List<string>();
         static Exception dialogError;
 
         // поток окон: MainForm на базе в новом файле; окна-сообщения закрываются, записав текст в messages
-        static void Ui(Action action)
+        internal static void Ui(Action action)
         {
             if (ui == null)
             {
@@ -154,10 +154,10 @@ namespace BravaTro.Tests
             Application.DoEvents();
         }
 
-        static DataGridView Grid(object control) => Get<DataGridView>(control, "MainDataGridView");
+        internal static DataGridView Grid(object control) => Get<DataGridView>(control, "MainDataGridView");
 
         // ячейка столбца col в строке записи extId
-        static DataGridViewCell Cell(object control, string extId, int col)
+        internal static DataGridViewCell Cell(object control, string extId, int col)
         {
             var grid = Grid(control);
             return grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == extId).Cells[col];

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using BravaTro.Utils.Logging;
+using NewControl;
 using NewControl.Utils;
 using ValroDor;
 using Xunit;
@@ -86,7 +87,26 @@ namespace BravaTro.Tests
         [Fact]
         public void RenameChangesDeviceName()
         {
-            Assert.True(factory.RenameProton(Ip, Port, "Линия упаковки"));
+            // правка ячейки "Имя" в Управлении NewControl, как у пользователя: начало правки, ввод, конец правки
+            NewControlScreensTests.Ui(() =>
+            {
+                var control = MainForm.controlControl;
+                var status = new Status { ID = Global.setting.ExtId, ProtonName = Global.setting.ProtonName, IP = Ip, Port = Port };
+                control.source.Add(status);
+                control.FillTable();
+                var grid = NewControlScreensTests.Grid(control);
+                var cell = NewControlScreensTests.Cell(control, status.ID, 1);
+                foreach (var name in new[] { "Линия упаковки", "" })
+                {
+                    grid.CurrentCell = cell;
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = name;
+                    grid.EndEdit();
+                }
+                control.source.Remove(status);
+                Assert.Equal(new[] { "Имя изменено!", "Поле \"Имя\" не может быть пустым!" }, NewControlScreensTests.messages);
+                Assert.Equal(("Линия упаковки", "Линия упаковки"), (cell.Value, status.ProtonName));
+            });
             Assert.Equal("Линия упаковки", DatabaseAccess.Database.SelectActiveSettings().ProtonName);
         }
 

@@ -34,6 +34,14 @@ namespace NewControl.MainControls
             MainDataGridView.CellMouseDown += MainDataGridViewOnCellMouseDown;
             MainDataGridView.MouseDown += MainDataGridViewOnMouseDown;
             MainDataGridView.CellParsing += MainDataGridViewOnCellParsing;
+            if(Type.GetType("Mono.Runtime") != null) // DataGridView Mono не поднимает CellParsing: тот же обработчик после правки ячейки
+                MainDataGridView.CellEndEdit += (sender, e) =>
+                {
+                    var cell = MainDataGridView[e.ColumnIndex, e.RowIndex];
+                    var args = new DataGridViewCellParsingEventArgs(e.RowIndex, e.ColumnIndex, cell.FormattedValue, typeof(string), cell.InheritedStyle);
+                    MainDataGridViewOnCellParsing(sender, args);
+                    if(args.ParsingApplied) cell.Value = args.Value;
+                };
             toolTip1.SetToolTip(CreateButton, "Добавить BravaTro");
             toolTip1.SetToolTip(DeleteButton, "Удалить BravaTro");
             toolTip1.SetToolTip(PrintButton, "Распечатать сервисные Штрих-коды");
