@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using NewControl;
@@ -95,6 +96,9 @@ namespace BravaTro.Tests
             dialogs[typeof(T)] = f => act((T)f);
         }
 
+        // окно (диалог принтера, вопрос MessageBox) закрывается кнопкой OK
+        static void PressOk(Type form) => dialogs[form] = f => Click(f.Controls.Cast<Control>().First(c => c is Button && (c.Text == "OK" || c.Text == "Print")));
+
         // стандартный диалог Mono (папка, файл, принтер): выбор пользователя в самом диалоге и OK
         static void OnCommonDialog(Action<CommonDialog> choose = null)
         {
@@ -116,10 +120,11 @@ namespace BravaTro.Tests
             return null;
         }
 
-        static void Select(object control, string extId)
+        static void Select(object control, params string[] extIds)
         {
             Grid(control).ClearSelection();
-            Cell(control, extId, 1).Selected = true;
+            foreach (var id in extIds)
+                Cell(control, id, 1).Selected = true;
             Call(Grid(control), "OnSelectionChanged", EventArgs.Empty);
         }
 
@@ -172,10 +177,7 @@ namespace BravaTro.Tests
         // выделение строк записей и удаление кнопкой (подтверждение - через UserAccept экрана)
         static void Delete(object control, params string[] extIds)
         {
-            Grid(control).ClearSelection();
-            foreach (var id in extIds)
-                Cell(control, id, 1).Selected = true;
-            Call(Grid(control), "OnSelectionChanged", EventArgs.Empty);
+            Select(control, extIds);
             Assert.Equal(extIds, ((TableControl)control).CurrentExtId.ToArray());
             Call(control, "DeleteFromBD");
             Call(control, "FillTable");
@@ -556,15 +558,12 @@ namespace BravaTro.Tests
             });
         }
 
-        // задание, которое CUPS (принтер PDF, cups-pdf) записал в ~/PDF: текст страниц
-        static string Printed(Action print)
+        // задание, которое CUPS (принтер PDF, cups-pdf) записал в ~/PDF: текст страниц (pdftotext), пустых страниц нет
+        static string[] Printed(Action print)
         {
             var dir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
             var before = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf") : new string[0];
-            dialogs[typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic)] = f =>
-            {
-                Click(f.Controls.Cast<Control>().First(c => c is Button && (c.Text == "OK" || c.Text == "Print")));
-            };
+            PressOk(typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic));
             print();
             for (int i = 0; i < 100; i++, Thread.Sleep(200))
             {
@@ -572,24 +571,54 @@ namespace BravaTro.Tests
                 if (pdf == null)
                     continue;
                 Thread.Sleep(500);
-                var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", "-q -sDEVICE=txtwrite -o - \"" + pdf + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
-                return gs.StandardOutput.ReadToEnd();
+                var text = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false }).StandardOutput.ReadToEnd();
+                var pages = text.Remove(text.Length - 1).Split('\f');
+                Assert.DoesNotContain(pages, p => p.Trim() == "");
+                return pages;
             }
             throw new TimeoutException("Нет файла печати в " + dir);
         }
+
+        // текст (пробелы схлопнуты) содержит части по порядку
+        static void InOrder(string text, params string[] parts) =>
+            Assert.Matches(string.Join(".*", parts.Select(Regex.Escape)), Regex.Replace(text, @"\s+", " "));
 
         [Fact]
         public void PrintingUsersBarcodesDocumentToPdfPrinter()
         {
             Ui(() =>
             {
+                // два пользователя одной печатью
                 var users = MainForm.dbControl.usersControl;
-                MainForm.DB.AddUserID(new User { ExtId = "U1", Name = "Ivanov Ivan", UserID = "100200" });
+                MainForm.DB.AddUserID(new User { ExtId = "U1", Name = "Ivanov Ivan", UserID = "1001" });
+                MainForm.DB.AddUserID(new User { ExtId = "U2", Name = "Petrov Petr", UserID = "1002" });
                 users.Init();
-                Select(users, "U1");
-                var text = Printed(() => Click(users, "PrintButton"));
-                Assert.Contains("Ivanov Ivan", text);
-                Assert.Contains("100200", text);
+                Select(users, "U1", "U2");
+                InOrder(Assert.Single(Printed(() => Click(users, "PrintButton"))), "№ ФИО Штрих-код", "1 Ivanov Ivan", "1001", "2 Petrov Petr", "1002");
+
+                // два штрих-кода
+                var (cheese, label) = ItemAndTemplate("Cheese");
+                var barcodes = MainForm.dbControl.barcodeControl;
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B1", Code = "4600000000017", ItemId = cheese.ExtId, IdTemplate = label.ExtId });
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B2", Code = "4600000000024", ItemId = cheese.ExtId, IdTemplate = label.ExtId, Packet = true, MinPacketCount = 6 });
+                barcodes.Init();
+                Select(barcodes, "B1", "B2");
+                InOrder(Assert.Single(Printed(() => Click(barcodes, "PrintButton"))), "Наименование Упаковка", "Штрих-код", "1 Cheese Нет 0", "4600000000017", "2 Cheese Да 6", "4600000000024");
+
+                // документ D-15 с деталью
+                var docs = MainForm.dbControl.docControl;
+                MainForm.DB.AddDocument(new Document { ExtId = "DOC", Number = "D-15", Date = new DateTime(2026, 12, 10) });
+                MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D1", Barcode = "4600000000017", IdDoc = "DOC", Plan = 5 });
+                docs.Init();
+                Select(docs, "DOC");
+                InOrder(Assert.Single(Printed(() => Click(docs, "PrintButton"))), "Документ № D-15 от 10.12.2026", "Наименование", "План", "Штрих-код", "1 Cheese Нет 5", "4600000000017");
+
+                // сервисные штрих-коды: 30 команд и, с ответом OK на вопрос, цифры 0-9 на своей странице
+                PressOk(typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic));
+                var pages = Printed(() => Click(MainForm.controlControl, "PrintButton"));
+                Assert.Equal(30, Regex.Matches(string.Concat(pages), "Для работы с клавиатурой '[*+0-9]+'").Count);
+                InOrder(string.Concat(pages), "№ Действие Штрих-код", "Создать документ", "Печать шаблона с именем PALLET");
+                InOrder(pages.Last(), "Цифра Штрих-код", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9");
             });
         }
 

@@ -117,6 +117,8 @@ namespace NewControl
         private static readonly System.Drawing.Text.PrivateFontCollection Pfc = new System.Drawing.Text.PrivateFontCollection();
         [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "AddFontResourceW", SetLastError = true)]
         private static extern int AddFontResource([System.Runtime.InteropServices.In][System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string lpFileName);
+        [System.Runtime.InteropServices.DllImport("libpangoft2-1.0.so.0")]
+        private static extern void pango_fc_font_map_config_changed(IntPtr fontMap);
 
         public struct PrintElement// Структура для элемнтов печати
         {
@@ -205,6 +207,8 @@ namespace NewControl
 
         public static Font GetInstalledFont(int fontIndex, float fontSize, FontStyle fontStyle = FontStyle.Regular)
         {
+            if (Environment.OSVersion.Platform == PlatformID.Unix) // libgdiplus: Pango запомнил шрифты коллекции при её создании (ни одного) - шрифт не находился, размеры строк случайные; перечитать (карта Pango - третье поле GpFontCollection)
+                pango_fc_font_map_config_changed(System.Runtime.InteropServices.Marshal.ReadIntPtr((IntPtr)typeof(System.Drawing.Text.FontCollection).GetField("_nativeFontCollection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Pfc), 2 * IntPtr.Size));
             return new Font(Pfc.Families[fontIndex], fontSize, fontStyle);
         }
 
@@ -542,6 +546,11 @@ namespace NewControl
         private void printDocument1_PrintPage(object sender, PrintPageEventArgs e)// Произошло событие печати. 
         {
             List<PrintElement[]> elements = new List<PrintElement[]>(); // Создаём лист в листе.
+            if (Environment.OSVersion.Platform == PlatformID.Unix) // libgdiplus ставит текст на принтере в пунктах, мимо единиц страницы: страница в пунктах с масштабом 0,72 - и линии, и текст в сотых дюйма
+            {
+                e.Graphics.PageUnit = GraphicsUnit.Point;
+                e.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0);
+            }
 
             switch (PrintType) // В зависимости от типа печати
             {

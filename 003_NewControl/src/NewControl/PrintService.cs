@@ -155,7 +155,7 @@ namespace NewControl
 
             for (int i = 0; i < 10; i++)
             {
-                MainForm.PrintElement[] row = new MainForm.PrintElement[3];
+                MainForm.PrintElement[] row = new MainForm.PrintElement[2];
                 row[0].text = i.ToString();
                 row[0].font = new Font("Arial", 12);
                 row[1].text = Code128.Calculate(i.ToString());
