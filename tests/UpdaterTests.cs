@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace BravaTro.Tests
@@ -97,15 +98,21 @@ namespace BravaTro.Tests
         {
             Start();
             Assert.Equal("OKOK", Request("/update_firmware,7,ValroDor.dll", "new dll"));
+            Assert.Equal("OKOK", Request("/update_firmware,3,../BravaTro.ini", "ini"));
             Assert.True(File.Exists(Home("pi/apps/ValroDor_tmp.dll")));
             Assert.Equal("OK", Request("/end"));
             Assert.Equal("new dll", File.ReadAllText(Home("pi/apps/ValroDor.dll")));
+            Assert.False(File.Exists(Home("pi/BravaTro.ini"))); // файл пишется только в /home/pi/apps
             Assert.False(File.Exists(Home("pi/apps/ValroDor_tmp.dll")));
             Assert.Equal("OKOK", Request("/update_firmware,3,sw_database.sqlite", "bad"));
             Assert.True(File.Exists(Home("pi/sw_database_tmp.sqlite")));
             Assert.Equal("OK", Request("/error_end"));
             Assert.False(File.Exists(Home("pi/sw_database_tmp.sqlite")));
             Assert.False(File.Exists(Home("pi/sw_database.sqlite")));
+            // клиент закрыл соединение, не передав файл: запрос в журнале, программа принимает следующие
+            Assert.Equal("OK", Request("/update_firmware,7,ValroDor.dll"));
+            Assert.True(Task.Run(() => Request("/error_end")).Wait(20000));
+            Assert.Contains("Request error: System.IO.IOException", File.ReadAllText(Home("pi/apps/log.txt")));
         }
 
         [Fact]

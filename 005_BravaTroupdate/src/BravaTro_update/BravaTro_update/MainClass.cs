@@ -192,7 +192,7 @@ namespace RalneRo
 
 																stream.Flush ();
 
-																string fileName = request [2];
+																string fileName = Path.GetFileName (request [2]);
 
 																if (fileName == "sw_database.sqlite") {
 																		fileName = "/home/pi/" + fileName;
@@ -242,6 +242,8 @@ namespace RalneRo
 						
 																				counter += available;
 				
+																		} else if (client.Client.Poll (0, SelectMode.SelectRead) && client.Available == 0) {
+																				throw new IOException ("Connection closed: got " + counter.ToString () + " of " + length.ToString () + " bytes");
 																		}
 		
 																}
