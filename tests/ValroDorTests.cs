@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ValroDor;
@@ -102,6 +103,20 @@ namespace BravaTro.Tests
         }
 
         [Fact]
+        public void DocHistoryRecordWithoutPacketIdIsRead()
+        {
+            var db = NewDb();
+            var setting = db.SelectActiveSettings();
+            setting.SaveDocDetails = true;
+            var doc = db.CreateDocument("D1");
+            var record = db.CreateDocHistoryRecord("H1");
+            record.IdDocDetail = "DD1"; record.IdItem = "I1"; record.ItemBarcode = "4600000000001"; record.PrinterBarcode = ""; record.F = new string[10];
+            var records = db.AddDocHistoryRecordToDocument(doc, record, new List<DocHistory>(), setting);
+            Assert.Null(db.SelectDocHistoryRecordsByDocId(doc, records, setting).Single().PacketId);
+            db.Close();
+        }
+
+        [Fact]
         public void UserRoundTrip()
         {
             var db = NewDb();
@@ -156,6 +171,11 @@ namespace BravaTro.Tests
             var opened = factory.OpenFromFile(file);
             Assert.Equal(1, opened.SelectBarcodeByBarcode("1").PrintCount);
             Assert.Equal(("BravaTro", false), (opened.SelectActiveSettings().HostName, opened.SelectActiveSettings().SyncDateTimeWhenExchanging));
+            // поля штрих-кодов 11-30 добавляет переход на 1.4.6
+            var field = opened.SelectUserFieldByTableAndNumber(UserFieldDescription.Table.Barcode, 11);
+            field.Name = "Партия"; field.Enable = true;
+            opened.UpdateUserField(field);
+            Assert.Equal(("Партия", true), (opened.SelectUserFieldByTableAndNumber(UserFieldDescription.Table.Barcode, 11).Name, opened.SelectUserFieldByTableAndNumber(UserFieldDescription.Table.Barcode, 11).Enable));
             opened.Close();
         }
 

@@ -83,7 +83,7 @@ namespace ValroDor
 		{
 			if (Number > 30)
 				return;
-			if (Number > 10 && CurrentTable != Table.Item)
+			if (Number > 10 && CurrentTable != Table.Item && CurrentTable != Table.Barcode)
 				return;
 			if (Number < 1)
 				return;

@@ -207,7 +207,7 @@ namespace ValroDor
                 PrintDateTime = (DateTime)reader[Fields[7].Name],
                 ItemBarcode = (string)reader[Fields[8].Name],
                 PrinterBarcode = (string)reader[Fields[9].Name],
-                PacketId = (string)reader[Fields[10].Name],
+                PacketId = reader[Fields[10].Name] as string,
                 BadDocDetail = (bool)reader[Fields[11].Name],
                 Reject = (bool)reader[Fields[12].Name],
                 PrinterLabel = reader[Fields[13].Name] as string,
