@@ -65,6 +65,14 @@ namespace BravaTro.Tests
             Assert.StartsWith("{OK}", answer);
             var time = DateTime.ParseExact(answer.Substring(4), "MMddHHmmyyyy", CultureInfo.InvariantCulture);
             Assert.True(Math.Abs((DateTime.Now - time).TotalMinutes) < 2);
+            // длина запроса меньше нуля: отказ (int32 0), служба отвечает дальше
+            using (var client = new TcpClient("127.0.0.1", 6011))
+            {
+                client.GetStream().ReadTimeout = 10000;
+                client.GetStream().Write(BitConverter.GetBytes(-1), 0, 4);
+                Assert.Equal(0, new BinaryReader(client.GetStream()).ReadInt32());
+            }
+            Assert.StartsWith("{OK}", Request("{getTime}{~}PSP1"));
         }
 
         [Fact]
@@ -75,6 +83,9 @@ namespace BravaTro.Tests
             Assert.Equal("{OK}", Request("{addRowInTxtData}{~}PSP1_TXT{~}4600000000001;1,5"));
             Assert.Equal("{OK}", Request("{addRowInTxtData}{~}PSP1_TXT{~}Строка 2"));
             Assert.Equal("4600000000001;1,5" + Environment.NewLine + "Строка 2" + Environment.NewLine, File.ReadAllText(file));
+            // имя файла - только в папке TxtData
+            Assert.Equal(Error, Request("{addRowInTxtData}{~}/../PSP1_TXT{~}Строка 3"));
+            Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(fixture.appPath), "PSP1_TXT.txt")));
         }
 
         [Fact]

@@ -86,7 +86,12 @@ namespace ZenreNex
             {
                 while(runProc)
                 {
-                    if (!ConnectTo1C())
+                    bool connected;
+                    lock (_lock)
+                    {
+                        connected = ConnectTo1C();
+                    }
+                    if (!connected)
                     {
                         Thread.Sleep(30000);
                         continue;
@@ -102,9 +107,9 @@ namespace ZenreNex
                     foreach(string[] data in msgPullTmp)
                     {
                         string docId = "";
-                        if(!sendBarcodeTo1C(data, out docId))
+                        lock (_lock)
                         {
-                            lock (_lock)
+                            if(!sendBarcodeTo1C(data, out docId))
                             {
                                 if (!msgErrorPull.Contains(data[1]))
                                     msgErrorPull.Add(data[1]);
@@ -739,7 +744,7 @@ namespace ZenreNex
                 }
                 catch
                 {
-                    if (Add64xApp(type1C.GUID.ToString()))
+                    if (!Add64xApp(type1C.GUID.ToString()))
                     {
                         Logger.AddLog("Ошибка! На ПК не найден зарегистрированный COM коннектор " + settings.settings1C.connectorName, 1);
                         return false;

@@ -13,7 +13,7 @@ namespace ZenreNex
         static bool ReadPacket(ref TcpClient client, ref NetworkStream stream, int len, out byte[] result, out string error)
         {
             //Создаем буфер и перемные
-            result = new byte[len];
+            result = new byte[0];
             byte[] resultTemp = new byte[1];
             List<byte> resultListByte = new List<byte>();
             error = "Не удалось получить пакет от PSP!";
@@ -50,7 +50,7 @@ namespace ZenreNex
                     }
                 }
 
-                if (resultListByte.Count != result.Length)
+                if (resultListByte.Count != len)
                 {
                     return false;
                 }
@@ -91,9 +91,8 @@ namespace ZenreNex
             }
 
             int len = BitConverter.ToInt32(result, 0);
-            result = new byte[len];
 
-            if (!ReadPacket(ref client, ref stream, result.Length, out result, out error))
+            if (len < 0 || !ReadPacket(ref client, ref stream, len, out result, out error))
             {
                 stream.Write(finReply, 0, finReply.Length);
 
@@ -183,6 +182,11 @@ namespace ZenreNex
                 if (cmdArray.Length != 3)
                 {
                     Logger.AddLog("Для команды {addRowInTxtData}, неверный размер пакета, запрос:" + cmd, 1, false);
+                    answer = "Ошибка, см. лог на ПК";
+                }
+                else if (cmdArray[1].IndexOfAny(new char[] { '\\', '/' }) >= 0)
+                {
+                    Logger.AddLog("Для команды {addRowInTxtData}, имя файла не в папке TxtData, запрос:" + cmd, 1, false);
                     answer = "Ошибка, см. лог на ПК";
                 }
                 else
