@@ -612,6 +612,14 @@ namespace BravaTro.Tests
                 docs.Init();
                 Select(docs, "DOC");
                 InOrder(Assert.Single(Printed(() => Click(docs, "PrintButton"))), "Документ № D-15 от 10.12.2026", "Наименование", "План", "Штрих-код", "1 Cheese Нет 5", "4600000000017");
+                // два документа, первый на двух страницах: его вторая страница - до второго документа
+                for (int i = 2; i <= 15; i++)
+                    MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D" + i, Barcode = "4600000000017", IdDoc = "DOC", Plan = 5 });
+                MainForm.DB.AddDocument(new Document { ExtId = "DOC2", Number = "D-16", Date = new DateTime(2026, 12, 11) });
+                MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D16", Barcode = "4600000000024", IdDoc = "DOC2", Plan = 7 });
+                docs.Init();
+                Select(docs, "DOC", "DOC2");
+                Assert.Matches("D-15.*15 ?Cheese Нет 5.*D-16.*1 Cheese Да 7", Regex.Replace(string.Concat(Printed(() => Click(docs, "PrintButton"))), @"\s+", " "));
 
                 // сервисные штрих-коды: 30 команд и, с ответом OK на вопрос, цифры 0-9 на своей странице
                 PressOk(typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic));

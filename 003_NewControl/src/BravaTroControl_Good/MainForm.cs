@@ -623,7 +623,7 @@ namespace NewControl
             }
 
             if (PrintType == 3)
-                if (printedDoc < dbControl.docControl.CurrentExtId.Count - 1)
+                if (!e.HasMorePages && printedDoc < dbControl.docControl.CurrentExtId.Count - 1) // следующий документ - после последней страницы текущего
                 {
                     Elements_count = 0;
                     printedDoc++;
