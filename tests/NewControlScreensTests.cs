@@ -174,6 +174,16 @@ namespace BravaTro.Tests
             Call(Grid(control), "On" + handler, new DataGridViewCellEventArgs(col, cell.RowIndex));
         }
 
+        // правка ячейки, как у пользователя: начало правки, ввод, конец правки
+        static void Edit(object control, string extId, int col, string text)
+        {
+            var grid = Grid(control);
+            grid.CurrentCell = Cell(control, extId, col);
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = text;
+            grid.EndEdit();
+        }
+
         // выделение строк записей и удаление кнопкой (подтверждение - через UserAccept экрана)
         static void Delete(object control, params string[] extIds)
         {
@@ -334,6 +344,8 @@ namespace BravaTro.Tests
                 CellClick(barcodes, barcode.ExtId, 8);
                 CellClick(barcodes, barcode.ExtId, 4, "CellContentClick");
                 Cell(barcodes, barcode.ExtId, 9).Value = "3";
+                Edit(barcodes, barcode.ExtId, 9, "");
+                Assert.Equal((true, "3"), (MainForm.mainForm.Enabled, (string)Cell(barcodes, barcode.ExtId, 9).Value));
                 Cell(barcodes, barcode.ExtId, 10).Value = "П-18";
                 var second = new Barcode { ExtId = "B2", Code = "4600000000024", ItemId = cheese.ExtId, IdTemplate = label.ExtId };
                 MainForm.DB.AddBarcode(second);

@@ -299,7 +299,7 @@ namespace NewControl
                         break;
 
                 }
-                MainDataGridView.Rows[i - startIndex].Cells[9].Value = barcode.PrintCount; 
+                MainDataGridView.Rows[i - startIndex].Cells[9].Value = barcode.PrintCount.ToString(); // текстом, как числа других таблиц: очищенную ячейку с числом DataGridView Mono не отпускает (падает при уходе с неё)
                 var type = barcode.GetType();
                 for (int j = 1; j < 31; j++)
                 {                    
@@ -741,7 +741,11 @@ namespace NewControl
                     break;
 
                 case 9:
-                    barcode.PrintCount =  Convert.ToInt32(MainDataGridView[e.ColumnIndex, e.RowIndex].Value);
+                    int printCount;
+                    if (int.TryParse(Convert.ToString(MainDataGridView[e.ColumnIndex, e.RowIndex].Value), out printCount))
+                        barcode.PrintCount = printCount;
+                    else
+                        MainDataGridView[e.ColumnIndex, e.RowIndex].Value = barcode.PrintCount.ToString(); // ячейка очищена: прежнее количество
                     break;
                 default:
                     if (e.ColumnIndex > 9)
