@@ -454,6 +454,8 @@ namespace BravaTro.Tests
                 Assert.Equal(("4600000000017", label.ExtId, 5), (detail.Barcode, detail.TemplateId, detail.Plan));
                 Cell(DetailsForm.docDetailControl, detail.ExtId, 3).Value = "6";
                 Cell(DetailsForm.docDetailControl, detail.ExtId, 4).Value = "2";
+                Edit(DetailsForm.docDetailControl, detail.ExtId, 3, "");
+                Assert.Equal("6", Cell(DetailsForm.docDetailControl, detail.ExtId, 3).Value);
                 DetailsForm.detailsForm.Close();
                 detail = MainForm.DB.SelectDocDetailsByDocId(doc.ExtId).Single();
                 Assert.Equal((6, 2), (detail.Plan, detail.Fact));

@@ -379,13 +379,19 @@ namespace NewControl.TableControls
 			}
 
 			var docDetail = DBList.DocDetailList().Find(x => x.ExtId == MainDataGridView[0, e.RowIndex].Value.ToString());
+			int value;
+			if (!int.TryParse(Convert.ToString(MainDataGridView[e.ColumnIndex, e.RowIndex].Value), out value))
+			{
+				MainDataGridView[e.ColumnIndex, e.RowIndex].Value = (e.ColumnIndex == 3 ? docDetail.Plan : docDetail.Fact).ToString(); // ячейка очищена: прежнее количество
+				return;
+			}
 			if (e.ColumnIndex == 3)
 			{
-				docDetail.Plan = Convert.ToInt32(MainDataGridView[e.ColumnIndex, e.RowIndex].Value.ToString());
+				docDetail.Plan = value;
 			}
 			else
 			{
-				docDetail.Fact = Convert.ToInt32(MainDataGridView[e.ColumnIndex, e.RowIndex].Value.ToString());
+				docDetail.Fact = value;
 			}
 			MainForm.DB.UpdateDocDetail(docDetail);
 		}
