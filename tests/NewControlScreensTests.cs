@@ -465,7 +465,15 @@ namespace BravaTro.Tests
                 foreach (var weight in new[] { 1.25, 1.5 })
                     MainForm.DB.AddDocHistoryRecordToDocument(doc, new DocHistory { ExtId = "H" + weight, IdDocDetail = detail.ExtId, IdItem = cheese.ExtId, WeightBrutto = weight,
                         ItemBarcode = "4600000000017", PrinterBarcode = "2100000012500", PrintDateTime = DateTime.Now, BestBefore = DateTime.Today, PacketId = "", F = new string[10] }, new List<DocHistory>(), new Setting { SaveDocDetails = true });
+                // на экране штрих-кодов фильтр по другому шаблону: выбор шаблона детали не трогает её штрих-код
+                var (milk, milkLabel) = ItemAndTemplate("Молоко");
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B2", Code = "4600000000024", ItemId = milk.ExtId, IdTemplate = milkLabel.ExtId });
+                MainForm.dbControl.barcodeControl.ReloadFilterComboBox();
+                Get<ComboBox>(MainForm.dbControl.barcodeControl, "TeampleteFilterComboBox").SelectedIndex = 2;
                 Click(docs, "DetailsButton");
+                CellClick(DetailsForm.docDetailControl, detail.ExtId, 5);
+                Assert.Equal("4600000000017", MainForm.DB.SelectDocDetailsByDocId(doc.ExtId).Single().Barcode);
+                Get<ComboBox>(MainForm.dbControl.barcodeControl, "TeampleteFilterComboBox").SelectedIndex = 0;
                 var history = DetailsForm.docHistoryControl;
                 Select(DetailsForm.docDetailControl, detail.ExtId);
                 Click(history, "SwitchButton");

@@ -22,8 +22,9 @@ namespace NewControl.TableControls
 			InitializeComponent();
 
 			doc = document;
+			var dbBarcodes = MainForm.DB.SelectBarcodes().ToList(); // все штрих-коды базы: на экране штрих-кодов может стоять фильтр
 			items = new List<Item> {new Item {PrinterName = "Номенклатура отсутствует в БД", ExtId = "0"}};
-			items.AddRange(DBList.ItemList().FindAll(x => DBList.BarcodeList().FindAll(y => y.ItemId == x.ExtId).Count > 0));
+			items.AddRange(DBList.ItemList().FindAll(x => dbBarcodes.FindAll(y => y.ItemId == x.ExtId).Count > 0));
 
 			ItemComboBox.Items.Clear();
 			foreach (var item in items)
@@ -41,7 +42,7 @@ namespace NewControl.TableControls
 			}
 
             barcodes = new List<Barcode> {new Barcode {Code = "Штрих-код отсутствует в БД", ExtId = "0", ItemId = "0", IdTemplate = "0"}};
-			barcodes.AddRange(DBList.BarcodeList());
+			barcodes.AddRange(dbBarcodes);
 
 			foreach (var docDetail in MainForm.DB.SelectDocDetailsByDocId(doc.ExtId))
 			{
@@ -110,7 +111,7 @@ namespace NewControl.TableControls
 					MainDataGridView.Rows.Add();
 					var ind = i - startIndex;
 					MainDataGridView.Rows[ind].Cells[0].Value = docDetail.ExtId;
-					var barcode = DBList.BarcodeList().Find(x => x.Code == docDetail.Barcode) ?? barcodes[0];
+					var barcode = barcodes.Find(x => x.Code == docDetail.Barcode) ?? barcodes[0];
 					var item = DBList.ItemList().Find(x => x.ExtId == barcode.ItemId) ?? items[0];
 				    MainDataGridView.Rows[ind].Cells[1].Value = item.PrinterName;
 					MainDataGridView.Rows[ind].Cells[2].Value = barcode.Code;
