@@ -303,7 +303,7 @@ namespace BravaTro.Tests
             Ui(() =>
             {
                 var (cheese, label) = ItemAndTemplate("Сыр");
-                var (milk, _) = ItemAndTemplate("Молоко");
+                var (milk, milkLabel) = ItemAndTemplate("Молоко");
                 var field = MainForm.DB.SelectUserFieldsByTable(UserFieldDescription.Table.Barcode).First(x => x.Number == 1);
                 field.Name = "Партия";
                 field.Enable = true;
@@ -357,6 +357,15 @@ namespace BravaTro.Tests
                 Assert.Equal((Barcode.ValueRule.Control, 2.7, false, false, 3, "П-18"), (barcode.WeightRule, Math.Round(barcode.MinWeight, 3), barcode.Packet, barcode.MainBarcode, barcode.PrintCount, barcode.F1));
                 Assert.True(MainForm.DB.SelectBarcodeByBarcode("4600000000024").MainBarcode);
 
+                // фильтр по шаблону: главный штрих-код товара с другим шаблоном (B2, не в таблице) снимается и в базе
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B4", Code = "4600000000048", ItemId = cheese.ExtId, IdTemplate = milkLabel.ExtId });
+                barcodes.ReloadFilterComboBox();
+                Get<ComboBox>(barcodes, "TeampleteFilterComboBox").SelectedIndex = 2;
+                CellClick(barcodes, "B4", 6, "CellContentClick");
+                Thread.Sleep(300);
+                Assert.Equal(new[] { "B4" }, MainForm.DB.SelectBarcodes().Where(x => x.MainBarcode).Select(x => x.ExtId));
+                Get<ComboBox>(barcodes, "TeampleteFilterComboBox").SelectedIndex = 0;
+
                 // фильтр по номенклатуре и поиск по наименованию
                 barcodes.ReloadFilterComboBox();
                 Get<ComboBox>(barcodes, "ItemFilterComboBox").SelectedIndex = 2;
@@ -364,7 +373,7 @@ namespace BravaTro.Tests
                 Get<ComboBox>(barcodes, "ItemFilterComboBox").SelectedIndex = 0;
                 Get<TextBox>(barcodes, "SearchTextBox").Text = "сыр";
                 Click(barcodes, "SearchButton");
-                Assert.Equal(2, Grid(barcodes).RowCount);
+                Assert.Equal(3, Grid(barcodes).RowCount);
 
                 MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D1", Barcode = "4600000000024", IdDoc = "doc" });
                 Delete(barcodes, "B2");

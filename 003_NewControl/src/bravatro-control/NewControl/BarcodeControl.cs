@@ -799,6 +799,11 @@ namespace NewControl
                 index =
                   DBList.BarcodeList().FindIndex(x => x.ItemId == itemId && x.MainBarcode);
             }
+            foreach (Barcode hidden in MainForm.DB.SelectBarcodes().Where(x => x.ItemId == itemId && x.MainBarcode && DBList.BarcodeList().FindIndex(y => y.ExtId == x.ExtId) == -1)) // скрытые фильтром таблицы
+            {
+                hidden.MainBarcode = false;
+                MainForm.DB.UpdateBarcode(hidden);
+            }
         }
 
         /// <summary>
