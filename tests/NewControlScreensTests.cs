@@ -433,6 +433,10 @@ namespace BravaTro.Tests
                 Assert.Equal(("Смена", "F2", "Ночная", true, true, true), (field.Name, field.KeyInput, field.Value, field.InputDocOpen, field.InputItemSet, field.Upload));
                 Delete(fields, id);
                 Assert.Equal(new[] { "Поле 1" }, MainForm.DB.SelectGlobalField().Select(x => x.Name));
+                // другая база (переключатель в настройках): общие поля - из неё
+                Click(MainForm.settingControl, "SwitchButton");
+                Assert.Equal(MainForm.DB.SelectGlobalField().Select(x => x.ExtId), fields.source.Cast<ValroDor.GlobalField>().Select(x => x.ExtId));
+                Click(MainForm.settingControl, "SwitchButton");
             });
         }
 

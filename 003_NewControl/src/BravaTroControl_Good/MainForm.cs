@@ -440,6 +440,7 @@ namespace NewControl
             dbControl.barcodeControl.Init();
             dbControl.usersControl.Init();
             dbControl.docControl.Init();
+            dbControl.globalField.Init();
         }
 
         private void VaccumCurrentDatabase()
