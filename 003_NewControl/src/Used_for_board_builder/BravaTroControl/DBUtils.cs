@@ -126,6 +126,7 @@ namespace NewControl
             MainForm.mainForm.progressBar1.Refresh();
             Application.DoEvents();
 
+            DB.StartTransaction(); // очистка и загрузка таблиц - одной транзакцией: при ошибке локальные данные остаются
             try
             {
                 using (var command = DB.Connection.CreateCommand())
@@ -158,9 +159,11 @@ namespace NewControl
                         command.ExecuteNonQuery();
                     }
                 }
+                DB.CommitTransaction();
             }
             catch (Exception e)
             {
+                DB.RollBackTransaction();
                 MessageBox.Show(e.ToString());
             }
             finally
