@@ -174,6 +174,16 @@ namespace BravaTro.Tests
             Call(Grid(control), "On" + handler, new DataGridViewCellEventArgs(col, cell.RowIndex));
         }
 
+        // правка ячейки, как у пользователя: начало правки, ввод, конец правки
+        static void Edit(object control, string extId, int col, string text)
+        {
+            var grid = Grid(control);
+            grid.CurrentCell = Cell(control, extId, col);
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = text;
+            grid.EndEdit();
+        }
+
         // выделение строк записей и удаление кнопкой (подтверждение - через UserAccept экрана)
         static void Delete(object control, params string[] extIds)
         {
@@ -293,7 +303,7 @@ namespace BravaTro.Tests
             Ui(() =>
             {
                 var (cheese, label) = ItemAndTemplate("Сыр");
-                var (milk, _) = ItemAndTemplate("Молоко");
+                var (milk, milkLabel) = ItemAndTemplate("Молоко");
                 var field = MainForm.DB.SelectUserFieldsByTable(UserFieldDescription.Table.Barcode).First(x => x.Number == 1);
                 field.Name = "Партия";
                 field.Enable = true;
@@ -334,6 +344,8 @@ namespace BravaTro.Tests
                 CellClick(barcodes, barcode.ExtId, 8);
                 CellClick(barcodes, barcode.ExtId, 4, "CellContentClick");
                 Cell(barcodes, barcode.ExtId, 9).Value = "3";
+                Edit(barcodes, barcode.ExtId, 9, "");
+                Assert.Equal((true, "3"), (MainForm.mainForm.Enabled, (string)Cell(barcodes, barcode.ExtId, 9).Value));
                 Cell(barcodes, barcode.ExtId, 10).Value = "П-18";
                 var second = new Barcode { ExtId = "B2", Code = "4600000000024", ItemId = cheese.ExtId, IdTemplate = label.ExtId };
                 MainForm.DB.AddBarcode(second);
@@ -345,6 +357,15 @@ namespace BravaTro.Tests
                 Assert.Equal((Barcode.ValueRule.Control, 2.7, false, false, 3, "П-18"), (barcode.WeightRule, Math.Round(barcode.MinWeight, 3), barcode.Packet, barcode.MainBarcode, barcode.PrintCount, barcode.F1));
                 Assert.True(MainForm.DB.SelectBarcodeByBarcode("4600000000024").MainBarcode);
 
+                // фильтр по шаблону: главный штрих-код товара с другим шаблоном (B2, не в таблице) снимается и в базе
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B4", Code = "4600000000048", ItemId = cheese.ExtId, IdTemplate = milkLabel.ExtId });
+                barcodes.ReloadFilterComboBox();
+                Get<ComboBox>(barcodes, "TeampleteFilterComboBox").SelectedIndex = 2;
+                CellClick(barcodes, "B4", 6, "CellContentClick");
+                Thread.Sleep(300);
+                Assert.Equal(new[] { "B4" }, MainForm.DB.SelectBarcodes().Where(x => x.MainBarcode).Select(x => x.ExtId));
+                Get<ComboBox>(barcodes, "TeampleteFilterComboBox").SelectedIndex = 0;
+
                 // фильтр по номенклатуре и поиск по наименованию
                 barcodes.ReloadFilterComboBox();
                 Get<ComboBox>(barcodes, "ItemFilterComboBox").SelectedIndex = 2;
@@ -352,7 +373,7 @@ namespace BravaTro.Tests
                 Get<ComboBox>(barcodes, "ItemFilterComboBox").SelectedIndex = 0;
                 Get<TextBox>(barcodes, "SearchTextBox").Text = "сыр";
                 Click(barcodes, "SearchButton");
-                Assert.Equal(2, Grid(barcodes).RowCount);
+                Assert.Equal(3, Grid(barcodes).RowCount);
 
                 MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D1", Barcode = "4600000000024", IdDoc = "doc" });
                 Delete(barcodes, "B2");
@@ -412,6 +433,10 @@ namespace BravaTro.Tests
                 Assert.Equal(("Смена", "F2", "Ночная", true, true, true), (field.Name, field.KeyInput, field.Value, field.InputDocOpen, field.InputItemSet, field.Upload));
                 Delete(fields, id);
                 Assert.Equal(new[] { "Поле 1" }, MainForm.DB.SelectGlobalField().Select(x => x.Name));
+                // другая база (переключатель в настройках): общие поля - из неё
+                Click(MainForm.settingControl, "SwitchButton");
+                Assert.Equal(MainForm.DB.SelectGlobalField().Select(x => x.ExtId), fields.source.Cast<ValroDor.GlobalField>().Select(x => x.ExtId));
+                Click(MainForm.settingControl, "SwitchButton");
             });
         }
 
@@ -442,6 +467,8 @@ namespace BravaTro.Tests
                 Assert.Equal(("4600000000017", label.ExtId, 5), (detail.Barcode, detail.TemplateId, detail.Plan));
                 Cell(DetailsForm.docDetailControl, detail.ExtId, 3).Value = "6";
                 Cell(DetailsForm.docDetailControl, detail.ExtId, 4).Value = "2";
+                Edit(DetailsForm.docDetailControl, detail.ExtId, 3, "");
+                Assert.Equal("6", Cell(DetailsForm.docDetailControl, detail.ExtId, 3).Value);
                 DetailsForm.detailsForm.Close();
                 detail = MainForm.DB.SelectDocDetailsByDocId(doc.ExtId).Single();
                 Assert.Equal((6, 2), (detail.Plan, detail.Fact));
@@ -451,7 +478,15 @@ namespace BravaTro.Tests
                 foreach (var weight in new[] { 1.25, 1.5 })
                     MainForm.DB.AddDocHistoryRecordToDocument(doc, new DocHistory { ExtId = "H" + weight, IdDocDetail = detail.ExtId, IdItem = cheese.ExtId, WeightBrutto = weight,
                         ItemBarcode = "4600000000017", PrinterBarcode = "2100000012500", PrintDateTime = DateTime.Now, BestBefore = DateTime.Today, PacketId = "", F = new string[10] }, new List<DocHistory>(), new Setting { SaveDocDetails = true });
+                // на экране штрих-кодов фильтр по другому шаблону: выбор шаблона детали не трогает её штрих-код
+                var (milk, milkLabel) = ItemAndTemplate("Молоко");
+                MainForm.DB.AddBarcode(new Barcode { ExtId = "B2", Code = "4600000000024", ItemId = milk.ExtId, IdTemplate = milkLabel.ExtId });
+                MainForm.dbControl.barcodeControl.ReloadFilterComboBox();
+                Get<ComboBox>(MainForm.dbControl.barcodeControl, "TeampleteFilterComboBox").SelectedIndex = 2;
                 Click(docs, "DetailsButton");
+                CellClick(DetailsForm.docDetailControl, detail.ExtId, 5);
+                Assert.Equal("4600000000017", MainForm.DB.SelectDocDetailsByDocId(doc.ExtId).Single().Barcode);
+                Get<ComboBox>(MainForm.dbControl.barcodeControl, "TeampleteFilterComboBox").SelectedIndex = 0;
                 var history = DetailsForm.docHistoryControl;
                 Select(DetailsForm.docDetailControl, detail.ExtId);
                 Click(history, "SwitchButton");
@@ -612,6 +647,14 @@ namespace BravaTro.Tests
                 docs.Init();
                 Select(docs, "DOC");
                 InOrder(Assert.Single(Printed(() => Click(docs, "PrintButton"))), "Документ № D-15 от 10.12.2026", "Наименование", "План", "Штрих-код", "1 Cheese Нет 5", "4600000000017");
+                // два документа, первый на двух страницах: его вторая страница - до второго документа
+                for (int i = 2; i <= 15; i++)
+                    MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D" + i, Barcode = "4600000000017", IdDoc = "DOC", Plan = 5 });
+                MainForm.DB.AddDocument(new Document { ExtId = "DOC2", Number = "D-16", Date = new DateTime(2026, 12, 11) });
+                MainForm.DB.AddDocDetail(new DocDetail { ExtId = "D16", Barcode = "4600000000024", IdDoc = "DOC2", Plan = 7 });
+                docs.Init();
+                Select(docs, "DOC", "DOC2");
+                Assert.Matches("D-15.*15 ?Cheese Нет 5.*D-16.*1 Cheese Да 7", Regex.Replace(string.Concat(Printed(() => Click(docs, "PrintButton"))), @"\s+", " "));
 
                 // сервисные штрих-коды: 30 команд и, с ответом OK на вопрос, цифры 0-9 на своей странице
                 PressOk(typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic));

@@ -440,6 +440,7 @@ namespace NewControl
             dbControl.barcodeControl.Init();
             dbControl.usersControl.Init();
             dbControl.docControl.Init();
+            dbControl.globalField.Init();
         }
 
         private void VaccumCurrentDatabase()
@@ -623,7 +624,7 @@ namespace NewControl
             }
 
             if (PrintType == 3)
-                if (printedDoc < dbControl.docControl.CurrentExtId.Count - 1)
+                if (!e.HasMorePages && printedDoc < dbControl.docControl.CurrentExtId.Count - 1) // следующий документ - после последней страницы текущего
                 {
                     Elements_count = 0;
                     printedDoc++;
