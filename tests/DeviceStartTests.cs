@@ -171,12 +171,19 @@ namespace BravaTro.Tests
         [Fact]
         public void SetCurrentDateTimeReachesOnlySudo()
         {
-            using (var device = new Device())
+            // второй запуск - sudo отказывает (false): date не выполняется, и это ошибка, а не успех
+            using (var device = new Device(script: "mono BravaTro.exe; mkdir /home/nosudo; ln -s /bin/false /home/nosudo/sudo; PATH=/home/nosudo:/usr/bin:/bin mono BravaTro.exe"))
             {
                 device.Type("*26");
                 device.Expect("0:Введите дату в формате ДДММГГГГ ЧЧММ");
                 device.Type("31122026 2359");
                 device.Expect("0:Откройте документ!");
+                device.Type("CloseProgram");
+                device.Expect("0:Откройте документ!");
+                device.Type("*26");
+                device.Expect("0:Введите дату в формате ДДММГГГГ ЧЧММ");
+                device.Type("31122026 2359");
+                device.Expect("Не удалось установить дату и время.");
                 device.Finish();
                 Assert.Contains("sudo date 123123592026", device.File("sudo.log"));
             }

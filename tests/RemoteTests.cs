@@ -186,7 +186,14 @@ namespace BravaTro.Tests
         [Fact]
         public void DateRequestBeforeUpdateAnsweredOK()
         {
-            Assert.Equal("OK", RawRequest("/update_firmware," + DateTime.Now.ToString("MMddHHmmyyyy")));
+            // date идёт в заглушку sudo (stubs/sudo только пишет её в журнал), как на заглушке устройства
+            string path = Environment.GetEnvironmentVariable("PATH"), log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("SUDO_STUB_LOG", log);
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(LineModesTests.root, "stubs") + ":" + path);
+            try { Assert.Equal("OK", RawRequest("/update_firmware," + DateTime.Now.ToString("MMddHHmmyyyy"))); }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
+            Assert.Contains("sudo date", File.ReadAllText(log));
+            File.Delete(log);
             // программа закрывается, новую версию после "/end" запустит BravaTro_update
             Assert.Equal("CloseProgram", MainClass.scannedString);
         }

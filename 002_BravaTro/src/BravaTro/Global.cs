@@ -176,7 +176,15 @@ namespace BravaTro
 
             string args = string.Format("-c \"sudo date {0}\"", retDate.ToString("MMddHHmmyyyy"));
             using (var p = System.Diagnostics.Process.Start("sh", args))
-            { }
+            {
+                p.WaitForExit();
+                if (p.ExitCode != 0)
+                {
+                    Global.ErrorMessage = "Не удалось установить дату и время.";
+                    logger.AddErrorFormat("Cannot change date and time, date exited with code {0}", p.ExitCode);
+                    return false;
+                }
+            }
 
             // записываем системное время в железо RTC (Real-Time-Clock) таким образом, при загрузке системы 
             // она восстановит время из RTC.
