@@ -210,8 +210,13 @@ namespace BravaTro.Tests
         [Fact]
         public void DownloadDBCopiesDatabaseToFlash()
         {
-            using (var device = new Device())
+            // первый запуск - без флешки (её папка на месте, но не смонтирована): база не "сохраняется" в эту папку
+            using (var device = new Device(script: "mkdir /home/usb; mount --move /home/pi/Flash /home/usb; mono BravaTro.exe; mount --move /home/usb /home/pi/Flash; mono BravaTro.exe"))
             {
+                device.Type("*14");
+                device.Expect("Флешка не обнаружена");
+                device.Type("CloseProgram");
+                device.Expect("0:Откройте документ!");
                 device.Type("*14");
                 device.Expect("0:БД сохранена на USB");
                 device.Finish();

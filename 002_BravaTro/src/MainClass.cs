@@ -1267,7 +1267,7 @@ namespace BravaTro
 			mount = Process.Start("sh", "-c \"sudo mount /dev/sda4 /home/pi/Flash\"");
 			mount.WaitForExit(500); //ждем
 			
-			if (Directory.Exists("/home/pi/Flash/")) {
+			if (File.ReadAllText("/proc/mounts").Contains(" /home/pi/Flash ")) { //флешка смонтирована (сама папка есть всегда)
 				return true;
 			} else {
 				Global.ErrorMessage = "Флешка не обнаружена";
