@@ -46,7 +46,7 @@ namespace BravaTro.Tests
                 string root = AppDomain.CurrentDomain.BaseDirectory;
                 while (!System.IO.File.Exists(Path.Combine(root, "stubs", "device.sh")))
                     root = Path.GetDirectoryName(root.TrimEnd('/'));
-                script += "; mkdir -p /home/pi/Flash/.out; cp /home/sudo.log /home/pi/sw_database.sqlite /home/pi/apps/PSP_log /etc/network/interfaces /home/pi/Flash/.out/";
+                script += "; mkdir -p /home/pi/Flash/.out; cp /home/sudo.log /home/pi/sw_database.sqlite /home/pi/apps/PSP_log /etc/network/interfaces /etc/dhcpcd.conf /home/pi/Flash/.out/";
                 process = new Process
                 {
                     StartInfo = new ProcessStartInfo("bash", $"{root}/stubs/device.sh --pty --flash {Flash} {Apps.Value} -- {root}/stubs/line_net.sh bash -c \"{script}\"")
@@ -151,6 +151,7 @@ namespace BravaTro.Tests
                 device.Expect("1:DHCP:");
                 device.Expect("3:МАС:");
                 device.Finish();
+                Assert.DoesNotContain("DHCP:10.99.0.1", device.Output); // адрес eth0 статический: в строке DHCP-сервера не IP устройства
             }
         }
 
@@ -197,6 +198,7 @@ namespace BravaTro.Tests
                 var net = db.SelectNetworkConfigs()[0];
                 net.EthernetType = "STATIC IP";
                 net.IpAdress = new byte[] { 10, 0, 0, 5 };
+                net.Mask = new byte[] { 255, 255, 0, 0 };
                 db.UpdateNetworkConfig(net);
             }))
             {
@@ -204,6 +206,7 @@ namespace BravaTro.Tests
                 device.Finish();
                 Assert.Equal("DHCP", device.Read(db => db.SelectNetworkConfigs()[0].EthernetType));
                 Assert.Contains("iface eth0 inet dhcp", device.File("interfaces"));
+                Assert.Contains("static ip_address=10.0.0.5/16", device.File("dhcpcd.conf")); // статический адрес при запуске (есть /dev/ttyS0), маска из настроек
             }
         }
 

@@ -103,6 +103,11 @@ namespace BravaTro
 				NetworkConfig networkConfig = configs[0];
 				if (networkConfig.EthernetType.ToUpper() == "STATIC IP")
 				{
+					int prefix = 0; //длина префикса сети по маске из настроек
+					foreach (byte b in networkConfig.Mask)
+					{
+						prefix += Convert.ToString(b, 2).Replace("0", "").Length;
+					}
 					if (allLines[allLines.Length - 5].Contains("interface eth0") || allLines[allLines.Length - 5].Contains("interface wlan0"))
 					{
 						if (string.IsNullOrEmpty(networkConfig.SSID))
@@ -113,7 +118,7 @@ namespace BravaTro
 						{
 							allLines[allLines.Length - 5] = "interface wlan0";
 						}
-						allLines[allLines.Length - 3] = "static ip_address=" + NetConfig.IpToString(networkConfig.IpAdress) + "/24";
+						allLines[allLines.Length - 3] = "static ip_address=" + NetConfig.IpToString(networkConfig.IpAdress) + "/" + prefix;
 						allLines[allLines.Length - 2] = "static routers=" + NetConfig.IpToString(networkConfig.GateWay);
 						allLines[allLines.Length - 1] = "static domain_name_servers=" + NetConfig.IpToString(networkConfig.GateWay);
 						File.WriteAllLines("/etc/dhcpcd.conf", allLines);
@@ -130,7 +135,7 @@ namespace BravaTro
 						list.Add("interface wlan0");
 					}
 					list.Add("");
-					list.Add("static ip_address=" + NetConfig.IpToString(networkConfig.IpAdress) + "/24");
+					list.Add("static ip_address=" + NetConfig.IpToString(networkConfig.IpAdress) + "/" + prefix);
 					list.Add("static routers=" + NetConfig.IpToString(networkConfig.GateWay));
 					list.Add("static domain_name_servers=" + NetConfig.IpToString(networkConfig.GateWay));
 					File.WriteAllLines("/etc/dhcpcd.conf", list.ToArray());
@@ -326,6 +331,7 @@ namespace BravaTro
 				{
 					string text = "";
 					string text2 = "";
+					string text3 = "";
 					for (int j = 0; j < hostAddresses.Length; j++)
 					{
 						byte[] addressBytes = hostAddresses[j].GetAddressBytes();
@@ -338,10 +344,10 @@ namespace BravaTro
 					foreach (IPAddress iPAddress in dhcpServerAddresses)
 					{
 						byte[] addressBytes2 = iPAddress.GetAddressBytes();
-						text = "";
+						text3 = "";
 						for (int k = 0; k < addressBytes2.Length; k++)
 						{
-							text = text + addressBytes2[k].ToString() + ".";
+							text3 = text3 + addressBytes2[k].ToString() + ".";
 						}
 					}
 
@@ -350,7 +356,7 @@ namespace BravaTro
 						text2 = current.Address.ToString();
 					}
 
-					Display.UpdateData("IP:" + text, "DHCP:" + text, "ШЛЮЗ:" + text2, "МАС:" + physicalAddress.ToString(), "BLUE");
+					Display.UpdateData("IP:" + text, "DHCP:" + text3, "ШЛЮЗ:" + text2, "МАС:" + physicalAddress.ToString(), "BLUE");
 				}
 			}
 		}
