@@ -113,7 +113,7 @@ namespace BravaTro
 
             for (int i = 0; i < 8; i++)
             {
-                if (New_Data[i] != Old_Data[i])
+                if (total_count == 0 || New_Data[i] != Old_Data[i]) // первый столбец: на пинах ещё адрес команды
                 {
                     if (New_Data[i])
                         WriteValuePin(DisplayPins.DB[7 - i], true);
