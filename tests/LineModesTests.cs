@@ -196,7 +196,8 @@ namespace BravaTro.Tests
             if (OnHost()) return;
             Item("Сыр", "2000000000015");
             Settings("COGNEX", s => s.UseScales = false);
-            var camera = Process.Start(new ProcessStartInfo("python3", $"\"{root}/stubs/serial_peer.py\" /dev/ttyAMA0")
+            // медленная линия: код идёт дольше секунды окна чтения SerialPortReader и всё равно читается целым
+            var camera = Process.Start(new ProcessStartInfo("python3", $"\"{root}/stubs/serial_peer.py\" /dev/ttyAMA0 0.2")
                 { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             Assert.Equal("ready", camera.StandardOutput.ReadLine());
             StartMain();

@@ -28,6 +28,7 @@ namespace BravaTro
                 continuedataRead = false;
                 dataRead.Join();
                 ComPort.Close();
+                dataRead = new Thread(dataReadProcess);
             }
             ComPort.PortName = portName;
             ComPort.Open();
@@ -51,6 +52,7 @@ namespace BravaTro
                         if (buff[0] == 13 || buff[0] == 10)
                             break;
                         str += System.Text.Encoding.UTF8.GetString(buff);
+                        stopWatch.Restart(); //код не режется концом окна: окно считается от последнего байта
                     }
                 } while (stopWatch.ElapsedMilliseconds <= 1000);
                 if (str != "" && Global.state.DocDetail)
