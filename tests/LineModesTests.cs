@@ -129,16 +129,29 @@ namespace BravaTro.Tests
             {
                 Pin(14, 1); Thread.Sleep(300); Pin(14, 0); Thread.Sleep(300); // бутылка прошла датчик входа
                 send(qr, "QR<D>qr" + n);
-                send(ma, "MA<D>dm" + n);
+                send(ma, "MA<D>DM" + n); // буква D в коде - не разделитель <D>
                 Thread.Sleep(1000);
                 Pin(15, 1); Thread.Sleep(300); Pin(15, 0); // бутылка у датчика выхода
-                Until(() => History().Count(h => h.F[0] == "qr" + n && h.F[1] == "dm" + n) == 1);
+                Until(() => History().Count(h => h.F[0] == "qr" + n && h.F[1] == "DM" + n) == 1);
             }
             send(qr, "AL<D>qr1;10;20/qr2;30;40"); // сканер короба: коды бутылок и их места
             Until(() => new FileInfo("/dev/usb/lp0").Length > 0);
             Assert.Contains("^FDВодка^FS\n^FO20,60^A0N,30,30^FD2^FS", Printed());
             string page = new WebClient().DownloadString("http://10.99.0.1:9999/");
-            Assert.Contains("<br>QR=qr1 DataMatrix=dm1 X=10 Y=20 Valid=True<br>QR=qr2 DataMatrix=dm2 X=30 Y=40 Valid=True", page);
+            Assert.Contains("<br>QR=qr1 DataMatrix=DM1 X=10 Y=20 Valid=True<br>QR=qr2 DataMatrix=DM2 X=30 Y=40 Valid=True", page);
+            // второй короб, принтер снят: этикетка короба не печатается и ждёт повторной печати
+            File.Delete("/dev/usb/lp0");
+            foreach (string n in new[] { "3", "4" })
+            {
+                Pin(14, 1); Thread.Sleep(300); Pin(14, 0); Thread.Sleep(300);
+                send(qr, "QR<D>qr" + n);
+                send(ma, "MA<D>DM" + n);
+                Thread.Sleep(1000);
+                Pin(15, 1); Thread.Sleep(300); Pin(15, 0);
+                Until(() => History().Count(h => h.F[0] == "qr" + n) == 1);
+            }
+            send(qr, "AL<D>qr3;10;20/qr4;30;40");
+            Until(() => Global.NeedRePrintPacket);
             MainClass.egaisConveyor.Stop();
         }
 

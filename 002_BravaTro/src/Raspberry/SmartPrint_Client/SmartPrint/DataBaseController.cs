@@ -114,7 +114,10 @@ namespace BravaTro
 
                         Global.NeedRePrintPacket = true;
                     }
-                    Global.NeedRePrintPacket = false;
+                    else
+                    {
+                        Global.NeedRePrintPacket = false;
+                    }
                 }
                 else
                 {

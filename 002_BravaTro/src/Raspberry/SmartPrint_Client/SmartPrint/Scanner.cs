@@ -58,7 +58,7 @@ namespace BravaTro
 
         }
 
-        string[] delimeter = new string[]{"<", "D", ">" };
+        string[] delimeter = new string[]{"<D>" };
         private string[] redMsgFromScanner(NetworkStream stream, string tmpID)
         {
             List<byte> bytes = new List<byte>();
