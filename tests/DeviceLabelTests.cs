@@ -429,6 +429,19 @@ namespace BravaTro.Tests
             Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
             Assert.Contains("^FDСыр^FS\n^FO20,60^A0N,30,30^FD2^FS", Printed());
             Assert.Equal(1, DatabaseAccess.Database.SelectDocumentByExtId(document.ExtId).State);
+            // MELSATIA: этикетка на варианты (штрихкоды поля F, другие штрихкоды убраны); шаблон без поля F - одна этикетка
+            var pallet = DatabaseAccess.Database.SelectTemplateByExtId("TPALLET1");
+            string variants = "\n^FO20,100^BCN,60^FDF:^FS\n^FO20,190^BCN,60^FDF:^FS";
+            foreach (var (xml, fields) in new[] { (PacketLabel, ""), (PacketLabel.Replace("</Formatting>", "<barcode fieldname=\"Code\" static=\"true\" " +
+                "value=\"X\"/><barcode fieldname=\"F\" static=\"true\" value=\"F:F1\"/><barcode fieldname=\"F\" static=\"true\" value=\"F:F1\"/></Formatting>"), variants) })
+            {
+                pallet.Xml = xml;
+                DatabaseAccess.Database.UpdateTemplate(pallet);
+                OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; s.ProtonName = "MELSATIA"; });
+                PrintLabels("2000000000015", 2);
+                DocumentTools.CloseDocument();
+                Assert.Contains("^FDСыр^FS\n^FO20,60^A0N,30,30^FD2^FS" + fields + "\n^PQ1", Printed());
+            }
         }
 
         [Fact]

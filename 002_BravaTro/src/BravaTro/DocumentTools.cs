@@ -309,8 +309,9 @@ namespace BravaTro
                                 //в цикле удаляем нужные элементы
                                 //удаляем все элементы дерева, кроме варианта, который требуем
                                 XDocument templ = XDocument.Parse(phellas.ToString());
+                                int first = index;
 
-                                foreach (XElement lab in templ.Element("Data").Element("Formatting").Elements("barcode"))
+                                foreach (XElement lab in templ.Element("Data").Element("Formatting").Elements("barcode").ToList())
                                 {
                                     if (lab.Attribute("fieldname").Value == "F" && index != histories.Count)// если нужно печатать эту ветку
                                     {
@@ -347,6 +348,8 @@ namespace BravaTro
                                     DisplayTypes.UpdateScreen();
                                     break;
                                 }
+                                if (index == first) // в шаблоне нет штрихкода F - печатается одна этикетка
+                                    break;
 
                             }
                         }
