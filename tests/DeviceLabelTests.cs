@@ -314,6 +314,10 @@ namespace BravaTro.Tests
             var packet = History().Single(h => h.ExtId == h.PacketId && !h.BadDocDetail);
             Assert.Equal(2, History().Count(h => h.PacketId == packet.ExtId && h.ExtId != h.PacketId));
             Assert.Equal(0, Global.TotalCount);
+            MarkDocDetail.Mark("DeleteDocDetail", true); // удаление последней этикетки снова открывает напечатанную упаковку
+            Assert.Equal((packet.ExtId, 1), (Global.packetDocHistoryRecord.ExtId, Global.TotalCount));
+            MarkDocDetail.Mark("DeleteDocDetail", true);
+            Assert.Equal(0, Global.TotalCount);
         }
 
         [Fact]

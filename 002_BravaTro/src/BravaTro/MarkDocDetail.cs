@@ -115,7 +115,7 @@ namespace BravaTro
 
                 if (lastDelete && Global.TotalCount == 0 && tmpDocHistRecord != null)
                 {
-                    Global.TotalCount = Global.docHistoryRecords.FindAll(x => x.PacketId == docHistoryRecord.PacketId).Count;
+                    Global.TotalCount = Global.docHistoryRecords.FindAll(x => x.PacketId == tmpDocHistRecord.ExtId && x.ExtId != x.PacketId).Count;
                     Global.packetDocHistoryRecord = tmpDocHistRecord;
                     Global.state.Packet = true;
                 }
