@@ -398,6 +398,9 @@ namespace BravaTro.Tests
             Input(labels[0]);
             MarkDocDetail.Mark("Reject");
             Assert.Equal("Этикетка уже удалена!", Global.ErrorMessage);
+            AddBarcode("Сыр", "2000000000022", xml: RandomLabel.Replace("Random.6", "Random.1")); // контроль уникальности: все 10 кодов
+            Settings(s => s.UniqControl = true);
+            Assert.Equal(10, PrintLabels("2000000000022", 10).Distinct().Count());
         }
 
         [Fact]

@@ -129,7 +129,7 @@ namespace BravaTro
 				}
 
 				if (rule == Barcode.ValueRule.More && packetForAdd.WeightBrutto + node_book.WeightBrutto >
-				    packNode.MaxWeight)
+				    MaxWeight)
 				{
 					Global.ErrorMessage = "Упаковка уже заполнена!";
 					return;
