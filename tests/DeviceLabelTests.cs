@@ -351,7 +351,8 @@ namespace BravaTro.Tests
             if (OnHost()) return;
             AddBarcode("Сыр", "2000000000015");
             AddPacket("Сыр", "4600000000008", 0, 5);
-            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
+            OpenDocument(s => { s.UseScales = true; s.OneBarcode = true; s.UseCommonMaxWeight = true; s.MaxWeight = 2; }); // общий максимум и для упаковки
+            Scale("1.500");
             Assert.True(DocDetailTools.FillSingle("2000000000015"));
             Print.PrintDetail(1);
             Assert.True(DocDetailTools.FillPacket("4600000000008"));

@@ -24,7 +24,7 @@ namespace BravaTro
             }
 
             if (barcode[1] == '1') p = 2;
-            else if (barcode[21] == '1') p = 22;
+            else if (barcode.Length >= 36 && barcode[21] == '1') p = 22;
             else
             {
                 Global.ErrorMessage = "Нет 00 или 01 группы";
