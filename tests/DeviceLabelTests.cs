@@ -341,6 +341,8 @@ namespace BravaTro.Tests
             var packed = History().FindAll(h => h.PacketId == Global.packetDocHistoryRecord.ExtId && h.ExtId != h.PacketId);
             Assert.Equal(new[] { ean13, itf14, "01020000000000153302001250", "0102000000000015" }, packed.Select(h => h.PrinterBarcode));
             Assert.Equal(new[] { 12.34, 0, 12.5, 0 }, packed.Select(h => h.WeightBrutto)); // точность весов по умолчанию 2 знака
+            PacketMode.parseBarcode("00" + "123456789012345675"); // SSCC без GTIN
+            Assert.Equal("Нет 00 или 01 группы", Global.ErrorMessage);
             PacketMode.parseBarcode("4600000000008");
             Assert.Contains("^FD4^FS", Printed());
         }

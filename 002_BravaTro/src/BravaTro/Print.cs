@@ -649,6 +649,7 @@ namespace BravaTro
 								{
 									return false;
 								}
+								barcode = scannedBarcode;
 								if (stopwatch.ElapsedMilliseconds > 30000)
 								{
 									Global.ErrorMessage = "Ошибка при поиске уникальности, больше 30 сек...";
