@@ -202,6 +202,11 @@ namespace BravaTro.Tests
             Assert.Contains("^PQ3", Printed());
             Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
             Assert.Equal(2, DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single().Fact);
+            Settings(s => s.ProtonName = "SAVEMA(127.0.0.1)_NO_PRINT"); // сетевой принтер Savema не отвечает: этикетки нет
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.Equal("Не удалось подключиться к принтеру", Global.ErrorMessage);
+            Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
         }
 
         const string WeightLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +

@@ -681,8 +681,7 @@ namespace BravaTro
 				}
 				if (Global.setting.ProtonName.ToUpper().Contains("SAVEMA"))
 				{
-					PrintFromSavema(printerXML, tempalte.Name);
-					return true;
+					return PrintFromSavema(printerXML, tempalte.Name);
 				}
 				if (copyCount == 0)
 				{
@@ -806,7 +805,7 @@ namespace BravaTro
 		/// <summary>
 		/// Печать на принтере Savema
 		/// </summary>
-		public static void PrintFromSavema(string printerXML, string tempalteName)
+		public static bool PrintFromSavema(string printerXML, string tempalteName)
 		{
 			try
 			{
@@ -826,7 +825,7 @@ namespace BravaTro
 						byte[] bytes = File.ReadAllBytes("/home/pi/error.txt");
 						Global.ErrorMessage = Encoding.Unicode.GetString(bytes);
 						Console.WriteLine(Global.ErrorMessage);
-						return;
+						return false;
 					}
 				}
 			}
@@ -834,7 +833,7 @@ namespace BravaTro
 			{
 				Global.logger.AddRecord("Render error: " + ex.ToString(), Severity.Error);
 				Global.ErrorMessage = "Ошибка рендера этикетки, печать отменена.";
-				return;
+				return false;
 			}
 
 			string savemaIp = Global.setting.ProtonName.ToUpper().Replace("SAVEMA(", "").Replace(")_NO_PRINT", "");
@@ -883,6 +882,7 @@ namespace BravaTro
 					stream.Close();
 					//Соединение закрывается
 					client.Close();
+					return !sb.ToString().Contains("FAIL");
 				}
 			}
 			catch (ArgumentNullException e)
@@ -900,6 +900,7 @@ namespace BravaTro
 				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + (object)e3, Severity.Error);
 				Global.ErrorMessage = "Не удалось подключиться к принтеру";
 			}
+			return false;
 		}
 
 		public static bool PrintXml(string xml)
