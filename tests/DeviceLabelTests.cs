@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -220,7 +222,9 @@ namespace BravaTro.Tests
         {
             if (OnHost()) return;
             AddBarcode("Сыр", "2000000000015", xml: WeightLabel);
-            OpenDocument(s => { s.UseScales = true; s.MinWeight = 1; s.MaxWeight = 2; });
+            var receiver = new TcpListener(IPAddress.Loopback, 6012); // получатель веса этикетки (SendWeightTo1C)
+            receiver.Start();
+            OpenDocument(s => { s.UseScales = true; s.MinWeight = 1; s.MaxWeight = 2; s.SendWeightTo1C = true; s.WeightReceiverIp = "127.0.0.1"; });
             Scale("2.500");
             Assert.True(DocDetailTools.FillSingle("2000000000015"));
             Print.PrintDetail(1);
@@ -235,6 +239,8 @@ namespace BravaTro.Tests
             Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
             Assert.Contains(1.25, History().Select(h => h.WeightBrutto));
             Assert.Matches("\\^FD1[.,]250?\\^FS", Printed());
+            var package = new BinaryReader(receiver.AcceptTcpClient().GetStream()).ReadBytes(14);
+            Assert.Equal(Enumerable.Reverse(BitConverter.GetBytes(1.25)), package.Skip(6));
         }
 
         [Fact]

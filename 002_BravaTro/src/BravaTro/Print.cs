@@ -162,9 +162,6 @@ namespace BravaTro
 
 		public static void PrintDetail(int copyCount, double weight = -1.0)
 		{
-			if (Global.setting.SendWeightTo1C && weight != 0.0)
-				Global.WeightSender.Send(weight);
-
 			Global.logger.AddDebug(string.Format("Printing detail, current weight: {0}", (object)weight));
 			Console.WriteLine("PrintDetail Start = " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
 			int fact;
@@ -270,6 +267,8 @@ namespace BravaTro
 							return;
 						}
 					}
+					if (Global.setting.SendWeightTo1C && weight != 0.0)
+						Global.WeightSender.Send(weight);
 					Global.MainBarcodeRequest = true;
 					if (Global.singleDocHistoryRecord.WeightNetto != 0.0)
 					{
