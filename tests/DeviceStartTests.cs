@@ -238,6 +238,9 @@ namespace BravaTro.Tests
             {
                 device.Type("*15");
                 device.Expect("База данных на флешке не обнаружена");
+                File.WriteAllText(Path.Combine(device.Flash, "sw_database.sqlite"), ""); // пустой файл вместо базы: ошибка, программа идёт дальше
+                device.Type("*15");
+                device.Expect("ERROR:Mono.Data.Sqlite.SqliteException");
                 device.Finish();
             }
         }

@@ -48,8 +48,20 @@ namespace BravaTro
             Global.logger.AddDebug("Upload START");
             result = "";
             answer = "";
-            Database downloadDatabase = new DatabaseFactory().OpenFromFile(Upload_download.DB_path);
-            Setting[] sets = downloadDatabase.SelectSettings();
+            Database downloadDatabase;
+            Setting[] sets;
+            try
+            {
+                downloadDatabase = new DatabaseFactory().OpenFromFile(Upload_download.DB_path);
+                sets = downloadDatabase.SelectSettings();
+            }
+            catch (Exception err)
+            {
+                result = "ERROR:" + err.ToString();
+                Global.logger.AddErrorFormat("Upload Exception = {0}", result);
+                processing = false;
+                return;
+            }
             bool hostName = false;
             bool timezone = false;
             foreach (Setting st in sets)
@@ -74,10 +86,10 @@ namespace BravaTro
             {
                 cmd.CommandText = "ATTACH DATABASE @path as SYNC";
                 cmd.Parameters.AddWithValue("@path", Upload_download.DB_path);
-                cmd.ExecuteNonQuery();
-                cmd.Parameters.Clear();
                 try
                 {                   
+                    cmd.ExecuteNonQuery();
+                    cmd.Parameters.Clear();
                     using (SqliteTransaction transaction = DatabaseAccess.Database.Connection.BeginTransaction())
                     {
                         try
@@ -237,6 +249,11 @@ namespace BravaTro
                             Global.logger.AddErrorFormat("Upload Exception = {0}", result);
                         }
                     }
+                }
+                catch (Exception err)
+                {
+                    result = "ERROR:" + err.ToString();
+                    Global.logger.AddErrorFormat("Upload Exception = {0}", result);
                 }
                 finally
                 {
