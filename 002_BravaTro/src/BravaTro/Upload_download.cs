@@ -269,7 +269,7 @@ namespace BravaTro
                         catch(Exception excep)
                         {
                             Global.logger.AddErrorFormat("Upload Exception IN DETACH DATABASE SYNC ERROR: {0}", excep);
-                            continue;
+                            break;
                         }
                         Global.logger.AddDebugFormat("Upload END DETACH DATABASE SYNC DB_path = {0}", Upload_download.DB_path);
                         File.Delete(Upload_download.DB_path);
