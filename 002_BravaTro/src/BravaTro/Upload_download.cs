@@ -334,6 +334,17 @@ namespace BravaTro
             }
             catch (System.Exception er)
             {
+                try
+                {
+                    using (SqliteCommand cmd = DatabaseAccess.Database.Connection.CreateCommand())
+                    {
+                        cmd.CommandText = "DETACH DATABASE SYNC"; // SYNC остаётся присоединённой после ошибки в транзакции
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                catch (System.Exception)
+                {
+                }
                 File.Delete(result);
                 result = "Download error: " + er.ToString();
                 Global.logger.AddError(result);
@@ -390,6 +401,17 @@ namespace BravaTro
             }
             catch (System.Exception er)
             {
+                try
+                {
+                    using (SqliteCommand cmd = DatabaseAccess.Database.Connection.CreateCommand())
+                    {
+                        cmd.CommandText = "DETACH DATABASE SYNC"; // SYNC остаётся присоединённой после ошибки в транзакции
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                catch (System.Exception)
+                {
+                }
                 File.Delete(result);
                 result = "Download error: " + er.ToString();
                 Global.logger.AddError(result);
