@@ -363,7 +363,7 @@ namespace BravaTro.Tests
         {
             if (OnHost()) return;
             AddBarcode("Сыр", "2000000000015");
-            AddPacket("Сыр", "4600000000008", 0, 5);
+            AddPacket("Сыр", "4600000000008", 0, 1); // упаковка на одну этикетку
             OpenDocument(s => { s.UseScales = true; s.OneBarcode = true; s.UseCommonMaxWeight = true; s.MaxWeight = 2; }); // общий максимум и для упаковки
             Scale("1.500");
             Assert.True(DocDetailTools.FillSingle("2000000000015"));

@@ -102,7 +102,7 @@ namespace BravaTro
 					return;
 				}
 				if (Global.docHistoryRecords
-					.FindAll(x => x.PacketId == packetForAdd.ExtId).Count >= packNode.MaxPacketCount &&
+					.FindAll(x => x.PacketId == packetForAdd.ExtId && x.ExtId != x.PacketId).Count >= packNode.MaxPacketCount &&
 				    packNode.CountRule == Barcode.ValueRule.More)
 				{
 					Global.ErrorMessage = "Упаковка уже заполнена!";
