@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -202,6 +204,11 @@ namespace BravaTro.Tests
             Assert.Contains("^PQ3", Printed());
             Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
             Assert.Equal(2, DatabaseAccess.Database.SelectDocDetailsByDocId(Global.document.ExtId).Single().Fact);
+            Settings(s => s.ProtonName = "SAVEMA(127.0.0.1)_NO_PRINT"); // сетевой принтер Savema не отвечает: этикетки нет
+            Assert.True(DocDetailTools.FillSingle("2000000000015"));
+            Print.PrintDetail(1);
+            Assert.Equal("Не удалось подключиться к принтеру", Global.ErrorMessage);
+            Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
         }
 
         const string WeightLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
@@ -215,7 +222,9 @@ namespace BravaTro.Tests
         {
             if (OnHost()) return;
             AddBarcode("Сыр", "2000000000015", xml: WeightLabel);
-            OpenDocument(s => { s.UseScales = true; s.MinWeight = 1; s.MaxWeight = 2; });
+            var receiver = new TcpListener(IPAddress.Loopback, 6012); // получатель веса этикетки (SendWeightTo1C)
+            receiver.Start();
+            OpenDocument(s => { s.UseScales = true; s.MinWeight = 1; s.MaxWeight = 2; s.SendWeightTo1C = true; s.WeightReceiverIp = "127.0.0.1"; });
             Scale("2.500");
             Assert.True(DocDetailTools.FillSingle("2000000000015"));
             Print.PrintDetail(1);
@@ -230,6 +239,8 @@ namespace BravaTro.Tests
             Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
             Assert.Contains(1.25, History().Select(h => h.WeightBrutto));
             Assert.Matches("\\^FD1[.,]250?\\^FS", Printed());
+            var package = new BinaryReader(receiver.AcceptTcpClient().GetStream()).ReadBytes(14);
+            Assert.Equal(Enumerable.Reverse(BitConverter.GetBytes(1.25)), package.Skip(6));
         }
 
         [Fact]
@@ -314,6 +325,10 @@ namespace BravaTro.Tests
             var packet = History().Single(h => h.ExtId == h.PacketId && !h.BadDocDetail);
             Assert.Equal(2, History().Count(h => h.PacketId == packet.ExtId && h.ExtId != h.PacketId));
             Assert.Equal(0, Global.TotalCount);
+            MarkDocDetail.Mark("DeleteDocDetail", true); // удаление последней этикетки снова открывает напечатанную упаковку
+            Assert.Equal((packet.ExtId, 1), (Global.packetDocHistoryRecord.ExtId, Global.TotalCount));
+            MarkDocDetail.Mark("DeleteDocDetail", true);
+            Assert.Equal(0, Global.TotalCount);
         }
 
         [Fact]
@@ -337,6 +352,8 @@ namespace BravaTro.Tests
             var packed = History().FindAll(h => h.PacketId == Global.packetDocHistoryRecord.ExtId && h.ExtId != h.PacketId);
             Assert.Equal(new[] { ean13, itf14, "01020000000000153302001250", "0102000000000015" }, packed.Select(h => h.PrinterBarcode));
             Assert.Equal(new[] { 12.34, 0, 12.5, 0 }, packed.Select(h => h.WeightBrutto)); // точность весов по умолчанию 2 знака
+            PacketMode.parseBarcode("00" + "123456789012345675"); // SSCC без GTIN
+            Assert.Equal("Нет 00 или 01 группы", Global.ErrorMessage);
             PacketMode.parseBarcode("4600000000008");
             Assert.Contains("^FD4^FS", Printed());
         }
@@ -346,8 +363,9 @@ namespace BravaTro.Tests
         {
             if (OnHost()) return;
             AddBarcode("Сыр", "2000000000015");
-            AddPacket("Сыр", "4600000000008", 0, 5);
-            OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
+            AddPacket("Сыр", "4600000000008", 0, 1); // упаковка на одну этикетку
+            OpenDocument(s => { s.UseScales = true; s.OneBarcode = true; s.UseCommonMaxWeight = true; s.MaxWeight = 2; }); // общий максимум и для упаковки
+            Scale("1.500");
             Assert.True(DocDetailTools.FillSingle("2000000000015"));
             Print.PrintDetail(1);
             Assert.True(DocDetailTools.FillPacket("4600000000008"));
@@ -394,6 +412,9 @@ namespace BravaTro.Tests
             Input(labels[0]);
             MarkDocDetail.Mark("Reject");
             Assert.Equal("Этикетка уже удалена!", Global.ErrorMessage);
+            AddBarcode("Сыр", "2000000000022", xml: RandomLabel.Replace("Random.6", "Random.1")); // контроль уникальности: все 10 кодов
+            Settings(s => s.UniqControl = true);
+            Assert.Equal(10, PrintLabels("2000000000022", 10).Distinct().Count());
         }
 
         [Fact]
@@ -429,6 +450,19 @@ namespace BravaTro.Tests
             Assert.True(string.IsNullOrEmpty(Global.ErrorMessage), Global.ErrorMessage);
             Assert.Contains("^FDСыр^FS\n^FO20,60^A0N,30,30^FD2^FS", Printed());
             Assert.Equal(1, DatabaseAccess.Database.SelectDocumentByExtId(document.ExtId).State);
+            // MELSATIA: этикетка на варианты (штрихкоды поля F, другие штрихкоды убраны); шаблон без поля F - одна этикетка
+            var pallet = DatabaseAccess.Database.SelectTemplateByExtId("TPALLET1");
+            string variants = "\n^FO20,100^BCN,60^FDF:^FS\n^FO20,190^BCN,60^FDF:^FS";
+            foreach (var (xml, fields) in new[] { (PacketLabel, ""), (PacketLabel.Replace("</Formatting>", "<barcode fieldname=\"Code\" static=\"true\" " +
+                "value=\"X\"/><barcode fieldname=\"F\" static=\"true\" value=\"F:F1\"/><barcode fieldname=\"F\" static=\"true\" value=\"F:F1\"/></Formatting>"), variants) })
+            {
+                pallet.Xml = xml;
+                DatabaseAccess.Database.UpdateTemplate(pallet);
+                OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; s.ProtonName = "MELSATIA"; });
+                PrintLabels("2000000000015", 2);
+                DocumentTools.CloseDocument();
+                Assert.Contains("^FDСыр^FS\n^FO20,60^A0N,30,30^FD2^FS" + fields + "\n^PQ1", Printed());
+            }
         }
 
         [Fact]

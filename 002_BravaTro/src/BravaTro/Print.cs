@@ -162,9 +162,6 @@ namespace BravaTro
 
 		public static void PrintDetail(int copyCount, double weight = -1.0)
 		{
-			if (Global.setting.SendWeightTo1C && weight != 0.0)
-				Global.WeightSender.Send(weight);
-
 			Global.logger.AddDebug(string.Format("Printing detail, current weight: {0}", (object)weight));
 			Console.WriteLine("PrintDetail Start = " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
 			int fact;
@@ -270,6 +267,8 @@ namespace BravaTro
 							return;
 						}
 					}
+					if (Global.setting.SendWeightTo1C && weight != 0.0)
+						Global.WeightSender.Send(weight);
 					Global.MainBarcodeRequest = true;
 					if (Global.singleDocHistoryRecord.WeightNetto != 0.0)
 					{
@@ -649,6 +648,7 @@ namespace BravaTro
 								{
 									return false;
 								}
+								barcode = scannedBarcode;
 								if (stopwatch.ElapsedMilliseconds > 30000)
 								{
 									Global.ErrorMessage = "Ошибка при поиске уникальности, больше 30 сек...";
@@ -680,8 +680,7 @@ namespace BravaTro
 				}
 				if (Global.setting.ProtonName.ToUpper().Contains("SAVEMA"))
 				{
-					PrintFromSavema(printerXML, tempalte.Name);
-					return true;
+					return PrintFromSavema(printerXML, tempalte.Name);
 				}
 				if (copyCount == 0)
 				{
@@ -805,7 +804,7 @@ namespace BravaTro
 		/// <summary>
 		/// Печать на принтере Savema
 		/// </summary>
-		public static void PrintFromSavema(string printerXML, string tempalteName)
+		public static bool PrintFromSavema(string printerXML, string tempalteName)
 		{
 			try
 			{
@@ -825,7 +824,7 @@ namespace BravaTro
 						byte[] bytes = File.ReadAllBytes("/home/pi/error.txt");
 						Global.ErrorMessage = Encoding.Unicode.GetString(bytes);
 						Console.WriteLine(Global.ErrorMessage);
-						return;
+						return false;
 					}
 				}
 			}
@@ -833,7 +832,7 @@ namespace BravaTro
 			{
 				Global.logger.AddRecord("Render error: " + ex.ToString(), Severity.Error);
 				Global.ErrorMessage = "Ошибка рендера этикетки, печать отменена.";
-				return;
+				return false;
 			}
 
 			string savemaIp = Global.setting.ProtonName.ToUpper().Replace("SAVEMA(", "").Replace(")_NO_PRINT", "");
@@ -882,6 +881,7 @@ namespace BravaTro
 					stream.Close();
 					//Соединение закрывается
 					client.Close();
+					return !sb.ToString().Contains("FAIL");
 				}
 			}
 			catch (ArgumentNullException e)
@@ -899,6 +899,7 @@ namespace BravaTro
 				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + (object)e3, Severity.Error);
 				Global.ErrorMessage = "Не удалось подключиться к принтеру";
 			}
+			return false;
 		}
 
 		public static bool PrintXml(string xml)

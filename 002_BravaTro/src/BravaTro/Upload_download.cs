@@ -48,8 +48,20 @@ namespace BravaTro
             Global.logger.AddDebug("Upload START");
             result = "";
             answer = "";
-            Database downloadDatabase = new DatabaseFactory().OpenFromFile(Upload_download.DB_path);
-            Setting[] sets = downloadDatabase.SelectSettings();
+            Database downloadDatabase;
+            Setting[] sets;
+            try
+            {
+                downloadDatabase = new DatabaseFactory().OpenFromFile(Upload_download.DB_path);
+                sets = downloadDatabase.SelectSettings();
+            }
+            catch (Exception err)
+            {
+                result = "ERROR:" + err.ToString();
+                Global.logger.AddErrorFormat("Upload Exception = {0}", result);
+                processing = false;
+                return;
+            }
             bool hostName = false;
             bool timezone = false;
             foreach (Setting st in sets)
@@ -74,10 +86,10 @@ namespace BravaTro
             {
                 cmd.CommandText = "ATTACH DATABASE @path as SYNC";
                 cmd.Parameters.AddWithValue("@path", Upload_download.DB_path);
-                cmd.ExecuteNonQuery();
-                cmd.Parameters.Clear();
                 try
                 {                   
+                    cmd.ExecuteNonQuery();
+                    cmd.Parameters.Clear();
                     using (SqliteTransaction transaction = DatabaseAccess.Database.Connection.BeginTransaction())
                     {
                         try
@@ -238,6 +250,11 @@ namespace BravaTro
                         }
                     }
                 }
+                catch (Exception err)
+                {
+                    result = "ERROR:" + err.ToString();
+                    Global.logger.AddErrorFormat("Upload Exception = {0}", result);
+                }
                 finally
                 {
                     Global.logger.AddDebug("Upload finally");
@@ -252,7 +269,7 @@ namespace BravaTro
                         catch(Exception excep)
                         {
                             Global.logger.AddErrorFormat("Upload Exception IN DETACH DATABASE SYNC ERROR: {0}", excep);
-                            continue;
+                            break;
                         }
                         Global.logger.AddDebugFormat("Upload END DETACH DATABASE SYNC DB_path = {0}", Upload_download.DB_path);
                         File.Delete(Upload_download.DB_path);
@@ -317,6 +334,17 @@ namespace BravaTro
             }
             catch (System.Exception er)
             {
+                try
+                {
+                    using (SqliteCommand cmd = DatabaseAccess.Database.Connection.CreateCommand())
+                    {
+                        cmd.CommandText = "DETACH DATABASE SYNC"; // SYNC остаётся присоединённой после ошибки в транзакции
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                catch (System.Exception)
+                {
+                }
                 File.Delete(result);
                 result = "Download error: " + er.ToString();
                 Global.logger.AddError(result);
@@ -373,6 +401,17 @@ namespace BravaTro
             }
             catch (System.Exception er)
             {
+                try
+                {
+                    using (SqliteCommand cmd = DatabaseAccess.Database.Connection.CreateCommand())
+                    {
+                        cmd.CommandText = "DETACH DATABASE SYNC"; // SYNC остаётся присоединённой после ошибки в транзакции
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                catch (System.Exception)
+                {
+                }
                 File.Delete(result);
                 result = "Download error: " + er.ToString();
                 Global.logger.AddError(result);

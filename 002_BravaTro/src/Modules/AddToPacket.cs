@@ -102,7 +102,7 @@ namespace BravaTro
 					return;
 				}
 				if (Global.docHistoryRecords
-					.FindAll(x => x.PacketId == packetForAdd.ExtId).Count >= packNode.MaxPacketCount &&
+					.FindAll(x => x.PacketId == packetForAdd.ExtId && x.ExtId != x.PacketId).Count >= packNode.MaxPacketCount &&
 				    packNode.CountRule == Barcode.ValueRule.More)
 				{
 					Global.ErrorMessage = "Упаковка уже заполнена!";
@@ -129,7 +129,7 @@ namespace BravaTro
 				}
 
 				if (rule == Barcode.ValueRule.More && packetForAdd.WeightBrutto + node_book.WeightBrutto >
-				    packNode.MaxWeight)
+				    MaxWeight)
 				{
 					Global.ErrorMessage = "Упаковка уже заполнена!";
 					return;
