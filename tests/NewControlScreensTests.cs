@@ -100,7 +100,7 @@ namespace BravaTro.Tests
         static void PressOk(Type form) => dialogs[form] = f => Click(f.Controls.Cast<Control>().First(c => c is Button && (c.Text == "OK" || c.Text == "Print")));
 
         // стандартный диалог Mono (папка, файл, принтер): выбор пользователя в самом диалоге и OK
-        static void OnCommonDialog(Action<CommonDialog> choose = null)
+        internal static void OnCommonDialog(Action<CommonDialog> choose = null)
         {
             dialogs[typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic)] = f =>
             {
@@ -141,7 +141,7 @@ namespace BravaTro.Tests
 
         static T Get<T>(object o, string name) => (T)Field(o, name);
 
-        static object Call(object o, string name, params object[] args)
+        internal static object Call(object o, string name, params object[] args)
         {
             for (var t = o.GetType(); t != null; t = t.BaseType)
             {

@@ -111,6 +111,33 @@ namespace BravaTro.Tests
         }
 
         [Fact]
+        public void UpdateOfSilentDeviceEndsWithoutConfirmation()
+        {
+            // устройство принимает соединение и молчит: "Обновить ПО" ждёт подтверждения запроса даты 5 с (ответ через 20 с - только чтобы не зависнуть)
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            System.Threading.Tasks.Task.Delay(20000).ContinueWith(t => silent.AcceptTcpClient().GetStream().Write(new byte[] { 88, 88 }, 0, 2));
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "update_" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (var file in new[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" })
+                File.WriteAllText(Path.Combine(dir, file), "x");
+            NewControlScreensTests.Ui(() =>
+            {
+                var control = MainForm.controlControl;
+                var status = new Status { ID = "silent", ProtonName = "Немое", IP = Ip, Port = ((IPEndPoint)silent.LocalEndpoint).Port };
+                control.source.Add(status);
+                control.FillTable();
+                var grid = NewControlScreensTests.Grid(control);
+                NewControlScreensTests.Call(grid, "OnCellMouseDown", new System.Windows.Forms.DataGridViewCellMouseEventArgs(1, NewControlScreensTests.Cell(control, "silent", 1).RowIndex, 0, 0,
+                    new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Right, 1, 0, 0, 0)));
+                NewControlScreensTests.OnCommonDialog(d => ((System.Windows.Forms.FolderBrowserDialog)d).SelectedPath = dir);
+                var menu = (System.Windows.Forms.ContextMenuStrip)grid.ContextMenuStrip;
+                NewControlScreensTests.Call(control, "contextMenuStrip1_ItemClicked", null, new System.Windows.Forms.ToolStripItemClickedEventArgs(menu.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(x => x.Text == "Обновить ПО")));
+                control.source.Remove(status);
+                Assert.Equal(new[] { "Ошибка передачи файлов: Нет подтверждения команды от BravaTro" }, NewControlScreensTests.messages);
+            });
+        }
+
+        [Fact]
         public void LogFileComesFromDevice()
         {
             Global.logger.AddSink(SinkType.File, Path.GetTempFileName(), Severity.Info, true);

@@ -799,6 +799,7 @@ namespace NewControl.MainControls
             {
                 while(_continue == true)
                 {
+                    Application.DoEvents();
                     var size = sock.Available;
                     if(size == 0) continue;
                     var received = new byte[size];
