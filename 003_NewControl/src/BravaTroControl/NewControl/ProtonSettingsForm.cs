@@ -28,6 +28,7 @@ namespace NewControl
         private readonly Database _db;
         public static Database UploadDb;
         private int formWidth;
+        private Thread exchangeThread;
         public string NewName;
         public ProtonSettingsForm(Database settingDb)
         {
@@ -283,7 +284,7 @@ namespace NewControl
                 Close();
             }
 
-            var exchangeThread = new Thread(CreateEmptyDb);
+            exchangeThread = new Thread(CreateEmptyDb);
             exchangeThread.Start();
         }
 
@@ -741,6 +742,7 @@ namespace NewControl
         {
             if (DialogResult != DialogResult.OK)
                 return;
+            exchangeThread.Join(); // пустая база выгрузки создаётся в потоке, начатом при загрузке
             GetSettings();
             UploadDb.StartTransaction();
             UploadDb.AddSettings(_db.SelectActiveSettings());
