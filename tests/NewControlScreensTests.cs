@@ -548,13 +548,22 @@ namespace BravaTro.Tests
                     document.AllowToCreateNewDocumentCheckBox.Checked = !defaults.AllowToCreateNewDocument;
                     weighter.MaxWeightTextBox.Text = "15";
                     OnCommonDialog(); // файл настроек не сохраняется: под Mono диалог файла, закрытый не кнопкой, - отмена
-                    Click(f, "CreateButton");
+                    Call(f, "ProcessDialogKey", Keys.Enter); // Enter - сохранение
                 });
                 Call(control, "contextMenuStrip1_ItemClicked", new object[] { null, new ToolStripItemClickedEventArgs(Get<ContextMenuStrip>(control, "contextMenuStrip1").Items.Cast<ToolStripItem>().Single(x => x.Text == "Настроить оффлайн")) });
                 var written = ProtonSettingsForm.UploadDb.SelectActiveSettings();
                 Assert.Equal(("Линия 2", !defaults.AllowToCreateNewDocument, defaults.AllowToMakeMore, 15.0), (written.ProtonName, written.AllowToCreateNewDocument, written.AllowToMakeMore, written.MaxWeight));
                 Assert.Equal(defaults.WeightersId, written.WeightersId);
                 Assert.NotEmpty(ProtonSettingsForm.UploadDb.SelectNetworkConfigs());
+
+                // настройки с устройства (как у "Настроить"), весов которых нет в списке: сохраняются с первыми весами списка
+                var device = new DatabaseFactory().CreateDatabase(true);
+                var stored = device.SelectActiveSettings();
+                stored.WeightersId = "W99999";
+                device.UpdateSettings(stored);
+                OnDialog<ProtonSettingsForm>(f => Click(f, "CreateButton"));
+                Assert.Equal(DialogResult.OK, new ProtonSettingsForm(device).ShowDialog());
+                Assert.Equal(device.SelectWeighters()[0].ExtId, ProtonSettingsForm.UploadDb.SelectActiveSettings().WeightersId);
             });
         }
 

@@ -351,7 +351,7 @@ namespace NewControl
             // 
             // ProtonSettingsForm
             // 
-            this.AcceptButton = this.CancelButton1;
+            this.AcceptButton = this.CreateButton;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.DodgerBlue;

@@ -464,7 +464,7 @@ namespace NewControl
             {
                 _weighterSettings.ProtocolComboBox.Items.Add(t.Name);
             }
-            var weighter = weighters.Find(x => x.ExtId == settings.WeightersId);
+            var weighter = weighters.Find(x => x.ExtId == settings.WeightersId) ?? weighters.FirstOrDefault();
             if (weighter == null)
                 return;
             _weighterSettings.ComSpeedСomboBox.SelectedItem = weighter.ComSpeed.ToString();
@@ -473,7 +473,7 @@ namespace NewControl
             if (_weighterSettings.ComParityComboBox.SelectedItem == null)
                 _weighterSettings.ComParityComboBox.SelectedItem = "NONE";
             _weighterSettings.ComStopBitsComboBox.SelectedItem = weighter.ComStopBits.ToString();
-            _weighterSettings.ProtocolComboBox.SelectedIndex = weighters.FindIndex(x => x.ExtId == settings.WeightersId);
+            _weighterSettings.ProtocolComboBox.SelectedIndex = weighters.IndexOf(weighter);
             _weighterSettings.PrecisionMaskedTextBox.Text = weighter.Precision.ToString();
             if (weighter.ExtId != "W00013")
             {
