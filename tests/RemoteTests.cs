@@ -91,7 +91,7 @@ namespace BravaTro.Tests
             NewControlScreensTests.Ui(() =>
             {
                 var control = MainForm.controlControl;
-                var status = new Status { ID = Global.setting.ExtId, ProtonName = Global.setting.ProtonName, IP = Ip, Port = Port };
+                var status = new Status { ID = "", ProtonName = Global.setting.ProtonName, IP = Ip, Port = Port }; // запись без ID, как в settings.xml без него
                 control.source.Add(status);
                 control.FillTable();
                 var grid = NewControlScreensTests.Grid(control);

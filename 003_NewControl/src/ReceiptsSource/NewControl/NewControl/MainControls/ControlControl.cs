@@ -132,16 +132,16 @@ namespace NewControl.MainControls
                     ProtonName = e.Value.ToString(),
                     IP = ipPort[0],
                     Port = Convert.ToInt32(ipPort[1]),
-                    ID = ""
+                    ID = null
                 };
                 var thread = new Thread(RenameProtonThread);
                 thread.Start();
-                while(String.IsNullOrEmpty(newStatus.ID) && MainForm.mainForm.progressBar1.TimerEnabled())
+                while(newStatus.ID == null && MainForm.mainForm.progressBar1.TimerEnabled())
                 {
                     Application.DoEvents();
                 }
                 MainForm.mainForm.progressBar1.StopTimer();
-                if(!string.IsNullOrEmpty(newStatus.ID))
+                if(newStatus.ID != null) // ID записи (и пустой) ставит поток, когда устройство подтвердило
                 {
                     MessageBox.Show(@"Имя изменено!");
                     status.ProtonName = newStatus.ProtonName;
