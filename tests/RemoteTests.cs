@@ -208,6 +208,21 @@ namespace BravaTro.Tests
             var lines = connection.CommState.Buffer.ToString().Split(Convert.ToChar(0x1C));
             Assert.True(scanned);
             Assert.Equal(5, lines.Length);
+
+            // устройство закрывает соединение, не ответив: приём - ошибка сразу, не по времени ожидания; отправка в закрытое - ошибка
+            NewControlScreensTests.Ui(() => { }); // окна-сообщения соединения закрывает поток окон
+            var device = new TcpListener(IPAddress.Loopback, 0);
+            device.Start();
+            connection = new AsynchronousConnection((IPEndPoint)device.LocalEndpoint);
+            Assert.True(connection.Connect(5000));
+            device.AcceptTcpClient().Close();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.False(connection.Receive(10000));
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 5000);
+            connection.Send(BitConverter.GetBytes(1), 1000);
+            Thread.Sleep(200);
+            Assert.False(connection.Send(BitConverter.GetBytes(1), 5000));
+            connection.Close(1000);
         }
 
         [Fact]

@@ -152,6 +152,7 @@ namespace NewControl.Utils
           {
             _cancellationEvent.Set();
           }
+          return;
         }
         lock(_lock)
         {
@@ -196,7 +197,7 @@ namespace NewControl.Utils
 
         SocketError errorCode;
         var bytesCount = commState.WorkSocket.EndReceive(asyncResult, out errorCode);
-        if (bytesCount == 0 && errorCode != SocketError.Success)
+        if (bytesCount == 0 || errorCode != SocketError.Success)
         {
           MessageBox.Show(string.Format("Не удалось получить сообщение от BravaTro по адресу {0}:{1}, ошибка: {2}", 
             _pspEndpoint.Address, _pspEndpoint.Port, errorCode),
@@ -205,12 +206,13 @@ namespace NewControl.Utils
           {
             _cancellationEvent.Set();
           }
+          return;
         }
         int offset = 0;
-        if (bytesCount >= 4 && CommState.ReceivedTotalSize < 4)
+        if (bytesCount >= 4 && commState.ReceivedTotalSize < 4)
         {
           // Расчет размера принимаемого пакета
-          var sizeBytes = CommState.TemporaryBuffer; 
+          var sizeBytes = commState.TemporaryBuffer; 
           commState.IncomingPackageSize = BitConverter.ToInt32(sizeBytes, 0); 
           commState.IncomingPackageSize = commState.IncomingPackageSize + 4 + 2; // мы пишем размер в начало сообщения, но в самом сообщении еще конец строки ставим. 4 - int32 sizof, 2 - длинна 0x0D0x0A
           offset += 4; // чтобы пропустить размер в строке, который мы уже прочитали.
@@ -219,7 +221,7 @@ namespace NewControl.Utils
         commState.ReceivedTotalSize += bytesCount;
         commState.Buffer.Append(data);
 
-        if (CommState.IncomingPackageSize == CommState.ReceivedTotalSize && CommState.ReceivedTotalSize > 2)
+        if (commState.IncomingPackageSize == commState.ReceivedTotalSize && commState.ReceivedTotalSize > 2)
         {
           // приняли всё сообщение
           commState.Buffer.Remove(0, 2); //remove space, we don't need it
@@ -231,7 +233,7 @@ namespace NewControl.Utils
         else
         {
           // приняли не всё сообщение - ждём ещё
-          CommState.WorkSocket.BeginReceive(CommState.TemporaryBuffer, 0, CommState.TemporaryBufferSize, SocketFlags.None, ReceiveCallback, commState);
+          commState.WorkSocket.BeginReceive(commState.TemporaryBuffer, 0, commState.TemporaryBufferSize, SocketFlags.None, ReceiveCallback, commState);
         }
       }
       catch (Exception err)
