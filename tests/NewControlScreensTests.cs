@@ -100,7 +100,7 @@ namespace BravaTro.Tests
         static void PressOk(Type form) => dialogs[form] = f => Click(f.Controls.Cast<Control>().First(c => c is Button && (c.Text == "OK" || c.Text == "Print")));
 
         // стандартный диалог Mono (папка, файл, принтер): выбор пользователя в самом диалоге и OK
-        static void OnCommonDialog(Action<CommonDialog> choose = null)
+        internal static void OnCommonDialog(Action<CommonDialog> choose = null)
         {
             dialogs[typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic)] = f =>
             {
@@ -141,7 +141,7 @@ namespace BravaTro.Tests
 
         static T Get<T>(object o, string name) => (T)Field(o, name);
 
-        static object Call(object o, string name, params object[] args)
+        internal static object Call(object o, string name, params object[] args)
         {
             for (var t = o.GetType(); t != null; t = t.BaseType)
             {
@@ -583,13 +583,22 @@ namespace BravaTro.Tests
                     document.AllowToCreateNewDocumentCheckBox.Checked = !defaults.AllowToCreateNewDocument;
                     weighter.MaxWeightTextBox.Text = "15";
                     OnCommonDialog(); // файл настроек не сохраняется: под Mono диалог файла, закрытый не кнопкой, - отмена
-                    Click(f, "CreateButton");
+                    Call(f, "ProcessDialogKey", Keys.Enter); // Enter - сохранение
                 });
                 Call(control, "contextMenuStrip1_ItemClicked", new object[] { null, new ToolStripItemClickedEventArgs(Get<ContextMenuStrip>(control, "contextMenuStrip1").Items.Cast<ToolStripItem>().Single(x => x.Text == "Настроить оффлайн")) });
                 var written = ProtonSettingsForm.UploadDb.SelectActiveSettings();
                 Assert.Equal(("Линия 2", !defaults.AllowToCreateNewDocument, defaults.AllowToMakeMore, 15.0), (written.ProtonName, written.AllowToCreateNewDocument, written.AllowToMakeMore, written.MaxWeight));
                 Assert.Equal(defaults.WeightersId, written.WeightersId);
                 Assert.NotEmpty(ProtonSettingsForm.UploadDb.SelectNetworkConfigs());
+
+                // настройки с устройства (как у "Настроить"), весов которых нет в списке: сохраняются с первыми весами списка
+                var device = new DatabaseFactory().CreateDatabase(true);
+                var stored = device.SelectActiveSettings();
+                stored.WeightersId = "W99999";
+                device.UpdateSettings(stored);
+                OnDialog<ProtonSettingsForm>(f => Click(f, "CreateButton"));
+                Assert.Equal(DialogResult.OK, new ProtonSettingsForm(device).ShowDialog());
+                Assert.Equal(device.SelectWeighters()[0].ExtId, ProtonSettingsForm.UploadDb.SelectActiveSettings().WeightersId);
             });
         }
 

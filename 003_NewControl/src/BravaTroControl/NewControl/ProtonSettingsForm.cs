@@ -28,6 +28,7 @@ namespace NewControl
         private readonly Database _db;
         public static Database UploadDb;
         private int formWidth;
+        private Thread exchangeThread;
         public string NewName;
         public ProtonSettingsForm(Database settingDb)
         {
@@ -283,7 +284,7 @@ namespace NewControl
                 Close();
             }
 
-            var exchangeThread = new Thread(CreateEmptyDb);
+            exchangeThread = new Thread(CreateEmptyDb);
             exchangeThread.Start();
         }
 
@@ -463,7 +464,7 @@ namespace NewControl
             {
                 _weighterSettings.ProtocolComboBox.Items.Add(t.Name);
             }
-            var weighter = weighters.Find(x => x.ExtId == settings.WeightersId);
+            var weighter = weighters.Find(x => x.ExtId == settings.WeightersId) ?? weighters.FirstOrDefault();
             if (weighter == null)
                 return;
             _weighterSettings.ComSpeedСomboBox.SelectedItem = weighter.ComSpeed.ToString();
@@ -472,7 +473,7 @@ namespace NewControl
             if (_weighterSettings.ComParityComboBox.SelectedItem == null)
                 _weighterSettings.ComParityComboBox.SelectedItem = "NONE";
             _weighterSettings.ComStopBitsComboBox.SelectedItem = weighter.ComStopBits.ToString();
-            _weighterSettings.ProtocolComboBox.SelectedIndex = weighters.FindIndex(x => x.ExtId == settings.WeightersId);
+            _weighterSettings.ProtocolComboBox.SelectedIndex = weighters.IndexOf(weighter);
             _weighterSettings.PrecisionMaskedTextBox.Text = weighter.Precision.ToString();
             if (weighter.ExtId != "W00013")
             {
@@ -741,6 +742,7 @@ namespace NewControl
         {
             if (DialogResult != DialogResult.OK)
                 return;
+            exchangeThread.Join(); // пустая база выгрузки создаётся в потоке, начатом при загрузке
             GetSettings();
             UploadDb.StartTransaction();
             UploadDb.AddSettings(_db.SelectActiveSettings());
