@@ -608,7 +608,7 @@ namespace ZenreNex
             return true;
         }
 
-        private object GetDocument(string doсId ,Doc1CPSP pspSetting, Hashtable recordData) 
+        private object GetDocument(string docId ,Doc1CPSP pspSetting, Hashtable recordData) 
         {
             object doc = null;
             bool newDoc = false;
@@ -622,13 +622,13 @@ namespace ZenreNex
                                          new object[] { "ДокументМенеджер." + pspSetting.nameDoc });
 
                 //пытаемся найти документ сначала
-                if (!string.IsNullOrEmpty(doсId))
+                if (!string.IsNullOrEmpty(docId))
                 {
                     object guid = type1C.InvokeMember("NewObject",
                                              BindingFlags.Public | BindingFlags.InvokeMethod,
                                              null,
                                              connection,
-                                             new object[] { "УникальныйИдентификатор", doсId });
+                                             new object[] { "УникальныйИдентификатор", docId });
                     try
                     {
                         object ссылка = objMetaData.GetType().InvokeMember("ПолучитьСсылку",
