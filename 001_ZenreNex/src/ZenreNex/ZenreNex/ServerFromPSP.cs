@@ -146,15 +146,15 @@ namespace ZenreNex
                 return false;
             }
 
-            XmlNodeList element1С = doc.GetElementsByTagName("Tabel");
-            if (element1С.Count != 1)
+            XmlNodeList element1C = doc.GetElementsByTagName("Tabel");
+            if (element1C.Count != 1)
             {
                 Logger.AddLog("Ошибка! в разборе файла " + fileParameterFile + ", нет элементов у Tabel", 1);
                 return false;
             }
 
-            XmlNode connectorName = element1С[0].Attributes.GetNamedItem("connectorName");
-            XmlNode connectionString = element1С[0].Attributes.GetNamedItem("connectionString");
+            XmlNode connectorName = element1C[0].Attributes.GetNamedItem("connectorName");
+            XmlNode connectionString = element1C[0].Attributes.GetNamedItem("connectionString");
 
             if (connectionString == null || connectorName == null)
             {
