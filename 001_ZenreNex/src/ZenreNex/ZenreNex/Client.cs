@@ -160,14 +160,14 @@ namespace ZenreNex
             }
             else if (cmdArray[0] == "{sendBarcodeTo1C}")
             {
-                string error2;
-                if (connector1c == null || !connector1c.addMSG(cmdArray, out error2))
+                string docId;
+                if (connector1c == null || !connector1c.addMSG(cmdArray, out docId))
                 {
                     answer = "Ошибка, см. лог на ПК";
                 }
                 else
                 {
-                    answer += error2;
+                    answer += docId;
                 }
             }
             else if (cmdArray[0] == "{addRowInTxtData}") // {addRowInTxtData}{~}наимНомерТаре{~}строка
