@@ -23,10 +23,10 @@ namespace ZenreNex
 
             try
             {
-                int needLenght = len;
+                int needLength = len;
                 int readByte = 0;
 
-                while (needLenght != 0)
+                while (needLength != 0)
                 {
                     //Проверка таймаута
                     if (SW.ElapsedMilliseconds > 60000)
@@ -38,15 +38,15 @@ namespace ZenreNex
                     {
                         readByte = client.Available;
 
-                        if (readByte > needLenght)
+                        if (readByte > needLength)
                         {
-                            readByte = needLenght;
+                            readByte = needLength;
                         }
                         //Чтение и добавление во временный лист
                         resultTemp = new byte[readByte];
                         stream.Read(resultTemp, 0, readByte);
                         resultListByte.AddRange(resultTemp);
-                        needLenght -= readByte;
+                        needLength -= readByte;
                     }
                 }
 
