@@ -147,7 +147,7 @@ namespace ZenreNex
             string[] cmdArray = cmd.Split(sepstr, StringSplitOptions.None);
 
             string answer = "{OK}";
-            byte[] finReplay;
+            byte[] finReply;
 
             if (cmdArray.Length == 0)
             {
@@ -204,9 +204,9 @@ namespace ZenreNex
 
 
 
-            finReplay = System.Text.Encoding.GetEncoding(1251).GetBytes(answer);
+            finReply = System.Text.Encoding.GetEncoding(1251).GetBytes(answer);
 
-            if (!SendMsg(stream, finReplay))
+            if (!SendMsg(stream, finReply))
             {
                 Logger.AddLog("Ошибка при отправке пакета PSP!", 1, false);
             }
