@@ -17,8 +17,8 @@ namespace ZenreNex
         SettingsServer settings;
         Thread process;
         bool runProc;
-        object spandSave;
-        object spand;
+        object writeModeSave;
+        object writeModeSpend;
 
         private object _lock = new object();
         //очередь команды на отправку пакетов с штриш-кодами у коннектора
@@ -572,16 +572,16 @@ namespace ZenreNex
             docId = "";
             try
             {
-                object parmetrWrite = spandSave;
+                object writeMode = writeModeSave;
                 if (pspSetting.spend)
                 {
-                    parmetrWrite = spand;
+                    writeMode = writeModeSpend;
                 }
                 var valueWrite = doc.GetType().InvokeMember("Записать",
                                          BindingFlags.Public | BindingFlags.InvokeMethod | BindingFlags.Static,
                                          null,
                                          doc,
-                                         new[] { parmetrWrite });
+                                         new[] { writeMode });
 
                 var docRefParam = doc.GetType().InvokeMember("Ссылка",
                                          BindingFlags.Public | BindingFlags.GetProperty,
@@ -824,12 +824,12 @@ namespace ZenreNex
                 }   
                 
                 
-                spandSave = modeWriteDocument.GetType().InvokeMember("Запись",
+                writeModeSave = modeWriteDocument.GetType().InvokeMember("Запись",
                                                         BindingFlags.Public | BindingFlags.GetProperty,
                                                         null,
                                                         modeWriteDocument,
                                                         new object[] { });
-                spand = modeWriteDocument.GetType().InvokeMember("Проведение",
+                writeModeSpend = modeWriteDocument.GetType().InvokeMember("Проведение",
                                                         BindingFlags.Public | BindingFlags.GetProperty,
                                                         null,
                                                         modeWriteDocument,
