@@ -22,9 +22,9 @@ namespace ZenreNex
 
         private object _lock = new object();
         //очередь команды на отправку пакетов с штриш-кодами у коннектора
-        private List<string[]> msgPull = new List<string[]>();
-        //документы по которым были ошибки, вычищаются после чтения с очереди msgPull
-        private List<string> msgErrorPull = new List<string>();
+        private List<string[]> msgPool = new List<string[]>();
+        //документы по которым были ошибки, вычищаются после чтения с очереди msgPool
+        private List<string> msgErrorPool = new List<string>();
 
         public void stop()
         {
@@ -69,10 +69,10 @@ namespace ZenreNex
             {
                 lock (_lock)
                 {
-                    msgPull.Add(data);
-                    if (msgErrorPull.Contains(data[1]))
+                    msgPool.Add(data);
+                    if (msgErrorPool.Contains(data[1]))
                     {
-                        msgErrorPull.Remove(data[1]);
+                        msgErrorPool.Remove(data[1]);
                         return false;
                     }
                     return true;
@@ -97,22 +97,22 @@ namespace ZenreNex
                         continue;
                     }
 
-                    List<string[]> msgPullTmp;
+                    List<string[]> msgPoolTmp;
                     lock (_lock)
                     {
-                        msgPullTmp = new List<string[]>(msgPull);
-                        msgPull.Clear();
+                        msgPoolTmp = new List<string[]>(msgPool);
+                        msgPool.Clear();
                     }
 
-                    foreach(string[] data in msgPullTmp)
+                    foreach(string[] data in msgPoolTmp)
                     {
                         string docId = "";
                         lock (_lock)
                         {
                             if(!sendBarcodeTo1C(data, out docId))
                             {
-                                if (!msgErrorPull.Contains(data[1]))
-                                    msgErrorPull.Add(data[1]);
+                                if (!msgErrorPool.Contains(data[1]))
+                                    msgErrorPool.Add(data[1]);
                             }
                         }
                     }
