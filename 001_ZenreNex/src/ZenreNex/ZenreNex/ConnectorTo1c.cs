@@ -858,16 +858,16 @@ namespace ZenreNex
 
             if (data.Length == 5)
             {
-                string[] DV = { "{p}" };
-                string[] DVn = { "{pn}" };
+                string[] pairSeparator = { "{p}" };
+                string[] nameValueSeparator = { "{pn}" };
 
-                string[] forDV = data[4].Split(DV, StringSplitOptions.None);
-                foreach (string Valstr in forDV)
+                string[] pairs = data[4].Split(pairSeparator, StringSplitOptions.None);
+                foreach (string pair in pairs)
                 {
-                    string[] forDVn = Valstr.Split(DVn, StringSplitOptions.None);
-                    if (forDVn.Length == 2)
+                    string[] nameValue = pair.Split(nameValueSeparator, StringSplitOptions.None);
+                    if (nameValue.Length == 2)
                     {
-                        recordData.Add(forDVn[0], forDVn[1]);
+                        recordData.Add(nameValue[0], nameValue[1]);
                     }
                 }
             }
