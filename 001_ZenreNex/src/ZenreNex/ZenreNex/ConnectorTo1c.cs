@@ -142,14 +142,14 @@ namespace ZenreNex
         private void CreateDocument_InsertValueFieldForMatch(AdditionalField field, object data)
         {
             object value = field.value;
-            var textV = field.match.Split('|');
+            var matchParts = field.match.Split('|');
             
-            if (textV.Length != 3)
+            if (matchParts.Length != 3)
                 return;
 
-            var first = type1C.InvokeMember(textV[0], BindingFlags.Public | BindingFlags.GetProperty, null, data, new object[] { });
-            var second = type1C.InvokeMember(textV[2], BindingFlags.Public | BindingFlags.GetProperty, null, data, new object[] { });
-            switch (textV[1])// может быть один из  "*" "/" "+" "-"
+            var first = type1C.InvokeMember(matchParts[0], BindingFlags.Public | BindingFlags.GetProperty, null, data, new object[] { });
+            var second = type1C.InvokeMember(matchParts[2], BindingFlags.Public | BindingFlags.GetProperty, null, data, new object[] { });
+            switch (matchParts[1])// может быть один из  "*" "/" "+" "-"
             {
                 case "*":
                     value = (dynamic)first * (dynamic)second;
@@ -185,7 +185,7 @@ namespace ZenreNex
                 {
                     i++;
                     string p = "p" + i;
-                    string textV = recordData[s] as string;
+                    string paramValue = recordData[s] as string;
 
                     if (query.Contains("int[" + s + "]"))
                     {
@@ -193,7 +193,7 @@ namespace ZenreNex
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
                                          objQuery,
-                                         new object[] { p, Convert.ToInt32(textV) });
+                                         new object[] { p, Convert.ToInt32(paramValue) });
                         query = query.Replace("int[" + s + "]", "&" + p);
                     }
                     else
@@ -202,7 +202,7 @@ namespace ZenreNex
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
                                          objQuery,
-                                         new object[] { p, textV });
+                                         new object[] { p, paramValue });
                         query = query.Replace("[" + s + "]", "&" + p);
                     }
                 }
