@@ -222,26 +222,26 @@ namespace ZenreNex
                                          null,
                                          objQuery,
                                          new object[] { });
-            var objTabel = objResult.GetType().InvokeMember("Выгрузить",
+            var objTable = objResult.GetType().InvokeMember("Выгрузить",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
                                          objResult,
                                          new object[] { });
 
-            int count = Convert.ToInt32(objTabel.GetType().InvokeMember("Количество",
+            int count = Convert.ToInt32(objTable.GetType().InvokeMember("Количество",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
-                                         objTabel,
+                                         objTable,
                                          new object[] { }));
             if (count == 0)
             {
                 return;
             }
 
-            var objRecord = objTabel.GetType().InvokeMember("Get",
+            var objRecord = objTable.GetType().InvokeMember("Get",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
-                                         objTabel,
+                                         objTable,
                                          new object[] { 0 });
             var getV = type1C.InvokeMember("Value", BindingFlags.Public | BindingFlags.GetProperty, null, objRecord, new object[] { });
  
@@ -249,7 +249,7 @@ namespace ZenreNex
             data.GetType().InvokeMember(field.name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.PutDispProperty | BindingFlags.DeclaredOnly, null, data, arryP);
 
             Marshal.ReleaseComObject(objResult);
-            Marshal.ReleaseComObject(objTabel);
+            Marshal.ReleaseComObject(objTable);
             Marshal.ReleaseComObject(objQuery);
         }
 
@@ -399,27 +399,27 @@ namespace ZenreNex
                                          null,
                                          objQuery,
                                          new object[] { });
-            var objTabel = objResult.GetType().InvokeMember("Выгрузить",
+            var objTable = objResult.GetType().InvokeMember("Выгрузить",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
                                          objResult,
                                          new object[] { });
 
 
-            if (Convert.ToInt32(objTabel.GetType().InvokeMember("Количество",
+            if (Convert.ToInt32(objTable.GetType().InvokeMember("Количество",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
-                                         objTabel,
+                                         objTable,
                                          new object[] { })) == 0)
             {
                 return null;
             }
 
 
-            var objRecord = objTabel.GetType().InvokeMember("Get",
+            var objRecord = objTable.GetType().InvokeMember("Get",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
-                                         objTabel,
+                                         objTable,
                                          new object[] { 0 });
 
             var obj = type1C.InvokeMember("Goods",
@@ -429,7 +429,7 @@ namespace ZenreNex
                                         new object[] { });
 
             Marshal.ReleaseComObject(objResult);
-            Marshal.ReleaseComObject(objTabel);
+            Marshal.ReleaseComObject(objTable);
             Marshal.ReleaseComObject(objQuery);
 
             return obj;
@@ -466,25 +466,25 @@ namespace ZenreNex
                                          connection,
                                          new object[] { objGGUID }));
 
-                object objTabel = doc.GetType().InvokeMember(pspSetting.tabelName,
+                object objTable = doc.GetType().InvokeMember(pspSetting.tabelName,
                                          BindingFlags.Public | BindingFlags.GetProperty,
                                          null,
                                          doc,
                                          null);
 
-                int count = Convert.ToInt32(objTabel.GetType().InvokeMember("Количество",
+                int count = Convert.ToInt32(objTable.GetType().InvokeMember("Количество",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
-                                         objTabel,
+                                         objTable,
                                          new object[] { }));
                 object objFindNode = null;
                 double count_goods = 0.0;
                 for (int i = 0; i < count; ++i)
                 {
-                    var objTabelRecord = objTabel.GetType().InvokeMember("Получить",
+                    var objTabelRecord = objTable.GetType().InvokeMember("Получить",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
-                                         objTabel,
+                                         objTable,
                                          new object[] { i });
 
                     var objTabelRecordGoods = objTabelRecord.GetType().InvokeMember(pspSetting.fieldName,
@@ -516,10 +516,10 @@ namespace ZenreNex
 
                 if (objFindNode == null)
                 {
-                    objFindNode = objTabel.GetType().InvokeMember("Добавить",
+                    objFindNode = objTable.GetType().InvokeMember("Добавить",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
-                                         objTabel,
+                                         objTable,
                                          new object[] {  });
                 }
 
