@@ -455,7 +455,7 @@ namespace ZenreNex
                     return false;
                 }
 
-                var objGGUID = type1C.InvokeMember("УникальныйИдентификатор",
+                var objGUID = type1C.InvokeMember("УникальныйИдентификатор",
                                          BindingFlags.Public | BindingFlags.InvokeMethod | BindingFlags.Static,
                                          null,
                                          goods,
@@ -464,7 +464,7 @@ namespace ZenreNex
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
                                          connection,
-                                         new object[] { objGGUID }));
+                                         new object[] { objGUID }));
 
                 object objTable = doc.GetType().InvokeMember(pspSetting.tabelName,
                                          BindingFlags.Public | BindingFlags.GetProperty,
@@ -492,7 +492,7 @@ namespace ZenreNex
                                          null,
                                          objTabelRecord,
                                          null);
-                    objGGUID = type1C.InvokeMember("УникальныйИдентификатор",
+                    objGUID = type1C.InvokeMember("УникальныйИдентификатор",
                                          BindingFlags.Public | BindingFlags.InvokeMethod | BindingFlags.Static,
                                          null,
                                          objTabelRecordGoods,
@@ -502,7 +502,7 @@ namespace ZenreNex
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
                                          connection,
-                                         new object[] { objGGUID })) == objStringGUID)
+                                         new object[] { objGUID })) == objStringGUID)
                     {
                         objFindNode = objTabelRecord;
                         count_goods = Convert.ToDouble(objFindNode.GetType().InvokeMember(pspSetting.fieldCountName,
