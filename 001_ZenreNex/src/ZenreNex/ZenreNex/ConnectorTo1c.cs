@@ -481,21 +481,21 @@ namespace ZenreNex
                 double count_goods = 0.0;
                 for (int i = 0; i < count; ++i)
                 {
-                    var objTabelRecord = objTable.GetType().InvokeMember("Получить",
+                    var objTableRecord = objTable.GetType().InvokeMember("Получить",
                                          BindingFlags.Public | BindingFlags.InvokeMethod,
                                          null,
                                          objTable,
                                          new object[] { i });
 
-                    var objTabelRecordGoods = objTabelRecord.GetType().InvokeMember(pspSetting.fieldName,
+                    var objTableRecordGoods = objTableRecord.GetType().InvokeMember(pspSetting.fieldName,
                                          BindingFlags.Public | BindingFlags.GetProperty,
                                          null,
-                                         objTabelRecord,
+                                         objTableRecord,
                                          null);
                     objGUID = type1C.InvokeMember("УникальныйИдентификатор",
                                          BindingFlags.Public | BindingFlags.InvokeMethod | BindingFlags.Static,
                                          null,
-                                         objTabelRecordGoods,
+                                         objTableRecordGoods,
                                          new object[] { });
 
                     if (Convert.ToString(type1C.InvokeMember("String",
@@ -504,7 +504,7 @@ namespace ZenreNex
                                          connection,
                                          new object[] { objGUID })) == objStringGUID)
                     {
-                        objFindNode = objTabelRecord;
+                        objFindNode = objTableRecord;
                         count_goods = Convert.ToDouble(objFindNode.GetType().InvokeMember(pspSetting.fieldCountName,
                                          BindingFlags.Public | BindingFlags.GetProperty,
                                          null,
