@@ -302,10 +302,10 @@ namespace ZenreNex
             if (field.dataName != null && field.dataMetchName != null && 
                 field.dataTabel != null)
             {
-                var valuePostAdd = new object[] { field.value };
+                var findArgs = new object[] { field.value };
                 if (field.dataMetchName == "НайтиПоРеквизиту" && field.dataFind != null)
                 {
-                    valuePostAdd = new object[] { field.dataFind, field.value };
+                    findArgs = new object[] { field.dataFind, field.value };
                 }
                 
                 string name = "СправочникМенеджер";
@@ -319,7 +319,7 @@ namespace ZenreNex
                 }
 
                 var manager = type1C.InvokeMember("NewObject", BindingFlags.Public | BindingFlags.InvokeMethod, null, connection, new object[] { name + "." + field.dataTabel });
-                value[0] = manager.GetType().InvokeMember(field.dataMetchName, BindingFlags.Public | BindingFlags.InvokeMethod | BindingFlags.Static, null, manager, valuePostAdd);
+                value[0] = manager.GetType().InvokeMember(field.dataMetchName, BindingFlags.Public | BindingFlags.InvokeMethod | BindingFlags.Static, null, manager, findArgs);
                 Marshal.ReleaseComObject(manager);
             }
             else if(recordData.ContainsKey(field.value))
