@@ -55,7 +55,7 @@ namespace ZenreNex
 
     public class ServerFromPSP
     {
-        Thread TCP_Listner; //поток для прослушивания входящих подключений
+        Thread listenerThread; //поток для прослушивания входящих подключений
         TcpListener listener;
         bool run;
         SettingsServer settingsServer;
@@ -70,11 +70,11 @@ namespace ZenreNex
 
             run = false;
             listener.Stop();
-            TCP_Listner.Interrupt();
+            listenerThread.Interrupt();
 
-            if (!TCP_Listner.Join(2000))
+            if (!listenerThread.Join(2000))
             {
-                TCP_Listner.Abort();
+                listenerThread.Abort();
             }
         }
 
@@ -256,8 +256,8 @@ namespace ZenreNex
             settingsServer.settings1C.doc1CPSPList = new List<Doc1CPSP>();
             //Запустим поток для приема подключений 
             run = true;
-            TCP_Listner = new Thread(new ThreadStart(this.RunServer));
-            TCP_Listner.Start();
+            listenerThread = new Thread(new ThreadStart(this.RunServer));
+            listenerThread.Start();
 
             if (ParseParameterFile(settingsServer.appPath))
             {
