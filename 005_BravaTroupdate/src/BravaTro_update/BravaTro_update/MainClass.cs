@@ -178,15 +178,15 @@ namespace RalneRo
 												Byte[] bytes = new Byte[available];
 
 												stream.Read (bytes, 0, available);
-												String request_help = ASCII_Converter.BYTE2ASCII (bytes);
+												String requestText = ASCII_Converter.BYTE2ASCII (bytes);
 												try {
 
 
-														string[] request = request_help.Split (',');
+														string[] request = requestText.Split (',');
 
-														Console.WriteLine (request_help);
+														Console.WriteLine (requestText);
 
-														if (request_help.Contains ("/update_firmware,")) {
+														if (requestText.Contains ("/update_firmware,")) {
 
 																stream.Write (ASCII_Converter.ASCII2BYTE ("OK"), 0, 2);
 
@@ -280,7 +280,7 @@ namespace RalneRo
 		
 
 
-														} else if (request_help.Contains ("/end")) {
+														} else if (requestText.Contains ("/end")) {
 
 
 
@@ -317,7 +317,7 @@ namespace RalneRo
 
 
 
-														} else if (request_help.Contains ("/error_end")) {
+														} else if (requestText.Contains ("/error_end")) {
 
 
 																for (int i = 0; i < fileList_tmp.Count; i++) {
@@ -351,7 +351,7 @@ namespace RalneRo
 																StartBravaTro ();
 
 						
-														} else if (request_help.Contains ("/close")) {
+														} else if (requestText.Contains ("/close")) {
 																
 
 																stream.Write (ASCII_Converter.ASCII2BYTE ("OK"), 0, 2);
@@ -361,7 +361,7 @@ namespace RalneRo
 
 																Process.GetCurrentProcess().Kill();
 
-														} else if (request_help.Contains ("/reboot")) {
+														} else if (requestText.Contains ("/reboot")) {
 							
 
 
