@@ -205,14 +205,14 @@ namespace RalneRo
 																fileList.Add(fileName);
 
 
-																string[] temp_file_name;
-																temp_file_name = fileName.Split ('.');
+																string[] fileNameParts;
+																fileNameParts = fileName.Split ('.');
 																fileName = "";
-																for (int i = 0; i < temp_file_name.Length - 1; i++) {
-																		fileName += temp_file_name [i];
+																for (int i = 0; i < fileNameParts.Length - 1; i++) {
+																		fileName += fileNameParts [i];
 																}
 
-																fileName = fileName + "_tmp." + temp_file_name [temp_file_name.Length - 1];
+																fileName = fileName + "_tmp." + fileNameParts [fileNameParts.Length - 1];
 				
 				
 
