@@ -417,9 +417,9 @@ namespace RalneRo
 						using (FileStream fs = new FileStream ("/home/pi/apps/log.txt", FileMode.Open)) {
 								fs.Seek (0, System.IO.SeekOrigin.End);
 								log_string = DateTime.Now.ToString () + " " + log_string;
-								byte[] title = ASCII_Converter.ASCII2BYTE (log_string);
+								byte[] logBytes = ASCII_Converter.ASCII2BYTE (log_string);
 
-								fs.Write (title, 0, title.Length);
+								fs.Write (logBytes, 0, logBytes.Length);
 
 
 						}
