@@ -31,33 +31,33 @@ namespace RalneRo
 										foreach (string file in Directory.GetFiles("/home/pi/Flash/BravaTro/")) {
 
 												Console.WriteLine (file);
-												String[] fileInfo = file.Split ('/');
+												String[] pathParts = file.Split ('/');
 
-												if (fileInfo [fileInfo.Length - 1] == "sw_database.sqlite") {
+												if (pathParts [pathParts.Length - 1] == "sw_database.sqlite") {
 
 
 
-														if (File.Exists ("/home/pi/" + fileInfo [fileInfo.Length - 1])) {
+														if (File.Exists ("/home/pi/" + pathParts [pathParts.Length - 1])) {
 
-																File.Delete ("/home/pi/" + fileInfo [fileInfo.Length - 1]);
+																File.Delete ("/home/pi/" + pathParts [pathParts.Length - 1]);
 
 														}
 
-														File.Copy (file, "/home/pi/" + fileInfo [fileInfo.Length - 1]);
+														File.Copy (file, "/home/pi/" + pathParts [pathParts.Length - 1]);
 
 
-												} else if (fileInfo [fileInfo.Length - 1] == "Update.txt") {
+												} else if (pathParts [pathParts.Length - 1] == "Update.txt") {
 
 														File.Delete (file);
 
 												} else {
-														if (File.Exists ("/home/pi/apps/" + fileInfo [fileInfo.Length - 1])) {
+														if (File.Exists ("/home/pi/apps/" + pathParts [pathParts.Length - 1])) {
 
-																File.Delete ("/home/pi/apps/" + fileInfo [fileInfo.Length - 1]);
+																File.Delete ("/home/pi/apps/" + pathParts [pathParts.Length - 1]);
 
 														}
 
-														File.Copy (file, "/home/pi/apps/" + fileInfo [fileInfo.Length - 1]);
+														File.Copy (file, "/home/pi/apps/" + pathParts [pathParts.Length - 1]);
 
 
 												}
