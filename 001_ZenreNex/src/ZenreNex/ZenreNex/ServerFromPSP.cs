@@ -224,14 +224,14 @@ namespace ZenreNex
                                     item.fieldCountName = fieldCountName.Value;
                                     item.value = value.Value;
 
-                                    XmlNodeList nodes1 = nodes[i2].ChildNodes;
-                                    for (int i3 = 0; i3 < nodes1.Count; i3++)
+                                    XmlNodeList tableFieldNodes = nodes[i2].ChildNodes;
+                                    for (int i3 = 0; i3 < tableFieldNodes.Count; i3++)
                                     {
-                                        if (nodes1[i3].Name != "Field")
+                                        if (tableFieldNodes[i3].Name != "Field")
                                         {
                                             continue;
                                         }
-                                        ParseParameterFileAddAdditionalField(nodes1[i3], item, false);
+                                        ParseParameterFileAddAdditionalField(tableFieldNodes[i3], item, false);
                                     }
                                 }
                             }
