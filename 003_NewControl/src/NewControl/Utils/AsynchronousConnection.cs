@@ -112,7 +112,7 @@ namespace NewControl.Utils
       }
     }
 
-    public void SyncronousSend(string request, int timeout)
+    public void SynchronousSend(string request, int timeout)
     {
       var buffer = Encoding.GetEncoding(1251).GetBytes(request);
       _socket.Send(buffer, buffer.Length, SocketFlags.None);
