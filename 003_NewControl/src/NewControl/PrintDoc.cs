@@ -17,10 +17,10 @@ namespace NewControl
             List<MainForm.PrintElement[]> result = new List<MainForm.PrintElement[]>();
 
             ///< A4 in hundredths of an inch, 15 mm margins
-            float PriintRectX = System.Convert.ToSingle(15 * 100 / 25.4);    //<Start X
-            float PriintRectY = System.Convert.ToSingle(15 * 100 / 25.4);    //<Start Y
+            float PrintRectX = System.Convert.ToSingle(15 * 100 / 25.4);    //<Start X
+            float PrintRectY = System.Convert.ToSingle(15 * 100 / 25.4);    //<Start Y
             SizeF rect = new SizeF();
-            rect.Height = 1169 - PriintRectY * 2;
+            rect.Height = 1169 - PrintRectY * 2;
             rect.Width = 827;
 
             //<Штрих-код маршрутного листа
@@ -28,9 +28,9 @@ namespace NewControl
             row[0].text = Code128.Calculate(Code128.Encode(doc.ExtId));
             row[0].font = MainForm.GetInstalledFont(0, 36, FontStyle.Regular);
             row[0].H = e.Graphics.MeasureString(row[0].text, row[0].font).Height;
-            row[0].W = rect.Width - PriintRectX * 2;
-            row[0].X = PriintRectX - hardMarginX;
-            row[0].Y = PriintRectY - hardMarginY;
+            row[0].W = rect.Width - PrintRectX * 2;
+            row[0].X = PrintRectX - hardMarginX;
+            row[0].Y = PrintRectY - hardMarginY;
             float docY = row[0].Y + row[0].H;
             row[0].NewPage = false;
             row[0].DrawRect = false;
@@ -43,8 +43,8 @@ namespace NewControl
             row[0].text = "Документ № " + doc.Number + " от " + doc.Date.ToString("dd.MM.yyyy");
             row[0].font = new Font("Arial", 12);
             row[0].H = e.Graphics.MeasureString(row[0].text, row[0].font).Height;
-            row[0].W = rect.Width - PriintRectX * 2;
-            row[0].X = PriintRectX - hardMarginX;
+            row[0].W = rect.Width - PrintRectX * 2;
+            row[0].X = PrintRectX - hardMarginX;
             row[0].Y = docY;
             row[0].NewPage = false;
             row[0].DrawRect = true;
@@ -144,7 +144,7 @@ namespace NewControl
                 if (tmp.Height > H) { H = tmp.Height; }
             }
 
-            W[1] = rect.Width - 2 * PriintRectX - W[0] - W[2] - W[3] - W[4];
+            W[1] = rect.Width - 2 * PrintRectX - W[0] - W[2] - W[3] - W[4];
 
             for (int i = 2; i < result.Count; i++)
             {
@@ -215,7 +215,7 @@ namespace NewControl
                     row[0].Y = prevRow[0].Y + prevRow[0].H;
                     if ((row[0].Y + row[0].H) > rect.Height)
                     {
-                        row[0].Y = PriintRectY - hardMarginY;
+                        row[0].Y = PrintRectY - hardMarginY;
                         prevRow[0].NewPage = true;
                         row[0].NewPage = false;
                     }
