@@ -64,7 +64,7 @@ namespace NewControl.Print
             }
             float[] widths;
             widths = new float[5];
-            float heigth = 0;
+            float height = 0;
             foreach (MainForm.PrintElement[] Row1 in RetVal)
             {
                 Row = Row1;
@@ -74,32 +74,32 @@ namespace NewControl.Print
                 size2 = e.Graphics.MeasureString(Row[5].text, Row[5].font);
                 if (size1.Width + 20 > widths[4])
                     widths[4] = size1.Width + 20;
-                if (size1.Height + 20 > heigth)
-                    heigth = size1.Height + 20 + size2.Height;
+                if (size1.Height + 20 > height)
+                    height = size1.Height + 20 + size2.Height;
                 size1 = e.Graphics.MeasureString(Row[3].text, Row[3].font);
                 if (size1.Width > widths[3])
                     widths[3] = size1.Width;
-                if (size1.Height > heigth)
-                    heigth = size1.Height;
+                if (size1.Height > height)
+                    height = size1.Height;
 
                 size1 = e.Graphics.MeasureString(Row[2].text, Row[2].font);
                 if (size1.Width > widths[2])
                     widths[2] = size1.Width;
-                if (size1.Height > heigth)
-                    heigth = size1.Height;
+                if (size1.Height > height)
+                    height = size1.Height;
 
                 size1 = e.Graphics.MeasureString(Row[0].text, Row[0].font);
                 if (size1.Width > widths[0])
                     widths[0] = size1.Width;
-                if (size1.Height > heigth)
-                    heigth = size1.Height;
+                if (size1.Height > height)
+                    height = size1.Height;
             }
             widths[1] = pageSize.Width - 2 * X - widths[0] - widths[2] - widths[3] - widths[4];
             foreach (MainForm.PrintElement[] PrintRow in RetVal)
             {
                 SizeF boundSize = new SizeF(widths[1], pageSize.Height);
                 SizeF size1 = e.Graphics.MeasureString(PrintRow[1].text, PrintRow[1].font, boundSize);
-                if (size1.Height > heigth) heigth = size1.Height;
+                if (size1.Height > height) height = size1.Height;
             }
             for (int i = 0; i < RetVal.Count; i++)
             {
@@ -138,7 +138,7 @@ namespace NewControl.Print
                     MainForm.PrintElement[] PrevRow = RetVal[i - 1];
                     for (int k = 0; k < Row.Length - 1; k++)
                     {
-                        Row[k].H = heigth;
+                        Row[k].H = height;
                     }
                     Row[0].X = PrevRow[0].X;
                     for (int k = 1; k < Row.Length - 1; k++)
