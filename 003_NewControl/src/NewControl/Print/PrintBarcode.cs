@@ -10,7 +10,7 @@ namespace NewControl.Print
     {
         public static List<MainForm.PrintElement[]> Print(PrintPageEventArgs e, float hardMarginX, float hardMarginY)
         {
-            List<MainForm.PrintElement[]> RetVal = new List<MainForm.PrintElement[]>();
+            List<MainForm.PrintElement[]> result = new List<MainForm.PrintElement[]>();
             System.Drawing.SizeF pageSize = default(System.Drawing.SizeF);
             float Y = Convert.ToSingle(59.05511811023622);
             float X = Convert.ToSingle(59.05511811023622);
@@ -29,7 +29,7 @@ namespace NewControl.Print
                 Row[k].DrawRect = true;
                 Row[k].SF = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
             }
-            RetVal.Add(Row);
+            result.Add(Row);
             for (int i = 0; i < MainForm.dbControl.barcodeControl.CurrentExtId.Count; i++)
             {
                 Barcode barcode = DBList.BarcodeList().Find(x => x.ExtId == MainForm.dbControl.barcodeControl.CurrentExtId[i]);
@@ -60,12 +60,12 @@ namespace NewControl.Print
                 Row[5].SF = new StringFormat() { LineAlignment = StringAlignment.Far, Alignment = StringAlignment.Center };
                 Row[5].DrawRect = false;
 
-                RetVal.Add(Row);
+                result.Add(Row);
             }
             float[] widths;
             widths = new float[5];
             float height = 0;
-            foreach (MainForm.PrintElement[] Row1 in RetVal)
+            foreach (MainForm.PrintElement[] Row1 in result)
             {
                 Row = Row1;
                 SizeF size1;
@@ -95,15 +95,15 @@ namespace NewControl.Print
                     height = size1.Height;
             }
             widths[1] = pageSize.Width - 2 * X - widths[0] - widths[2] - widths[3] - widths[4];
-            foreach (MainForm.PrintElement[] PrintRow in RetVal)
+            foreach (MainForm.PrintElement[] PrintRow in result)
             {
                 SizeF boundSize = new SizeF(widths[1], pageSize.Height);
                 SizeF size1 = e.Graphics.MeasureString(PrintRow[1].text, PrintRow[1].font, boundSize);
                 if (size1.Height > height) height = size1.Height;
             }
-            for (int i = 0; i < RetVal.Count; i++)
+            for (int i = 0; i < result.Count; i++)
             {
-                Row = RetVal[i];
+                Row = result[i];
                 for (int k = 0; k < Row.Length - 1; k++)
                 {
                     Row[k].W = widths[k];
@@ -135,7 +135,7 @@ namespace NewControl.Print
                 }
                 else
                 {
-                    MainForm.PrintElement[] PrevRow = RetVal[i - 1];
+                    MainForm.PrintElement[] PrevRow = result[i - 1];
                     for (int k = 0; k < Row.Length - 1; k++)
                     {
                         Row[k].H = height;
@@ -158,11 +158,11 @@ namespace NewControl.Print
                         Row[k].Y = Row[0].Y;
 
                     }
-                    RetVal[i - 1] = PrevRow;
+                    result[i - 1] = PrevRow;
                 }
-                RetVal[i] = Row;
+                result[i] = Row;
             }
-            return RetVal;
+            return result;
         }
     }
 }
