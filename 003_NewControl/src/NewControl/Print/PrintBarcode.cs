@@ -16,8 +16,7 @@ namespace NewControl.Print
             float X = Convert.ToSingle(59.05511811023622);
             pageSize.Height = 1169 - Y * 2;
             pageSize.Width = 827;
-            MainForm.PrintElement[] Row;
-            Row = new MainForm.PrintElement[6];
+            MainForm.PrintElement[] Row = new MainForm.PrintElement[6];
             Row[0].text = "№";
             Row[1].text = "Наименование";
             Row[2].text = "Упаковка";
@@ -62,16 +61,13 @@ namespace NewControl.Print
 
                 result.Add(Row);
             }
-            float[] widths;
-            widths = new float[5];
+            float[] widths = new float[5];
             float height = 0;
             foreach (MainForm.PrintElement[] Row1 in result)
             {
                 Row = Row1;
-                SizeF size1;
-                size1 = e.Graphics.MeasureString(Row[4].text, Row[4].font);
-                SizeF size2;
-                size2 = e.Graphics.MeasureString(Row[5].text, Row[5].font);
+                SizeF size1 = e.Graphics.MeasureString(Row[4].text, Row[4].font);
+                SizeF size2 = e.Graphics.MeasureString(Row[5].text, Row[5].font);
                 if (size1.Width + 20 > widths[4])
                     widths[4] = size1.Width + 20;
                 if (size1.Height + 20 > height)
