@@ -63,9 +63,9 @@ namespace NewControl.Print
             }
             float[] widths = new float[5];
             float height = 0;
-            foreach (MainForm.PrintElement[] Row1 in result)
+            foreach (MainForm.PrintElement[] resultRow in result)
             {
-                Row = Row1;
+                Row = resultRow;
                 SizeF size1 = e.Graphics.MeasureString(Row[4].text, Row[4].font);
                 SizeF size2 = e.Graphics.MeasureString(Row[5].text, Row[5].font);
                 if (size1.Width + 20 > widths[4])
