@@ -159,8 +159,7 @@ namespace NewControl
                 row[0].text = i.ToString();
                 row[0].font = new Font("Arial", 12);
                 row[1].text = Code128.Calculate(i.ToString());
-                Font fBarcodeFont = MainForm.GetInstalledFont(0, 36, FontStyle.Regular);
-                row[1].font = fBarcodeFont;
+                row[1].font = MainForm.GetInstalledFont(0, 36, FontStyle.Regular);
 
                 for (int j = 0; j < row.Length; j++)
                 {
@@ -294,8 +293,7 @@ namespace NewControl
                 row[1].text = Captions[i];
                 row[1].font = new Font("Arial", 12);
                 row[2].text = Code128.Calculate(BarcodeText[i]);
-                Font fBarcodeFont = MainForm.GetInstalledFont(0, 36, FontStyle.Regular);
-                row[2].font = fBarcodeFont;
+                row[2].font = MainForm.GetInstalledFont(0, 36, FontStyle.Regular);
 
                 for (int j = 0; j < row.Length; j++)
                 {
