@@ -134,7 +134,7 @@ namespace NewControl.Forms
             _pspConnection.Receive(timeout);
             #endregion
             #region "подтверждаем получение ответа"
-            var response = BitConverter.GetBytes((int) 1);
+            var response = BitConverter.GetBytes(1);
             _pspConnection.Send(response, 1000);
             #endregion
             #region обработка полученных данных и их вывод на экран
