@@ -107,7 +107,7 @@ namespace NewControl
                 {
                     using (var command = DB.Connection.CreateCommand())
                     {
-                        command.CommandText = string.Format("DETACH DATABASE SYNC");
+                        command.CommandText = "DETACH DATABASE SYNC";
                         command.ExecuteNonQuery();
                     }
                 }
@@ -172,7 +172,7 @@ namespace NewControl
                 {
                     using (var command = DB.Connection.CreateCommand())
                     {
-                        command.CommandText = string.Format("DETACH DATABASE SYNC");
+                        command.CommandText = "DETACH DATABASE SYNC";
                         command.ExecuteNonQuery();
                     }
                 }
@@ -240,7 +240,7 @@ namespace NewControl
                 {
                     using (var command = db.Connection.CreateCommand())
                     {
-                        command.CommandText = string.Format("DETACH DATABASE SYNC");
+                        command.CommandText = "DETACH DATABASE SYNC";
                         command.ExecuteNonQuery();
                     }
                 }

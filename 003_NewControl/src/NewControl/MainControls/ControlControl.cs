@@ -861,7 +861,7 @@ namespace NewControl.MainControls
                 var masUsedFiles = masFiles.Intersect(streamFiles).ToArray();
                 if(!masUsedFiles.Any())
                 {
-                    throw new Exception(String.Format("В указанной папке нет файлов для обновления!"));
+                    throw new Exception("В указанной папке нет файлов для обновления!");
                 }
 
                 if(masUsedFiles.Count() < masFiles.Count())
