@@ -663,8 +663,8 @@ namespace NewControl.MainControls
                 MainForm.mainForm.progressBar1.caption = currentPathArray[currentPathArray.Length - 1];
                 MainForm.mainForm.progressBar1.Value = Convert.ToInt32((Convert.ToDouble(k) / path.Length) * 100);
                 Application.DoEvents();
-                var mas = File.ReadAllBytes(currentPath);
-                if(mas.Length == 0)
+                var fileBytes = File.ReadAllBytes(currentPath);
+                if(fileBytes.Length == 0)
                 {
                     answer = "/error_end";
                     Socket soc;
@@ -683,7 +683,7 @@ namespace NewControl.MainControls
                 }
                 try
                 {
-                    answer = "/update_firmware," + mas.Length.ToString() + "," + currentPathArray[currentPathArray.Length - 1];
+                    answer = "/update_firmware," + fileBytes.Length.ToString() + "," + currentPathArray[currentPathArray.Length - 1];
                     Socket socket;
                     TcpClient tcpclient;
                     byte[] buf;
@@ -694,7 +694,7 @@ namespace NewControl.MainControls
                         MainForm.mainForm.progressBar1.StopTimer();
                         return err;
                     }
-                    socket.Send(mas);
+                    socket.Send(fileBytes);
                     error = Encoding.ASCII.GetString(GetAnswer(socket));
                     socket.Close();
                     tcpclient.Close();
