@@ -856,17 +856,17 @@ namespace NewControl.MainControls
 
             try
             {
-                var masFiles = new string[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" };
+                var updateFiles = new string[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" };
                 var streamFiles = new DirectoryInfo(filesToCopy).GetFiles().Select(fileInfo => fileInfo.Name);
-                var masUsedFiles = masFiles.Intersect(streamFiles).ToArray();
+                var masUsedFiles = updateFiles.Intersect(streamFiles).ToArray();
                 if(!masUsedFiles.Any())
                 {
                     throw new Exception("В указанной папке нет файлов для обновления!");
                 }
 
-                if(masUsedFiles.Count() < masFiles.Count())
+                if(masUsedFiles.Count() < updateFiles.Count())
                 {
-                    var missed = string.Join(",", masFiles.Except(masUsedFiles).ToList());
+                    var missed = string.Join(",", updateFiles.Except(masUsedFiles).ToList());
                     throw new Exception(String.Format("В указанной папке не хватает файлов для корректного обновления. Список отсутствующих файлов: {0}", missed));
                 }
 
