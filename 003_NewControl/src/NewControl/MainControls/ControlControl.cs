@@ -858,15 +858,15 @@ namespace NewControl.MainControls
             {
                 var updateFiles = new string[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" };
                 var streamFiles = new DirectoryInfo(filesToCopy).GetFiles().Select(fileInfo => fileInfo.Name);
-                var masUsedFiles = updateFiles.Intersect(streamFiles).ToArray();
-                if(!masUsedFiles.Any())
+                var foundFiles = updateFiles.Intersect(streamFiles).ToArray();
+                if(!foundFiles.Any())
                 {
                     throw new Exception("В указанной папке нет файлов для обновления!");
                 }
 
-                if(masUsedFiles.Count() < updateFiles.Count())
+                if(foundFiles.Count() < updateFiles.Count())
                 {
-                    var missed = string.Join(",", updateFiles.Except(masUsedFiles).ToList());
+                    var missed = string.Join(",", updateFiles.Except(foundFiles).ToList());
                     throw new Exception(String.Format("В указанной папке не хватает файлов для корректного обновления. Список отсутствующих файлов: {0}", missed));
                 }
 
@@ -883,7 +883,7 @@ namespace NewControl.MainControls
                 newClient.Close();
                 Thread.Sleep(2000);
 
-                var result = SendFile(masUsedFiles.Select(fileName => Path.Combine(folderBrowserDialog1.SelectedPath, fileName)).ToArray());
+                var result = SendFile(foundFiles.Select(fileName => Path.Combine(folderBrowserDialog1.SelectedPath, fileName)).ToArray());
                 if(result != "OK")
                 {
                     throw new Exception(result);
