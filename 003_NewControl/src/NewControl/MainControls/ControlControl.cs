@@ -857,8 +857,8 @@ namespace NewControl.MainControls
             try
             {
                 var updateFiles = new string[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" };
-                var streamFiles = new DirectoryInfo(filesToCopy).GetFiles().Select(fileInfo => fileInfo.Name);
-                var foundFiles = updateFiles.Intersect(streamFiles).ToArray();
+                var folderFiles = new DirectoryInfo(filesToCopy).GetFiles().Select(fileInfo => fileInfo.Name);
+                var foundFiles = updateFiles.Intersect(folderFiles).ToArray();
                 if(!foundFiles.Any())
                 {
                     throw new Exception("В указанной папке нет файлов для обновления!");
