@@ -849,7 +849,7 @@ namespace NewControl.MainControls
             }
             MainForm.mainForm.Enabled = false;
 
-            var filesToCopy = folderBrowserDialog1.SelectedPath;
+            var updateFolder = folderBrowserDialog1.SelectedPath;
             var ipPort = MainDataGridView.Rows[_selectedRow].Cells[2].Value.ToString().Split(':');
             ip = ipPort[0];
             port = Convert.ToInt32(ipPort[1]);
@@ -857,7 +857,7 @@ namespace NewControl.MainControls
             try
             {
                 var updateFiles = new string[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" };
-                var folderFiles = new DirectoryInfo(filesToCopy).GetFiles().Select(fileInfo => fileInfo.Name);
+                var folderFiles = new DirectoryInfo(updateFolder).GetFiles().Select(fileInfo => fileInfo.Name);
                 var foundFiles = updateFiles.Intersect(folderFiles).ToArray();
                 if(!foundFiles.Any())
                 {
