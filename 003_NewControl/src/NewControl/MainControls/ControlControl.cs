@@ -656,7 +656,7 @@ namespace NewControl.MainControls
             string error = "";
 
             var k = 0;
-            var answer = "";
+            var request = "";
             foreach(var currentPath in path)
             {
                 var currentPathArray = currentPath.Split('\\', '/');
@@ -666,12 +666,12 @@ namespace NewControl.MainControls
                 var fileBytes = File.ReadAllBytes(currentPath);
                 if(fileBytes.Length == 0)
                 {
-                    answer = "/error_end";
+                    request = "/error_end";
                     Socket soc;
                     TcpClient client;
                     byte[] buf;
                     string err;
-                    if(!SendRequest(answer, ip, port + 1, out soc, out client, out buf, out err))
+                    if(!SendRequest(request, ip, port + 1, out soc, out client, out buf, out err))
                     {
                         MainForm.mainForm.panel2.Height += 26;
                         MainForm.mainForm.progressBar1.StopTimer();
@@ -683,12 +683,12 @@ namespace NewControl.MainControls
                 }
                 try
                 {
-                    answer = "/update_firmware," + fileBytes.Length.ToString() + "," + currentPathArray[currentPathArray.Length - 1];
+                    request = "/update_firmware," + fileBytes.Length.ToString() + "," + currentPathArray[currentPathArray.Length - 1];
                     Socket socket;
                     TcpClient tcpclient;
                     byte[] buf;
                     string err;
-                    if(!SendRequest(answer, ip, port + 1, out socket, out tcpclient, out buf, out err))
+                    if(!SendRequest(request, ip, port + 1, out socket, out tcpclient, out buf, out err))
                     {
                         MainForm.mainForm.panel2.Height += 26;
                         MainForm.mainForm.progressBar1.StopTimer();
@@ -700,8 +700,8 @@ namespace NewControl.MainControls
                     tcpclient.Close();
                     if(error != "OK")
                     {
-                        answer = "/error_end";
-                        if(!SendRequest(answer, ip, port + 1, out socket, out tcpclient, out buf, out err))
+                        request = "/error_end";
+                        if(!SendRequest(request, ip, port + 1, out socket, out tcpclient, out buf, out err))
                         {
                             MainForm.mainForm.panel2.Height += 26;
                             MainForm.mainForm.progressBar1.StopTimer();
@@ -725,12 +725,12 @@ namespace NewControl.MainControls
 
             try
             {
-                answer = "/end";
+                request = "/end";
                 Socket socket;
                 TcpClient tcpclient;
                 byte[] buf;
                 string err;
-                if(!SendRequest(answer, ip, port + 1, out socket, out tcpclient, out buf, out err))
+                if(!SendRequest(request, ip, port + 1, out socket, out tcpclient, out buf, out err))
                 {
                     MainForm.mainForm.panel2.Height += 26;
                     MainForm.mainForm.progressBar1.StopTimer();
