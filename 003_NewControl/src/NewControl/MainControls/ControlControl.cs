@@ -870,16 +870,16 @@ namespace NewControl.MainControls
                     throw new Exception(String.Format("В указанной папке не хватает файлов для корректного обновления. Список отсутствующих файлов: {0}", missed));
                 }
 
-                Socket query;
+                Socket socket;
                 TcpClient newClient;
                 byte[] buf;
                 string err;
                 var request = "/update_firmware," + DateTime.Now.ToString("MMddHHmmyyyy");
-                if(!SendRequest(request, ip, port, out query, out newClient, out buf, out err))
+                if(!SendRequest(request, ip, port, out socket, out newClient, out buf, out err))
                 {
                     throw new Exception(err);
                 }
-                query.Close();
+                socket.Close();
                 newClient.Close();
                 Thread.Sleep(2000);
 
