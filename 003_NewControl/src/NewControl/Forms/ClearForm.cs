@@ -80,13 +80,13 @@ namespace NewControl.Forms
                 return;
             }
             b.BackColor = Color.DodgerBlue;
-            string a = b.Name;
-            if (a == "CreateButton")
+            string name = b.Name;
+            if (name == "CreateButton")
             {
                 b.BackgroundImage = Properties.Resources.AcceptInvert;
                 return;
             }
-            if (a != "CancelButton")
+            if (name != "CancelButton")
             {
                 return;
             }
