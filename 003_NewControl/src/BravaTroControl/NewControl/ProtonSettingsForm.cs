@@ -186,7 +186,7 @@ namespace NewControl
             _printerSettings.YOffsetMaskedTextBox.Visible = !useFewPrinters;
             _printerSettings.DPIComboBox.Visible = !useFewPrinters;
             _printerSettings.DisableForwardWaitCheckBox.Visible = !useFewPrinters;
-            _printerSettings.useCommoPrinterSettings = !useFewPrinters;
+            _printerSettings.useCommonPrinterSettings = !useFewPrinters;
             _printerSettings.CommonPrinterPanel.BackColor = useFewPrinters ? Color.White : Color.DodgerBlue;
             _printerSettings.CommonoPrinterLabel.BackColor = useFewPrinters ? Color.White : Color.DodgerBlue;
             _printerSettings.CommonoPrinterLabel.ForeColor = useFewPrinters ? Color.DodgerBlue : Color.White;
@@ -328,12 +328,12 @@ namespace NewControl
                 _printerSettings.DPIComboBox.SelectedIndex = settings.PrinterSettings[0].Dpi == 300 ? 1 : (settings.PrinterSettings[0].Dpi == 600 ? 2 : 0);
                 _printerSettings.DisableForwardWaitCheckBox.Checked =
                     settings.PrinterSettings[0].DisableBackfeed;
-                _printerSettings.useCommoPrinterSettings = true;
+                _printerSettings.useCommonPrinterSettings = true;
             }
             else
             {
                 _printerSettings.MainDataGridView.Rows.Clear();
-                _printerSettings.useCommoPrinterSettings = false;
+                _printerSettings.useCommonPrinterSettings = false;
                 for (int i = 0; i < settings.PrinterSettings.Count(); i++)
                 {
                     _printerSettings.MainDataGridView.Rows.Add();
@@ -530,7 +530,7 @@ namespace NewControl
             settings.UseIdChange = _userSettings.UseIdChangeCheckBox.Checked;
             settings.PrintLastLabel = _printerSettings.PrintLastLabelCheckBox.Checked;
             settings.PrintCopy = _printerSettings.PrintCopyCheckBox.Checked;
-            if (!_printerSettings.useCommoPrinterSettings)
+            if (!_printerSettings.useCommonPrinterSettings)
             {
                 for (int i = 0; i < settings.PrinterSettings.Count(); i++)
                 {
@@ -845,7 +845,7 @@ namespace NewControl
             PrinterSettingsLabel.BackColor = Color.White;
             PrinterSettingsLabel.ForeColor = Color.DodgerBlue;
             _printerSettings.Visible = true;
-            PrinterSettingsChange(!_printerSettings.useCommoPrinterSettings);
+            PrinterSettingsChange(!_printerSettings.useCommonPrinterSettings);
         }
 
         private void WeighterSettings_Click(object sender, EventArgs e)

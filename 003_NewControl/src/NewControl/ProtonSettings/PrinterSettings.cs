@@ -13,7 +13,7 @@ namespace NewControl.ProtonSettings
     /// </summary>
     public class PrinterSettings : UserControl
     {
-        public bool useCommoPrinterSettings = true;
+        public bool useCommonPrinterSettings = true;
 
         public Panel CommonPrinterPanel;
         public Label CommonoPrinterLabel;
