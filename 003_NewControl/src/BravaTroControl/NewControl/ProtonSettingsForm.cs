@@ -188,8 +188,8 @@ namespace NewControl
             _printerSettings.DisableForwardWaitCheckBox.Visible = !useFewPrinters;
             _printerSettings.useCommonPrinterSettings = !useFewPrinters;
             _printerSettings.CommonPrinterPanel.BackColor = useFewPrinters ? Color.White : Color.DodgerBlue;
-            _printerSettings.CommonoPrinterLabel.BackColor = useFewPrinters ? Color.White : Color.DodgerBlue;
-            _printerSettings.CommonoPrinterLabel.ForeColor = useFewPrinters ? Color.DodgerBlue : Color.White;
+            _printerSettings.CommonPrinterLabel.BackColor = useFewPrinters ? Color.White : Color.DodgerBlue;
+            _printerSettings.CommonPrinterLabel.ForeColor = useFewPrinters ? Color.DodgerBlue : Color.White;
             _printerSettings.FewPrintersPanel.BackColor = useFewPrinters ? Color.DodgerBlue : Color.White;
             _printerSettings.FewPrintersLabel.BackColor = useFewPrinters ? Color.DodgerBlue : Color.White;
             _printerSettings.FewPrintersLabel.ForeColor = useFewPrinters ? Color.White : Color.DodgerBlue;

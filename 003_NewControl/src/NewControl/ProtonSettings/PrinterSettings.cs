@@ -16,7 +16,7 @@ namespace NewControl.ProtonSettings
         public bool useCommonPrinterSettings = true;
 
         public Panel CommonPrinterPanel;
-        public Label CommonoPrinterLabel;
+        public Label CommonPrinterLabel;
         public Button SwitchButton;
         public Panel FewPrintersPanel;
         public Label FewPrintersLabel;
@@ -58,9 +58,9 @@ namespace NewControl.ProtonSettings
             BackColor = Color.White;
             Dock = DockStyle.Fill;
             CommonPrinterPanel = FormLayout.Place(this, new Panel { BackColor = Color.DodgerBlue, Height = 27 }, 10, 10, 170);
-            CommonoPrinterLabel = FormLayout.Label(CommonPrinterPanel, "Общие настройки", 5, 0);
-            CommonoPrinterLabel.BackColor = Color.DodgerBlue;
-            CommonoPrinterLabel.ForeColor = Color.White;
+            CommonPrinterLabel = FormLayout.Label(CommonPrinterPanel, "Общие настройки", 5, 0);
+            CommonPrinterLabel.BackColor = Color.DodgerBlue;
+            CommonPrinterLabel.ForeColor = Color.White;
             SwitchButton = FormLayout.ImageButton(this, Properties.Resources.SwitchLeft, 186, 10);
             SwitchButton.Size = new Size(54, 27);
             FewPrintersPanel = FormLayout.Place(this, new Panel { BackColor = Color.White, Height = 27 }, 246, 10, 215);
