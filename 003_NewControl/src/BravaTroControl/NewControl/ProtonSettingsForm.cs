@@ -403,7 +403,7 @@ namespace NewControl
             _otherSettings.OneBarcodeCheckBox.Checked = settings.OneBarcode;
             _otherSettings.SaveDocDetailsCheckBox.Checked = settings.SaveDocDetails;
             _otherSettings.ControlDBSizeCheckBox.Checked = settings.ControlDbSize;
-            _otherSettings.MaxDBSizeMaskedTextBox.Text = settings.MaxDbSize.ToString();
+            _otherSettings.MaxDBSizeTextBox.Text = settings.MaxDbSize.ToString();
             _otherSettings.ProtonNameTextBox.Text = settings.ProtonName;
             _otherSettings.TimeZoneComboBox.Text = settings.TimeZone;
             _otherSettings.UseConnectionToControl.Checked = settings.UseConnectionToControl;
@@ -514,7 +514,7 @@ namespace NewControl
                 _documentSettings.PrintDocumentIdWhenItIsCreatedCheckBox.Checked;
             settings.ControlDbSize = _otherSettings.ControlDBSizeCheckBox.Checked;
 
-            settings.MaxDbSize = Convert.ToInt32(_otherSettings.MaxDBSizeMaskedTextBox.Text);
+            settings.MaxDbSize = Convert.ToInt32(_otherSettings.MaxDBSizeTextBox.Text);
 
             settings.OneBarcode = _otherSettings.OneBarcodeCheckBox.Checked;
             settings.SaveDocDetails = _otherSettings.SaveDocDetailsCheckBox.Checked;

@@ -14,7 +14,7 @@ namespace NewControl.ProtonSettings
         public CheckBox OneBarcodeCheckBox;
         public CheckBox SaveDocDetailsCheckBox;
         public CheckBox ControlDBSizeCheckBox;
-        public TextBox MaxDBSizeMaskedTextBox;
+        public TextBox MaxDBSizeTextBox;
         public CheckBox UseConnectionToControl;
         public MaskedTextBox IpToControl;
         public CheckBox UseConnectionTo1C;
@@ -51,8 +51,8 @@ namespace NewControl.ProtonSettings
             OneBarcodeCheckBox = FormLayout.CheckBox(this, "Режим одного штрих-кода", 10, 82, 455);
             SaveDocDetailsCheckBox = FormLayout.CheckBox(this, "Сохранять журнал документов", 10, 118, 455);
             ControlDBSizeCheckBox = FormLayout.CheckBox(this, "Ограничить журнал:", 10, 154, 270);
-            MaxDBSizeMaskedTextBox = FormLayout.TextBox(this, 300, 154, 160);
-            MaxDBSizeMaskedTextBox.TextChanged += (s, e) => MaxDBSizeMaskedTextBox.Text = TestValue.TestInt(MaxDBSizeMaskedTextBox.Text);
+            MaxDBSizeTextBox = FormLayout.TextBox(this, 300, 154, 160);
+            MaxDBSizeTextBox.TextChanged += (s, e) => MaxDBSizeTextBox.Text = TestValue.TestInt(MaxDBSizeTextBox.Text);
             UseConnectionToControl = FormLayout.CheckBox(this, "Связь с ПК, IP:", 10, 190, 270);
             IpToControl = FormLayout.IpTextBox(this, 300, 190, 160);
             UseConnectionTo1C = FormLayout.CheckBox(this, "Передавать штрих-коды в 1С", 10, 226, 455);
@@ -63,10 +63,10 @@ namespace NewControl.ProtonSettings
             DefaultButton = FormLayout.Place(this, new Button { FlatStyle = FlatStyle.Flat, Text = "По умолчанию", Height = 36 }, 10, 380, 200);
             IpToControl.Enabled = false;
             ReceiverIpMaskedTextBox.Enabled = false;
-            MaxDBSizeMaskedTextBox.Enabled = false;
+            MaxDBSizeTextBox.Enabled = false;
             UseConnectionToControl.CheckedChanged += (s, e) => IpToControl.Enabled = UseConnectionToControl.Checked;
             SendWeightTo1cCheckBox.CheckedChanged += (s, e) => ReceiverIpMaskedTextBox.Enabled = SendWeightTo1cCheckBox.Checked;
-            ControlDBSizeCheckBox.CheckedChanged += (s, e) => MaxDBSizeMaskedTextBox.Enabled = ControlDBSizeCheckBox.Checked;
+            ControlDBSizeCheckBox.CheckedChanged += (s, e) => MaxDBSizeTextBox.Enabled = ControlDBSizeCheckBox.Checked;
         }
     }
 }
