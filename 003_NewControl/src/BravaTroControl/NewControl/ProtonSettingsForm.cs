@@ -438,7 +438,7 @@ namespace NewControl
             }
             _networkSettings.PassTextBox.Text = network.Pass;
 
-            _weighterSettings.UseScalesСheckBox.Checked = settings.UseScales;
+            _weighterSettings.UseScalesCheckBox.Checked = settings.UseScales;
             _weighterSettings.UseCommonMinWeightCheckBox.Checked = settings.UseCommonMinWeight;
             _weighterSettings.MinWeightTextBox.Text = settings.MinWeight.ToString();
             _weighterSettings.UseCommonMaxWeightCheckBox.Checked = settings.UseCommonMaxWeight;
@@ -637,7 +637,7 @@ namespace NewControl
             settings.PrintOnStable = _weighterSettings.PrintOnStableCheckBox.Checked;
             settings.PrintOnStableIfNull = _weighterSettings.PrintOnStableIfNullCheckBox.Checked;
             settings.RoundRule = (Setting.RoundRules)_weighterSettings.RoundRuleComboBox.SelectedIndex + 1;
-            settings.UseScales = _weighterSettings.UseScalesСheckBox.Checked;
+            settings.UseScales = _weighterSettings.UseScalesCheckBox.Checked;
             var weighter = _db.SelectWeighters()[_weighterSettings.ProtocolComboBox.SelectedIndex];
             weighter.ComSpeed = Convert.ToInt32(_weighterSettings.ComSpeedСomboBox.SelectedItem.ToString());
             weighter.ComDataBits = Convert.ToInt32(_weighterSettings.ComDataBitsComboBox.SelectedItem.ToString());

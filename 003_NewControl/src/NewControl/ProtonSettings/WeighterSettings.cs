@@ -14,7 +14,7 @@ namespace NewControl.ProtonSettings
     {
         public List<Weighters> weighters;
 
-        public CheckBox UseScalesСheckBox;
+        public CheckBox UseScalesCheckBox;
         public ComboBox ProtocolComboBox;
         public ComboBox TypeConnectionWeighterComboBox;
         public ComboBox ComSpeedСomboBox;
@@ -53,7 +53,7 @@ namespace NewControl.ProtonSettings
         {
             BackColor = Color.White;
             Dock = DockStyle.Fill;
-            UseScalesСheckBox = FormLayout.CheckBox(this, "Использовать весы", 10, 10, 455);
+            UseScalesCheckBox = FormLayout.CheckBox(this, "Использовать весы", 10, 10, 455);
             FormLayout.Label(this, "Весы", 10, 46);
             ProtocolComboBox = FormLayout.ComboBox(this, 200, 46, 260);
             FormLayout.Label(this, "Подключение", 10, 82);
