@@ -467,7 +467,7 @@ namespace NewControl
             var weighter = weighters.Find(x => x.ExtId == settings.WeightersId) ?? weighters.FirstOrDefault();
             if (weighter == null)
                 return;
-            _weighterSettings.ComSpeedСomboBox.SelectedItem = weighter.ComSpeed.ToString();
+            _weighterSettings.ComSpeedComboBox.SelectedItem = weighter.ComSpeed.ToString();
             _weighterSettings.ComDataBitsComboBox.SelectedItem = weighter.ComDataBits.ToString();
             _weighterSettings.ComParityComboBox.SelectedItem = weighter.ComParity;
             if (_weighterSettings.ComParityComboBox.SelectedItem == null)
@@ -639,7 +639,7 @@ namespace NewControl
             settings.RoundRule = (Setting.RoundRules)_weighterSettings.RoundRuleComboBox.SelectedIndex + 1;
             settings.UseScales = _weighterSettings.UseScalesCheckBox.Checked;
             var weighter = _db.SelectWeighters()[_weighterSettings.ProtocolComboBox.SelectedIndex];
-            weighter.ComSpeed = Convert.ToInt32(_weighterSettings.ComSpeedСomboBox.SelectedItem.ToString());
+            weighter.ComSpeed = Convert.ToInt32(_weighterSettings.ComSpeedComboBox.SelectedItem.ToString());
             weighter.ComDataBits = Convert.ToInt32(_weighterSettings.ComDataBitsComboBox.SelectedItem.ToString());
             weighter.ComParity = _weighterSettings.ComParityComboBox.SelectedItem.ToString();
             if (_weighterSettings.TypeConnectionWeighterComboBox.SelectedItem.ToString() == "TCP/IP")

@@ -17,7 +17,7 @@ namespace NewControl.ProtonSettings
         public CheckBox UseScalesCheckBox;
         public ComboBox ProtocolComboBox;
         public ComboBox TypeConnectionWeighterComboBox;
-        public ComboBox ComSpeedСomboBox;
+        public ComboBox ComSpeedComboBox;
         public ComboBox ComDataBitsComboBox;
         public ComboBox ComParityComboBox;
         public ComboBox ComStopBitsComboBox;
@@ -61,7 +61,7 @@ namespace NewControl.ProtonSettings
             _comControls = new Control[]
                 {
                     FormLayout.Label(this, "Скорость", 10, 118),
-                    ComSpeedСomboBox = FormLayout.ComboBox(this, 200, 118, 260, "1200", "2400", "4800", "9600", "19200", "38400", "57600", "115200"),
+                    ComSpeedComboBox = FormLayout.ComboBox(this, 200, 118, 260, "1200", "2400", "4800", "9600", "19200", "38400", "57600", "115200"),
                     FormLayout.Label(this, "Биты данных", 10, 154),
                     ComDataBitsComboBox = FormLayout.ComboBox(this, 200, 154, 260, "5", "6", "7", "8"),
                     FormLayout.Label(this, "Четность", 10, 190),
@@ -117,7 +117,7 @@ namespace NewControl.ProtonSettings
             if (weighters == null || ProtocolComboBox.SelectedIndex < 0 || ProtocolComboBox.SelectedIndex >= weighters.Count)
                 return;
             var weighter = weighters[ProtocolComboBox.SelectedIndex];
-            ComSpeedСomboBox.SelectedItem = weighter.ComSpeed.ToString();
+            ComSpeedComboBox.SelectedItem = weighter.ComSpeed.ToString();
             ComDataBitsComboBox.SelectedItem = weighter.ComDataBits.ToString();
             ComStopBitsComboBox.SelectedItem = weighter.ComStopBits.ToString();
             PrecisionMaskedTextBox.Text = weighter.Precision.ToString();
