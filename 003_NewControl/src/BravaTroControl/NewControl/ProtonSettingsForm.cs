@@ -309,7 +309,7 @@ namespace NewControl
             _packetSettings.AutoPackegesCheckBox.Checked = settings.AutoPackeges;
 
             _userSettings.UseIdChangeCheckBox.Checked = settings.UseIdChange;
-            _userSettings.FindUseridInBdСheckBox.Checked = settings.FindUseridInBd;
+            _userSettings.FindUseridInBdCheckBox.Checked = settings.FindUseridInBd;
 
             _printerSettings.PrintLastLabelCheckBox.Checked = settings.PrintLastLabel;
             _printerSettings.PrintCopyCheckBox.Checked = settings.PrintCopy;
@@ -526,7 +526,7 @@ namespace NewControl
             settings.UseConnectionToControl = _otherSettings.UseConnectionToControl.Checked;
             settings.UseConnectionTo1C = _otherSettings.UseConnectionTo1C.Checked;
             settings.IpToControl = _otherSettings.IpToControl.Text.Replace(" ", "");
-            settings.FindUseridInBd = _userSettings.FindUseridInBdСheckBox.Checked;
+            settings.FindUseridInBd = _userSettings.FindUseridInBdCheckBox.Checked;
             settings.UseIdChange = _userSettings.UseIdChangeCheckBox.Checked;
             settings.PrintLastLabel = _printerSettings.PrintLastLabelCheckBox.Checked;
             settings.PrintCopy = _printerSettings.PrintCopyCheckBox.Checked;

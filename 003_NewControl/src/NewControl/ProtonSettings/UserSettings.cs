@@ -10,7 +10,7 @@ namespace NewControl.ProtonSettings
     public class UserSettings : UserControl
     {
         public CheckBox UseIdChangeCheckBox;
-        public CheckBox FindUseridInBdСheckBox;
+        public CheckBox FindUseridInBdCheckBox;
 
         public UserSettings()
         {
@@ -22,7 +22,7 @@ namespace NewControl.ProtonSettings
             BackColor = Color.White;
             Dock = DockStyle.Fill;
             UseIdChangeCheckBox = FormLayout.CheckBox(this, "Запрашивать ИД пользователя (смена пользователя)", 10, 10, 455);
-            FindUseridInBdСheckBox = FormLayout.CheckBox(this, "Искать ИД пользователя в БД", 10, 46, 455);
+            FindUseridInBdCheckBox = FormLayout.CheckBox(this, "Искать ИД пользователя в БД", 10, 46, 455);
         }
     }
 }
