@@ -212,8 +212,7 @@ namespace NewControl.Utils
         if (bytesCount >= 4 && commState.ReceivedTotalSize < 4)
         {
           // Расчет размера принимаемого пакета
-          var sizeBytes = commState.TemporaryBuffer; 
-          commState.IncomingPackageSize = BitConverter.ToInt32(sizeBytes, 0); 
+          commState.IncomingPackageSize = BitConverter.ToInt32(commState.TemporaryBuffer, 0); 
           commState.IncomingPackageSize = commState.IncomingPackageSize + 4 + 2; // мы пишем размер в начало сообщения, но в самом сообщении еще конец строки ставим. 4 - int32 sizof, 2 - длинна 0x0D0x0A
           offset += 4; // чтобы пропустить размер в строке, который мы уже прочитали.
         }
