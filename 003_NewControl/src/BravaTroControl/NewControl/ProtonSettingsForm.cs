@@ -186,10 +186,10 @@ namespace NewControl
             _printerSettings.YOffsetMaskedTextBox.Visible = !useFewPrinters;
             _printerSettings.DPIComboBox.Visible = !useFewPrinters;
             _printerSettings.DisableForwardWaitCheckBox.Visible = !useFewPrinters;
-            _printerSettings.useCommoPrinterSettings = !useFewPrinters;
+            _printerSettings.useCommonPrinterSettings = !useFewPrinters;
             _printerSettings.CommonPrinterPanel.BackColor = useFewPrinters ? Color.White : Color.DodgerBlue;
-            _printerSettings.CommonoPrinterLabel.BackColor = useFewPrinters ? Color.White : Color.DodgerBlue;
-            _printerSettings.CommonoPrinterLabel.ForeColor = useFewPrinters ? Color.DodgerBlue : Color.White;
+            _printerSettings.CommonPrinterLabel.BackColor = useFewPrinters ? Color.White : Color.DodgerBlue;
+            _printerSettings.CommonPrinterLabel.ForeColor = useFewPrinters ? Color.DodgerBlue : Color.White;
             _printerSettings.FewPrintersPanel.BackColor = useFewPrinters ? Color.DodgerBlue : Color.White;
             _printerSettings.FewPrintersLabel.BackColor = useFewPrinters ? Color.DodgerBlue : Color.White;
             _printerSettings.FewPrintersLabel.ForeColor = useFewPrinters ? Color.White : Color.DodgerBlue;
@@ -309,7 +309,7 @@ namespace NewControl
             _packetSettings.AutoPackegesCheckBox.Checked = settings.AutoPackeges;
 
             _userSettings.UseIdChangeCheckBox.Checked = settings.UseIdChange;
-            _userSettings.FindUseridInBdСheckBox.Checked = settings.FindUseridInBd;
+            _userSettings.FindUseridInBdCheckBox.Checked = settings.FindUseridInBd;
 
             _printerSettings.PrintLastLabelCheckBox.Checked = settings.PrintLastLabel;
             _printerSettings.PrintCopyCheckBox.Checked = settings.PrintCopy;
@@ -328,12 +328,12 @@ namespace NewControl
                 _printerSettings.DPIComboBox.SelectedIndex = settings.PrinterSettings[0].Dpi == 300 ? 1 : (settings.PrinterSettings[0].Dpi == 600 ? 2 : 0);
                 _printerSettings.DisableForwardWaitCheckBox.Checked =
                     settings.PrinterSettings[0].DisableBackfeed;
-                _printerSettings.useCommoPrinterSettings = true;
+                _printerSettings.useCommonPrinterSettings = true;
             }
             else
             {
                 _printerSettings.MainDataGridView.Rows.Clear();
-                _printerSettings.useCommoPrinterSettings = false;
+                _printerSettings.useCommonPrinterSettings = false;
                 for (int i = 0; i < settings.PrinterSettings.Count(); i++)
                 {
                     _printerSettings.MainDataGridView.Rows.Add();
@@ -403,7 +403,7 @@ namespace NewControl
             _otherSettings.OneBarcodeCheckBox.Checked = settings.OneBarcode;
             _otherSettings.SaveDocDetailsCheckBox.Checked = settings.SaveDocDetails;
             _otherSettings.ControlDBSizeCheckBox.Checked = settings.ControlDbSize;
-            _otherSettings.MaxDBSizeMaskedTextBox.Text = settings.MaxDbSize.ToString();
+            _otherSettings.MaxDBSizeTextBox.Text = settings.MaxDbSize.ToString();
             _otherSettings.ProtonNameTextBox.Text = settings.ProtonName;
             _otherSettings.TimeZoneComboBox.Text = settings.TimeZone;
             _otherSettings.UseConnectionToControl.Checked = settings.UseConnectionToControl;
@@ -438,7 +438,7 @@ namespace NewControl
             }
             _networkSettings.PassTextBox.Text = network.Pass;
 
-            _weighterSettings.UseScalesСheckBox.Checked = settings.UseScales;
+            _weighterSettings.UseScalesCheckBox.Checked = settings.UseScales;
             _weighterSettings.UseCommonMinWeightCheckBox.Checked = settings.UseCommonMinWeight;
             _weighterSettings.MinWeightTextBox.Text = settings.MinWeight.ToString();
             _weighterSettings.UseCommonMaxWeightCheckBox.Checked = settings.UseCommonMaxWeight;
@@ -467,7 +467,7 @@ namespace NewControl
             var weighter = weighters.Find(x => x.ExtId == settings.WeightersId) ?? weighters.FirstOrDefault();
             if (weighter == null)
                 return;
-            _weighterSettings.ComSpeedСomboBox.SelectedItem = weighter.ComSpeed.ToString();
+            _weighterSettings.ComSpeedComboBox.SelectedItem = weighter.ComSpeed.ToString();
             _weighterSettings.ComDataBitsComboBox.SelectedItem = weighter.ComDataBits.ToString();
             _weighterSettings.ComParityComboBox.SelectedItem = weighter.ComParity;
             if (_weighterSettings.ComParityComboBox.SelectedItem == null)
@@ -514,7 +514,7 @@ namespace NewControl
                 _documentSettings.PrintDocumentIdWhenItIsCreatedCheckBox.Checked;
             settings.ControlDbSize = _otherSettings.ControlDBSizeCheckBox.Checked;
 
-            settings.MaxDbSize = Convert.ToInt32(_otherSettings.MaxDBSizeMaskedTextBox.Text);
+            settings.MaxDbSize = Convert.ToInt32(_otherSettings.MaxDBSizeTextBox.Text);
 
             settings.OneBarcode = _otherSettings.OneBarcodeCheckBox.Checked;
             settings.SaveDocDetails = _otherSettings.SaveDocDetailsCheckBox.Checked;
@@ -526,11 +526,11 @@ namespace NewControl
             settings.UseConnectionToControl = _otherSettings.UseConnectionToControl.Checked;
             settings.UseConnectionTo1C = _otherSettings.UseConnectionTo1C.Checked;
             settings.IpToControl = _otherSettings.IpToControl.Text.Replace(" ", "");
-            settings.FindUseridInBd = _userSettings.FindUseridInBdСheckBox.Checked;
+            settings.FindUseridInBd = _userSettings.FindUseridInBdCheckBox.Checked;
             settings.UseIdChange = _userSettings.UseIdChangeCheckBox.Checked;
             settings.PrintLastLabel = _printerSettings.PrintLastLabelCheckBox.Checked;
             settings.PrintCopy = _printerSettings.PrintCopyCheckBox.Checked;
-            if (!_printerSettings.useCommoPrinterSettings)
+            if (!_printerSettings.useCommonPrinterSettings)
             {
                 for (int i = 0; i < settings.PrinterSettings.Count(); i++)
                 {
@@ -637,9 +637,9 @@ namespace NewControl
             settings.PrintOnStable = _weighterSettings.PrintOnStableCheckBox.Checked;
             settings.PrintOnStableIfNull = _weighterSettings.PrintOnStableIfNullCheckBox.Checked;
             settings.RoundRule = (Setting.RoundRules)_weighterSettings.RoundRuleComboBox.SelectedIndex + 1;
-            settings.UseScales = _weighterSettings.UseScalesСheckBox.Checked;
+            settings.UseScales = _weighterSettings.UseScalesCheckBox.Checked;
             var weighter = _db.SelectWeighters()[_weighterSettings.ProtocolComboBox.SelectedIndex];
-            weighter.ComSpeed = Convert.ToInt32(_weighterSettings.ComSpeedСomboBox.SelectedItem.ToString());
+            weighter.ComSpeed = Convert.ToInt32(_weighterSettings.ComSpeedComboBox.SelectedItem.ToString());
             weighter.ComDataBits = Convert.ToInt32(_weighterSettings.ComDataBitsComboBox.SelectedItem.ToString());
             weighter.ComParity = _weighterSettings.ComParityComboBox.SelectedItem.ToString();
             if (_weighterSettings.TypeConnectionWeighterComboBox.SelectedItem.ToString() == "TCP/IP")
@@ -845,7 +845,7 @@ namespace NewControl
             PrinterSettingsLabel.BackColor = Color.White;
             PrinterSettingsLabel.ForeColor = Color.DodgerBlue;
             _printerSettings.Visible = true;
-            PrinterSettingsChange(!_printerSettings.useCommoPrinterSettings);
+            PrinterSettingsChange(!_printerSettings.useCommonPrinterSettings);
         }
 
         private void WeighterSettings_Click(object sender, EventArgs e)

@@ -656,22 +656,22 @@ namespace NewControl.MainControls
             string error = "";
 
             var k = 0;
-            var answer = "";
+            var request = "";
             foreach(var currentPath in path)
             {
                 var currentPathArray = currentPath.Split('\\', '/');
                 MainForm.mainForm.progressBar1.caption = currentPathArray[currentPathArray.Length - 1];
                 MainForm.mainForm.progressBar1.Value = Convert.ToInt32((Convert.ToDouble(k) / path.Length) * 100);
                 Application.DoEvents();
-                var mas = File.ReadAllBytes(currentPath);
-                if(mas.Length == 0)
+                var fileBytes = File.ReadAllBytes(currentPath);
+                if(fileBytes.Length == 0)
                 {
-                    answer = "/error_end";
+                    request = "/error_end";
                     Socket soc;
                     TcpClient client;
                     byte[] buf;
                     string err;
-                    if(!SendRequest(answer, ip, port + 1, out soc, out client, out buf, out err))
+                    if(!SendRequest(request, ip, port + 1, out soc, out client, out buf, out err))
                     {
                         MainForm.mainForm.panel2.Height += 26;
                         MainForm.mainForm.progressBar1.StopTimer();
@@ -683,25 +683,25 @@ namespace NewControl.MainControls
                 }
                 try
                 {
-                    answer = "/update_firmware," + mas.Length.ToString() + "," + currentPathArray[currentPathArray.Length - 1];
+                    request = "/update_firmware," + fileBytes.Length.ToString() + "," + currentPathArray[currentPathArray.Length - 1];
                     Socket socket;
                     TcpClient tcpclient;
                     byte[] buf;
                     string err;
-                    if(!SendRequest(answer, ip, port + 1, out socket, out tcpclient, out buf, out err))
+                    if(!SendRequest(request, ip, port + 1, out socket, out tcpclient, out buf, out err))
                     {
                         MainForm.mainForm.panel2.Height += 26;
                         MainForm.mainForm.progressBar1.StopTimer();
                         return err;
                     }
-                    socket.Send(mas);
+                    socket.Send(fileBytes);
                     error = Encoding.ASCII.GetString(GetAnswer(socket));
                     socket.Close();
                     tcpclient.Close();
                     if(error != "OK")
                     {
-                        answer = "/error_end";
-                        if(!SendRequest(answer, ip, port + 1, out socket, out tcpclient, out buf, out err))
+                        request = "/error_end";
+                        if(!SendRequest(request, ip, port + 1, out socket, out tcpclient, out buf, out err))
                         {
                             MainForm.mainForm.panel2.Height += 26;
                             MainForm.mainForm.progressBar1.StopTimer();
@@ -725,12 +725,12 @@ namespace NewControl.MainControls
 
             try
             {
-                answer = "/end";
+                request = "/end";
                 Socket socket;
                 TcpClient tcpclient;
                 byte[] buf;
                 string err;
-                if(!SendRequest(answer, ip, port + 1, out socket, out tcpclient, out buf, out err))
+                if(!SendRequest(request, ip, port + 1, out socket, out tcpclient, out buf, out err))
                 {
                     MainForm.mainForm.panel2.Height += 26;
                     MainForm.mainForm.progressBar1.StopTimer();
@@ -849,41 +849,41 @@ namespace NewControl.MainControls
             }
             MainForm.mainForm.Enabled = false;
 
-            var filesToCopy = folderBrowserDialog1.SelectedPath;
+            var updateFolder = folderBrowserDialog1.SelectedPath;
             var ipPort = MainDataGridView.Rows[_selectedRow].Cells[2].Value.ToString().Split(':');
             ip = ipPort[0];
             port = Convert.ToInt32(ipPort[1]);
 
             try
             {
-                var masFiles = new string[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" };
-                var streamFiles = new DirectoryInfo(filesToCopy).GetFiles().Select(fileInfo => fileInfo.Name);
-                var masUsedFiles = masFiles.Intersect(streamFiles).ToArray();
-                if(!masUsedFiles.Any())
+                var updateFiles = new string[] { "libMera.so", "libHexagonLabelPrinterDriver.so.3.3.1", "Mono.Data.Sqlite.dll", "BravaTro.exe", "ValroDor.dll" };
+                var folderFiles = new DirectoryInfo(updateFolder).GetFiles().Select(fileInfo => fileInfo.Name);
+                var foundFiles = updateFiles.Intersect(folderFiles).ToArray();
+                if(!foundFiles.Any())
                 {
-                    throw new Exception(String.Format("В указанной папке нет файлов для обновления!"));
+                    throw new Exception("В указанной папке нет файлов для обновления!");
                 }
 
-                if(masUsedFiles.Count() < masFiles.Count())
+                if(foundFiles.Count() < updateFiles.Count())
                 {
-                    var missed = string.Join(",", masFiles.Except(masUsedFiles).ToList());
+                    var missed = string.Join(",", updateFiles.Except(foundFiles).ToList());
                     throw new Exception(String.Format("В указанной папке не хватает файлов для корректного обновления. Список отсутствующих файлов: {0}", missed));
                 }
 
-                Socket query;
+                Socket socket;
                 TcpClient newClient;
                 byte[] buf;
                 string err;
                 var request = "/update_firmware," + DateTime.Now.ToString("MMddHHmmyyyy");
-                if(!SendRequest(request, ip, port, out query, out newClient, out buf, out err))
+                if(!SendRequest(request, ip, port, out socket, out newClient, out buf, out err))
                 {
                     throw new Exception(err);
                 }
-                query.Close();
+                socket.Close();
                 newClient.Close();
                 Thread.Sleep(2000);
 
-                var result = SendFile(masUsedFiles.Select(fileName => Path.Combine(folderBrowserDialog1.SelectedPath, fileName)).ToArray());
+                var result = SendFile(foundFiles.Select(fileName => Path.Combine(folderBrowserDialog1.SelectedPath, fileName)).ToArray());
                 if(result != "OK")
                 {
                     throw new Exception(result);

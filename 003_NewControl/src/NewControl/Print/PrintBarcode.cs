@@ -10,14 +10,13 @@ namespace NewControl.Print
     {
         public static List<MainForm.PrintElement[]> Print(PrintPageEventArgs e, float hardMarginX, float hardMarginY)
         {
-            List<MainForm.PrintElement[]> RetVal = new List<MainForm.PrintElement[]>();
+            List<MainForm.PrintElement[]> result = new List<MainForm.PrintElement[]>();
             System.Drawing.SizeF pageSize = default(System.Drawing.SizeF);
             float Y = Convert.ToSingle(59.05511811023622);
             float X = Convert.ToSingle(59.05511811023622);
             pageSize.Height = 1169 - Y * 2;
             pageSize.Width = 827;
-            MainForm.PrintElement[] Row;
-            Row = new MainForm.PrintElement[6];
+            MainForm.PrintElement[] Row = new MainForm.PrintElement[6];
             Row[0].text = "№";
             Row[1].text = "Наименование";
             Row[2].text = "Упаковка";
@@ -29,7 +28,7 @@ namespace NewControl.Print
                 Row[k].DrawRect = true;
                 Row[k].SF = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
             }
-            RetVal.Add(Row);
+            result.Add(Row);
             for (int i = 0; i < MainForm.dbControl.barcodeControl.CurrentExtId.Count; i++)
             {
                 Barcode barcode = DBList.BarcodeList().Find(x => x.ExtId == MainForm.dbControl.barcodeControl.CurrentExtId[i]);
@@ -60,50 +59,47 @@ namespace NewControl.Print
                 Row[5].SF = new StringFormat() { LineAlignment = StringAlignment.Far, Alignment = StringAlignment.Center };
                 Row[5].DrawRect = false;
 
-                RetVal.Add(Row);
+                result.Add(Row);
             }
-            float[] widths;
-            widths = new float[5];
-            float heigth = 0;
-            foreach (MainForm.PrintElement[] Row1 in RetVal)
+            float[] widths = new float[5];
+            float height = 0;
+            foreach (MainForm.PrintElement[] resultRow in result)
             {
-                Row = Row1;
-                SizeF size1;
-                size1 = e.Graphics.MeasureString(Row[4].text, Row[4].font);
-                SizeF size2;
-                size2 = e.Graphics.MeasureString(Row[5].text, Row[5].font);
+                Row = resultRow;
+                SizeF size1 = e.Graphics.MeasureString(Row[4].text, Row[4].font);
+                SizeF size2 = e.Graphics.MeasureString(Row[5].text, Row[5].font);
                 if (size1.Width + 20 > widths[4])
                     widths[4] = size1.Width + 20;
-                if (size1.Height + 20 > heigth)
-                    heigth = size1.Height + 20 + size2.Height;
+                if (size1.Height + 20 > height)
+                    height = size1.Height + 20 + size2.Height;
                 size1 = e.Graphics.MeasureString(Row[3].text, Row[3].font);
                 if (size1.Width > widths[3])
                     widths[3] = size1.Width;
-                if (size1.Height > heigth)
-                    heigth = size1.Height;
+                if (size1.Height > height)
+                    height = size1.Height;
 
                 size1 = e.Graphics.MeasureString(Row[2].text, Row[2].font);
                 if (size1.Width > widths[2])
                     widths[2] = size1.Width;
-                if (size1.Height > heigth)
-                    heigth = size1.Height;
+                if (size1.Height > height)
+                    height = size1.Height;
 
                 size1 = e.Graphics.MeasureString(Row[0].text, Row[0].font);
                 if (size1.Width > widths[0])
                     widths[0] = size1.Width;
-                if (size1.Height > heigth)
-                    heigth = size1.Height;
+                if (size1.Height > height)
+                    height = size1.Height;
             }
             widths[1] = pageSize.Width - 2 * X - widths[0] - widths[2] - widths[3] - widths[4];
-            foreach (MainForm.PrintElement[] PrintRow in RetVal)
+            foreach (MainForm.PrintElement[] PrintRow in result)
             {
                 SizeF boundSize = new SizeF(widths[1], pageSize.Height);
                 SizeF size1 = e.Graphics.MeasureString(PrintRow[1].text, PrintRow[1].font, boundSize);
-                if (size1.Height > heigth) heigth = size1.Height;
+                if (size1.Height > height) height = size1.Height;
             }
-            for (int i = 0; i < RetVal.Count; i++)
+            for (int i = 0; i < result.Count; i++)
             {
-                Row = RetVal[i];
+                Row = result[i];
                 for (int k = 0; k < Row.Length - 1; k++)
                 {
                     Row[k].W = widths[k];
@@ -135,10 +131,10 @@ namespace NewControl.Print
                 }
                 else
                 {
-                    MainForm.PrintElement[] PrevRow = RetVal[i - 1];
+                    MainForm.PrintElement[] PrevRow = result[i - 1];
                     for (int k = 0; k < Row.Length - 1; k++)
                     {
-                        Row[k].H = heigth;
+                        Row[k].H = height;
                     }
                     Row[0].X = PrevRow[0].X;
                     for (int k = 1; k < Row.Length - 1; k++)
@@ -158,11 +154,11 @@ namespace NewControl.Print
                         Row[k].Y = Row[0].Y;
 
                     }
-                    RetVal[i - 1] = PrevRow;
+                    result[i - 1] = PrevRow;
                 }
-                RetVal[i] = Row;
+                result[i] = Row;
             }
-            return RetVal;
+            return result;
         }
     }
 }
