@@ -276,7 +276,7 @@ namespace BravaTro
                 string error = "";
                 string errors = "";
                 if (tables[0] && !database.DeleteAllItems(out error)) errors += error;
-                if (tables[1] && !database.DeleteAllTempaltes(out error)) errors += error;
+                if (tables[1] && !database.DeleteAllTemplates(out error)) errors += error;
                 if (tables[2] && !database.DeleteAllBarcodes(out error)) errors += error;
                 if (tables[3] && !database.DeleteAllDocs(out error)) errors += error;
                 if (tables[4] && !database.DeleteAllDocHistoryRecords(out error)) errors += error;

@@ -188,7 +188,7 @@ namespace ValroDor
             return Barcode.SelectBarcodesForTemplate(template.ExtId,Connection);
         }
         
-        public bool DeleteAllTempaltes(out string error)
+        public bool DeleteAllTemplates(out string error)
         {
             using (SqliteCommand sqliteCommand = Connection.CreateCommand())
             {
