@@ -123,8 +123,8 @@ namespace BravaTro.Tests
             var user = db.CreateUser("U1");
             user.Name = "Иванов"; user.UserID = "0001";
             db.AddUserID(user);
-            Assert.True(db.UserIDCheker("0001"));
-            Assert.False(db.UserIDCheker("0002"));
+            Assert.True(db.UserIDChecker("0001"));
+            Assert.False(db.UserIDChecker("0002"));
             user.Name = "Петров";
             db.UpdateUserID(user);
             Assert.Equal("Петров", db.SelectUsersByUserId("0001").Name);

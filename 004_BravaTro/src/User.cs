@@ -94,7 +94,7 @@ namespace ValroDor
         }
 
         //Есть ли пользователь с таким кодом
-        internal static bool UserIDCheker(SqliteConnection connection, string userId)
+        internal static bool UserIDChecker(SqliteConnection connection, string userId)
         {
             return SelectByUserId(connection, userId) != null;
         }

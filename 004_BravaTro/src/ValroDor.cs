@@ -600,9 +600,9 @@ namespace ValroDor
             User_ID.Update(Connection);
         }
 
-        public bool UserIDCheker(string User_Id)
+        public bool UserIDChecker(string User_Id)
         {
-            return User.UserIDCheker(Connection, User_Id);
+            return User.UserIDChecker(Connection, User_Id);
         }
 
 

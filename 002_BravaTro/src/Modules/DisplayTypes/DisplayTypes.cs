@@ -185,7 +185,7 @@ namespace BravaTro
                 {
                     return null;
                 }
-                if ((Global.setting.FindUseridInBd || findDB) && !DatabaseAccess.Database.UserIDCheker(userID))
+                if ((Global.setting.FindUseridInBd || findDB) && !DatabaseAccess.Database.UserIDChecker(userID))
                     DisplayTypes.ShowError("Неправильный ID пользователя", true);
                 else
                     break;
