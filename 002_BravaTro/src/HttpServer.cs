@@ -188,13 +188,13 @@ namespace BravaTro
                 DocumentDate = Global.document != null ? Global.document.Date.ToString("dd.MM.yyyy HH:mm") : "",
                 DocumentUser = Global.document != null ? Global.document.UserID : "",
                 LastBarcode = Global.currentCommand,
-                LastPritTime = "",
+                LastPrintTime = "",
                 ProtonName = Global.setting.ProtonName
             };
             var records = Global.docHistoryRecords;
             if (records != null && records.Count > 0)
             {
-                status.LastPritTime = records[records.Count - 1].PrintDateTime.ToString("dd.MM.yyyy HH:mm:ss");
+                status.LastPrintTime = records[records.Count - 1].PrintDateTime.ToString("dd.MM.yyyy HH:mm:ss");
             }
             return status;
         }

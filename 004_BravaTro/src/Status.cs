@@ -14,7 +14,7 @@ namespace ValroDor
 		public string DocumentDate {get;set;}
 		public string DocumentUser {get;set;}
 		public string LastBarcode {get;set;}
-		public string LastPritTime {get;set;}
+		public string LastPrintTime {get;set;}
 		public string ProtonName {get;set;}
 		//адрес BravaTro в сети (в базу не входит)
 		public string IP {get;set;}
@@ -30,7 +30,7 @@ namespace ValroDor
 		//передача статуса BravaTro -> NewControl: поля от "ID" до "ProtonName" через 0x1C
 		public string ToRawString ()
 		{
-			return String.Join (Convert.ToChar (0x1C).ToString (), new [] {ID, Version, DocumentState, DocumentDate, DocumentUser, LastBarcode, LastPritTime, ProtonName});
+			return String.Join (Convert.ToChar (0x1C).ToString (), new [] {ID, Version, DocumentState, DocumentDate, DocumentUser, LastBarcode, LastPrintTime, ProtonName});
 		}
 
 		public static Status Parse (string raw)
@@ -39,7 +39,7 @@ namespace ValroDor
 			if (fields.Length != 8)
 				return null;
 			return new Status {ID = fields [0], Version = fields [1], DocumentState = fields [2], DocumentDate = fields [3],
-				DocumentUser = fields [4], LastBarcode = fields [5], LastPritTime = fields [6], ProtonName = fields [7]};
+				DocumentUser = fields [4], LastBarcode = fields [5], LastPrintTime = fields [6], ProtonName = fields [7]};
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace NewControl.MainControls
                     DocumentState = "",
                     Version = "",
                     LastBarcode = "",
-                    LastPritTime = ""
+                    LastPrintTime = ""
                 });
                 if(protons[i].Attribute("ID") !=null)
                 {
@@ -193,7 +193,7 @@ namespace NewControl.MainControls
                             : Color.Red;
                     MainDataGridView.Rows[i - startIndex].Cells[6].Value = status.DocumentDate;
                     MainDataGridView.Rows[i - startIndex].Cells[7].Value = status.LastBarcode;
-                    MainDataGridView.Rows[i - startIndex].Cells[8].Value = status.LastPritTime;
+                    MainDataGridView.Rows[i - startIndex].Cells[8].Value = status.LastPrintTime;
                     MainDataGridView.Rows[i - startIndex].Cells[9].Value = status.Version;
                 }
             }
@@ -253,7 +253,7 @@ namespace NewControl.MainControls
                 status.DocumentState = addForm.status.DocumentState;
                 status.DocumentUser = addForm.status.DocumentUser;
                 status.LastBarcode = addForm.status.LastBarcode;
-                status.LastPritTime = addForm.status.LastPritTime;
+                status.LastPrintTime = addForm.status.LastPrintTime;
                 status.Version = addForm.status.Version;
             }
             else
@@ -477,7 +477,7 @@ namespace NewControl.MainControls
                         : Color.Red;
                 MainDataGridView.Rows[_selectedRow].Cells[6].Value = newStatus.DocumentDate;
                 MainDataGridView.Rows[_selectedRow].Cells[7].Value = newStatus.LastBarcode;
-                MainDataGridView.Rows[_selectedRow].Cells[8].Value = newStatus.LastPritTime;
+                MainDataGridView.Rows[_selectedRow].Cells[8].Value = newStatus.LastPrintTime;
                 MainDataGridView.Rows[_selectedRow].Cells[9].Value = newStatus.Version;
                 MainDataGridView.Rows[_selectedRow].Cells[0].Value = newStatus.ID;
 
@@ -959,8 +959,8 @@ namespace NewControl.MainControls
                     break;
                 case 8:
                     sortedList = smallerFirst
-                        ? DBList.StatusList().OrderBy(x => (x.LastPritTime)).ToList()
-                        : DBList.StatusList().OrderByDescending(x => (x.LastPritTime)).ToList();
+                        ? DBList.StatusList().OrderBy(x => (x.LastPrintTime)).ToList()
+                        : DBList.StatusList().OrderByDescending(x => (x.LastPrintTime)).ToList();
                     break;
                 case 9:
                     sortedList = smallerFirst
