@@ -148,7 +148,7 @@ namespace BravaTro.Tests
         {
             if (OnHost()) return;
             AddBarcode("Сыр", "2000000000015");
-            OpenDocument(s => { s.UseScales = false; s.PrintDocumenIdWhenItIsCreated = true; });
+            OpenDocument(s => { s.UseScales = false; s.PrintDocumentIdWhenItIsCreated = true; });
             string id = Global.document.ExtId;
             Assert.Equal("1", Global.document.Number);
             Assert.Contains("^FD" + id + "^FS", Printed());

@@ -165,7 +165,7 @@ namespace ValroDor
         public bool SendWeightTo1C { get; set; }
         public string WeightReceiverIp { get; set; }
         public bool ShowNetWeightOnWorkScreen { get; set; }
-        public bool PrintDocumenIdWhenItIsCreated { get; set; }
+        public bool PrintDocumentIdWhenItIsCreated { get; set; }
         public string TimeZone { get; set; }
         public bool SyncDateTimeWhenExchanging { get; set; }
         public PrinterSetting[] PrinterSettings { get; set; }
@@ -322,7 +322,7 @@ namespace ValroDor
                     new SqliteParameter("@" + Fields[73].Name, SendWeightTo1C),
                     new SqliteParameter("@" + Fields[74].Name, WeightReceiverIp),
                     new SqliteParameter("@" + Fields[75].Name, ShowNetWeightOnWorkScreen),
-                    new SqliteParameter("@" + Fields[76].Name, PrintDocumenIdWhenItIsCreated),
+                    new SqliteParameter("@" + Fields[76].Name, PrintDocumentIdWhenItIsCreated),
                     new SqliteParameter("@" + Fields[77].Name, TimeZone),
                     new SqliteParameter("@" + Fields[78].Name, SyncDateTimeWhenExchanging),
                     new SqliteParameter("@" + Fields[79].Name, ExtId)
@@ -385,7 +385,7 @@ namespace ValroDor
             result.SendWeightTo1C = (bool)reader[Fields[73].Name];
             result.WeightReceiverIp = reader[Fields[74].Name] as string;
             result.ShowNetWeightOnWorkScreen = (bool)reader[Fields[75].Name];
-            result.PrintDocumenIdWhenItIsCreated = (bool)reader[Fields[76].Name];
+            result.PrintDocumentIdWhenItIsCreated = (bool)reader[Fields[76].Name];
             result.TimeZone = reader[Fields[77].Name] as string;
             result.SyncDateTimeWhenExchanging = (bool)reader[Fields[78].Name];
             result.ExtId = reader[Fields[79].Name] as string;

@@ -130,7 +130,7 @@ namespace BravaTro
                     DatabaseAccess.Database.UpdateDocument(Global.document);
 
                     // Если в таблице администрирования установлен режим печати номера документа при его создании, то печатаем номера документов.
-                    if (Global.setting.PrintDocumenIdWhenItIsCreated)
+                    if (Global.setting.PrintDocumentIdWhenItIsCreated)
                     {
                         PrintDocumentId(Global.document.ExtId);
                     }

@@ -300,7 +300,7 @@ namespace NewControl
             _documentSettings.FindBarcodeOnlyInPlanCheckBox.Checked = settings.FindBarcodeOnlyInPlan;
             _documentSettings.CreateDocumentOnStartCheckBox.Checked = settings.CreateDocumentOnStart;
             _documentSettings.PrintDocumentIdWhenItIsCreatedCheckBox.Checked =
-                settings.PrintDocumenIdWhenItIsCreated;
+                settings.PrintDocumentIdWhenItIsCreated;
 
             _packetSettings.PacketContentControlCheckBox.Checked = settings.PacketContentControl;
             _packetSettings.PrintPacketControlCheckBox.Checked = settings.PrintPacketControl;
@@ -510,7 +510,7 @@ namespace NewControl
             settings.AllowToMakeMore = _documentSettings.AllowToMakeMoreCheckBox.Checked;
             settings.FindBarcodeOnlyInPlan = _documentSettings.FindBarcodeOnlyInPlanCheckBox.Checked;
             settings.CreateDocumentOnStart = _documentSettings.CreateDocumentOnStartCheckBox.Checked;
-            settings.PrintDocumenIdWhenItIsCreated =
+            settings.PrintDocumentIdWhenItIsCreated =
                 _documentSettings.PrintDocumentIdWhenItIsCreatedCheckBox.Checked;
             settings.ControlDbSize = _otherSettings.ControlDBSizeCheckBox.Checked;
 
