@@ -574,7 +574,7 @@ namespace ValroDor
         {
             return Weighters.SelectWeighters(Connection);
         }
-        public Weighters SelectWeightersByextId(string ExtId)
+        public Weighters SelectWeightersByExtId(string ExtId)
         {
             return Weighters.SelectWeighterByExtId(Connection, ExtId);
         }

@@ -520,7 +520,7 @@ namespace BravaTro
 
             try
             {
-                Global.weighter = DatabaseAccess.Database.SelectWeightersByextId(Global.setting.WeightersId);
+                Global.weighter = DatabaseAccess.Database.SelectWeightersByExtId(Global.setting.WeightersId);
             }
             catch (Exception ex)
             {
