@@ -90,7 +90,7 @@ namespace ValroDor
                 sqlcmd.Parameters.Add(new SqliteParameter("@ext_id", Ext_ID));
                 SqliteDataReader reader = sqlcmd.ExecuteReader();
                 while (reader.Read())
-                    rec = GetDochistoryRecord(reader);
+                    rec = GetDocHistoryRecord(reader);
                 reader.Close();
             }
             return rec;
@@ -106,7 +106,7 @@ namespace ValroDor
                 SqliteDataReader reader = sqlcmd.ExecuteReader();
                 while (reader.Read())
                 {
-                    var rc = GetDochistoryRecord(reader);
+                    var rc = GetDocHistoryRecord(reader);
                     if (!(rc.BadDocDetail || rc.Reject))
                         rec = rc;
                 }
@@ -125,7 +125,7 @@ namespace ValroDor
                 SqliteDataReader reader = sqlcmd.ExecuteReader();
                 while (reader.Read())
                 {
-                    var r = GetDochistoryRecord(reader);
+                    var r = GetDocHistoryRecord(reader);
                     if ((r.BadDocDetail || (r.PacketId == r.ExtId)))
                         continue;
                     lst.Add(r);
@@ -144,7 +144,7 @@ namespace ValroDor
                 sqlcmd.Parameters.Add(new SqliteParameter("@id_doc", docId));
                 SqliteDataReader reader = sqlcmd.ExecuteReader();
                 while (reader.Read())
-                    lst.Add(GetDochistoryRecord(reader));
+                    lst.Add(GetDocHistoryRecord(reader));
                 reader.Close();
             }
             return lst;
@@ -159,7 +159,7 @@ namespace ValroDor
                 sqlcmd.Parameters.Add(new SqliteParameter("@id_doc_detail", docDetailId));
                 SqliteDataReader reader = sqlcmd.ExecuteReader();
                 while (reader.Read())
-                    lst.Add(GetDochistoryRecord(reader));
+                    lst.Add(GetDocHistoryRecord(reader));
                 reader.Close();
             }
             return lst;
@@ -192,7 +192,7 @@ namespace ValroDor
             return lst.ToArray();
         }
 
-        private static DocHistory GetDochistoryRecord(SqliteDataReader reader)
+        private static DocHistory GetDocHistoryRecord(SqliteDataReader reader)
         {
             DocHistory rec = null;
             rec = new DocHistory
