@@ -96,11 +96,11 @@ namespace ValroDor
             return new Database(connection);
         }
 
-        private int SelectCount(SqliteConnection connection, string nameTabel)
+        private int SelectCount(SqliteConnection connection, string tableName)
         {
             using (SqliteCommand command = connection.CreateCommand())
             {
-                command.CommandText = "SELECT COUNT(*) FROM " + nameTabel;
+                command.CommandText = "SELECT COUNT(*) FROM " + tableName;
                 SqliteDataReader reader = command.ExecuteReader();
                 if (reader.HasRows == false)
                 {
@@ -121,16 +121,16 @@ namespace ValroDor
                 var conn = new SqliteConnectionStringBuilder { DataSource = fileName };
                 var connection = new SqliteConnection(conn.ConnectionString);
                 connection.Open();
-                string[] tabelsName = new[]
+                string[] tableNames = new[]
                                           {
                                               "DOCS", "DOC_HISTORY", "DOC_DETAILS", "ITEMS", "TEMPLATES",
                                               "ITEM_BARCODES", "USERS_ID", "USER_FIELD", "WEIGHTERS", "SETTINGS",
                                               "NETWORK_CONFIG", "GLOBAL_FIELD"
                                           };
 
-                for (int i = 0; i < tabelsName.Length; i++)
+                for (int i = 0; i < tableNames.Length; i++)
                 {
-                    int count = SelectCount(connection, tabelsName[i]);
+                    int count = SelectCount(connection, tableNames[i]);
                     if (count == -1)
                     {
                         return false;

@@ -869,11 +869,11 @@ namespace ValroDor
             }
         }
 
-        public bool LeaveNumberOfLinesInTheTable(string nameTabel, int leaveCount, out string error)
+        public bool LeaveNumberOfLinesInTheTable(string tableName, int leaveCount, out string error)
         {
-            if (string.IsNullOrEmpty(nameTabel) || !Regex.IsMatch(nameTabel, "^[A-Za-z_][A-Za-z0-9_]*$"))
+            if (string.IsNullOrEmpty(tableName) || !Regex.IsMatch(tableName, "^[A-Za-z_][A-Za-z0-9_]*$"))
             {
-                error = $"LeaveNumberOfLinesInTheTable: Недопустимое имя таблицы {nameTabel}";
+                error = $"LeaveNumberOfLinesInTheTable: Недопустимое имя таблицы {tableName}";
                 return false;
             }
             disableJournal_mode();
@@ -882,12 +882,12 @@ namespace ValroDor
             {
             
 
-                sqliteCommand.CommandText = $"SELECT COUNT(*) FROM {nameTabel}";
+                sqliteCommand.CommandText = $"SELECT COUNT(*) FROM {tableName}";
                 SqliteDataReader curReader = sqliteCommand.ExecuteReader();
                 if (!curReader.HasRows)
                 {
                     error =
-                        $"LeaveNumberOfLinesInTheTable: Ошибка получения количества записей в таблице {nameTabel}";
+                        $"LeaveNumberOfLinesInTheTable: Ошибка получения количества записей в таблице {tableName}";
                     return false;
                 }
                 else
@@ -903,12 +903,12 @@ namespace ValroDor
                         {
                             try
                             {
-                                sqliteCommand.CommandText = RequestBuilder.TableCreateRequest(nameTabel, DocHistory.Fields);
-                                sqliteCommand.CommandText = sqliteCommand.CommandText.Replace(nameTabel, nameTabel + "_TMP");
-                                sqliteCommand.CommandText += $"insert into {nameTabel}_TMP select * from {nameTabel} LIMIT {count} OFFSET {leave};";
+                                sqliteCommand.CommandText = RequestBuilder.TableCreateRequest(tableName, DocHistory.Fields);
+                                sqliteCommand.CommandText = sqliteCommand.CommandText.Replace(tableName, tableName + "_TMP");
+                                sqliteCommand.CommandText += $"insert into {tableName}_TMP select * from {tableName} LIMIT {count} OFFSET {leave};";
 
-                                sqliteCommand.CommandText += $"DROP TABLE {nameTabel};";
-                                sqliteCommand.CommandText += $"ALTER TABLE {nameTabel}_TMP RENAME TO {nameTabel};";
+                                sqliteCommand.CommandText += $"DROP TABLE {tableName};";
+                                sqliteCommand.CommandText += $"ALTER TABLE {tableName}_TMP RENAME TO {tableName};";
 
                                 sqliteCommand.ExecuteNonQuery();
                                 transaction.Commit();
@@ -918,7 +918,7 @@ namespace ValroDor
                             {
                                 enableJournal_mode();
                                 transaction.Rollback();
-                                error = string.Format("Failed to truncate table {0}, error: {1}", nameTabel, ex.ToString());
+                                error = string.Format("Failed to truncate table {0}, error: {1}", tableName, ex.ToString());
                                 return false;
                             }
 
