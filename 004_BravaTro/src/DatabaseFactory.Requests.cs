@@ -131,9 +131,9 @@ namespace ValroDor
             thread.Start(new Data {database = database, ipAddress = ip, Port = port});
         }
 
-        private void DeployToPrinter(object parametrs)
+        private void DeployToPrinter(object parameters)
         {
-            var data = (Data) parametrs;
+            var data = (Data) parameters;
             try
             {
                 string fileName = new SqliteConnectionStringBuilder(data.database.Connection.ConnectionString).DataSource;
@@ -173,15 +173,15 @@ namespace ValroDor
                              });
         }
 
-        private void ClearDB(object parametrs)
+        private void ClearDB(object parameters)
         {
-            var clear = (ClearParametrs) parametrs;
+            var clear = (ClearParametrs) parameters;
             try
             {
                 string request = "/clear_db";
-                foreach (bool parametr in clear.Parametrs)
+                foreach (bool parameter in clear.Parametrs)
                 {
-                    request += Separator + parametr;
+                    request += Separator + parameter;
                 }
                 socketStatus = RequestEncoding.GetString(Request(clear.ipAddress, clear.Port, request));
             }
