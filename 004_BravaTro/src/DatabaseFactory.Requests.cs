@@ -169,7 +169,7 @@ namespace ValroDor
                              {
                                  ipAddress = ip,
                                  Port = port,
-                                 Parametrs = new[] {items, templates, barcodes, documents, docHistory, docDetails, users, globalFields}
+                                 Parameters = new[] {items, templates, barcodes, documents, docHistory, docDetails, users, globalFields}
                              });
         }
 
@@ -179,7 +179,7 @@ namespace ValroDor
             try
             {
                 string request = "/clear_db";
-                foreach (bool parameter in clear.Parametrs)
+                foreach (bool parameter in clear.Parameters)
                 {
                     request += Separator + parameter;
                 }

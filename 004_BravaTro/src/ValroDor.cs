@@ -966,7 +966,7 @@ namespace ValroDor
     {
         public string ipAddress;
         public int Port;
-        public bool[] Parametrs;
+        public bool[] Parameters;
 
         public ClearParametrs()
         {
