@@ -394,9 +394,9 @@ namespace ValroDor
         internal static void AddMassaKMKA(SqliteConnection connection)
         {
             Weighters[] weighters = Weighters.SelectWeighters(connection);
-            Weighters weighter_zero = Weighters.SelectWeighterByExtId(connection, "W00011");
+            Weighters existingWeighter = Weighters.SelectWeighterByExtId(connection, "W00011");
 
-            if (weighter_zero != null || weighters.Length == 0) return;
+            if (existingWeighter != null || weighters.Length == 0) return;
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = RequestBuilder.AddRequest("WEIGHTERS", Fields);
@@ -417,9 +417,9 @@ namespace ValroDor
         internal static void AddCasHd(SqliteConnection connection)
         {
             Weighters[] weighters = Weighters.SelectWeighters(connection);
-            Weighters weighter_zero = Weighters.SelectWeighterByExtId(connection, "W00012");
+            Weighters existingWeighter = Weighters.SelectWeighterByExtId(connection, "W00012");
 
-            if (weighter_zero != null || weighters.Length == 0) return;
+            if (existingWeighter != null || weighters.Length == 0) return;
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = RequestBuilder.AddRequest("WEIGHTERS", Fields);
@@ -439,9 +439,9 @@ namespace ValroDor
         internal static void AddMassaKTerminalR(SqliteConnection connection)
         {
             Weighters[] weighters = Weighters.SelectWeighters(connection);
-            Weighters weighter_zero = Weighters.SelectWeighterByExtId(connection, "W00013");
+            Weighters existingWeighter = Weighters.SelectWeighterByExtId(connection, "W00013");
 
-            if (weighter_zero != null || weighters.Length == 0) return;
+            if (existingWeighter != null || weighters.Length == 0) return;
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = RequestBuilder.AddRequest("WEIGHTERS", Fields);
@@ -462,9 +462,9 @@ namespace ValroDor
         internal static void AddCasBw(SqliteConnection connection)
         {
             Weighters[] weighters = Weighters.SelectWeighters(connection);
-            Weighters weighter_zero = Weighters.SelectWeighterByExtId(connection, "W00014");
+            Weighters existingWeighter = Weighters.SelectWeighterByExtId(connection, "W00014");
 
-            if (weighter_zero != null || weighters.Length == 0) return;
+            if (existingWeighter != null || weighters.Length == 0) return;
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = RequestBuilder.AddRequest("WEIGHTERS", Fields);
@@ -485,9 +485,9 @@ namespace ValroDor
         internal static void AddCasPdi(SqliteConnection connection)
         {
             Weighters[] weighters = Weighters.SelectWeighters(connection);
-            Weighters weighter_zero = Weighters.SelectWeighterByExtId(connection, "W00015");
+            Weighters existingWeighter = Weighters.SelectWeighterByExtId(connection, "W00015");
 
-            if (weighter_zero != null || weighters.Length == 0) return;
+            if (existingWeighter != null || weighters.Length == 0) return;
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = RequestBuilder.AddRequest("WEIGHTERS", Fields);
@@ -508,9 +508,9 @@ namespace ValroDor
         internal static void AddCasCi200(SqliteConnection connection)
         {
             Weighters[] weighters = Weighters.SelectWeighters(connection);
-            Weighters weighter_zero = Weighters.SelectWeighterByExtId(connection, "W00016");
+            Weighters existingWeighter = Weighters.SelectWeighterByExtId(connection, "W00016");
 
-            if (weighter_zero != null || weighters.Length == 0) return;
+            if (existingWeighter != null || weighters.Length == 0) return;
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = RequestBuilder.AddRequest("WEIGHTERS", Fields);
@@ -531,9 +531,9 @@ namespace ValroDor
         internal static void AddTensoM003(SqliteConnection connection)
         {
             Weighters[] weighters = Weighters.SelectWeighters(connection);
-            Weighters weighter_zero = Weighters.SelectWeighterByExtId(connection, "W00017");
+            Weighters existingWeighter = Weighters.SelectWeighterByExtId(connection, "W00017");
 
-            if (weighter_zero != null || weighters.Length == 0) return;
+            if (existingWeighter != null || weighters.Length == 0) return;
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = RequestBuilder.AddRequest("WEIGHTERS", Fields);
@@ -554,9 +554,9 @@ namespace ValroDor
         internal static void AddOhausNavigator(SqliteConnection connection)
         {
             Weighters[] weighters = Weighters.SelectWeighters(connection);
-            Weighters weighter_zero = Weighters.SelectWeighterByExtId(connection, "W00018");
+            Weighters existingWeighter = Weighters.SelectWeighterByExtId(connection, "W00018");
 
-            if (weighters.Length == 0 || weighter_zero != null) return;
+            if (weighters.Length == 0 || existingWeighter != null) return;
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = RequestBuilder.AddRequest("WEIGHTERS", Fields);
