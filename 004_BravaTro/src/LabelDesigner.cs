@@ -29,18 +29,18 @@ namespace ValroDor
         {
             if (init == false)
             {
-                var s1 = Marshal.StringToHGlobalUni("ru_RUS");
-                var r = Init(s1, 6);
-                if (r == false)
+                var localePtr = Marshal.StringToHGlobalUni("ru_RUS");
+                var initialized = Init(localePtr, 6);
+                if (initialized == false)
                 {
-                    Marshal.FreeHGlobal(s1);
+                    Marshal.FreeHGlobal(localePtr);
                     errorString = "Ошибка инициализации библиотеки";
                     outXml = "";
                     return false;
                 }
                 else
                 {
-                    Marshal.FreeHGlobal(s1);
+                    Marshal.FreeHGlobal(localePtr);
                     init = true;
                 }
             }
@@ -118,36 +118,36 @@ namespace ValroDor
                 }
             }
 
-            var out_c = Marshal.AllocHGlobal(104857600);    //100 Мб
-            var s1_c = Marshal.StringToHGlobalUni(dpi.ToString());
-            var n = @"<?xml version=""1.0"" encoding=""UTF-8"" ?>
+            var outXmlPtr = Marshal.AllocHGlobal(104857600);    //100 Мб
+            var dpiPtr = Marshal.StringToHGlobalUni(dpi.ToString());
+            var xml = @"<?xml version=""1.0"" encoding=""UTF-8"" ?>
 " + document.ToString();
-            var s2_c = Marshal.StringToHGlobalUni(n);                    
-            Int32 c = 0;
-            var res = OpenDesigner(s2_c, n.Length,
-                s1_c, dpi.ToString().Length,
-                out_c, ref c);
+            var xmlPtr = Marshal.StringToHGlobalUni(xml);                    
+            Int32 outXmlLength = 0;
+            var res = OpenDesigner(xmlPtr, xml.Length,
+                dpiPtr, dpi.ToString().Length,
+                outXmlPtr, ref outXmlLength);
             if (res == true)
             {
-                outXml = Marshal.PtrToStringUni(out_c);
+                outXml = Marshal.PtrToStringUni(outXmlPtr);
 
-                Marshal.FreeHGlobal(out_c);
-                Marshal.FreeHGlobal(s1_c);
-                Marshal.FreeHGlobal(s2_c);
+                Marshal.FreeHGlobal(outXmlPtr);
+                Marshal.FreeHGlobal(dpiPtr);
+                Marshal.FreeHGlobal(xmlPtr);
             }
             else
             {
-                var e = Marshal.AllocHGlobal(1048576);    //1 Мб
-                Int32 L = 0;
-                var er = Get_Last_Error(e, ref L);
-                var value = Marshal.PtrToStringUni(e);
-                Marshal.FreeHGlobal(e);
+                var errorPtr = Marshal.AllocHGlobal(1048576);    //1 Мб
+                Int32 errorLength = 0;
+                var errorCode = Get_Last_Error(errorPtr, ref errorLength);
+                var value = Marshal.PtrToStringUni(errorPtr);
+                Marshal.FreeHGlobal(errorPtr);
 
-                errorString = value + " (ErrorCode " + er.ToString() + ")";
+                errorString = value + " (ErrorCode " + errorCode.ToString() + ")";
 
-                Marshal.FreeHGlobal(out_c);
-                Marshal.FreeHGlobal(s1_c);
-                Marshal.FreeHGlobal(s2_c);
+                Marshal.FreeHGlobal(outXmlPtr);
+                Marshal.FreeHGlobal(dpiPtr);
+                Marshal.FreeHGlobal(xmlPtr);
                 return false;
             }
            
