@@ -511,7 +511,7 @@ namespace ValroDor
 
         private static Document GetDocument(SqliteDataReader reader)
         {
-            var document = new Document
+            return new Document
                                {
                                    Number = reader[Fields[0].Name] as string,
                                    Date = (DateTime) reader[Fields[1].Name],
@@ -530,7 +530,6 @@ namespace ValroDor
                                    F10 = reader[Fields[14].Name] as string,
                                    ExtId = reader[Fields[15].Name] as string
                                };
-            return document;
         }
     }
 }

@@ -194,8 +194,7 @@ namespace ValroDor
 
         private static DocHistory GetDocHistoryRecord(SqliteDataReader reader)
         {
-            DocHistory rec = null;
-            rec = new DocHistory
+            DocHistory rec = new DocHistory
             {
                 IdDoc = reader[Fields[0].Name] as string,
                 IdDocDetail = reader[Fields[1].Name] as string,

@@ -145,8 +145,7 @@ namespace ValroDor
                 return null;
             if(IP.Length!=4)
                 return null;
-            string ip = (IP[0]).ToString()+"."+(IP[1]).ToString()+"."+(IP[2]).ToString()+"."+(IP[3]).ToString();
-            return ip;
+            return (IP[0]).ToString()+"."+(IP[1]).ToString()+"."+(IP[2]).ToString()+"."+(IP[3]).ToString();
         }
         static public byte[] StringToIp(string IP)
         {
@@ -157,12 +156,11 @@ namespace ValroDor
                 {
                     try
                     {
-                        byte[] ip = new byte[4]{   System.Convert.ToByte(bytes[0]),
+                        return new byte[4]{   System.Convert.ToByte(bytes[0]),
                             System.Convert.ToByte(bytes[1]),
                             System.Convert.ToByte(bytes[2]),
                             System.Convert.ToByte(bytes[3])
                         };
-                        return ip;
                     }
                     catch(Exception )
                     {

@@ -477,8 +477,7 @@ namespace ValroDor
         
         public Barcode SelectBarcodeByExtId(string ExtId)
         {
-            Barcode barcode = Barcode.SelectBarcodeByExtId(Connection, ExtId);
-            return barcode;
+            return Barcode.SelectBarcodeByExtId(Connection, ExtId);
         }
 
         public Item SelectItemByBarcode(string barcode)
