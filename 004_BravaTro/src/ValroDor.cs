@@ -582,9 +582,9 @@ namespace ValroDor
 
         public User CreateUser(string ext_id)
         {
-            User id = new User();
-            id.ExtId = ext_id;
-            return id;
+            User user = new User();
+            user.ExtId = ext_id;
+            return user;
         }
         public void AddUserID(User User_ID)
         {
