@@ -125,7 +125,7 @@ namespace ValroDor
                 {
                     try
                     {
-                        sqliteCommand.CommandText = String.Format("DROP TABLE ITEMS");
+                        sqliteCommand.CommandText = "DROP TABLE ITEMS";
                         sqliteCommand.ExecuteNonQuery();
                         sqliteCommand.CommandText = RequestBuilder.TableCreateRequest("ITEMS", Item.Fields) + "\r\n\r\n";
                         sqliteCommand.ExecuteNonQuery();
@@ -499,7 +499,7 @@ namespace ValroDor
                 {
                     try
                     {
-                        sqliteCommand.CommandText = String.Format("DROP TABLE ITEM_BARCODES");
+                        sqliteCommand.CommandText = "DROP TABLE ITEM_BARCODES";
                         sqliteCommand.ExecuteNonQuery();
                         sqliteCommand.CommandText = RequestBuilder.TableCreateRequest("ITEM_BARCODES", Barcode.Fields) + "\r\n\r\n";
                         sqliteCommand.ExecuteNonQuery();
@@ -627,7 +627,7 @@ namespace ValroDor
                 {
                     try
                     {
-                        sqliteCommand.CommandText = String.Format("DROP TABLE USERS_ID");
+                        sqliteCommand.CommandText = "DROP TABLE USERS_ID";
                         sqliteCommand.ExecuteNonQuery();
                         sqliteCommand.CommandText = RequestBuilder.TableCreateRequest("USERS_ID", User.Fields) + "\r\n\r\n";
                         sqliteCommand.ExecuteNonQuery();
@@ -807,7 +807,7 @@ namespace ValroDor
                 {
                     try
                     {
-                        sqliteCommand.CommandText = String.Format("DROP TABLE GLOBAL_FIELD");
+                        sqliteCommand.CommandText = "DROP TABLE GLOBAL_FIELD";
                         sqliteCommand.ExecuteNonQuery();
                         sqliteCommand.CommandText = RequestBuilder.TableCreateRequest("GLOBAL_FIELD", GlobalField.Fields) + "\r\n\r\n";
                         sqliteCommand.ExecuteNonQuery();
