@@ -896,7 +896,7 @@ namespace ValroDor
                     curReader.Close();
                     if (count > leaveCount)
                     {
-                        int leave = count - leaveCount;
+                        int deleteCount = count - leaveCount;
 
                         using (SqliteTransaction transaction = Connection.BeginTransaction())
                         {
@@ -904,7 +904,7 @@ namespace ValroDor
                             {
                                 sqliteCommand.CommandText = RequestBuilder.TableCreateRequest(tableName, DocHistory.Fields);
                                 sqliteCommand.CommandText = sqliteCommand.CommandText.Replace(tableName, tableName + "_TMP");
-                                sqliteCommand.CommandText += $"insert into {tableName}_TMP select * from {tableName} LIMIT {count} OFFSET {leave};";
+                                sqliteCommand.CommandText += $"insert into {tableName}_TMP select * from {tableName} LIMIT {count} OFFSET {deleteCount};";
 
                                 sqliteCommand.CommandText += $"DROP TABLE {tableName};";
                                 sqliteCommand.CommandText += $"ALTER TABLE {tableName}_TMP RENAME TO {tableName};";
