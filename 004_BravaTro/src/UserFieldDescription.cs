@@ -191,11 +191,11 @@ namespace ValroDor
 			{
 				command.CommandText = "SELECT * From USER_FIELD Where ext_id='440'";
 				SqliteDataReader reader = command.ExecuteReader();
-				bool RUFlag = false;
+				bool needUpdate = false;
 				if (!reader.Read())
-					RUFlag = true;
+					needUpdate = true;
 				reader.Close();
-				if (RUFlag)
+				if (needUpdate)
 				{
 					for (int i = 3; i < 5; i++) 
 					{
