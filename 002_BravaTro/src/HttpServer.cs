@@ -188,13 +188,13 @@ namespace BravaTro
                 DocumentDate = Global.document != null ? Global.document.Date.ToString("dd.MM.yyyy HH:mm") : "",
                 DocumentUser = Global.document != null ? Global.document.UserID : "",
                 LastBarcode = Global.currentCommand,
-                LastPritTime = "",
+                LastPrintTime = "",
                 ProtonName = Global.setting.ProtonName
             };
             var records = Global.docHistoryRecords;
             if (records != null && records.Count > 0)
             {
-                status.LastPritTime = records[records.Count - 1].PrintDateTime.ToString("dd.MM.yyyy HH:mm:ss");
+                status.LastPrintTime = records[records.Count - 1].PrintDateTime.ToString("dd.MM.yyyy HH:mm:ss");
             }
             return status;
         }
@@ -276,7 +276,7 @@ namespace BravaTro
                 string error = "";
                 string errors = "";
                 if (tables[0] && !database.DeleteAllItems(out error)) errors += error;
-                if (tables[1] && !database.DeleteAllTempaltes(out error)) errors += error;
+                if (tables[1] && !database.DeleteAllTemplates(out error)) errors += error;
                 if (tables[2] && !database.DeleteAllBarcodes(out error)) errors += error;
                 if (tables[3] && !database.DeleteAllDocs(out error)) errors += error;
                 if (tables[4] && !database.DeleteAllDocHistoryRecords(out error)) errors += error;

@@ -125,7 +125,7 @@ namespace ValroDor
                 {
                     try
                     {
-                        sqliteCommand.CommandText = String.Format("DROP TABLE ITEMS");
+                        sqliteCommand.CommandText = "DROP TABLE ITEMS";
                         sqliteCommand.ExecuteNonQuery();
                         sqliteCommand.CommandText = RequestBuilder.TableCreateRequest("ITEMS", Item.Fields) + "\r\n\r\n";
                         sqliteCommand.ExecuteNonQuery();
@@ -188,7 +188,7 @@ namespace ValroDor
             return Barcode.SelectBarcodesForTemplate(template.ExtId,Connection);
         }
         
-        public bool DeleteAllTempaltes(out string error)
+        public bool DeleteAllTemplates(out string error)
         {
             using (SqliteCommand sqliteCommand = Connection.CreateCommand())
             {
@@ -477,8 +477,7 @@ namespace ValroDor
         
         public Barcode SelectBarcodeByExtId(string ExtId)
         {
-            Barcode barcode = Barcode.SelectBarcodeByExtId(Connection, ExtId);
-            return barcode;
+            return Barcode.SelectBarcodeByExtId(Connection, ExtId);
         }
 
         public Item SelectItemByBarcode(string barcode)
@@ -500,7 +499,7 @@ namespace ValroDor
                 {
                     try
                     {
-                        sqliteCommand.CommandText = String.Format("DROP TABLE ITEM_BARCODES");
+                        sqliteCommand.CommandText = "DROP TABLE ITEM_BARCODES";
                         sqliteCommand.ExecuteNonQuery();
                         sqliteCommand.CommandText = RequestBuilder.TableCreateRequest("ITEM_BARCODES", Barcode.Fields) + "\r\n\r\n";
                         sqliteCommand.ExecuteNonQuery();
@@ -574,7 +573,7 @@ namespace ValroDor
         {
             return Weighters.SelectWeighters(Connection);
         }
-        public Weighters SelectWeightersByextId(string ExtId)
+        public Weighters SelectWeightersByExtId(string ExtId)
         {
             return Weighters.SelectWeighterByExtId(Connection, ExtId);
         }
@@ -583,9 +582,9 @@ namespace ValroDor
 
         public User CreateUser(string ext_id)
         {
-            User id = new User();
-            id.ExtId = ext_id;
-            return id;
+            User user = new User();
+            user.ExtId = ext_id;
+            return user;
         }
         public void AddUserID(User User_ID)
         {
@@ -600,9 +599,9 @@ namespace ValroDor
             User_ID.Update(Connection);
         }
 
-        public bool UserIDCheker(string User_Id)
+        public bool UserIDChecker(string User_Id)
         {
-            return User.UserIDCheker(Connection, User_Id);
+            return User.UserIDChecker(Connection, User_Id);
         }
 
 
@@ -628,7 +627,7 @@ namespace ValroDor
                 {
                     try
                     {
-                        sqliteCommand.CommandText = String.Format("DROP TABLE USERS_ID");
+                        sqliteCommand.CommandText = "DROP TABLE USERS_ID";
                         sqliteCommand.ExecuteNonQuery();
                         sqliteCommand.CommandText = RequestBuilder.TableCreateRequest("USERS_ID", User.Fields) + "\r\n\r\n";
                         sqliteCommand.ExecuteNonQuery();
@@ -808,7 +807,7 @@ namespace ValroDor
                 {
                     try
                     {
-                        sqliteCommand.CommandText = String.Format("DROP TABLE GLOBAL_FIELD");
+                        sqliteCommand.CommandText = "DROP TABLE GLOBAL_FIELD";
                         sqliteCommand.ExecuteNonQuery();
                         sqliteCommand.CommandText = RequestBuilder.TableCreateRequest("GLOBAL_FIELD", GlobalField.Fields) + "\r\n\r\n";
                         sqliteCommand.ExecuteNonQuery();
@@ -869,11 +868,11 @@ namespace ValroDor
             }
         }
 
-        public bool LeaveNumberOfLinesInTheTable(string nameTabel, int leaveCount, out string error)
+        public bool LeaveNumberOfLinesInTheTable(string tableName, int leaveCount, out string error)
         {
-            if (string.IsNullOrEmpty(nameTabel) || !Regex.IsMatch(nameTabel, "^[A-Za-z_][A-Za-z0-9_]*$"))
+            if (string.IsNullOrEmpty(tableName) || !Regex.IsMatch(tableName, "^[A-Za-z_][A-Za-z0-9_]*$"))
             {
-                error = $"LeaveNumberOfLinesInTheTable: Недопустимое имя таблицы {nameTabel}";
+                error = $"LeaveNumberOfLinesInTheTable: Недопустимое имя таблицы {tableName}";
                 return false;
             }
             disableJournal_mode();
@@ -882,12 +881,12 @@ namespace ValroDor
             {
             
 
-                sqliteCommand.CommandText = $"SELECT COUNT(*) FROM {nameTabel}";
+                sqliteCommand.CommandText = $"SELECT COUNT(*) FROM {tableName}";
                 SqliteDataReader curReader = sqliteCommand.ExecuteReader();
                 if (!curReader.HasRows)
                 {
                     error =
-                        $"LeaveNumberOfLinesInTheTable: Ошибка получения количества записей в таблице {nameTabel}";
+                        $"LeaveNumberOfLinesInTheTable: Ошибка получения количества записей в таблице {tableName}";
                     return false;
                 }
                 else
@@ -897,18 +896,18 @@ namespace ValroDor
                     curReader.Close();
                     if (count > leaveCount)
                     {
-                        int leave = count - leaveCount;
+                        int deleteCount = count - leaveCount;
 
                         using (SqliteTransaction transaction = Connection.BeginTransaction())
                         {
                             try
                             {
-                                sqliteCommand.CommandText = RequestBuilder.TableCreateRequest(nameTabel, DocHistory.Fields);
-                                sqliteCommand.CommandText = sqliteCommand.CommandText.Replace(nameTabel, nameTabel + "_TMP");
-                                sqliteCommand.CommandText += $"insert into {nameTabel}_TMP select * from {nameTabel} LIMIT {count} OFFSET {leave};";
+                                sqliteCommand.CommandText = RequestBuilder.TableCreateRequest(tableName, DocHistory.Fields);
+                                sqliteCommand.CommandText = sqliteCommand.CommandText.Replace(tableName, tableName + "_TMP");
+                                sqliteCommand.CommandText += $"insert into {tableName}_TMP select * from {tableName} LIMIT {count} OFFSET {deleteCount};";
 
-                                sqliteCommand.CommandText += $"DROP TABLE {nameTabel};";
-                                sqliteCommand.CommandText += $"ALTER TABLE {nameTabel}_TMP RENAME TO {nameTabel};";
+                                sqliteCommand.CommandText += $"DROP TABLE {tableName};";
+                                sqliteCommand.CommandText += $"ALTER TABLE {tableName}_TMP RENAME TO {tableName};";
 
                                 sqliteCommand.ExecuteNonQuery();
                                 transaction.Commit();
@@ -918,7 +917,7 @@ namespace ValroDor
                             {
                                 enableJournal_mode();
                                 transaction.Rollback();
-                                error = string.Format("Failed to truncate table {0}, error: {1}", nameTabel, ex.ToString());
+                                error = string.Format("Failed to truncate table {0}, error: {1}", tableName, ex.ToString());
                                 return false;
                             }
 
@@ -966,7 +965,7 @@ namespace ValroDor
     {
         public string ipAddress;
         public int Port;
-        public bool[] Parametrs;
+        public bool[] Parameters;
 
         public ClearParametrs()
         {
