@@ -21,7 +21,7 @@ namespace NewControl
             this.DocHistoryPanel = new System.Windows.Forms.Panel();
             this.DocHistoryLabel = new System.Windows.Forms.Label();
             this.DocDetailPanel = new System.Windows.Forms.Panel();
-            this.DocDeatailLabel = new System.Windows.Forms.Label();
+            this.DocDetailLabel = new System.Windows.Forms.Label();
             this.MainPanel = new System.Windows.Forms.Panel();
             this.MenuPanel = new System.Windows.Forms.Panel();
             this.MovePanel.SuspendLayout();
@@ -100,7 +100,7 @@ namespace NewControl
             // DocDetailPanel
             // 
             this.DocDetailPanel.BackColor = System.Drawing.Color.White;
-            this.DocDetailPanel.Controls.Add(this.DocDeatailLabel);
+            this.DocDetailPanel.Controls.Add(this.DocDetailLabel);
             this.DocDetailPanel.Location = new System.Drawing.Point(2, 34);
             this.DocDetailPanel.Margin = new System.Windows.Forms.Padding(2, 0, 0, 0);
             this.DocDetailPanel.Name = "DocDetailPanel";
@@ -108,17 +108,17 @@ namespace NewControl
             this.DocDetailPanel.TabIndex = 72;
             this.DocDetailPanel.Click += new System.EventHandler(this.DocDetail_Click);
             // 
-            // DocDeatailLabel
+            // DocDetailLabel
             // 
-            this.DocDeatailLabel.AutoSize = true;
-            this.DocDeatailLabel.Font = new System.Drawing.Font("Segoe UI Semibold", 15.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
-            this.DocDeatailLabel.ForeColor = System.Drawing.Color.DodgerBlue;
-            this.DocDeatailLabel.Location = new System.Drawing.Point(22, 3);
-            this.DocDeatailLabel.Name = "DocDeatailLabel";
-            this.DocDeatailLabel.Size = new System.Drawing.Size(84, 30);
-            this.DocDeatailLabel.TabIndex = 0;
-            this.DocDeatailLabel.Text = "Детали";
-            this.DocDeatailLabel.Click += new System.EventHandler(this.DocDetail_Click);
+            this.DocDetailLabel.AutoSize = true;
+            this.DocDetailLabel.Font = new System.Drawing.Font("Segoe UI Semibold", 15.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.DocDetailLabel.ForeColor = System.Drawing.Color.DodgerBlue;
+            this.DocDetailLabel.Location = new System.Drawing.Point(22, 3);
+            this.DocDetailLabel.Name = "DocDetailLabel";
+            this.DocDetailLabel.Size = new System.Drawing.Size(84, 30);
+            this.DocDetailLabel.TabIndex = 0;
+            this.DocDetailLabel.Text = "Детали";
+            this.DocDetailLabel.Click += new System.EventHandler(this.DocDetail_Click);
             // 
             // MainPanel
             // 
@@ -171,7 +171,7 @@ namespace NewControl
         private System.Windows.Forms.Panel DocHistoryPanel;
         private System.Windows.Forms.Label DocHistoryLabel;
         private System.Windows.Forms.Panel DocDetailPanel;
-        private System.Windows.Forms.Label DocDeatailLabel;
+        private System.Windows.Forms.Label DocDetailLabel;
         private System.Windows.Forms.Panel MainPanel;
         private System.Windows.Forms.Panel MenuPanel;
     }

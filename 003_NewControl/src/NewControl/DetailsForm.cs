@@ -26,8 +26,8 @@ namespace NewControl
             MinimumSize = new Size(800,600);
             
             DocDetailPanel.BackColor = Color.White;
-            DocDeatailLabel.BackColor = Color.White;
-            DocDeatailLabel.ForeColor = Color.DodgerBlue;
+            DocDetailLabel.BackColor = Color.White;
+            DocDetailLabel.ForeColor = Color.DodgerBlue;
             #region изменение кнопок
             CloseButton.Left = Width - 2 - CloseButton.Width;
             MaximizeButton.Left = CloseButton.Left - MaximizeButton.Width;
@@ -79,8 +79,8 @@ namespace NewControl
             DocHistoryLabel.BackColor = Color.White;
             DocHistoryLabel.ForeColor = Color.DodgerBlue;
             DocDetailPanel.BackColor = Color.DodgerBlue;
-            DocDeatailLabel.BackColor = Color.DodgerBlue;
-            DocDeatailLabel.ForeColor = Color.White;
+            DocDetailLabel.BackColor = Color.DodgerBlue;
+            DocDetailLabel.ForeColor = Color.White;
 
             docHistoryControl.Visible = true;
             docDetailControl.Visible = false;
@@ -89,8 +89,8 @@ namespace NewControl
         private void DocDetail_Click(object sender, EventArgs e)
         {
             DocDetailPanel.BackColor = Color.White;
-            DocDeatailLabel.BackColor = Color.White;
-            DocDeatailLabel.ForeColor = Color.DodgerBlue;
+            DocDetailLabel.BackColor = Color.White;
+            DocDetailLabel.ForeColor = Color.DodgerBlue;
             DocHistoryPanel.BackColor = Color.DodgerBlue;
             DocHistoryLabel.BackColor = Color.DodgerBlue;
             DocHistoryLabel.ForeColor = Color.White;
