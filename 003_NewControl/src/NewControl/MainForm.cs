@@ -443,7 +443,7 @@ namespace NewControl
             dbControl.globalField.Init();
         }
 
-        private void VaccumCurrentDatabase()
+        private void VacuumCurrentDatabase()
         {
             Enabled = false;
             Application.DoEvents();
@@ -528,7 +528,7 @@ namespace NewControl
                 File.Delete(path); // то удаляем его
             }
             document.Save(path); // Создаём новый файл (пишем документ)
-            VaccumCurrentDatabase();
+            VacuumCurrentDatabase();
         }
 
         private void MaximizeButton_Click(object sender, EventArgs e)
