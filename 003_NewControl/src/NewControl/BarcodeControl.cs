@@ -682,12 +682,12 @@ namespace NewControl
                 {
                     var barcode = (Barcode) source[index];
                     MainForm.DB.DeleteBarcode(barcode);
-                    MainForm.DB.MarkObjectRemoval(barcode.ExtId, 7);
+                    MainForm.DB.MarkObjectRemoval(barcode.ExtId, ObjectRemoval.Table.Barcode);
                     var posting = MainForm.DB.SelectDocDetails().ToList().FindAll(x => x.Barcode == barcode.Code);
                     foreach (var detail in posting)
                     {
                         MainForm.DB.DeleteDocDetail(detail);
-                        MainForm.DB.MarkObjectRemoval(detail.ExtId, 9);
+                        MainForm.DB.MarkObjectRemoval(detail.ExtId, ObjectRemoval.Table.DocDetail);
                     }
                     source.RemoveAt(index);
                     string path = Path.Combine(MainForm.TemplatePreviewsPath, barcode.ExtId);

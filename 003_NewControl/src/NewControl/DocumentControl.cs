@@ -167,12 +167,12 @@ namespace NewControl
 
         var document = (Document)source[index];
         MainForm.DB.DeleteDocument(document);
-        MainForm.DB.MarkObjectRemoval(document.ExtId, 5);
+        MainForm.DB.MarkObjectRemoval(document.ExtId, ObjectRemoval.Table.Document);
 
         foreach (var recordByDocId in MainForm.DB.SelectDocDetailsByDocId(document.ExtId))
         {
           MainForm.DB.DeleteDocDetail(recordByDocId);
-          MainForm.DB.MarkObjectRemoval(recordByDocId.ExtId, 9);
+          MainForm.DB.MarkObjectRemoval(recordByDocId.ExtId, ObjectRemoval.Table.DocDetail);
         }
         source.RemoveAt(index);
       }

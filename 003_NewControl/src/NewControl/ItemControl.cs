@@ -336,12 +336,12 @@ namespace NewControl
 				{
 					var itemForDeletion = (Item)source[sourceIndex];
 					MainForm.DB.DeleteItem(itemForDeletion);
-					MainForm.DB.MarkObjectRemoval(itemForDeletion.ExtId, 4);
+					MainForm.DB.MarkObjectRemoval(itemForDeletion.ExtId, ObjectRemoval.Table.Item);
 					var barcodesForDeletion = DBList.BarcodeList().FindAll(x => x.ItemId == extId);
 					foreach (var barcode in barcodesForDeletion)
 					{
 						MainForm.DB.DeleteBarcode(barcode);
-						MainForm.DB.MarkObjectRemoval(barcode.ExtId, 7);
+						MainForm.DB.MarkObjectRemoval(barcode.ExtId, ObjectRemoval.Table.Barcode);
 						DBList.RemoveBarcode(DBList.BarcodeList().FindIndex(x => x.ExtId == barcode.ExtId));
 						MainForm.dbControl.barcodeControl.neddFillTabelIfVisible = true;
 
@@ -349,7 +349,7 @@ namespace NewControl
 						foreach (var docDetail in docsDetailsListForDeletion)
 						{
 							MainForm.DB.DeleteDocDetail(docDetail);
-							MainForm.DB.MarkObjectRemoval(docDetail.ExtId, 9);
+							MainForm.DB.MarkObjectRemoval(docDetail.ExtId, ObjectRemoval.Table.DocDetail);
 						}
 					}
 					source.RemoveAt(sourceIndex);

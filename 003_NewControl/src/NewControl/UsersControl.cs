@@ -166,7 +166,7 @@ namespace NewControl
                 var index = DBList.UserList().FindIndex(x => x.ExtId == extId);
                 var user = DBList.UserList()[index];
                 MainForm.DB.DeleteUserID(user);
-                MainForm.DB.MarkObjectRemoval(user.ExtId, 8);
+                MainForm.DB.MarkObjectRemoval(user.ExtId, ObjectRemoval.Table.User);
                 source.RemoveAt(index);
             }
             MainForm.DB.CommitTransaction();

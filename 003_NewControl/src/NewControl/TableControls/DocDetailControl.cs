@@ -355,7 +355,7 @@ namespace NewControl.TableControls
 				var index = DBList.DocDetailList().FindIndex(x => x.ExtId == extId);
 				var docDetail = (DocDetail)source[index];
 				MainForm.DB.DeleteDocDetail(docDetail);
-				MainForm.DB.MarkObjectRemoval(docDetail.ExtId, 9);
+				MainForm.DB.MarkObjectRemoval(docDetail.ExtId, ObjectRemoval.Table.DocDetail);
 				source.RemoveAt(index);
 			}
 			MainForm.DB.CommitTransaction();
