@@ -371,13 +371,13 @@ namespace NewControl
       foreach (var extId in CurrentExtId)
       {
         var currentDoc = DBList.DocumentList().Find(x => x.ExtId == extId);
-        var filePatch = Path.Combine(dialog.SelectedPath, currentDoc.Number + "_" + currentDoc.Date.ToString("yyMMdd"));
-        var fileName = filePatch + ".xlsx";
+        var filePath = Path.Combine(dialog.SelectedPath, currentDoc.Number + "_" + currentDoc.Date.ToString("yyMMdd"));
+        var fileName = filePath + ".xlsx";
         var i = 0;
         while (File.Exists(fileName))
         {
           i++;
-          fileName = filePatch + "_" + i + ".xlsx";
+          fileName = filePath + "_" + i + ".xlsx";
         }
 
         using (var package = new ExcelPackage(new FileInfo(fileName)))
