@@ -394,8 +394,8 @@ namespace NewControl
 
           foreach (var docHistoryRecord in docHistories)
           {
-            var docDetail = docDetails.FindIndex(x => x.Barcode == docHistoryRecord.ItemBarcode);
-            if (docDetail == -1)
+            var docDetailIndex = docDetails.FindIndex(x => x.Barcode == docHistoryRecord.ItemBarcode);
+            if (docDetailIndex == -1)
             {
               DocDetail d = new DocDetail
               {
