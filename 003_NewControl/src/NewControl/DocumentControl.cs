@@ -472,13 +472,13 @@ namespace NewControl
             var packageName = "";
             if (!String.IsNullOrEmpty(detail.PacketId))
             {
-              var tmp = packetsID.FindIndex(x => x == detail.PacketId);
-              if (tmp != -1)
+              var packetIndex = packetsID.FindIndex(x => x == detail.PacketId);
+              if (packetIndex != -1)
               {
                 if (detail.ExtId != detail.PacketId)
-                  packageId = packetsName[tmp];
+                  packageId = packetsName[packetIndex];
                 else
-                  packageName = packetsName[tmp];
+                  packageName = packetsName[packetIndex];
               }
             }
 
