@@ -83,11 +83,11 @@ namespace NewControl
             if (tb == null) return;
             tb.TextChanged -= TextBoxOnTextChanged;
             var i = tb.SelectionStart;
-            var l = tb.TextLength;
+            var textLength = tb.TextLength;
             tb.Text = TestValue.TestBarcode(tb.Text);
-            if (tb.TextLength != l)
+            if (tb.TextLength != textLength)
             {
-                i -= l - tb.TextLength;
+                i -= textLength - tb.TextLength;
             }
             tb.SelectionStart = i < 0 ? 0 : i;
             tb.SelectionLength = 0;
