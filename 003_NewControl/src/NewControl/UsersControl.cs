@@ -120,12 +120,12 @@ namespace NewControl
         {
             for (var i = startIndex; i < endIndex; i++)
             {
-                var us = source[i] as User;
-                if (us == null) continue;
+                var user = source[i] as User;
+                if (user == null) continue;
                 MainDataGridView.Rows.Add();
-                MainDataGridView.Rows[i - startIndex].Cells[0].Value = us.ExtId;
-                MainDataGridView.Rows[i - startIndex].Cells[1].Value = us.Name;
-                MainDataGridView.Rows[i - startIndex].Cells[2].Value = us.UserID;
+                MainDataGridView.Rows[i - startIndex].Cells[0].Value = user.ExtId;
+                MainDataGridView.Rows[i - startIndex].Cells[1].Value = user.Name;
+                MainDataGridView.Rows[i - startIndex].Cells[2].Value = user.UserID;
             }
         }
 
