@@ -438,48 +438,48 @@ namespace NewControl
 
 		internal override void SortList(int columnIndex, bool smallerFirst)
 		{
-			var sorderedList = new List<Item>();
+			var sortedList = new List<Item>();
 			switch (columnIndex)
 			{
 				case 1:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.PrinterName).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.PrinterName).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.PrinterName).ToList();
 					break;
 				case 2:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.Price).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.Price).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.Price).ToList();
 					break;
 				case 3:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.BestBefore).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.BestBefore).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.BestBefore).ToList();
 					break;
 				case 4:
 					if (smallerFirst)
 					{
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "HOUR"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "DAY"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "MONTH"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "YEAR"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "HOUR"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "DAY"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "MONTH"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "YEAR"));
 					}
 					else
 					{
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "YEAR"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "MONTH"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "DAY"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "HOUR"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "YEAR"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "MONTH"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "DAY"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "HOUR"));
 					}
 					break;
 				case 5:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.PrefixWeight).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.PrefixWeight).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.PrefixWeight).ToList();
 					break;
 				default:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.GetType().GetProperty("F" + (columnIndex - 5)).GetValue(x, null)).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.GetType().GetProperty("F" + (columnIndex - 5)).GetValue(x, null)).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.GetType().GetProperty("F" + (columnIndex - 5)).GetValue(x, null)).ToList();
 					break;
 			}
 			source.Clear();
-			foreach (var item in sorderedList)
+			foreach (var item in sortedList)
 			{
 				source.Add(item);
 			}
