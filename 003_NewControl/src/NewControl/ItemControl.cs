@@ -403,7 +403,7 @@ namespace NewControl
 						MainDataGridView_CellValueChanged(sender, e);
 						return;
 					}
-					currentItem.Price = Convert.ToDouble(Convert.ToDouble(MainDataGridView[e.ColumnIndex, e.RowIndex].Value.ToString()));
+					currentItem.Price = Convert.ToDouble(MainDataGridView[e.ColumnIndex, e.RowIndex].Value.ToString());
 					break;
 				case 3:
 					if (MainDataGridView[e.ColumnIndex, e.RowIndex].Value == null ||
