@@ -18,7 +18,7 @@ namespace NewControl
         private int selectedRow;
         private static Barcode updateBarcode;
 
-        public bool neddFillTabelIfVisible;
+        public bool needFillTableIfVisible;
 
         public BarcodeControl()
         {
@@ -335,10 +335,10 @@ namespace NewControl
             }
             ClearSearchResult();
             SearchTextBox.Clear();
-            if (neddFillTabelIfVisible)
+            if (needFillTableIfVisible)
             {
                 FillTable();
-                neddFillTabelIfVisible = false;
+                needFillTableIfVisible = false;
             }
         }
 

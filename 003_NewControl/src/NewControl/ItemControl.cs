@@ -343,7 +343,7 @@ namespace NewControl
 						MainForm.DB.DeleteBarcode(barcode);
 						MainForm.DB.MarkObjectRemoval(barcode.ExtId, ObjectRemoval.Table.Barcode);
 						DBList.RemoveBarcode(DBList.BarcodeList().FindIndex(x => x.ExtId == barcode.ExtId));
-						MainForm.dbControl.barcodeControl.neddFillTabelIfVisible = true;
+						MainForm.dbControl.barcodeControl.needFillTableIfVisible = true;
 
 						var docsDetailsListForDeletion = MainForm.DB.SelectDocDetails().ToList().FindAll(x => x.Barcode == barcode.Code);
 						foreach (var docDetail in docsDetailsListForDeletion)

@@ -253,7 +253,7 @@ namespace NewControl
                     MainForm.DB.MarkObjectRemoval(barcode.ExtId, ObjectRemoval.Table.Barcode);
                     var indexBarcode = DBList.BarcodeList().FindIndex(x => x.ExtId == barcode.ExtId);
                     DBList.RemoveBarcode(indexBarcode);
-                    MainForm.dbControl.barcodeControl.neddFillTabelIfVisible = true;
+                    MainForm.dbControl.barcodeControl.needFillTableIfVisible = true;
                     var docDetailsList = MainForm.DB.SelectDocDetails().ToList();
                     foreach (var docDetail in docDetailsList.FindAll(x => x.Barcode == barcode.Code)) //delete from main table and register
                     {
