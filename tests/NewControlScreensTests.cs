@@ -360,11 +360,11 @@ namespace BravaTro.Tests
                 // фильтр по шаблону: главный штрих-код товара с другим шаблоном (B2, не в таблице) снимается и в базе
                 MainForm.DB.AddBarcode(new Barcode { ExtId = "B4", Code = "4600000000048", ItemId = cheese.ExtId, IdTemplate = milkLabel.ExtId });
                 barcodes.ReloadFilterComboBox();
-                Get<ComboBox>(barcodes, "TeampleteFilterComboBox").SelectedIndex = 2;
+                Get<ComboBox>(barcodes, "TemplateFilterComboBox").SelectedIndex = 2;
                 CellClick(barcodes, "B4", 6, "CellContentClick");
                 Thread.Sleep(300);
                 Assert.Equal(new[] { "B4" }, MainForm.DB.SelectBarcodes().Where(x => x.MainBarcode).Select(x => x.ExtId));
-                Get<ComboBox>(barcodes, "TeampleteFilterComboBox").SelectedIndex = 0;
+                Get<ComboBox>(barcodes, "TemplateFilterComboBox").SelectedIndex = 0;
 
                 // фильтр по номенклатуре и поиск по наименованию
                 barcodes.ReloadFilterComboBox();
@@ -482,11 +482,11 @@ namespace BravaTro.Tests
                 var (milk, milkLabel) = ItemAndTemplate("Молоко");
                 MainForm.DB.AddBarcode(new Barcode { ExtId = "B2", Code = "4600000000024", ItemId = milk.ExtId, IdTemplate = milkLabel.ExtId });
                 MainForm.dbControl.barcodeControl.ReloadFilterComboBox();
-                Get<ComboBox>(MainForm.dbControl.barcodeControl, "TeampleteFilterComboBox").SelectedIndex = 2;
+                Get<ComboBox>(MainForm.dbControl.barcodeControl, "TemplateFilterComboBox").SelectedIndex = 2;
                 Click(docs, "DetailsButton");
                 CellClick(DetailsForm.docDetailControl, detail.ExtId, 5);
                 Assert.Equal("4600000000017", MainForm.DB.SelectDocDetailsByDocId(doc.ExtId).Single().Barcode);
-                Get<ComboBox>(MainForm.dbControl.barcodeControl, "TeampleteFilterComboBox").SelectedIndex = 0;
+                Get<ComboBox>(MainForm.dbControl.barcodeControl, "TemplateFilterComboBox").SelectedIndex = 0;
                 var history = DetailsForm.docHistoryControl;
                 Select(DetailsForm.docDetailControl, detail.ExtId);
                 Click(history, "SwitchButton");

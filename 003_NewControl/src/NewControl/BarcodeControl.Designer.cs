@@ -19,7 +19,7 @@ namespace NewControl
         private ComboBox ItemFilterComboBox;
         private Label ItemFilterDesclabel;
         private Label TeampleteFilterDesclabel;
-        private ComboBox TeampleteFilterComboBox;
+        private ComboBox TemplateFilterComboBox;
         protected Button SearchButton;
         private TextBox SearchTextBox;
         protected Button ClearSearchResultsButton;
@@ -43,7 +43,7 @@ namespace NewControl
             this.ItemFilterComboBox = new ComboBox();
             this.ItemFilterDesclabel = new Label();
             this.TeampleteFilterDesclabel = new Label();
-            this.TeampleteFilterComboBox = new ComboBox();
+            this.TemplateFilterComboBox = new ComboBox();
             this.SearchButton = new Button();
             this.SearchTextBox = new TextBox();
             this.ClearSearchResultsButton = new Button();
@@ -220,18 +220,18 @@ namespace NewControl
             this.TeampleteFilterDesclabel.Text = "Шаблон";
             this.TeampleteFilterDesclabel.TextAlign = ContentAlignment.MiddleCenter;
             // 
-            // TeampleteFilterComboBox
+            // TemplateFilterComboBox
             // 
-            this.TeampleteFilterComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.TeampleteFilterComboBox.FlatStyle = FlatStyle.Flat;
-            this.TeampleteFilterComboBox.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold, GraphicsUnit.Point, 204);
-            this.TeampleteFilterComboBox.ForeColor = Color.DodgerBlue;
-            this.TeampleteFilterComboBox.FormattingEnabled = true;
-            this.TeampleteFilterComboBox.Location = new Point(536, 6);
-            this.TeampleteFilterComboBox.Name = "TeampleteFilterComboBox";
-            this.TeampleteFilterComboBox.Size = new Size(400, 29);
-            this.TeampleteFilterComboBox.TabIndex = 36;
-            this.TeampleteFilterComboBox.SelectedIndexChanged += this.TeampleteFilterComboBox_SelectedIndexChanged;  
+            this.TemplateFilterComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.TemplateFilterComboBox.FlatStyle = FlatStyle.Flat;
+            this.TemplateFilterComboBox.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold, GraphicsUnit.Point, 204);
+            this.TemplateFilterComboBox.ForeColor = Color.DodgerBlue;
+            this.TemplateFilterComboBox.FormattingEnabled = true;
+            this.TemplateFilterComboBox.Location = new Point(536, 6);
+            this.TemplateFilterComboBox.Name = "TemplateFilterComboBox";
+            this.TemplateFilterComboBox.Size = new Size(400, 29);
+            this.TemplateFilterComboBox.TabIndex = 36;
+            this.TemplateFilterComboBox.SelectedIndexChanged += this.TemplateFilterComboBox_SelectedIndexChanged;  
             // 
             // SearchButton
             // 
@@ -299,7 +299,7 @@ namespace NewControl
             this.Controls.Add(this.SearchTextBox);
             this.Controls.Add(this.SearchButton);
             this.Controls.Add(this.TeampleteFilterDesclabel);
-            this.Controls.Add(this.TeampleteFilterComboBox);
+            this.Controls.Add(this.TemplateFilterComboBox);
             this.Controls.Add(this.ItemFilterDesclabel);
             this.Controls.Add(this.ItemFilterComboBox);
             this.Controls.Add(this.PacketTypeComboBox);
@@ -319,7 +319,7 @@ namespace NewControl
             this.Controls.SetChildIndex(this.PacketTypeComboBox, 0);
             this.Controls.SetChildIndex(this.ItemFilterComboBox, 0);
             this.Controls.SetChildIndex(this.ItemFilterDesclabel, 0);
-            this.Controls.SetChildIndex(this.TeampleteFilterComboBox, 0);
+            this.Controls.SetChildIndex(this.TemplateFilterComboBox, 0);
             this.Controls.SetChildIndex(this.TeampleteFilterDesclabel, 0);
             this.Controls.SetChildIndex(this.label1, 0);
             this.Controls.SetChildIndex(this.ElementsOnpageComboBox1, 0);

@@ -142,8 +142,8 @@ namespace NewControl
             if (ItemFilterComboBox.SelectedValue != null)
                 extItemFilter = ItemFilterComboBox.SelectedValue.ToString();
 
-            if (TeampleteFilterComboBox.SelectedValue != null)
-                extTeamplateFilter = TeampleteFilterComboBox.SelectedValue.ToString();
+            if (TemplateFilterComboBox.SelectedValue != null)
+                extTeamplateFilter = TemplateFilterComboBox.SelectedValue.ToString();
 
             #endregion
 
@@ -211,9 +211,9 @@ namespace NewControl
             var teample = new Template { Name = "Все"};
             var lTemp = DBList.TemplateList();
             lTemp.Insert(0, teample);
-            TeampleteFilterComboBox.DisplayMember = "Name";
-            TeampleteFilterComboBox.ValueMember = "ExtId";
-            TeampleteFilterComboBox.DataSource = lTemp;
+            TemplateFilterComboBox.DisplayMember = "Name";
+            TemplateFilterComboBox.ValueMember = "ExtId";
+            TemplateFilterComboBox.DataSource = lTemp;
         }
 
         /// <summary>
@@ -935,7 +935,7 @@ namespace NewControl
              Init();
         }
 
-       private void TeampleteFilterComboBox_SelectedIndexChanged(object sender, EventArgs e)
+       private void TemplateFilterComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             Init();
         }
