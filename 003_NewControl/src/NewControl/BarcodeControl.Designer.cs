@@ -18,7 +18,7 @@ namespace NewControl
         private ComboBox PacketTypeComboBox;
         private ComboBox ItemFilterComboBox;
         private Label ItemFilterDesclabel;
-        private Label TeampleteFilterDesclabel;
+        private Label TemplateFilterDesclabel;
         private ComboBox TemplateFilterComboBox;
         protected Button SearchButton;
         private TextBox SearchTextBox;
@@ -42,7 +42,7 @@ namespace NewControl
             this.PacketTypeComboBox = new ComboBox();
             this.ItemFilterComboBox = new ComboBox();
             this.ItemFilterDesclabel = new Label();
-            this.TeampleteFilterDesclabel = new Label();
+            this.TemplateFilterDesclabel = new Label();
             this.TemplateFilterComboBox = new ComboBox();
             this.SearchButton = new Button();
             this.SearchTextBox = new TextBox();
@@ -208,17 +208,17 @@ namespace NewControl
             this.ItemFilterDesclabel.Text = "Номенклатура";
             this.ItemFilterDesclabel.TextAlign = ContentAlignment.MiddleCenter;
             // 
-            // TeampleteFilterDesclabel
+            // TemplateFilterDesclabel
             // 
-            this.TeampleteFilterDesclabel.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold);
-            this.TeampleteFilterDesclabel.ForeColor = Color.DodgerBlue;
-            this.TeampleteFilterDesclabel.Location = new Point(449, 6);
-            this.TeampleteFilterDesclabel.Margin = new Padding(2, 0, 2, 0);
-            this.TeampleteFilterDesclabel.Name = "TeampleteFilterDesclabel";
-            this.TeampleteFilterDesclabel.Size = new Size(83, 29);
-            this.TeampleteFilterDesclabel.TabIndex = 37;
-            this.TeampleteFilterDesclabel.Text = "Шаблон";
-            this.TeampleteFilterDesclabel.TextAlign = ContentAlignment.MiddleCenter;
+            this.TemplateFilterDesclabel.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold);
+            this.TemplateFilterDesclabel.ForeColor = Color.DodgerBlue;
+            this.TemplateFilterDesclabel.Location = new Point(449, 6);
+            this.TemplateFilterDesclabel.Margin = new Padding(2, 0, 2, 0);
+            this.TemplateFilterDesclabel.Name = "TemplateFilterDesclabel";
+            this.TemplateFilterDesclabel.Size = new Size(83, 29);
+            this.TemplateFilterDesclabel.TabIndex = 37;
+            this.TemplateFilterDesclabel.Text = "Шаблон";
+            this.TemplateFilterDesclabel.TextAlign = ContentAlignment.MiddleCenter;
             // 
             // TemplateFilterComboBox
             // 
@@ -298,7 +298,7 @@ namespace NewControl
             this.Controls.Add(this.ClearSearchResultsButton);
             this.Controls.Add(this.SearchTextBox);
             this.Controls.Add(this.SearchButton);
-            this.Controls.Add(this.TeampleteFilterDesclabel);
+            this.Controls.Add(this.TemplateFilterDesclabel);
             this.Controls.Add(this.TemplateFilterComboBox);
             this.Controls.Add(this.ItemFilterDesclabel);
             this.Controls.Add(this.ItemFilterComboBox);
@@ -320,7 +320,7 @@ namespace NewControl
             this.Controls.SetChildIndex(this.ItemFilterComboBox, 0);
             this.Controls.SetChildIndex(this.ItemFilterDesclabel, 0);
             this.Controls.SetChildIndex(this.TemplateFilterComboBox, 0);
-            this.Controls.SetChildIndex(this.TeampleteFilterDesclabel, 0);
+            this.Controls.SetChildIndex(this.TemplateFilterDesclabel, 0);
             this.Controls.SetChildIndex(this.label1, 0);
             this.Controls.SetChildIndex(this.ElementsOnpageComboBox1, 0);
             this.Controls.SetChildIndex(this.label2, 0);
