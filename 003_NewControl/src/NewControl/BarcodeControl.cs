@@ -138,12 +138,12 @@ namespace NewControl
             #region фильтры
 
             string extItemFilter = "";
-            string extTeamplateFilter = "";
+            string extTemplateFilter = "";
             if (ItemFilterComboBox.SelectedValue != null)
                 extItemFilter = ItemFilterComboBox.SelectedValue.ToString();
 
             if (TemplateFilterComboBox.SelectedValue != null)
-                extTeamplateFilter = TemplateFilterComboBox.SelectedValue.ToString();
+                extTemplateFilter = TemplateFilterComboBox.SelectedValue.ToString();
 
             #endregion
 
@@ -154,9 +154,9 @@ namespace NewControl
                 bar = bar.FindAll(x => x.ItemId == extItemFilter);
             }
 
-            if (extTeamplateFilter != "")
+            if (extTemplateFilter != "")
             {
-                bar = bar.FindAll(x => x.IdTemplate == extTeamplateFilter);
+                bar = bar.FindAll(x => x.IdTemplate == extTemplateFilter);
             }
             source.Clear();
             source.AddRange(bar);
