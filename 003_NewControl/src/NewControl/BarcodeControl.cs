@@ -208,9 +208,9 @@ namespace NewControl
             ItemFilterComboBox.ValueMember = "ExtId";
             ItemFilterComboBox.DataSource = lItem;
 
-            var teample = new Template { Name = "Все"};
+            var template = new Template { Name = "Все"};
             var lTemp = DBList.TemplateList();
-            lTemp.Insert(0, teample);
+            lTemp.Insert(0, template);
             TemplateFilterComboBox.DisplayMember = "Name";
             TemplateFilterComboBox.ValueMember = "ExtId";
             TemplateFilterComboBox.DataSource = lTemp;
