@@ -209,11 +209,11 @@ namespace NewControl
             ItemFilterComboBox.DataSource = lItem;
 
             var template = new Template { Name = "Все"};
-            var lTemp = DBList.TemplateList();
-            lTemp.Insert(0, template);
+            var templates = DBList.TemplateList();
+            templates.Insert(0, template);
             TemplateFilterComboBox.DisplayMember = "Name";
             TemplateFilterComboBox.ValueMember = "ExtId";
-            TemplateFilterComboBox.DataSource = lTemp;
+            TemplateFilterComboBox.DataSource = templates;
         }
 
         /// <summary>
