@@ -202,11 +202,11 @@ namespace NewControl
         public void ReloadFilterComboBox()
         {
             var item = new Item { PrinterName = "Все" };
-            var lItem = DBList.ItemList();
-            lItem.Insert(0, item);
+            var items = DBList.ItemList();
+            items.Insert(0, item);
             ItemFilterComboBox.DisplayMember = "PrinterName";
             ItemFilterComboBox.ValueMember = "ExtId";
-            ItemFilterComboBox.DataSource = lItem;
+            ItemFilterComboBox.DataSource = items;
 
             var template = new Template { Name = "Все"};
             var templates = DBList.TemplateList();
