@@ -147,19 +147,19 @@ namespace NewControl
 
             #endregion
 
-            List<Barcode> bar = MainForm.DB.SelectBarcodes().ToList();
+            List<Barcode> barcodes = MainForm.DB.SelectBarcodes().ToList();
 
             if (extItemFilter != "")
             {
-                bar = bar.FindAll(x => x.ItemId == extItemFilter);
+                barcodes = barcodes.FindAll(x => x.ItemId == extItemFilter);
             }
 
             if (extTemplateFilter != "")
             {
-                bar = bar.FindAll(x => x.IdTemplate == extTemplateFilter);
+                barcodes = barcodes.FindAll(x => x.IdTemplate == extTemplateFilter);
             }
             source.Clear();
-            source.AddRange(bar);
+            source.AddRange(barcodes);
 
             FillTable();
         }
