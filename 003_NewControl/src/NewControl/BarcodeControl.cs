@@ -520,7 +520,7 @@ namespace NewControl
                     break;
                 case 3:
                     var index = DBList.TemplateList().FindIndex(x => x.ExtId == barcode.IdTemplate);
-                    comboBox.SelectedIndex = comboBox.SelectedIndex = index != -1 ? index : 0;
+                    comboBox.SelectedIndex = index != -1 ? index : 0;
                     break;
                 case 5:
                     comboBox.SelectedIndex = (int) barcode.PacketType;
@@ -706,7 +706,7 @@ namespace NewControl
         /// </summary>
         internal override bool UserAccept()
         {
-            return MessageBox.Show("Вместе со Штрих-кодом будут удалены все задания на него.\r\nПродолжить удаление?", "Удаление Штрих-кода", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.OK ? true : false;
+            return MessageBox.Show("Вместе со Штрих-кодом будут удалены все задания на него.\r\nПродолжить удаление?", "Удаление Штрих-кода", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.OK;
         }
 
         /// <summary>
