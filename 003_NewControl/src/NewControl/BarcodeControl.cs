@@ -355,7 +355,6 @@ namespace NewControl
                 ItemComboBox.Items.Add(item.PrinterName);
                 
             }
-            var itemsq =  DBList.TemplateList().Select(x => x.Name);
             foreach (Template template in DBList.TemplateList())
             {
                 TemplateComboBox.Items.Add(template.Name);
@@ -845,7 +844,6 @@ namespace NewControl
                         sortbarcode = smallerFirst ? tempBarcodes.OrderBy(b => tempItems.Find(i => i.ExtId == b.ItemId)?.PrinterName).ToList() : tempBarcodes.OrderByDescending(b => tempItems.Find(i => i.ExtId == b.ItemId)?.PrinterName).ToList();
                         break;
                     case 3:
-                        var tempBarcodes2 = DBList.BarcodeList().Where(b => b != null).ToList();
                         var tempTemplates2 = DBList.TemplateList().Where(i => i != null).ToList();
                         sortbarcode = smallerFirst ? DBList.BarcodeList().OrderBy(b => tempTemplates2.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList() : DBList.BarcodeList().OrderByDescending(b => tempTemplates2.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList();
                         break;
