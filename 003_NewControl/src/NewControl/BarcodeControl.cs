@@ -788,8 +788,8 @@ namespace NewControl
 
                 oldmain.MainBarcode = false;
                 updateBarcode = oldmain;
-                var updatestockthread = new Thread(UpdateBarcode);
-                updatestockthread.Start();
+                var updateThread = new Thread(UpdateBarcode);
+                updateThread.Start();
 
                 if (index >= startIndex && index < startIndex + elementsOnPage)
                 {
