@@ -968,9 +968,9 @@ namespace NewControl
             var searchItems = DBList.ItemList().Where(item => item.PrinterName.IndexOf(query, StringComparison.CurrentCultureIgnoreCase) >= 0);
             var bars = DBList.BarcodeList();
             var resultBars = new List<Barcode>();
-            foreach (var tI in searchItems)
+            foreach (var searchItem in searchItems)
             {
-                string itemId = tI.ExtId;
+                string itemId = searchItem.ExtId;
                 var barFind = bars.Where(barcode => barcode.ItemId == itemId);
                 resultBars.AddRange(barFind);
             }
