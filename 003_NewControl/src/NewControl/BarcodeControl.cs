@@ -844,8 +844,8 @@ namespace NewControl
                         sortbarcode = smallerFirst ? tempBarcodes.OrderBy(b => tempItems.Find(i => i.ExtId == b.ItemId)?.PrinterName).ToList() : tempBarcodes.OrderByDescending(b => tempItems.Find(i => i.ExtId == b.ItemId)?.PrinterName).ToList();
                         break;
                     case 3:
-                        var tempTemplates2 = DBList.TemplateList().Where(i => i != null).ToList();
-                        sortbarcode = smallerFirst ? DBList.BarcodeList().OrderBy(b => tempTemplates2.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList() : DBList.BarcodeList().OrderByDescending(b => tempTemplates2.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList();
+                        var tempTemplates = DBList.TemplateList().Where(i => i != null).ToList();
+                        sortbarcode = smallerFirst ? DBList.BarcodeList().OrderBy(b => tempTemplates.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList() : DBList.BarcodeList().OrderByDescending(b => tempTemplates.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList();
                         break;
                     case 4:
                         if (!DBList.BarcodeList()[0].Packet)
