@@ -85,7 +85,7 @@ namespace NewControl
                 return;
             var templatePreviewFileName = Path.Combine(MainForm.TemplatePreviewsPath, CurrentExtId[0]);
             templatePreviewFileName = Path.ChangeExtension(templatePreviewFileName, ".jpg");
-            TemplatePreviewPictureBox.BackgroundImage = !File.Exists(templatePreviewFileName) ? null : TemplatePreviewPictureBox.BackgroundImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(templatePreviewFileName)));
+            TemplatePreviewPictureBox.BackgroundImage = !File.Exists(templatePreviewFileName) ? null : Image.FromStream(new MemoryStream(File.ReadAllBytes(templatePreviewFileName)));
         }
 
         private void MainDataGridViewOnCellClick(object sender, DataGridViewCellEventArgs e)
