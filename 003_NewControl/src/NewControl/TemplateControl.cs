@@ -361,34 +361,34 @@ namespace NewControl
         #region Buttons behaviour
         private void Button_MouseDown(object sender, MouseEventArgs e)
         {
-            var _sender = sender as Button;
-            if (!_sender.Enabled)
+            var button = sender as Button;
+            if (!button.Enabled)
                 return;
-            _sender.BackColor = Color.DodgerBlue;
-            var commandName = _sender.Name;
+            button.BackColor = Color.DodgerBlue;
+            var commandName = button.Name;
             switch (commandName)
             {
                 case "ChangeButton":
-                    _sender.BackgroundImage = Properties.Resources.DrawTemplateInvert; break;
+                    button.BackgroundImage = Properties.Resources.DrawTemplateInvert; break;
                 case "CopyButton":
-                    _sender.BackgroundImage = Properties.Resources.CopyInvert; break;
+                    button.BackgroundImage = Properties.Resources.CopyInvert; break;
             }
         }
 
         private void Button_MouseUp(object sender, MouseEventArgs e)
         {
-            var _sender = sender as Button;
-            if (!_sender.Enabled)
+            var button = sender as Button;
+            if (!button.Enabled)
                 return;
-            var commandName = _sender.Name;
+            var commandName = button.Name;
             switch (commandName)
             {
                 case "ChangeButton":
-                    _sender.BackgroundImage = Properties.Resources.DrawTemplate; break;
+                    button.BackgroundImage = Properties.Resources.DrawTemplate; break;
                 case "CopyButton":
-                    _sender.BackgroundImage = Properties.Resources.Copy; break;
+                    button.BackgroundImage = Properties.Resources.Copy; break;
             }
-            _sender.BackColor = Color.White;
+            button.BackColor = Color.White;
         }
         #endregion
     }
