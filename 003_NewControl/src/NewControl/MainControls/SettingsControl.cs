@@ -150,15 +150,15 @@ namespace NewControl.MainControls
             CreateButton.BackColor = System.Drawing.Color.White;
 
             MainForm.mainForm.Enabled = false;
-            AddUserField taskCreateForm = new AddUserField();
-            if (taskCreateForm.ShowDialog() != DialogResult.OK)
+            AddUserField addUserField = new AddUserField();
+            if (addUserField.ShowDialog() != DialogResult.OK)
             {
                 MainForm.mainForm.Enabled = true;
                 return;
             }
             MainForm.mainForm.Enabled = true;
 
-            source.Add(taskCreateForm.newUserField);
+            source.Add(addUserField.newUserField);
 
             while (startIndex + elementsOnPage < source.Count)
             {
