@@ -286,10 +286,10 @@ namespace NewControl.MainControls
                     MainForm.SetCurrentDb(Path.Combine(MainForm.AppDataPath, Path.ChangeExtension("empty", "sqlite")));
                     return;
                 }
-                var guid = DBList.StatusList()[MainForm.dbControl.DeviceComboBox.SelectedIndex].ID;
-                guid = Path.Combine(MainForm.AppDataPath, Path.ChangeExtension(guid, "sqlite"));
+                var baseName = DBList.StatusList()[MainForm.dbControl.DeviceComboBox.SelectedIndex].ID;
+                baseName = Path.Combine(MainForm.AppDataPath, Path.ChangeExtension(baseName, "sqlite"));
 
-                MainForm.SetCurrentDb(guid);
+                MainForm.SetCurrentDb(baseName);
             }
         }
 
