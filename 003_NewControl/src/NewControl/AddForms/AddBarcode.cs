@@ -13,7 +13,7 @@ namespace NewControl.AddForms
 {
 	public class AddBarcode : MetroForm
 	{
-		private class ItemUSerFieldFromComboBox
+		private class ItemUserFieldFromComboBox
 		{
 			public string Name;
 
@@ -23,7 +23,7 @@ namespace NewControl.AddForms
 
 			public string Value;
 
-			public ItemUSerFieldFromComboBox(string NameIn, int NumberIn, string ExtIdIn)
+			public ItemUserFieldFromComboBox(string NameIn, int NumberIn, string ExtIdIn)
 			{
 				Name = NameIn;
 				Number = NumberIn;
@@ -173,7 +173,7 @@ namespace NewControl.AddForms
 			}
 			foreach (UserFieldDescription item3 in list)
 			{
-				UserFieldComboBox.Items.Add(new ItemUSerFieldFromComboBox(item3.Name, item3.Number, item3.ExtId));
+				UserFieldComboBox.Items.Add(new ItemUserFieldFromComboBox(item3.Name, item3.Number, item3.ExtId));
 			}
 			CreateButton.Enabled = false;
 			PacketTypeComboBox.SelectedIndex = 0;
@@ -259,7 +259,7 @@ namespace NewControl.AddForms
 			{
 				barcode.CountRule = Barcode.ValueRule.Значение;
 			}
-			foreach (ItemUSerFieldFromComboBox item in UserFieldComboBox.Items)
+			foreach (ItemUserFieldFromComboBox item in UserFieldComboBox.Items)
 			{
 				barcode.GetType().GetProperty("F" + item.Number).SetValue(barcode, item.Value, null);
 			}
@@ -484,7 +484,7 @@ namespace NewControl.AddForms
 
 		private void UserFieldValue_TextChanged(object sender, EventArgs e)
 		{
-			if (UserFieldComboBox.SelectedItem is ItemUSerFieldFromComboBox selectedField)
+			if (UserFieldComboBox.SelectedItem is ItemUserFieldFromComboBox selectedField)
 			{
 				selectedField.Value = UserFieldValue.Text;
 			}
@@ -492,8 +492,8 @@ namespace NewControl.AddForms
 
 		private void UserFieldComboBox_SelectionChangeCommitted(object sender, EventArgs e)
 		{
-			ItemUSerFieldFromComboBox itemUSerFieldFromComboBox = (ItemUSerFieldFromComboBox)UserFieldComboBox.SelectedItem;
-			UserFieldValue.Text = itemUSerFieldFromComboBox.Value;
+			ItemUserFieldFromComboBox itemUserFieldFromComboBox = (ItemUserFieldFromComboBox)UserFieldComboBox.SelectedItem;
+			UserFieldValue.Text = itemUserFieldFromComboBox.Value;
 		}
 
 		protected override void Dispose(bool disposing)
