@@ -153,9 +153,9 @@ namespace NewControl.AddForms
 			}
 			ItemComboBox.SelectedIndex = 0;
 			TemplateComboBox.Items.Clear();
-			foreach (Template item2 in DBList.TemplateList())
+			foreach (Template template in DBList.TemplateList())
 			{
-				TemplateComboBox.Items.Add(item2.Name);
+				TemplateComboBox.Items.Add(template.Name);
 			}
 			TemplateComboBox.SelectedIndex = 0;
 			WeightRuleComboBox.SelectedIndex = 0;
