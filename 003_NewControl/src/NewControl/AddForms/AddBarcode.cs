@@ -171,9 +171,9 @@ namespace NewControl.AddForms
 			{
 				UserControlPanel.Enabled = false;
 			}
-			foreach (UserFieldDescription item3 in list)
+			foreach (UserFieldDescription field in list)
 			{
-				UserFieldComboBox.Items.Add(new ItemUserFieldFromComboBox(item3.Name, item3.Number, item3.ExtId));
+				UserFieldComboBox.Items.Add(new ItemUserFieldFromComboBox(field.Name, field.Number, field.ExtId));
 			}
 			CreateButton.Enabled = false;
 			PacketTypeComboBox.SelectedIndex = 0;
