@@ -545,7 +545,7 @@ namespace NewControl
                                 : ((_printerSettings.MainDataGridView[6, i].Value.ToString().ToLower().Contains("термотрансферная"))
                                     ? Printer.ThermalTransfer.Yes
                                     : Printer.ThermalTransfer.No);
-                    switch (_printerSettings.MainDataGridView[7, i].Value.ToString().ToLower().ToLower())
+                    switch (_printerSettings.MainDataGridView[7, i].Value.ToString().ToLower())
                     {
                         case "zebra":
                             settings.PrinterSettings[i].Manufacturer = Printer.Manufacturers.Zebra;
@@ -696,7 +696,7 @@ namespace NewControl
             foreach (var ipPart in ip.Split('.'))
             {
                 byte num;
-                ipList.Add((Byte.TryParse(ipPart, out num)) ? Convert.ToByte(num) : Convert.ToByte(0));
+                ipList.Add((Byte.TryParse(ipPart, out num)) ? num : Convert.ToByte(0));
             }
             return ipList.ToArray();
         }
