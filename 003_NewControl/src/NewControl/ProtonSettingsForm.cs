@@ -485,11 +485,11 @@ namespace NewControl
                 _weighterSettings.ChangeStateTypeConnection(true);
                 if (weighter.ComParity.Contains("TCPIP"))
                 {
-                    var sta = weighter.ComParity.Split('~');
-                    if (sta.Length == 3)
+                    var tcpipParts = weighter.ComParity.Split('~');
+                    if (tcpipParts.Length == 3)
                     {
-                        _weighterSettings.TCPIPIpAdressMaskedTextBox.Text = sta[1];
-                        _weighterSettings.PortmaskedTextBox.Text = sta[2];
+                        _weighterSettings.TCPIPIpAdressMaskedTextBox.Text = tcpipParts[1];
+                        _weighterSettings.PortmaskedTextBox.Text = tcpipParts[2];
                     }
                     _weighterSettings.TypeConnectionWeighterComboBox.SelectedItem = "TCP/IP";
                 }
