@@ -717,12 +717,12 @@ namespace NewControl
         private void CreateButton_Click(object sender, EventArgs e)
         {
             string NetworkType = _networkSettings.EthernetTypeComboBox.SelectedItem.ToString();
-            string IPAdres = _networkSettings.IpAdressMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
+            string IpAddress = _networkSettings.IpAdressMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             string Mask = _networkSettings.MaskMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             string Gateway = _networkSettings.GateWayMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             if (NetworkType == "STATIC IP")
             {
-                if (string.IsNullOrEmpty(IPAdres) || string.IsNullOrEmpty(Mask) || string.IsNullOrEmpty(Gateway))
+                if (string.IsNullOrEmpty(IpAddress) || string.IsNullOrEmpty(Mask) || string.IsNullOrEmpty(Gateway))
                 {
                     MessageBox.Show("Не заданы сетевые настройки.");
                     return;
