@@ -130,7 +130,7 @@ namespace NewControl
 					var type = item.GetType();
 					for (var j = 1; j < 30 + 1; j++)
 					{
-						MainDataGridView.Rows[i - startIndex].Cells[j + 5].Value = (string)type.GetProperty("F" + j).GetValue(item, null);
+						MainDataGridView.Rows[i - startIndex].Cells[j + 5].Value = type.GetProperty("F" + j).GetValue(item, null);
 					}
 				}
 			}
