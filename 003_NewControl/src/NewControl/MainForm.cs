@@ -341,8 +341,8 @@ namespace NewControl
                     XDocument document = XDocument.Load(path);
                     try
                     {
-                        int txt = Convert.ToInt32(document.Element("Settings").Element("TabConrol").Attribute("Selection").Value);
-                        switch (txt)
+                        int selection = Convert.ToInt32(document.Element("Settings").Element("TabConrol").Attribute("Selection").Value);
+                        switch (selection)
                         {
                             case 1: // панель управления
                                 controlControl.Visible = true;
