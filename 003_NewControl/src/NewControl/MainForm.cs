@@ -273,9 +273,9 @@ namespace NewControl
                     try
                     {
                         XElement window = document.Element("Settings").Element("Window");
-                        this.Width = Convert.ToInt32(window.Attribute("Width").Value.ToString());
-                        this.Height = Convert.ToInt32(window.Attribute("Height").Value.ToString());
-                        if (window.Attribute("State").Value.ToString() == "Maximized")
+                        this.Width = Convert.ToInt32(window.Attribute("Width").Value);
+                        this.Height = Convert.ToInt32(window.Attribute("Height").Value);
+                        if (window.Attribute("State").Value == "Maximized")
                             WindowState = FormWindowState.Maximized;
                     }
                     catch (Exception)
@@ -301,7 +301,7 @@ namespace NewControl
                     }
                     try
                     {
-                        separatorFromImportExport = document.Element("Settings").Element("ImportExport").Attribute("SeparatorFromTxt").Value.ToString();
+                        separatorFromImportExport = document.Element("Settings").Element("ImportExport").Attribute("SeparatorFromTxt").Value;
                     }
                     catch (Exception)
                     {
