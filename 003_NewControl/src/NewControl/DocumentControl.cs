@@ -126,10 +126,10 @@ namespace NewControl
 
       var index = 7;
       var list = MainForm.DB.SelectUserFieldsByTable(UserFieldDescription.Table.Document);
-      foreach (var l in list)
+      foreach (var userField in list)
       {
-        MainDataGridView.Columns[index].Visible = l.Enable;
-        MainDataGridView.Columns[index].HeaderText = l.Name;
+        MainDataGridView.Columns[index].Visible = userField.Enable;
+        MainDataGridView.Columns[index].HeaderText = userField.Name;
         index++;
       }
     }
