@@ -582,8 +582,8 @@ namespace NewControl
       }
 
       source.Clear();
-      foreach (var l in sortedList)
-        source.Add(l);
+      foreach (var document in sortedList)
+        source.Add(document);
     }
     private void Button_MouseDown(Object sender, MouseEventArgs e)
     {
