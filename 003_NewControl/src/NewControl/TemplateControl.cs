@@ -353,8 +353,8 @@ namespace NewControl
             }
 
             source.Clear();
-            foreach (var item in list)
-                source.Add(item);
+            foreach (var template in list)
+                source.Add(template);
         }
         #endregion
 
