@@ -451,9 +451,9 @@ namespace NewControl.TableControls
 					}
 			}
 			source.Clear();
-			foreach (var item in list)
+			foreach (var docDetail in list)
 			{
-				source.Add(item);
+				source.Add(docDetail);
 			}
 		}
 	}
