@@ -235,9 +235,9 @@ namespace NewControl
                     break;
             }
             source.Clear();
-            foreach (var list_item in list)
+            foreach (var user in list)
             {
-                source.Add(list_item);
+                source.Add(user);
             }
         }
 
