@@ -682,8 +682,8 @@ namespace NewControl
                     var barcode = (Barcode) source[index];
                     MainForm.DB.DeleteBarcode(barcode);
                     MainForm.DB.MarkObjectRemoval(barcode.ExtId, ObjectRemoval.Table.Barcode);
-                    var posting = MainForm.DB.SelectDocDetails().ToList().FindAll(x => x.Barcode == barcode.Code);
-                    foreach (var detail in posting)
+                    var docDetails = MainForm.DB.SelectDocDetails().ToList().FindAll(x => x.Barcode == barcode.Code);
+                    foreach (var detail in docDetails)
                     {
                         MainForm.DB.DeleteDocDetail(detail);
                         MainForm.DB.MarkObjectRemoval(detail.ExtId, ObjectRemoval.Table.DocDetail);
