@@ -273,9 +273,9 @@ namespace NewControl
                     try
                     {
                         XElement window = document.Element("Settings").Element("Window");
-                        this.Width = Convert.ToInt32(window.Attribute("Width").Value.ToString());
-                        this.Height = Convert.ToInt32(window.Attribute("Height").Value.ToString());
-                        if (window.Attribute("State").Value.ToString() == "Maximized")
+                        this.Width = Convert.ToInt32(window.Attribute("Width").Value);
+                        this.Height = Convert.ToInt32(window.Attribute("Height").Value);
+                        if (window.Attribute("State").Value == "Maximized")
                             WindowState = FormWindowState.Maximized;
                     }
                     catch (Exception)
@@ -301,7 +301,7 @@ namespace NewControl
                     }
                     try
                     {
-                        separatorFromImportExport = document.Element("Settings").Element("ImportExport").Attribute("SeparatorFromTxt").Value.ToString();
+                        separatorFromImportExport = document.Element("Settings").Element("ImportExport").Attribute("SeparatorFromTxt").Value;
                     }
                     catch (Exception)
                     {
@@ -341,8 +341,8 @@ namespace NewControl
                     XDocument document = XDocument.Load(path);
                     try
                     {
-                        int txt = Convert.ToInt32(document.Element("Settings").Element("TabConrol").Attribute("Selection").Value);
-                        switch (txt)
+                        int selection = Convert.ToInt32(document.Element("Settings").Element("TabConrol").Attribute("Selection").Value);
+                        switch (selection)
                         {
                             case 1: // панель управления
                                 controlControl.Visible = true;
@@ -443,7 +443,7 @@ namespace NewControl
             dbControl.globalField.Init();
         }
 
-        private void VaccumCurrentDatabase()
+        private void VacuumCurrentDatabase()
         {
             Enabled = false;
             Application.DoEvents();
@@ -528,7 +528,7 @@ namespace NewControl
                 File.Delete(path); // то удаляем его
             }
             document.Save(path); // Создаём новый файл (пишем документ)
-            VaccumCurrentDatabase();
+            VacuumCurrentDatabase();
         }
 
         private void MaximizeButton_Click(object sender, EventArgs e)

@@ -18,7 +18,7 @@ namespace NewControl
         private int selectedRow;
         private static Barcode updateBarcode;
 
-        public bool neddFillTabelIfVisible;
+        public bool needFillTableIfVisible;
 
         public BarcodeControl()
         {
@@ -138,28 +138,28 @@ namespace NewControl
             #region фильтры
 
             string extItemFilter = "";
-            string extTeamplateFilter = "";
+            string extTemplateFilter = "";
             if (ItemFilterComboBox.SelectedValue != null)
                 extItemFilter = ItemFilterComboBox.SelectedValue.ToString();
 
-            if (TeampleteFilterComboBox.SelectedValue != null)
-                extTeamplateFilter = TeampleteFilterComboBox.SelectedValue.ToString();
+            if (TemplateFilterComboBox.SelectedValue != null)
+                extTemplateFilter = TemplateFilterComboBox.SelectedValue.ToString();
 
             #endregion
 
-            List<Barcode> bar = MainForm.DB.SelectBarcodes().ToList();
+            List<Barcode> barcodes = MainForm.DB.SelectBarcodes().ToList();
 
             if (extItemFilter != "")
             {
-                bar = bar.FindAll(x => x.ItemId == extItemFilter);
+                barcodes = barcodes.FindAll(x => x.ItemId == extItemFilter);
             }
 
-            if (extTeamplateFilter != "")
+            if (extTemplateFilter != "")
             {
-                bar = bar.FindAll(x => x.IdTemplate == extTeamplateFilter);
+                barcodes = barcodes.FindAll(x => x.IdTemplate == extTemplateFilter);
             }
             source.Clear();
-            source.AddRange(bar);
+            source.AddRange(barcodes);
 
             FillTable();
         }
@@ -202,18 +202,18 @@ namespace NewControl
         public void ReloadFilterComboBox()
         {
             var item = new Item { PrinterName = "Все" };
-            var lItem = DBList.ItemList();
-            lItem.Insert(0, item);
+            var items = DBList.ItemList();
+            items.Insert(0, item);
             ItemFilterComboBox.DisplayMember = "PrinterName";
             ItemFilterComboBox.ValueMember = "ExtId";
-            ItemFilterComboBox.DataSource = lItem;
+            ItemFilterComboBox.DataSource = items;
 
-            var teample = new Template { Name = "Все"};
-            var lTemp = DBList.TemplateList();
-            lTemp.Insert(0, teample);
-            TeampleteFilterComboBox.DisplayMember = "Name";
-            TeampleteFilterComboBox.ValueMember = "ExtId";
-            TeampleteFilterComboBox.DataSource = lTemp;
+            var template = new Template { Name = "Все"};
+            var templates = DBList.TemplateList();
+            templates.Insert(0, template);
+            TemplateFilterComboBox.DisplayMember = "Name";
+            TemplateFilterComboBox.ValueMember = "ExtId";
+            TemplateFilterComboBox.DataSource = templates;
         }
 
         /// <summary>
@@ -335,10 +335,10 @@ namespace NewControl
             }
             ClearSearchResult();
             SearchTextBox.Clear();
-            if (neddFillTabelIfVisible)
+            if (needFillTableIfVisible)
             {
                 FillTable();
-                neddFillTabelIfVisible = false;
+                needFillTableIfVisible = false;
             }
         }
 
@@ -355,7 +355,6 @@ namespace NewControl
                 ItemComboBox.Items.Add(item.PrinterName);
                 
             }
-            var itemsq =  DBList.TemplateList().Select(x => x.Name);
             foreach (Template template in DBList.TemplateList())
             {
                 TemplateComboBox.Items.Add(template.Name);
@@ -520,7 +519,7 @@ namespace NewControl
                     break;
                 case 3:
                     var index = DBList.TemplateList().FindIndex(x => x.ExtId == barcode.IdTemplate);
-                    comboBox.SelectedIndex = comboBox.SelectedIndex = index != -1 ? index : 0;
+                    comboBox.SelectedIndex = index != -1 ? index : 0;
                     break;
                 case 5:
                     comboBox.SelectedIndex = (int) barcode.PacketType;
@@ -682,12 +681,12 @@ namespace NewControl
                 {
                     var barcode = (Barcode) source[index];
                     MainForm.DB.DeleteBarcode(barcode);
-                    MainForm.DB.MarkObjectRemoval(barcode.ExtId, 7);
-                    var posting = MainForm.DB.SelectDocDetails().ToList().FindAll(x => x.Barcode == barcode.Code);
-                    foreach (var detail in posting)
+                    MainForm.DB.MarkObjectRemoval(barcode.ExtId, ObjectRemoval.Table.Barcode);
+                    var docDetails = MainForm.DB.SelectDocDetails().ToList().FindAll(x => x.Barcode == barcode.Code);
+                    foreach (var detail in docDetails)
                     {
                         MainForm.DB.DeleteDocDetail(detail);
-                        MainForm.DB.MarkObjectRemoval(detail.ExtId, 9);
+                        MainForm.DB.MarkObjectRemoval(detail.ExtId, ObjectRemoval.Table.DocDetail);
                     }
                     source.RemoveAt(index);
                     string path = Path.Combine(MainForm.TemplatePreviewsPath, barcode.ExtId);
@@ -706,7 +705,7 @@ namespace NewControl
         /// </summary>
         internal override bool UserAccept()
         {
-            return MessageBox.Show("Вместе со Штрих-кодом будут удалены все задания на него.\r\nПродолжить удаление?", "Удаление Штрих-кода", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.OK ? true : false;
+            return MessageBox.Show("Вместе со Штрих-кодом будут удалены все задания на него.\r\nПродолжить удаление?", "Удаление Штрих-кода", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.OK;
         }
 
         /// <summary>
@@ -789,8 +788,8 @@ namespace NewControl
 
                 oldmain.MainBarcode = false;
                 updateBarcode = oldmain;
-                var updatestockthread = new Thread(UpdateBarcode);
-                updatestockthread.Start();
+                var updateThread = new Thread(UpdateBarcode);
+                updateThread.Start();
 
                 if (index >= startIndex && index < startIndex + elementsOnPage)
                 {
@@ -845,9 +844,8 @@ namespace NewControl
                         sortbarcode = smallerFirst ? tempBarcodes.OrderBy(b => tempItems.Find(i => i.ExtId == b.ItemId)?.PrinterName).ToList() : tempBarcodes.OrderByDescending(b => tempItems.Find(i => i.ExtId == b.ItemId)?.PrinterName).ToList();
                         break;
                     case 3:
-                        var tempBarcodes2 = DBList.BarcodeList().Where(b => b != null).ToList();
-                        var tempTemplates2 = DBList.TemplateList().Where(i => i != null).ToList();
-                        sortbarcode = smallerFirst ? DBList.BarcodeList().OrderBy(b => tempTemplates2.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList() : DBList.BarcodeList().OrderByDescending(b => tempTemplates2.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList();
+                        var tempTemplates = DBList.TemplateList().Where(i => i != null).ToList();
+                        sortbarcode = smallerFirst ? DBList.BarcodeList().OrderBy(b => tempTemplates.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList() : DBList.BarcodeList().OrderByDescending(b => tempTemplates.Find(t => t.ExtId == b.IdTemplate)?.Name).ToList();
                         break;
                     case 4:
                         if (!DBList.BarcodeList()[0].Packet)
@@ -935,7 +933,7 @@ namespace NewControl
              Init();
         }
 
-       private void TeampleteFilterComboBox_SelectedIndexChanged(object sender, EventArgs e)
+       private void TemplateFilterComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             Init();
         }
@@ -970,9 +968,9 @@ namespace NewControl
             var searchItems = DBList.ItemList().Where(item => item.PrinterName.IndexOf(query, StringComparison.CurrentCultureIgnoreCase) >= 0);
             var bars = DBList.BarcodeList();
             var resultBars = new List<Barcode>();
-            foreach (var tI in searchItems)
+            foreach (var searchItem in searchItems)
             {
-                string itemId = tI.ExtId;
+                string itemId = searchItem.ExtId;
                 var barFind = bars.Where(barcode => barcode.ItemId == itemId);
                 resultBars.AddRange(barFind);
             }

@@ -126,10 +126,10 @@ namespace NewControl
 
       var index = 7;
       var list = MainForm.DB.SelectUserFieldsByTable(UserFieldDescription.Table.Document);
-      foreach (var l in list)
+      foreach (var userField in list)
       {
-        MainDataGridView.Columns[index].Visible = l.Enable;
-        MainDataGridView.Columns[index].HeaderText = l.Name;
+        MainDataGridView.Columns[index].Visible = userField.Enable;
+        MainDataGridView.Columns[index].HeaderText = userField.Name;
         index++;
       }
     }
@@ -167,12 +167,12 @@ namespace NewControl
 
         var document = (Document)source[index];
         MainForm.DB.DeleteDocument(document);
-        MainForm.DB.MarkObjectRemoval(document.ExtId, 5);
+        MainForm.DB.MarkObjectRemoval(document.ExtId, ObjectRemoval.Table.Document);
 
         foreach (var recordByDocId in MainForm.DB.SelectDocDetailsByDocId(document.ExtId))
         {
           MainForm.DB.DeleteDocDetail(recordByDocId);
-          MainForm.DB.MarkObjectRemoval(recordByDocId.ExtId, 9);
+          MainForm.DB.MarkObjectRemoval(recordByDocId.ExtId, ObjectRemoval.Table.DocDetail);
         }
         source.RemoveAt(index);
       }
@@ -371,13 +371,13 @@ namespace NewControl
       foreach (var extId in CurrentExtId)
       {
         var currentDoc = DBList.DocumentList().Find(x => x.ExtId == extId);
-        var filePatch = Path.Combine(dialog.SelectedPath, currentDoc.Number + "_" + currentDoc.Date.ToString("yyMMdd"));
-        var fileName = filePatch + ".xlsx";
+        var filePath = Path.Combine(dialog.SelectedPath, currentDoc.Number + "_" + currentDoc.Date.ToString("yyMMdd"));
+        var fileName = filePath + ".xlsx";
         var i = 0;
         while (File.Exists(fileName))
         {
           i++;
-          fileName = filePatch + "_" + i + ".xlsx";
+          fileName = filePath + "_" + i + ".xlsx";
         }
 
         using (var package = new ExcelPackage(new FileInfo(fileName)))
@@ -394,8 +394,8 @@ namespace NewControl
 
           foreach (var docHistoryRecord in docHistories)
           {
-            var docDetail = docDetails.FindIndex(x => x.Barcode == docHistoryRecord.ItemBarcode);
-            if (docDetail == -1)
+            var docDetailIndex = docDetails.FindIndex(x => x.Barcode == docHistoryRecord.ItemBarcode);
+            if (docDetailIndex == -1)
             {
               DocDetail d = new DocDetail
               {
@@ -472,13 +472,13 @@ namespace NewControl
             var packageName = "";
             if (!String.IsNullOrEmpty(detail.PacketId))
             {
-              var tmp = packetsID.FindIndex(x => x == detail.PacketId);
-              if (tmp != -1)
+              var packetIndex = packetsID.FindIndex(x => x == detail.PacketId);
+              if (packetIndex != -1)
               {
                 if (detail.ExtId != detail.PacketId)
-                  packageId = packetsName[tmp];
+                  packageId = packetsName[packetIndex];
                 else
-                  packageName = packetsName[tmp];
+                  packageName = packetsName[packetIndex];
               }
             }
 
@@ -582,8 +582,8 @@ namespace NewControl
       }
 
       source.Clear();
-      foreach (var l in sortedList)
-        source.Add(l);
+      foreach (var document in sortedList)
+        source.Add(document);
     }
     private void Button_MouseDown(Object sender, MouseEventArgs e)
     {

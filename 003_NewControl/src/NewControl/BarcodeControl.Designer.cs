@@ -18,8 +18,8 @@ namespace NewControl
         private ComboBox PacketTypeComboBox;
         private ComboBox ItemFilterComboBox;
         private Label ItemFilterDesclabel;
-        private Label TeampleteFilterDesclabel;
-        private ComboBox TeampleteFilterComboBox;
+        private Label TemplateFilterDesclabel;
+        private ComboBox TemplateFilterComboBox;
         protected Button SearchButton;
         private TextBox SearchTextBox;
         protected Button ClearSearchResultsButton;
@@ -42,8 +42,8 @@ namespace NewControl
             this.PacketTypeComboBox = new ComboBox();
             this.ItemFilterComboBox = new ComboBox();
             this.ItemFilterDesclabel = new Label();
-            this.TeampleteFilterDesclabel = new Label();
-            this.TeampleteFilterComboBox = new ComboBox();
+            this.TemplateFilterDesclabel = new Label();
+            this.TemplateFilterComboBox = new ComboBox();
             this.SearchButton = new Button();
             this.SearchTextBox = new TextBox();
             this.ClearSearchResultsButton = new Button();
@@ -208,30 +208,30 @@ namespace NewControl
             this.ItemFilterDesclabel.Text = "Номенклатура";
             this.ItemFilterDesclabel.TextAlign = ContentAlignment.MiddleCenter;
             // 
-            // TeampleteFilterDesclabel
+            // TemplateFilterDesclabel
             // 
-            this.TeampleteFilterDesclabel.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold);
-            this.TeampleteFilterDesclabel.ForeColor = Color.DodgerBlue;
-            this.TeampleteFilterDesclabel.Location = new Point(449, 6);
-            this.TeampleteFilterDesclabel.Margin = new Padding(2, 0, 2, 0);
-            this.TeampleteFilterDesclabel.Name = "TeampleteFilterDesclabel";
-            this.TeampleteFilterDesclabel.Size = new Size(83, 29);
-            this.TeampleteFilterDesclabel.TabIndex = 37;
-            this.TeampleteFilterDesclabel.Text = "Шаблон";
-            this.TeampleteFilterDesclabel.TextAlign = ContentAlignment.MiddleCenter;
+            this.TemplateFilterDesclabel.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold);
+            this.TemplateFilterDesclabel.ForeColor = Color.DodgerBlue;
+            this.TemplateFilterDesclabel.Location = new Point(449, 6);
+            this.TemplateFilterDesclabel.Margin = new Padding(2, 0, 2, 0);
+            this.TemplateFilterDesclabel.Name = "TemplateFilterDesclabel";
+            this.TemplateFilterDesclabel.Size = new Size(83, 29);
+            this.TemplateFilterDesclabel.TabIndex = 37;
+            this.TemplateFilterDesclabel.Text = "Шаблон";
+            this.TemplateFilterDesclabel.TextAlign = ContentAlignment.MiddleCenter;
             // 
-            // TeampleteFilterComboBox
+            // TemplateFilterComboBox
             // 
-            this.TeampleteFilterComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.TeampleteFilterComboBox.FlatStyle = FlatStyle.Flat;
-            this.TeampleteFilterComboBox.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold, GraphicsUnit.Point, 204);
-            this.TeampleteFilterComboBox.ForeColor = Color.DodgerBlue;
-            this.TeampleteFilterComboBox.FormattingEnabled = true;
-            this.TeampleteFilterComboBox.Location = new Point(536, 6);
-            this.TeampleteFilterComboBox.Name = "TeampleteFilterComboBox";
-            this.TeampleteFilterComboBox.Size = new Size(400, 29);
-            this.TeampleteFilterComboBox.TabIndex = 36;
-            this.TeampleteFilterComboBox.SelectedIndexChanged += this.TeampleteFilterComboBox_SelectedIndexChanged;  
+            this.TemplateFilterComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.TemplateFilterComboBox.FlatStyle = FlatStyle.Flat;
+            this.TemplateFilterComboBox.Font = new Font("Segoe UI Semibold", 12F, FontStyle.Bold, GraphicsUnit.Point, 204);
+            this.TemplateFilterComboBox.ForeColor = Color.DodgerBlue;
+            this.TemplateFilterComboBox.FormattingEnabled = true;
+            this.TemplateFilterComboBox.Location = new Point(536, 6);
+            this.TemplateFilterComboBox.Name = "TemplateFilterComboBox";
+            this.TemplateFilterComboBox.Size = new Size(400, 29);
+            this.TemplateFilterComboBox.TabIndex = 36;
+            this.TemplateFilterComboBox.SelectedIndexChanged += this.TemplateFilterComboBox_SelectedIndexChanged;  
             // 
             // SearchButton
             // 
@@ -298,8 +298,8 @@ namespace NewControl
             this.Controls.Add(this.ClearSearchResultsButton);
             this.Controls.Add(this.SearchTextBox);
             this.Controls.Add(this.SearchButton);
-            this.Controls.Add(this.TeampleteFilterDesclabel);
-            this.Controls.Add(this.TeampleteFilterComboBox);
+            this.Controls.Add(this.TemplateFilterDesclabel);
+            this.Controls.Add(this.TemplateFilterComboBox);
             this.Controls.Add(this.ItemFilterDesclabel);
             this.Controls.Add(this.ItemFilterComboBox);
             this.Controls.Add(this.PacketTypeComboBox);
@@ -319,8 +319,8 @@ namespace NewControl
             this.Controls.SetChildIndex(this.PacketTypeComboBox, 0);
             this.Controls.SetChildIndex(this.ItemFilterComboBox, 0);
             this.Controls.SetChildIndex(this.ItemFilterDesclabel, 0);
-            this.Controls.SetChildIndex(this.TeampleteFilterComboBox, 0);
-            this.Controls.SetChildIndex(this.TeampleteFilterDesclabel, 0);
+            this.Controls.SetChildIndex(this.TemplateFilterComboBox, 0);
+            this.Controls.SetChildIndex(this.TemplateFilterDesclabel, 0);
             this.Controls.SetChildIndex(this.label1, 0);
             this.Controls.SetChildIndex(this.ElementsOnpageComboBox1, 0);
             this.Controls.SetChildIndex(this.label2, 0);

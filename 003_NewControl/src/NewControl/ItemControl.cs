@@ -130,7 +130,7 @@ namespace NewControl
 					var type = item.GetType();
 					for (var j = 1; j < 30 + 1; j++)
 					{
-						MainDataGridView.Rows[i - startIndex].Cells[j + 5].Value = (string)type.GetProperty("F" + j).GetValue(item, null);
+						MainDataGridView.Rows[i - startIndex].Cells[j + 5].Value = type.GetProperty("F" + j).GetValue(item, null);
 					}
 				}
 			}
@@ -336,20 +336,20 @@ namespace NewControl
 				{
 					var itemForDeletion = (Item)source[sourceIndex];
 					MainForm.DB.DeleteItem(itemForDeletion);
-					MainForm.DB.MarkObjectRemoval(itemForDeletion.ExtId, 4);
+					MainForm.DB.MarkObjectRemoval(itemForDeletion.ExtId, ObjectRemoval.Table.Item);
 					var barcodesForDeletion = DBList.BarcodeList().FindAll(x => x.ItemId == extId);
 					foreach (var barcode in barcodesForDeletion)
 					{
 						MainForm.DB.DeleteBarcode(barcode);
-						MainForm.DB.MarkObjectRemoval(barcode.ExtId, 7);
+						MainForm.DB.MarkObjectRemoval(barcode.ExtId, ObjectRemoval.Table.Barcode);
 						DBList.RemoveBarcode(DBList.BarcodeList().FindIndex(x => x.ExtId == barcode.ExtId));
-						MainForm.dbControl.barcodeControl.neddFillTabelIfVisible = true;
+						MainForm.dbControl.barcodeControl.needFillTableIfVisible = true;
 
 						var docsDetailsListForDeletion = MainForm.DB.SelectDocDetails().ToList().FindAll(x => x.Barcode == barcode.Code);
 						foreach (var docDetail in docsDetailsListForDeletion)
 						{
 							MainForm.DB.DeleteDocDetail(docDetail);
-							MainForm.DB.MarkObjectRemoval(docDetail.ExtId, 9);
+							MainForm.DB.MarkObjectRemoval(docDetail.ExtId, ObjectRemoval.Table.DocDetail);
 						}
 					}
 					source.RemoveAt(sourceIndex);
@@ -403,7 +403,7 @@ namespace NewControl
 						MainDataGridView_CellValueChanged(sender, e);
 						return;
 					}
-					currentItem.Price = Convert.ToDouble(Convert.ToDouble(MainDataGridView[e.ColumnIndex, e.RowIndex].Value.ToString()));
+					currentItem.Price = Convert.ToDouble(MainDataGridView[e.ColumnIndex, e.RowIndex].Value.ToString());
 					break;
 				case 3:
 					if (MainDataGridView[e.ColumnIndex, e.RowIndex].Value == null ||
@@ -438,48 +438,48 @@ namespace NewControl
 
 		internal override void SortList(int columnIndex, bool smallerFirst)
 		{
-			var sorderedList = new List<Item>();
+			var sortedList = new List<Item>();
 			switch (columnIndex)
 			{
 				case 1:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.PrinterName).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.PrinterName).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.PrinterName).ToList();
 					break;
 				case 2:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.Price).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.Price).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.Price).ToList();
 					break;
 				case 3:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.BestBefore).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.BestBefore).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.BestBefore).ToList();
 					break;
 				case 4:
 					if (smallerFirst)
 					{
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "HOUR"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "DAY"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "MONTH"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "YEAR"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "HOUR"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "DAY"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "MONTH"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "YEAR"));
 					}
 					else
 					{
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "YEAR"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "MONTH"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "DAY"));
-						sorderedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "HOUR"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "YEAR"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "MONTH"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "DAY"));
+						sortedList.AddRange(DBList.ItemList().FindAll(x => x.BestBeforeUnit.ToUpper() == "HOUR"));
 					}
 					break;
 				case 5:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.PrefixWeight).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.PrefixWeight).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.PrefixWeight).ToList();
 					break;
 				default:
-					sorderedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.GetType().GetProperty("F" + (columnIndex - 5)).GetValue(x, null)).ToList() :
+					sortedList = smallerFirst ? DBList.ItemList().OrderBy(x => x.GetType().GetProperty("F" + (columnIndex - 5)).GetValue(x, null)).ToList() :
 						DBList.ItemList().OrderByDescending(x => x.GetType().GetProperty("F" + (columnIndex - 5)).GetValue(x, null)).ToList();
 					break;
 			}
 			source.Clear();
-			foreach (var item in sorderedList)
+			foreach (var item in sortedList)
 			{
 				source.Add(item);
 			}

@@ -150,15 +150,15 @@ namespace NewControl.MainControls
             CreateButton.BackColor = System.Drawing.Color.White;
 
             MainForm.mainForm.Enabled = false;
-            AddUserField taskCreateForm = new AddUserField();
-            if (taskCreateForm.ShowDialog() != DialogResult.OK)
+            AddUserField addUserField = new AddUserField();
+            if (addUserField.ShowDialog() != DialogResult.OK)
             {
                 MainForm.mainForm.Enabled = true;
                 return;
             }
             MainForm.mainForm.Enabled = true;
 
-            source.Add(taskCreateForm.newUserField);
+            source.Add(addUserField.newUserField);
 
             while (startIndex + elementsOnPage < source.Count)
             {
@@ -286,10 +286,10 @@ namespace NewControl.MainControls
                     MainForm.SetCurrentDb(Path.Combine(MainForm.AppDataPath, Path.ChangeExtension("empty", "sqlite")));
                     return;
                 }
-                var guid = DBList.StatusList()[MainForm.dbControl.DeviceComboBox.SelectedIndex].ID;
-                guid = Path.Combine(MainForm.AppDataPath, Path.ChangeExtension(guid, "sqlite"));
+                var baseName = DBList.StatusList()[MainForm.dbControl.DeviceComboBox.SelectedIndex].ID;
+                baseName = Path.Combine(MainForm.AppDataPath, Path.ChangeExtension(baseName, "sqlite"));
 
-                MainForm.SetCurrentDb(guid);
+                MainForm.SetCurrentDb(baseName);
             }
         }
 

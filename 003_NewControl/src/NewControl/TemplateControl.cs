@@ -85,7 +85,7 @@ namespace NewControl
                 return;
             var templatePreviewFileName = Path.Combine(MainForm.TemplatePreviewsPath, CurrentExtId[0]);
             templatePreviewFileName = Path.ChangeExtension(templatePreviewFileName, ".jpg");
-            TemplatePreviewPictureBox.BackgroundImage = !File.Exists(templatePreviewFileName) ? null : TemplatePreviewPictureBox.BackgroundImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(templatePreviewFileName)));
+            TemplatePreviewPictureBox.BackgroundImage = !File.Exists(templatePreviewFileName) ? null : Image.FromStream(new MemoryStream(File.ReadAllBytes(templatePreviewFileName)));
         }
 
         private void MainDataGridViewOnCellClick(object sender, DataGridViewCellEventArgs e)
@@ -253,7 +253,7 @@ namespace NewControl
                     MainForm.DB.MarkObjectRemoval(barcode.ExtId, ObjectRemoval.Table.Barcode);
                     var indexBarcode = DBList.BarcodeList().FindIndex(x => x.ExtId == barcode.ExtId);
                     DBList.RemoveBarcode(indexBarcode);
-                    MainForm.dbControl.barcodeControl.neddFillTabelIfVisible = true;
+                    MainForm.dbControl.barcodeControl.needFillTableIfVisible = true;
                     var docDetailsList = MainForm.DB.SelectDocDetails().ToList();
                     foreach (var docDetail in docDetailsList.FindAll(x => x.Barcode == barcode.Code)) //delete from main table and register
                     {
@@ -353,42 +353,42 @@ namespace NewControl
             }
 
             source.Clear();
-            foreach (var item in list)
-                source.Add(item);
+            foreach (var template in list)
+                source.Add(template);
         }
         #endregion
 
         #region Buttons behaviour
         private void Button_MouseDown(object sender, MouseEventArgs e)
         {
-            var _sender = sender as Button;
-            if (!_sender.Enabled)
+            var button = sender as Button;
+            if (!button.Enabled)
                 return;
-            _sender.BackColor = Color.DodgerBlue;
-            var commandName = _sender.Name;
+            button.BackColor = Color.DodgerBlue;
+            var commandName = button.Name;
             switch (commandName)
             {
                 case "ChangeButton":
-                    _sender.BackgroundImage = Properties.Resources.DrawTemplateInvert; break;
+                    button.BackgroundImage = Properties.Resources.DrawTemplateInvert; break;
                 case "CopyButton":
-                    _sender.BackgroundImage = Properties.Resources.CopyInvert; break;
+                    button.BackgroundImage = Properties.Resources.CopyInvert; break;
             }
         }
 
         private void Button_MouseUp(object sender, MouseEventArgs e)
         {
-            var _sender = sender as Button;
-            if (!_sender.Enabled)
+            var button = sender as Button;
+            if (!button.Enabled)
                 return;
-            var commandName = _sender.Name;
+            var commandName = button.Name;
             switch (commandName)
             {
                 case "ChangeButton":
-                    _sender.BackgroundImage = Properties.Resources.DrawTemplate; break;
+                    button.BackgroundImage = Properties.Resources.DrawTemplate; break;
                 case "CopyButton":
-                    _sender.BackgroundImage = Properties.Resources.Copy; break;
+                    button.BackgroundImage = Properties.Resources.Copy; break;
             }
-            _sender.BackColor = Color.White;
+            button.BackColor = Color.White;
         }
         #endregion
     }

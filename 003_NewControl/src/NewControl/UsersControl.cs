@@ -83,11 +83,11 @@ namespace NewControl
             if (tb == null) return;
             tb.TextChanged -= TextBoxOnTextChanged;
             var i = tb.SelectionStart;
-            var l = tb.TextLength;
+            var textLength = tb.TextLength;
             tb.Text = TestValue.TestBarcode(tb.Text);
-            if (tb.TextLength != l)
+            if (tb.TextLength != textLength)
             {
-                i -= l - tb.TextLength;
+                i -= textLength - tb.TextLength;
             }
             tb.SelectionStart = i < 0 ? 0 : i;
             tb.SelectionLength = 0;
@@ -120,12 +120,12 @@ namespace NewControl
         {
             for (var i = startIndex; i < endIndex; i++)
             {
-                var us = source[i] as User;
-                if (us == null) continue;
+                var user = source[i] as User;
+                if (user == null) continue;
                 MainDataGridView.Rows.Add();
-                MainDataGridView.Rows[i - startIndex].Cells[0].Value = us.ExtId;
-                MainDataGridView.Rows[i - startIndex].Cells[1].Value = us.Name;
-                MainDataGridView.Rows[i - startIndex].Cells[2].Value = us.UserID;
+                MainDataGridView.Rows[i - startIndex].Cells[0].Value = user.ExtId;
+                MainDataGridView.Rows[i - startIndex].Cells[1].Value = user.Name;
+                MainDataGridView.Rows[i - startIndex].Cells[2].Value = user.UserID;
             }
         }
 
@@ -166,7 +166,7 @@ namespace NewControl
                 var index = DBList.UserList().FindIndex(x => x.ExtId == extId);
                 var user = DBList.UserList()[index];
                 MainForm.DB.DeleteUserID(user);
-                MainForm.DB.MarkObjectRemoval(user.ExtId, 8);
+                MainForm.DB.MarkObjectRemoval(user.ExtId, ObjectRemoval.Table.User);
                 source.RemoveAt(index);
             }
             MainForm.DB.CommitTransaction();
@@ -235,9 +235,9 @@ namespace NewControl
                     break;
             }
             source.Clear();
-            foreach (var list_item in list)
+            foreach (var user in list)
             {
-                source.Add(list_item);
+                source.Add(user);
             }
         }
 

@@ -485,11 +485,11 @@ namespace NewControl
                 _weighterSettings.ChangeStateTypeConnection(true);
                 if (weighter.ComParity.Contains("TCPIP"))
                 {
-                    var sta = weighter.ComParity.Split('~');
-                    if (sta.Length == 3)
+                    var tcpipParts = weighter.ComParity.Split('~');
+                    if (tcpipParts.Length == 3)
                     {
-                        _weighterSettings.TCPIPIpAdressMaskedTextBox.Text = sta[1];
-                        _weighterSettings.PortmaskedTextBox.Text = sta[2];
+                        _weighterSettings.TCPIPIpAdressMaskedTextBox.Text = tcpipParts[1];
+                        _weighterSettings.PortmaskedTextBox.Text = tcpipParts[2];
                     }
                     _weighterSettings.TypeConnectionWeighterComboBox.SelectedItem = "TCP/IP";
                 }
@@ -545,7 +545,7 @@ namespace NewControl
                                 : ((_printerSettings.MainDataGridView[6, i].Value.ToString().ToLower().Contains("термотрансферная"))
                                     ? Printer.ThermalTransfer.Yes
                                     : Printer.ThermalTransfer.No);
-                    switch (_printerSettings.MainDataGridView[7, i].Value.ToString().ToLower().ToLower())
+                    switch (_printerSettings.MainDataGridView[7, i].Value.ToString().ToLower())
                     {
                         case "zebra":
                             settings.PrinterSettings[i].Manufacturer = Printer.Manufacturers.Zebra;
@@ -696,7 +696,7 @@ namespace NewControl
             foreach (var ipPart in ip.Split('.'))
             {
                 byte num;
-                ipList.Add((Byte.TryParse(ipPart, out num)) ? Convert.ToByte(num) : Convert.ToByte(0));
+                ipList.Add((Byte.TryParse(ipPart, out num)) ? num : Convert.ToByte(0));
             }
             return ipList.ToArray();
         }
@@ -717,12 +717,12 @@ namespace NewControl
         private void CreateButton_Click(object sender, EventArgs e)
         {
             string NetworkType = _networkSettings.EthernetTypeComboBox.SelectedItem.ToString();
-            string IPAdres = _networkSettings.IpAdressMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
+            string IpAddress = _networkSettings.IpAdressMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             string Mask = _networkSettings.MaskMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             string Gateway = _networkSettings.GateWayMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             if (NetworkType == "STATIC IP")
             {
-                if (string.IsNullOrEmpty(IPAdres) || string.IsNullOrEmpty(Mask) || string.IsNullOrEmpty(Gateway))
+                if (string.IsNullOrEmpty(IpAddress) || string.IsNullOrEmpty(Mask) || string.IsNullOrEmpty(Gateway))
                 {
                     MessageBox.Show("Не заданы сетевые настройки.");
                     return;

@@ -355,7 +355,7 @@ namespace NewControl.TableControls
 				var index = DBList.DocDetailList().FindIndex(x => x.ExtId == extId);
 				var docDetail = (DocDetail)source[index];
 				MainForm.DB.DeleteDocDetail(docDetail);
-				MainForm.DB.MarkObjectRemoval(docDetail.ExtId, 9);
+				MainForm.DB.MarkObjectRemoval(docDetail.ExtId, ObjectRemoval.Table.DocDetail);
 				source.RemoveAt(index);
 			}
 			MainForm.DB.CommitTransaction();
@@ -451,9 +451,9 @@ namespace NewControl.TableControls
 					}
 			}
 			source.Clear();
-			foreach (var item in list)
+			foreach (var docDetail in list)
 			{
-				source.Add(item);
+				source.Add(docDetail);
 			}
 		}
 	}
