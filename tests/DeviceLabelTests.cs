@@ -484,7 +484,7 @@ namespace BravaTro.Tests
             var packet = History().Single(h => h.ExtId == h.PacketId && !h.BadDocDetail);
             Assert.True(Print.PrintXml(packet.PrinterLabel), Global.ErrorMessage); // PrintAllPacketHistory, *34
             Assert.Equal(packetLabel, Printed());
-            Assert.True(Print.PrintPalletTeamplate(), Global.ErrorMessage); // PrintPallet, *35
+            Assert.True(Print.PrintPalletTemplate(), Global.ErrorMessage); // PrintPallet, *35
             Assert.Contains("^FDСыр^FS", Printed());
         }
 

@@ -887,7 +887,7 @@ namespace BravaTro
 									Global.singleBarcode = null;
 									Global.singleItem = null;
 									Global.singleDocDetail = null;
-									Global.singleTempalte = null;
+									Global.singleTemplate = null;
 									
 									Global.packetDocHistoryRecord = null;
 									Global.packetBarcode = null;
@@ -1042,7 +1042,7 @@ namespace BravaTro
 										}
 										if (flagP)
 										{
-											flag = Print.PrintPalletTeamplate();
+											flag = Print.PrintPalletTemplate();
 										}
 									}
 									else
@@ -1057,7 +1057,7 @@ namespace BravaTro
 								//печатать шаблон паллетной этикетки для скомпанованых упаковок
 								else if (inputString == "PrintPallet" || inputString == "*35")
 								{
-									bool flag = Print.PrintPalletTeamplate();
+									bool flag = Print.PrintPalletTemplate();
 									OnCommandExecuted(flag);
 									
 								}
@@ -1158,7 +1158,7 @@ namespace BravaTro
                                                     Global.singleBarcode = null;
                                                     Global.singleItem = null;
                                                     Global.singleDocDetail = null;
-                                                    Global.singleTempalte = null;
+                                                    Global.singleTemplate = null;
 
                                                     Global.packetDocHistoryRecord = null;
                                                     Global.packetBarcode = null;

@@ -78,7 +78,7 @@ namespace BravaTro
             docHistoryRecord.PrinterBarcode = "";
             Global.singleItem = scannedItem;
             Global.singleBarcode = itemBarcode;
-            Global.singleTempalte = scannedTemplate;
+            Global.singleTemplate = scannedTemplate;
             Global.singleDocDetail = docDetail;
             Global.singleDocHistoryRecord = docHistoryRecord;
             Global.state.DocDetail = true;

@@ -381,7 +381,7 @@ namespace BravaTro
             Global.singleDocHistoryRecord = null;
             Global.singleItem = null;
             Global.singleBarcode = null;
-            Global.singleTempalte = null;
+            Global.singleTemplate = null;
             Global.singleDocDetail = null;
             Global.packetDocHistoryRecord = null;
             Global.packetItem = null;

@@ -43,7 +43,7 @@ namespace BravaTro
         public static ValroDor.Weighters weighter;
 
         public static Item singleItem;
-        public static Template singleTempalte;
+        public static Template singleTemplate;
         public static Barcode singleBarcode;
         public static DocDetail singleDocDetail;
         public static Item packetItem;

@@ -39,7 +39,7 @@ namespace BravaTro
 
 			Global.document = null;
 			Global.singleItem = null;
-			Global.singleTempalte = null;
+			Global.singleTemplate = null;
 			Global.singleDocHistoryRecord = null;
 			Global.packetDocHistoryRecord = null;
 			Global.docHistoryRecords = new List<DocHistory>();

@@ -172,10 +172,10 @@ namespace BravaTro
 					Global.ErrorMessage = "Не могу определить принтер";
 					return;
 				}
-				if (Global.printers.FindIndex((Global.PrinterInfo x) => x.USBPort == Global.singleTempalte.USBPort) == -1 && Global.singleTempalte.USBPort != 0)
+				if (Global.printers.FindIndex((Global.PrinterInfo x) => x.USBPort == Global.singleTemplate.USBPort) == -1 && Global.singleTemplate.USBPort != 0)
 				{
 					string errorMessage = "К USB-порту ";
-					fact = Global.singleTempalte.USBPort;
+					fact = Global.singleTemplate.USBPort;
 					Global.ErrorMessage = errorMessage + fact.ToString() + " не подключен принтер!";
 					return;
 				}
@@ -212,7 +212,7 @@ namespace BravaTro
 					}
 					Global.singleDocHistoryRecord.WeightBrutto = weight;
 					Global.MainBarcodeRequest = false;
-					if (Global.singleTempalte.Xml.Contains("DocHistory.WeightNetto=[") || (!Global.setting.PrintOnStable && Global.singleTempalte.Xml.Contains("DocHistory.WeightNetto")))
+					if (Global.singleTemplate.Xml.Contains("DocHistory.WeightNetto=[") || (!Global.setting.PrintOnStable && Global.singleTemplate.Xml.Contains("DocHistory.WeightNetto")))
 					{
 						Global.singleDocHistoryRecord.WeightNetto = Global.singleDocHistoryRecord.WeightBrutto;
 						DisplayTypes.ShowGetNetto();
@@ -293,7 +293,7 @@ namespace BravaTro
 					{
 						copyCount = 0;
 					}
-					if (!PrintLabel(Global.singleDocHistoryRecord, Global.singleTempalte, Global.singleItem, Global.singleBarcode, out printerBarcode, out printerLabel, copyCount, true))
+					if (!PrintLabel(Global.singleDocHistoryRecord, Global.singleTemplate, Global.singleItem, Global.singleBarcode, out printerBarcode, out printerLabel, copyCount, true))
 					{
 						return;
 					}
@@ -334,7 +334,7 @@ namespace BravaTro
 					Global.state.DocDetail = false;
 					Global.singleItem = null;
 					Global.singleBarcode = null;
-					Global.singleTempalte = null;
+					Global.singleTemplate = null;
 					Global.singleDocDetail = null;
 					Global.singleDocHistoryRecord = null;
 					if (Global.state.Packet)
@@ -572,12 +572,12 @@ namespace BravaTro
 			}
 		}
 
-		public static bool PrintLabel(DocHistory docHistoryRecord, Template tempalte, Item item, Barcode bar, out string scannedBarcode, out string printerXML, int copyCount, bool saveDB = true)
+		public static bool PrintLabel(DocHistory docHistoryRecord, Template template, Item item, Barcode bar, out string scannedBarcode, out string printerXML, int copyCount, bool saveDB = true)
 		{
 			byte[] labelBytes = new byte[0];
 			scannedBarcode = "";
 			printerXML = "";
-			string templateText = tempalte.Xml;
+			string templateText = template.Xml;
 			if (templateText.Contains("[BARCODEREPLACE]"))
 			{
 				templateText = templateText.Replace("[BARCODEREPLACE]", Global.currentCommand);
@@ -592,7 +592,7 @@ namespace BravaTro
 			}
 			string txtRow = DateTime.Now.ToString();
 
-			if (tempalte.Xml.Contains("xml version"))
+			if (template.Xml.Contains("xml version"))
 			{
 				XDocument xDocument = XDocument.Parse(templateText);
 				foreach (XElement textElement in xDocument.Element((XName)"Data").Element("Formatting").Elements("text"))
@@ -680,7 +680,7 @@ namespace BravaTro
 				}
 				if (Global.setting.ProtonName.ToUpper().Contains("SAVEMA"))
 				{
-					return PrintFromSavema(printerXML, tempalte.Name);
+					return PrintFromSavema(printerXML, template.Name);
 				}
 				if (copyCount == 0)
 				{
@@ -688,9 +688,9 @@ namespace BravaTro
 				}
 				int returnCode = 0;
 				Global.PrinterInfo printerInfo = default(Global.PrinterInfo);
-				if (tempalte.USBPort != 0)
+				if (template.USBPort != 0)
 				{
-					printerInfo = Global.printers.Find((Global.PrinterInfo x) => x.USBPort == tempalte.USBPort && File.Exists("/dev/usb/" + x.FileName));
+					printerInfo = Global.printers.Find((Global.PrinterInfo x) => x.USBPort == template.USBPort && File.Exists("/dev/usb/" + x.FileName));
 				}
 				else
 				{
@@ -705,8 +705,8 @@ namespace BravaTro
 				}
 				if (string.IsNullOrEmpty(printerInfo.FileName))
 				{
-					Global.logger.AddRecord("No printer on USB" + tempalte.USBPort, Severity.Warning);
-					Global.ErrorMessage = ((tempalte.USBPort == 0) ? "Нет доступных принтеров" : ("К USB-порту " + tempalte.USBPort + " не подключен принтер!"));
+					Global.logger.AddRecord("No printer on USB" + template.USBPort, Severity.Warning);
+					Global.ErrorMessage = ((template.USBPort == 0) ? "Нет доступных принтеров" : ("К USB-порту " + template.USBPort + " не подключен принтер!"));
 					return false;
 				}
 				try
@@ -804,7 +804,7 @@ namespace BravaTro
 		/// <summary>
 		/// Печать на принтере Savema
 		/// </summary>
-		public static bool PrintFromSavema(string printerXML, string tempalteName)
+		public static bool PrintFromSavema(string printerXML, string templateName)
 		{
 			try
 			{
@@ -844,7 +844,7 @@ namespace BravaTro
 				//Подставляем имя шаблона, с которым будет печататься
 				if (savemaXML.Contains("psp_mType"))
 				{
-					savemaXML = savemaXML.Replace("psp_mType", tempalteName);
+					savemaXML = savemaXML.Replace("psp_mType", templateName);
 				}
 
 				//Иницализируем TCP/IP клиента
@@ -959,7 +959,7 @@ namespace BravaTro
 			return true;
 		}
 
-		public static bool PrintPalletTeamplate()
+		public static bool PrintPalletTemplate()
 		{
 			if (Global.printers.Count == 0)
 			{
@@ -978,7 +978,7 @@ namespace BravaTro
 				Global.ErrorMessage = "Нет товаров в документе!";
 				return false;
 			}
-			Template tempalte = templates[0];
+			Template template = templates[0];
 			string printerBarcode = "";
 			string printerLabel = "";
 			DocHistory docHistory = Global.docHistoryRecords[Global.docHistoryRecords.Count - 1];
@@ -990,7 +990,7 @@ namespace BravaTro
 				return false;
 			}
 			Barcode barcode = Database.SelectBarcodeByBarcode(docHistory.ItemBarcode);
-			return PrintLabel(docHistory, tempalte, item, barcode, out printerBarcode, out printerLabel, 1);
+			return PrintLabel(docHistory, template, item, barcode, out printerBarcode, out printerLabel, 1);
 		}
 	}
 }
