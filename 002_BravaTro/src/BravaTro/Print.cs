@@ -162,7 +162,7 @@ namespace BravaTro
 
 		public static void PrintDetail(int copyCount, double weight = -1.0)
 		{
-			Global.logger.AddDebug(string.Format("Printing detail, current weight: {0}", (object)weight));
+			Global.logger.AddDebug(string.Format("Printing detail, current weight: {0}", weight));
 			Console.WriteLine("PrintDetail Start = " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
 			int fact;
 			if (!Global.setting.ProtonName.ToUpper().Contains("NO_PRINT"))
@@ -595,7 +595,7 @@ namespace BravaTro
 			if (template.Xml.Contains("xml version"))
 			{
 				XDocument xDocument = XDocument.Parse(templateText);
-				foreach (XElement textElement in xDocument.Element((XName)"Data").Element("Formatting").Elements("text"))
+				foreach (XElement textElement in xDocument.Element("Data").Element("Formatting").Elements("text"))
 				{
 					if (textElement.Attribute("static").Value == "false")
 					{
@@ -626,7 +626,7 @@ namespace BravaTro
 						}
 					}
 				}
-				foreach (XElement barcodeElement in xDocument.Element((XName)"Data").Element("Formatting").Elements("barcode"))
+				foreach (XElement barcodeElement in xDocument.Element("Data").Element("Formatting").Elements("barcode"))
 				{
 					if (barcodeElement.Attribute("static").Value == "false")
 					{
@@ -664,7 +664,7 @@ namespace BravaTro
 						}
 					}
 				}
-				xDocument.Element((XName)"Data").Element((XName)"Labels").Add((object)new XElement((XName)"Label", (object)new XAttribute((XName)"Quantity", (object)copyCount.ToString())));
+				xDocument.Element("Data").Element("Labels").Add(new XElement("Label", new XAttribute("Quantity", copyCount.ToString())));
 				if (string.IsNullOrEmpty(scannedBarcode))
 				{
 					scannedBarcode = docHistoryRecord.ItemBarcode;
@@ -886,17 +886,17 @@ namespace BravaTro
 			}
 			catch (ArgumentNullException e)
 			{
-				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + (object)e, Severity.Error);
+				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + e, Severity.Error);
 				Global.ErrorMessage = "Не удалось подключиться к принтеру";
 			}
 			catch (SocketException e2)
 			{
-				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + (object)e2, Severity.Error);
+				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + e2, Severity.Error);
 				Global.ErrorMessage = "Не удалось подключиться к принтеру";
 			}
 			catch (Exception e3)
 			{
-				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + (object)e3, Severity.Error);
+				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + e3, Severity.Error);
 				Global.ErrorMessage = "Не удалось подключиться к принтеру";
 			}
 			return false;
