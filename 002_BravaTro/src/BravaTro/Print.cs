@@ -164,7 +164,6 @@ namespace BravaTro
 		{
 			Global.logger.AddDebug(string.Format("Printing detail, current weight: {0}", weight));
 			Console.WriteLine("PrintDetail Start = " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
-			int fact;
 			if (!Global.setting.ProtonName.ToUpper().Contains("NO_PRINT"))
 			{
 				if (Global.printers.Count == 0 && !PrinterCheck.StartPrinterChecking())
@@ -174,9 +173,7 @@ namespace BravaTro
 				}
 				if (Global.printers.FindIndex((Global.PrinterInfo x) => x.USBPort == Global.singleTemplate.USBPort) == -1 && Global.singleTemplate.USBPort != 0)
 				{
-					string errorMessage = "К USB-порту ";
-					fact = Global.singleTemplate.USBPort;
-					Global.ErrorMessage = errorMessage + fact.ToString() + " не подключен принтер!";
+					Global.ErrorMessage = "К USB-порту " + Global.singleTemplate.USBPort.ToString() + " не подключен принтер!";
 					return;
 				}
 			}
@@ -325,9 +322,7 @@ namespace BravaTro
 				{
 					return;
 				}
-				DocDetail singleDocDetail = Global.singleDocDetail;
-				fact = singleDocDetail.Fact;
-				singleDocDetail.Fact = fact + 1;
+				Global.singleDocDetail.Fact++;
 				Database.UpdateDocDetail(Global.singleDocDetail);
 				if ((Global.singleDocDetail.Fact >= Global.singleDocDetail.Plan && !Global.setting.AllowToMakeMore && Global.singleDocDetail.Plan > 0) || !Global.setting.OneBarcode)
 				{
