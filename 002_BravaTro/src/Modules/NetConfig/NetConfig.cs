@@ -163,14 +163,13 @@ namespace BravaTro
 			{
 				'.'
 			});
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < array.Length; i++)
 			{
-				string s = array2[i];
+				string s = array[i];
 				byte b;
 				if (byte.TryParse(s, out b))
 				{
-					list.Add(System.Convert.ToByte(b));
+					list.Add(b);
 				}
 				else
 				{
@@ -227,11 +226,10 @@ namespace BravaTro
 
 		public static bool ChangeHostName(string HostName)
 		{
-			string text = HostName;
 			string text2 = "";
-			for (int i = 0; i < text.Length; i++)
+			for (int i = 0; i < HostName.Length; i++)
 			{
-				char c = text[i];
+				char c = HostName[i];
 				if (c == '-' || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c >= '0' && c <= '9'))
 				{
 					text2 += c.ToString();
