@@ -11,18 +11,18 @@ namespace BravaTro
 	{
 		private static bool TestIP(string Value)
 		{
-			string[] array = Value.Split(new char[]
+			string[] parts = Value.Split(new char[]
 			{
 				'.'
 			});
-			if (array.Length == 4)
+			if (parts.Length == 4)
 			{
 				bool result;
 				try
 				{
 					for (int i = 0; i < 4; i++)
 					{
-						Convert.ToByte(array[i]);
+						Convert.ToByte(parts[i]);
 					}
 					result = true;
 				}
@@ -144,39 +144,39 @@ namespace BravaTro
 			}
 			if (allLines[allLines.Length - 5].Contains("interface eth0") || allLines[allLines.Length - 5].Contains("interface wlan0"))
 			{
-				string[] array = new string[allLines.Length - 5];
-				System.Array.Copy(allLines, 0, array, 0, allLines.Length - 5);
-				File.WriteAllLines("/etc/dhcpcd.conf", array);
+				string[] dhcpLines = new string[allLines.Length - 5];
+				System.Array.Copy(allLines, 0, dhcpLines, 0, allLines.Length - 5);
+				File.WriteAllLines("/etc/dhcpcd.conf", dhcpLines);
 			}
-			string text = File.ReadAllText("/etc/network/interfaces");
-			if (text.Contains("auto wlan0"))
+			string interfaces = File.ReadAllText("/etc/network/interfaces");
+			if (interfaces.Contains("auto wlan0"))
 			{
-				text = text.Replace("auto wlan0", "allow-hotplug wlan0");
-				File.WriteAllText("/etc/network/interfaces", text);
+				interfaces = interfaces.Replace("auto wlan0", "allow-hotplug wlan0");
+				File.WriteAllText("/etc/network/interfaces", interfaces);
 			}
 		}
 
 		private static byte[] stringToIp(string ip)
 		{
-			System.Collections.Generic.List<byte> list = new System.Collections.Generic.List<byte>();
-			string[] array = ip.Split(new char[]
+			System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>();
+			string[] parts = ip.Split(new char[]
 			{
 				'.'
 			});
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < parts.Length; i++)
 			{
-				string s = array[i];
+				string s = parts[i];
 				byte b;
 				if (byte.TryParse(s, out b))
 				{
-					list.Add(b);
+					bytes.Add(b);
 				}
 				else
 				{
-					list.Add(0);
+					bytes.Add(0);
 				}
 			}
-			return list.ToArray();
+			return bytes.ToArray();
 		}
 
 		public static void ClearStaticIP()
@@ -186,9 +186,9 @@ namespace BravaTro
 				string[] allLines = File.ReadAllLines("/etc/dhcpcd.conf");
 				if (allLines[allLines.Length - 5].Contains("interface eth0") || allLines[allLines.Length - 5].Contains("interface wlan0"))
 				{
-					string[] array = new string[allLines.Length - 5];
-					System.Array.Copy(allLines, 0, array, 0, allLines.Length - 5);
-					File.WriteAllLines("/etc/dhcpcd.conf", array);
+					string[] dhcpLines = new string[allLines.Length - 5];
+					System.Array.Copy(allLines, 0, dhcpLines, 0, allLines.Length - 5);
+					File.WriteAllLines("/etc/dhcpcd.conf", dhcpLines);
 				}
 			}
 			else
@@ -207,51 +207,51 @@ namespace BravaTro
 					streamWriter2.WriteLine("iface default inet dhcp");
 				}
 			}
-			NetworkConfig[] array3 = DatabaseAccess.Database.SelectNetworkConfigs();
-			if (array3.Length != 0)
+			NetworkConfig[] configs = DatabaseAccess.Database.SelectNetworkConfigs();
+			if (configs.Length != 0)
 			{
-				array3[0].Broadcast = NetConfig.stringToIp("0.0.0.255");
-				array3[0].EthernetType = "DHCP";
-				array3[0].GateWay = NetConfig.stringToIp("0.0.0.0");
-				array3[0].IpAdress = NetConfig.stringToIp("0.0.0.0");
-				array3[0].Mask = NetConfig.stringToIp("0.0.0.0");
-				array3[0].Network = NetConfig.stringToIp("0.0.0.0");
-				array3[0].Pass = "";
-				array3[0].SSID = "";
-				array3[0].WLanType = "";
-				DatabaseAccess.Database.UpdateNetworkConfig(array3[0]);
+				configs[0].Broadcast = NetConfig.stringToIp("0.0.0.255");
+				configs[0].EthernetType = "DHCP";
+				configs[0].GateWay = NetConfig.stringToIp("0.0.0.0");
+				configs[0].IpAdress = NetConfig.stringToIp("0.0.0.0");
+				configs[0].Mask = NetConfig.stringToIp("0.0.0.0");
+				configs[0].Network = NetConfig.stringToIp("0.0.0.0");
+				configs[0].Pass = "";
+				configs[0].SSID = "";
+				configs[0].WLanType = "";
+				DatabaseAccess.Database.UpdateNetworkConfig(configs[0]);
 			}
 			Process.Start("sh", string.Format("-c \"sudo {0}\"", "reboot"));
 		}
 
 		public static bool ChangeHostName(string HostName)
 		{
-			string text2 = "";
+			string validName = "";
 			for (int i = 0; i < HostName.Length; i++)
 			{
 				char c = HostName[i];
 				if (c == '-' || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c >= '0' && c <= '9'))
 				{
-					text2 += c.ToString();
+					validName += c.ToString();
 				}
 			}
-			if (string.IsNullOrEmpty(text2))
+			if (string.IsNullOrEmpty(validName))
 			{
 				return false;
 			}
-			string[] array = File.ReadAllLines("/etc/hosts");
-			for (int j = 0; j < array.Length; j++)
+			string[] hosts = File.ReadAllLines("/etc/hosts");
+			for (int j = 0; j < hosts.Length; j++)
 			{
-				if (array[j].Contains("127.0.1.1"))
+				if (hosts[j].Contains("127.0.1.1"))
 				{
-					array[j] = "127.0.1.1 " + text2;
+					hosts[j] = "127.0.1.1 " + validName;
 				}
 			}
 			
-			File.WriteAllLines("/etc/hosts", array);
+			File.WriteAllLines("/etc/hosts", hosts);
 			string[] contents = new string[]
 			{
-				text2
+				validName
 			};
 			File.WriteAllLines("/etc/hostname", contents);
 			Process.Start("sh", string.Format("-c \"sudo {0}\"", "/etc/init.d/hostname.sh")).WaitForExit(2000);
@@ -272,10 +272,10 @@ namespace BravaTro
 			{
 				NetConfig.ConfigPi2();
 			}
-			NetworkConfig[] array = DatabaseAccess.Database.SelectNetworkConfigs();
-			if (array.Length != 0)
+			NetworkConfig[] configs = DatabaseAccess.Database.SelectNetworkConfigs();
+			if (configs.Length != 0)
 			{
-				NetworkConfig networkConfig = array[0];
+				NetworkConfig networkConfig = configs[0];
 				if (!string.IsNullOrEmpty(networkConfig.SSID))
 				{
 					using (StreamWriter streamWriter = new StreamWriter("/etc/wpa_supplicant/wpa_supplicant.conf"))
@@ -327,34 +327,34 @@ namespace BravaTro
 				IPAddress[] hostAddresses = Dns.GetHostAddresses(Dns.GetHostName());
 				if (physicalAddress.ToString() != "")
 				{
-					string text = "";
-					string text2 = "";
-					string text3 = "";
+					string ip = "";
+					string gateway = "";
+					string dhcpServer = "";
 					for (int j = 0; j < hostAddresses.Length; j++)
 					{
 						byte[] addressBytes = hostAddresses[j].GetAddressBytes();
 
 						for (int k = 0; k < addressBytes.Length; k++)
 						{
-							text = text + addressBytes[k].ToString() + ".";
+							ip = ip + addressBytes[k].ToString() + ".";
 						}
 					}
 					foreach (IPAddress iPAddress in dhcpServerAddresses)
 					{
 						byte[] addressBytes2 = iPAddress.GetAddressBytes();
-						text3 = "";
+						dhcpServer = "";
 						for (int k = 0; k < addressBytes2.Length; k++)
 						{
-							text3 = text3 + addressBytes2[k].ToString() + ".";
+							dhcpServer = dhcpServer + addressBytes2[k].ToString() + ".";
 						}
 					}
 
 					foreach (GatewayIPAddressInformation current in gatewayAddresses)
 					{
-						text2 = current.Address.ToString();
+						gateway = current.Address.ToString();
 					}
 
-					Display.UpdateData("IP:" + text, "DHCP:" + text3, "ШЛЮЗ:" + text2, "МАС:" + physicalAddress.ToString(), "BLUE");
+					Display.UpdateData("IP:" + ip, "DHCP:" + dhcpServer, "ШЛЮЗ:" + gateway, "МАС:" + physicalAddress.ToString(), "BLUE");
 				}
 			}
 		}
