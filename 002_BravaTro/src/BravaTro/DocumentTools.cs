@@ -189,15 +189,15 @@ namespace BravaTro
 
                 if (!open)
                 {
-                    int num = 1;
+                    int nextNumber = 1;
 
                     foreach (var doc in DatabaseAccess.Database.SelectDocuments())
                     {
                         try
                         {
-                            if (Convert.ToInt32(doc.Number) >= num)
+                            if (Convert.ToInt32(doc.Number) >= nextNumber)
                             {
-                                num = Convert.ToInt32(doc.Number) + 1;
+                                nextNumber = Convert.ToInt32(doc.Number) + 1;
                             }
                         }
                         catch
@@ -206,7 +206,7 @@ namespace BravaTro
                         }
                     }
 
-                    Global.document.Number = num.ToString();
+                    Global.document.Number = nextNumber.ToString();
                     Global.document.Date = DateTime.Now;
                 }
 
@@ -296,7 +296,7 @@ namespace BravaTro
                         }
                         else if (Global.setting.ProtonName.ToUpper().Contains("MELSATIA")) // будет печать варианта валидного шаблона
                         {
-                            XDocument phellas = XDocument.Parse(template.Xml); //получили шаблон в формате XML
+                            XDocument templateDocument = XDocument.Parse(template.Xml); //получили шаблон в формате XML
                             List<DocHistory> histories = DatabaseAccess.Database.SelectDocHistoryRecordsByDocId(Global.document, Global.docHistoryRecords, Global.setting).FindAll(x => x.ExtId != x.PacketId);
 
                             //каждый вариант печатаем отдельно
@@ -308,7 +308,7 @@ namespace BravaTro
                                 //KMS - 32883
                                 //в цикле удаляем нужные элементы
                                 //удаляем все элементы дерева, кроме варианта, который требуем
-                                XDocument templ = XDocument.Parse(phellas.ToString());
+                                XDocument templ = XDocument.Parse(templateDocument.ToString());
                                 int first = index;
 
                                 foreach (XElement lab in templ.Element("Data").Element("Formatting").Elements("barcode").ToList())
@@ -340,9 +340,9 @@ namespace BravaTro
                                 Barcode singleBarcode = Global.singleBarcode;
                                 template.Xml = @"<?xml version='1.0'?> " + templ.ToString();
 
-                                string errorMessage;
-                                string commandLine;
-                                if (!Print.PrintLabel(histories[0], template, singleItem, singleBarcode, out errorMessage, out commandLine, 1))
+                                string printerBarcode;
+                                string printerLabel;
+                                if (!Print.PrintLabel(histories[0], template, singleItem, singleBarcode, out printerBarcode, out printerLabel, 1))
                                 {
                                     // ошибка в Global.ErrorMessage
                                     DisplayTypes.UpdateScreen();
@@ -361,11 +361,11 @@ namespace BravaTro
 
                             if (barcodePacket != null)
                             {
-                                string errorMessage;
-                                string commandLine;
+                                string printerBarcode;
+                                string printerLabel;
                                 int count = barcodePacket.PrintCount == 0 ? 1 : barcodePacket.PrintCount;
 
-                                Print.PrintLabel(dh, template, item, barcode, out errorMessage, out commandLine, count);
+                                Print.PrintLabel(dh, template, item, barcode, out printerBarcode, out printerLabel, count);
                             }
                             else
                             {
