@@ -1211,8 +1211,8 @@ namespace BravaTro
 							}
 						} 
 				}
-                string logMassage = string.Format("Программа будет закрыта.");
-                Global.logger.AddRecord(logMassage, Logging.Severity.Info); //вывод в лог сообщения о закрытии программы
+                string logMessage = string.Format("Программа будет закрыта.");
+                Global.logger.AddRecord(logMessage, Logging.Severity.Info); //вывод в лог сообщения о закрытии программы
                 
                 StopThreads();										//"разрубаем" потоки
                 Close();											//разгружаем dll библиотеку Smartgen

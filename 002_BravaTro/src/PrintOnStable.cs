@@ -7,7 +7,7 @@ namespace BravaTro
 {
     public static class PrintOnStable
     {
-        private static bool PrinterIsRedy()
+        private static bool PrinterIsReady()
         {
             if (Global.setting.ProtonName.ToUpper().Contains("NO_PRINT")){
                 return true;
@@ -154,7 +154,7 @@ namespace BravaTro
                     }
                     try
                     {                        
-                        if (!PrinterIsRedy())
+                        if (!PrinterIsReady())
                         {
                             Thread.Sleep(500);
                             continue;
@@ -190,7 +190,7 @@ namespace BravaTro
                             {
                                 continue;
                             }
-                            DisplayTypes.ShowWeightNoStabel();
+                            DisplayTypes.ShowWeightNoStable();
                             Thread.Sleep(100);
                             continue;
                         }
@@ -201,7 +201,7 @@ namespace BravaTro
                             {
                                 continue;
                             }
-                            DisplayTypes.ShowSetZerro();
+                            DisplayTypes.ShowSetZero();
                             Thread.Sleep(100);
                             continue;
                         }

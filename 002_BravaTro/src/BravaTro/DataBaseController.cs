@@ -35,11 +35,11 @@ namespace BravaTro
                 codeAddList.Add(barcode);
             }
         }
-        public void UbdateCodeStateInBox(string scanerData)
+        public void UpdateCodeStateInBox(string scannerData)
         {
             lock (_lock)
             {
-                boxData = scanerData;
+                boxData = scannerData;
             }
         }
 

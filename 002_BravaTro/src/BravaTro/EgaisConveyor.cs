@@ -131,7 +131,7 @@ namespace BravaTro
 
         public void AddTotalBoxBarcode(string scannerString)
         {
-            dbController.UbdateCodeStateInBox(scannerString);
+            dbController.UpdateCodeStateInBox(scannerString);
         }
 
         public string GetWebData()

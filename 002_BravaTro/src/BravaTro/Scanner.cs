@@ -58,7 +58,7 @@ namespace BravaTro
 
         }
 
-        string[] delimeter = new string[]{"<D>" };
+        string[] delimiter = new string[]{"<D>" };
         private string[] redMsgFromScanner(NetworkStream stream, string tmpID)
         {
             List<byte> bytes = new List<byte>();
@@ -103,7 +103,7 @@ namespace BravaTro
 
             string s = Encoding.GetEncoding(1251).GetString(bytes.ToArray());
 
-            string[] lines = s.Split( delimeter, StringSplitOptions.RemoveEmptyEntries );
+            string[] lines = s.Split( delimiter, StringSplitOptions.RemoveEmptyEntries );
 
             if (lines.Length != 2)
             {

@@ -167,7 +167,7 @@ namespace BravaTro
             return "0";
         }
 
-        public static string BarcodeValue_NeddStrLen(string str, out int len)
+        public static string BarcodeValue_NeedStrLen(string str, out int len)
         {
             len = 0;
 
@@ -249,7 +249,7 @@ namespace BravaTro
                 try
                 {
                     int len = 0;
-                    Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out len);
+                    Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out len);
                     
                     string value;
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
@@ -504,7 +504,7 @@ namespace BravaTro
                 }
 
                 int l = 0;
-                Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out l);
+                Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out l);
 
                 string value;
                 if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
@@ -588,7 +588,7 @@ namespace BravaTro
             for (int i = 1; i < Barcode_parts.Length; i++)
             {
                 int l = 0;
-                Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out l);
+                Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out l);
 
                 string value;
                 if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
@@ -642,7 +642,7 @@ namespace BravaTro
                 try
                 {
                     int len = 0;    
-                    Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out len);
+                    Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out len);
 
                     string value;
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
@@ -720,7 +720,7 @@ namespace BravaTro
                 {
                     string value;
                     int l = 0;
-                    Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out l);
+                    Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out l);
 
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
                     {

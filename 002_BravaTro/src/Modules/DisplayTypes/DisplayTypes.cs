@@ -337,14 +337,14 @@ namespace BravaTro
         }
 
         // 64
-        public static void ShowWeightNoStabel()
+        public static void ShowWeightNoStable()
         {
             Display.UpdateData(null, null, "Вес не стабилен!", "", "RED");
             SetLastType(64);
         }
 
         // 65
-        public static void ShowSetZerro()
+        public static void ShowSetZero()
         {
             Display.UpdateData(null, null, "Обнулите весы", "", "RED");
             SetLastType(65);

@@ -7,8 +7,8 @@ namespace BravaTro
     {
         scaleIsOff = 61,        // ShowCantGetWeight: "Не удалось получить вес!"
         noPrinter = 62,         // ShowNoPrinter
-        noStable = 64,          // ShowWeightNoStabel
-        mustNull = 65,          // ShowSetZerro
+        noStable = 64,          // ShowWeightNoStable
+        mustNull = 65,          // ShowSetZero
         OK = 66,                // ShowSetGoods: "Положите товар"
         changeWeight = 68,      // ShowChangeWeightOrNull
         packageEnd = 71,        // экрана окончания упаковки в этой версии нет
