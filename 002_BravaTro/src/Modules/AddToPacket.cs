@@ -27,14 +27,14 @@ namespace BravaTro
 					return;
 				}
 
-				DocHistory node_book = Global.docHistoryRecords.Find(x => x.PrinterBarcode == barcode);
+				DocHistory labelRecord = Global.docHistoryRecords.Find(x => x.PrinterBarcode == barcode);
 
-				if (node_book == null)
+				if (labelRecord == null)
 				{
 					Global.ErrorMessage = "Не удалось найти такой штрихкод!";
 					return;
 				}
-				if (node_book.PacketId == node_book.ExtId)
+				if (labelRecord.PacketId == labelRecord.ExtId)
 				{
 					Global.ErrorMessage = "Нельзя добавить упаковку!";
 					return;
@@ -60,7 +60,7 @@ namespace BravaTro
 				
 				if (barcode == "NoPacket" || barcode == "*00")
 				{
-					DocHistory docHistory = Global.docHistoryRecords.Find(x => x.ExtId == node_book.PacketId);
+					DocHistory docHistory = Global.docHistoryRecords.Find(x => x.ExtId == labelRecord.PacketId);
 	
 					if (docHistory == null)
 					{
@@ -68,11 +68,11 @@ namespace BravaTro
 						return;
 					}
 					
-					docHistory.WeightBrutto -= node_book.WeightBrutto;
-					docHistory.Price -= node_book.Price;
+					docHistory.WeightBrutto -= labelRecord.WeightBrutto;
+					docHistory.Price -= labelRecord.Price;
 					Global.docHistoryRecords = DatabaseAccess.Database.UpdateDocHistoryRecord(docHistory, Global.docHistoryRecords, Global.setting);
-					node_book.PacketId = "";
-					Global.docHistoryRecords = DatabaseAccess.Database.UpdateDocHistoryRecord(node_book, Global.docHistoryRecords, Global.setting);
+					labelRecord.PacketId = "";
+					Global.docHistoryRecords = DatabaseAccess.Database.UpdateDocHistoryRecord(labelRecord, Global.docHistoryRecords, Global.setting);
 					return;
 				}
 
@@ -95,21 +95,21 @@ namespace BravaTro
 					return;
 				}
 
-				Barcode packNode = DatabaseAccess.Database.SelectBarcodeByBarcode(packetForAdd.ItemBarcode);
-				if (packNode == null)
+				Barcode packetBarcode = DatabaseAccess.Database.SelectBarcodeByBarcode(packetForAdd.ItemBarcode);
+				if (packetBarcode == null)
 				{
 					Global.ErrorMessage = "Не удалось найти упаковочный штрихкод!";
 					return;
 				}
 				if (Global.docHistoryRecords
-					.FindAll(x => x.PacketId == packetForAdd.ExtId && x.ExtId != x.PacketId).Count >= packNode.MaxPacketCount &&
-				    packNode.CountRule == Barcode.ValueRule.More)
+					.FindAll(x => x.PacketId == packetForAdd.ExtId && x.ExtId != x.PacketId).Count >= packetBarcode.MaxPacketCount &&
+				    packetBarcode.CountRule == Barcode.ValueRule.More)
 				{
 					Global.ErrorMessage = "Упаковка уже заполнена!";
 					return;
 				}
-				double MinWeight = Global.setting.UseCommonMinWeight ? Global.setting.MinWeight : packNode.MinWeight;
-				double MaxWeight = Global.setting.UseCommonMaxWeight ? Global.setting.MaxWeight : packNode.MaxWeight;
+				double MinWeight = Global.setting.UseCommonMinWeight ? Global.setting.MinWeight : packetBarcode.MinWeight;
+				double MaxWeight = Global.setting.UseCommonMaxWeight ? Global.setting.MaxWeight : packetBarcode.MaxWeight;
 				var rule = Barcode.ValueRule.Exactly;
 				if (Global.setting.UseCommonMaxWeight || Global.setting.UseCommonMinWeight)
 				{
@@ -125,41 +125,41 @@ namespace BravaTro
 
 				if (!Global.setting.UseCommonMinWeight && !Global.setting.UseCommonMaxWeight)
 				{
-					rule = packNode.WeightRule;
+					rule = packetBarcode.WeightRule;
 				}
 
-				if (rule == Barcode.ValueRule.More && packetForAdd.WeightBrutto + node_book.WeightBrutto >
+				if (rule == Barcode.ValueRule.More && packetForAdd.WeightBrutto + labelRecord.WeightBrutto >
 				    MaxWeight)
 				{
 					Global.ErrorMessage = "Упаковка уже заполнена!";
 					return;
 				}
 
-				if (Global.setting.PacketContentControl && node_book.IdItem != packetForAdd.IdItem)
+				if (Global.setting.PacketContentControl && labelRecord.IdItem != packetForAdd.IdItem)
 				{
 					Global.ErrorMessage = "Данный товар не может быть помещен в выбранную упаковку!";
 					return;
 				}
 
-				DocHistory docHistory1 =
-					Global.docHistoryRecords.Find(x => x.ExtId == node_book.PacketId);
+				DocHistory oldPacket =
+					Global.docHistoryRecords.Find(x => x.ExtId == labelRecord.PacketId);
 
-				if (docHistory1 != null)
+				if (oldPacket != null)
 				{
-					docHistory1.WeightBrutto -= node_book.WeightBrutto;
-					docHistory1.Price -= node_book.Price;
-					Global.docHistoryRecords = DatabaseAccess.Database.UpdateDocHistoryRecord(docHistory1,
+					oldPacket.WeightBrutto -= labelRecord.WeightBrutto;
+					oldPacket.Price -= labelRecord.Price;
+					Global.docHistoryRecords = DatabaseAccess.Database.UpdateDocHistoryRecord(oldPacket,
 						Global.docHistoryRecords, Global.setting);
 				}
 
-				packetForAdd.WeightBrutto += node_book.WeightBrutto;
-				packetForAdd.Price += node_book.Price;
-				node_book.PacketId = packetForAdd.ExtId;
+				packetForAdd.WeightBrutto += labelRecord.WeightBrutto;
+				packetForAdd.Price += labelRecord.Price;
+				labelRecord.PacketId = packetForAdd.ExtId;
 				Global.docHistoryRecords =
 					DatabaseAccess.Database.UpdateDocHistoryRecord(packetForAdd, Global.docHistoryRecords,
 						Global.setting);
 				Global.docHistoryRecords =
-					DatabaseAccess.Database.UpdateDocHistoryRecord(node_book, Global.docHistoryRecords, Global.setting);
+					DatabaseAccess.Database.UpdateDocHistoryRecord(labelRecord, Global.docHistoryRecords, Global.setting);
 			}
 			catch (Exception ex)
 			{
