@@ -68,7 +68,7 @@ namespace BravaTro
                     return false;
                 }
 
-                if(Global.setting.PrintPacketControl && Global.packetBarcode.CountRule == Barcode.ValueRule.ExactValue && Global.TotalCount>=Global.packetBarcode.MaxPacketCount)
+                if(Global.setting.PrintPacketControl && Global.packetBarcode.CountRule == Barcode.ValueRule.Rule && Global.TotalCount>=Global.packetBarcode.MaxPacketCount)
                 {
                     Global.ErrorMessage = "Упаковка уже заполнена!";
                     return false;

@@ -181,7 +181,7 @@ namespace BravaTro
 						return;
 					}
 
-					if (packetBarcode.CountRule != Barcode.ValueRule.None)
+					if (packetBarcode.CountRule != Barcode.ValueRule.Ignore)
 					{
 						if (packetCount < packetBarcode.MinPacketCount)
 						{
@@ -189,7 +189,7 @@ namespace BravaTro
 							return;
 						}
 
-						if (packetCount > packetBarcode.MaxPacketCount && packetBarcode.CountRule == Barcode.ValueRule.Terminating)
+						if (packetCount > packetBarcode.MaxPacketCount && packetBarcode.CountRule == Barcode.ValueRule.Rule)
 						{
 							Global.ErrorMessage = "Упаковка переполнена!";
 							return;
@@ -199,13 +199,13 @@ namespace BravaTro
 					double minValue = Global.setting.UseCommonMinWeight == true ? Global.setting.MinWeight : packetBarcode.MinWeight;
 					double maxValue = Global.setting.UseCommonMaxWeight == true ? Global.setting.MaxWeight : packetBarcode.MaxWeight;
 
-					Barcode.ValueRule weightRule = Barcode.ValueRule.None;
+					Barcode.ValueRule weightRule = Barcode.ValueRule.Ignore;
 
 					if (Global.setting.UseCommonMaxWeight == true || Global.setting.UseCommonMinWeight == true)
 					{
 						if (maxValue >= minValue)
 						{
-							weightRule = Barcode.ValueRule.Terminating;
+							weightRule = Barcode.ValueRule.Rule;
 						}
 					}
 
@@ -213,7 +213,7 @@ namespace BravaTro
 					{
 						if (maxValue < minValue)
 						{
-							weightRule = Barcode.ValueRule.NotTerminating;
+							weightRule = Barcode.ValueRule.Control;
 						}
 					}
 
@@ -222,7 +222,7 @@ namespace BravaTro
 						weightRule = packetBarcode.WeightRule;
 					}
 
-					if (weightRule != Barcode.ValueRule.None)
+					if (weightRule != Barcode.ValueRule.Ignore)
 					{
 						if (docHistory.WeightBrutto < minValue)
 						{
@@ -230,7 +230,7 @@ namespace BravaTro
 							return;
 						}
 
-						if (docHistory.WeightBrutto > maxValue && weightRule == Barcode.ValueRule.Terminating)
+						if (docHistory.WeightBrutto > maxValue && weightRule == Barcode.ValueRule.Rule)
 						{
 							Global.ErrorMessage = "Упаковка переполнена!";
 							return;

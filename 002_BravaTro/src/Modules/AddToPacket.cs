@@ -103,24 +103,24 @@ namespace BravaTro
 				}
 				if (Global.docHistoryRecords
 					.FindAll(x => x.PacketId == packetForAdd.ExtId && x.ExtId != x.PacketId).Count >= packetBarcode.MaxPacketCount &&
-				    packetBarcode.CountRule == Barcode.ValueRule.More)
+				    packetBarcode.CountRule == Barcode.ValueRule.Rule)
 				{
 					Global.ErrorMessage = "Упаковка уже заполнена!";
 					return;
 				}
 				double MinWeight = Global.setting.UseCommonMinWeight ? Global.setting.MinWeight : packetBarcode.MinWeight;
 				double MaxWeight = Global.setting.UseCommonMaxWeight ? Global.setting.MaxWeight : packetBarcode.MaxWeight;
-				var rule = Barcode.ValueRule.Exactly;
+				var rule = Barcode.ValueRule.Rule;
 				if (Global.setting.UseCommonMaxWeight || Global.setting.UseCommonMinWeight)
 				{
 					if (MaxWeight >= MinWeight)
-						rule = Barcode.ValueRule.More;
+						rule = Barcode.ValueRule.Rule;
 				}
 
 				if (Global.setting.UseCommonMaxWeight || Global.setting.UseCommonMinWeight)
 				{
 					if (MaxWeight < MinWeight)
-						rule = Barcode.ValueRule.Less;
+						rule = Barcode.ValueRule.Control;
 				}
 
 				if (!Global.setting.UseCommonMinWeight && !Global.setting.UseCommonMaxWeight)
@@ -128,7 +128,7 @@ namespace BravaTro
 					rule = packetBarcode.WeightRule;
 				}
 
-				if (rule == Barcode.ValueRule.More && packetForAdd.WeightBrutto + labelRecord.WeightBrutto >
+				if (rule == Barcode.ValueRule.Rule && packetForAdd.WeightBrutto + labelRecord.WeightBrutto >
 				    MaxWeight)
 				{
 					Global.ErrorMessage = "Упаковка уже заполнена!";
