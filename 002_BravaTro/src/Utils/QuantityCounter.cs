@@ -78,7 +78,7 @@ namespace BravaTro.Utils
                 if (!success && status != 1)
                 {
                     int lastDisplayType = BravaTro.DisplayTypes.GetLastType();
-                    if (lastDisplayType != 62 && lastDisplayType != 2)
+                    if (lastDisplayType != (int)screenType.noPrinter && lastDisplayType != (int)DisplayType.StartScreen)
                     {
                         BravaTro.DisplayTypes.ShowCantGetWeight();
                     }

@@ -119,7 +119,7 @@ namespace BravaTro
         public static void ShowNetConfig()
         {
             NetConfig.Show();
-            SetLastType(1);
+            SetLastType((int)DisplayType.NetworkConfig);
         }
 
         public static string GetIpFromShow()
@@ -169,7 +169,7 @@ namespace BravaTro
             }
 
             Display.UpdateData(mainString, docCount, connected, bottomText, "BLUE");
-            SetLastType(2);
+            SetLastType((int)DisplayType.StartScreen);
         }
 
         public static string ShowScanUserID(bool findDB = false)
@@ -196,7 +196,7 @@ namespace BravaTro
 
         private static void ShowWorkScreen()
         {
-            SetLastType(41);
+            SetLastType((int)DisplayType.WorkScreen);
 
             string left_header = "";
             string backColor = "BLUE";
@@ -266,7 +266,7 @@ namespace BravaTro
             }
 
             Display.UpdateData(mainString, fieldName, "", "", "BLUE");
-            SetLastType(41);
+            SetLastType((int)DisplayType.WorkScreen);
         }
 
         // 51
@@ -319,14 +319,14 @@ namespace BravaTro
         public static void ShowCantGetWeight()
         {
             Display.UpdateData(null, null, "Не удалось", "получить вес!", "RED");
-            SetLastType(61);
+            SetLastType((int)screenType.scaleIsOff);
         }
 
         // 62
         public static void ShowNoPrinter()
         {
             Display.UpdateData(null, null, "Принтер не", "подключен!", "BLUE");
-            SetLastType(62);
+            SetLastType((int)screenType.noPrinter);
         }
 
         // 63
@@ -340,14 +340,14 @@ namespace BravaTro
         public static void ShowWeightNoStable()
         {
             Display.UpdateData(null, null, "Вес не стабилен!", "", "RED");
-            SetLastType(64);
+            SetLastType((int)screenType.noStable);
         }
 
         // 65
         public static void ShowSetZero()
         {
             Display.UpdateData(null, null, "Обнулите весы", "", "RED");
-            SetLastType(65);
+            SetLastType((int)screenType.mustNull);
         }
 
         // 66
@@ -358,7 +358,7 @@ namespace BravaTro
                 color = "WHITE";
 
             Display.UpdateData(null, null, "Положите товар", "", color);
-            SetLastType(66);
+            SetLastType((int)screenType.OK);
         }
 
         // 67
@@ -377,7 +377,7 @@ namespace BravaTro
                 color = "WHITE";
 
             Display.UpdateData(null, null, "Измените вес на больше", "Или обнулите весы", color);
-            SetLastType(68);
+            SetLastType((int)screenType.changeWeight);
         }
 
         // 69
