@@ -32,10 +32,10 @@ namespace BravaTro
             int countOne = 0;
             while (true)
             {
-                int num = pinReadValue(numPin);
-                if (num == 1)
+                int pinValue = pinReadValue(numPin);
+                if (pinValue == 1)
                     countOne++;
-                else if (num == 0)
+                else if (pinValue == 0)
                 {
                     countOne = 0;
                     if (changeStatus == 0)
