@@ -20,7 +20,7 @@ namespace BravaTro
             byte[] buff = new byte[1];
             fs.Read(buff, 0, 1);
             int val = 0;
-            if (buff[0] == (byte)49)
+            if (buff[0] == 49)
                 val = 1;
             fs.Close();
             return val;

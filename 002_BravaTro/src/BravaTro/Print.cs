@@ -86,7 +86,7 @@ namespace BravaTro
 				}
 				if (weightRule == Barcode.ValueRule.Rule && Global.packetBarcode.CountRule != Barcode.ValueRule.Ignore && valueRule != Barcode.ValueRule.Ignore)
 				{
-					if ((double)(Global.packetBarcode.MinPacketCount - (Global.TotalCount + 1)) * minWeight + weight + Global.packetDocHistoryRecord.WeightBrutto > Global.packetBarcode.MaxWeight)
+					if ((Global.packetBarcode.MinPacketCount - (Global.TotalCount + 1)) * minWeight + weight + Global.packetDocHistoryRecord.WeightBrutto > Global.packetBarcode.MaxWeight)
 					{
 						Global.ErrorMessage = "В упаковке останется слишком мало места!";
 						return false;
@@ -99,7 +99,7 @@ namespace BravaTro
 						Global.ErrorMessage = "Упаковка уже заполнена!";
 						return false;
 					}
-					if (valueRule == Barcode.ValueRule.Rule && (double)(Global.packetBarcode.MaxPacketCount - (Global.TotalCount + 1)) * Global.singleBarcode.MaxWeight + weight + Global.packetDocHistoryRecord.WeightBrutto < Global.packetBarcode.MinWeight)
+					if (valueRule == Barcode.ValueRule.Rule && (Global.packetBarcode.MaxPacketCount - (Global.TotalCount + 1)) * Global.singleBarcode.MaxWeight + weight + Global.packetDocHistoryRecord.WeightBrutto < Global.packetBarcode.MinWeight)
 					{
 						Global.ErrorMessage = "Упаковку не удастся заполнить до конца!";
 						return false;

@@ -449,7 +449,7 @@ namespace BravaTro
                     if (aiParts[0].value.Length != 6 || aiParts[0].value.Contains("."))
                     {
                         double temp = Convert.ToDouble(aiParts[0].value);
-                        temp = Math.Pow(10, (double)Global.weighter.Precision) * temp;
+                        temp = Math.Pow(10, Global.weighter.Precision) * temp;
                         string temp_s = temp.ToString().Split(new char[] { '.' })[0];
                         while (temp_s.Length < 6)
                         {
