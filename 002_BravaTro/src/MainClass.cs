@@ -34,13 +34,13 @@ namespace BravaTro
         public static string scannedString = "";		//последняя считанная строка
         private static readonly object _lock = new object();
 
-        #region Smartgen DLL
+        #region HexagonLabelPrinterDriver DLL
                             
 		[DllImport("/home/pi/apps/libHexagonLabelPrinterDriver.so.3.3.1", EntryPoint = "Init")]
-		private static extern bool Init();												//загрузка dll библиотеки Smartgen
+		private static extern bool Init();												//загрузка dll библиотеки HexagonLabelPrinterDriver
 
 		[DllImport("/home/pi/apps/libHexagonLabelPrinterDriver.so.3.3.1", EntryPoint = "Close")]
-		private static extern bool Close();												//отгрузка dll библиотеки Smartgen
+		private static extern bool Close();												//отгрузка dll библиотеки HexagonLabelPrinterDriver
 
 		#endregion
 
@@ -329,7 +329,7 @@ namespace BravaTro
                 
                 bool licenseIsActive = License.Check();			//проверка лицензии
 				
-                Init();											//загрузка dll библиотеки Smartgen
+                Init();											//загрузка dll библиотеки HexagonLabelPrinterDriver
                 
 				Global.printers = new List<Global.PrinterInfo>(); //инициализация списка портов для принтера
                 
@@ -1215,7 +1215,7 @@ namespace BravaTro
                 Global.logger.AddRecord(logMessage, Logging.Severity.Info); //вывод в лог сообщения о закрытии программы
                 
                 StopThreads();										//"разрубаем" потоки
-                Close();											//разгружаем dll библиотеку Smartgen
+                Close();											//разгружаем dll библиотеку HexagonLabelPrinterDriver
             }
             catch (Exception ex)
             {
