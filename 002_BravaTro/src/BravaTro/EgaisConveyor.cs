@@ -83,14 +83,14 @@ namespace BravaTro
                 string notcountScannerConnect = "Ожидаем подключения ";
                 string notcountScannerConnect2 = "сканера...";
                 string ipAdress = DisplayTypes.GetIpFromShow();
-                string mamm = "";
+                string bottomLine = "";
                 if (MainClass.egaisConveyor.countScannerConnect > 0)
                 {
                     beepBackground = "GREEN";
                     notcountScannerConnect = "Подключено сканеров:" + MainClass.egaisConveyor.countScannerConnect;
                     notcountScannerConnect2 = "";
                 }
-                Display.UpdateData(setLine1: notcountScannerConnect, setLine2: notcountScannerConnect2, setLine3: ipAdress, setLine4: mamm, setColor: beepBackground, setbuzzer_count: 0);
+                Display.UpdateData(setLine1: notcountScannerConnect, setLine2: notcountScannerConnect2, setLine3: ipAdress, setLine4: bottomLine, setColor: beepBackground, setbuzzer_count: 0);
             }
         }
 

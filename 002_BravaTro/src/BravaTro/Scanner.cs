@@ -24,7 +24,7 @@ namespace BravaTro
                 while (Client != null && Client.Connected && stream.CanRead && stream.CanWrite && MainClass._continue) //сканер читается, пока работает программа
                 {
                     Global.logger.AddInfoFormat("Ждем пакет {0}", tmpID);
-                    string[] msg = redMsgFromScanner(stream, tmpID);
+                    string[] msg = readMsgFromScanner(stream, tmpID);
                     if (msg == null)
                     {
                         Global.logger.AddInfoFormat("Прочитали пакет msg=null {0}", tmpID);
@@ -59,7 +59,7 @@ namespace BravaTro
         }
 
         string[] delimiter = new string[]{"<D>" };
-        private string[] redMsgFromScanner(NetworkStream stream, string tmpID)
+        private string[] readMsgFromScanner(NetworkStream stream, string tmpID)
         {
             List<byte> bytes = new List<byte>();
 
