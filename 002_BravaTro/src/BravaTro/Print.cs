@@ -914,10 +914,7 @@ namespace BravaTro
 			}
 			if (string.IsNullOrEmpty(printerInfo.FileName))
 			{
-				Global.logger.AddErrorFormat("No printer connected to USB{0}", new object[1]
-				{
-					printerInfo.USBPort
-				});
+				Global.logger.AddErrorFormat("No printer connected to USB{0}", printerInfo.USBPort);
 				Global.ErrorMessage = ((Global.printers.Count == 0) ? "Нет доступных принтеров" : $"К USB порту {printerInfo.USBPort} не подключен принтер!");
 				return false;
 			}
@@ -933,10 +930,7 @@ namespace BravaTro
 			}
 			catch (Exception ex)
 			{
-				Global.logger.AddErrorFormat("Render error: {0}", new object[1]
-				{
-					ex
-				});
+				Global.logger.AddErrorFormat("Render error: {0}", ex);
 				Global.ErrorMessage = "Ошибка рендера этикетки, печать отменена.";
 				return false;
 			}

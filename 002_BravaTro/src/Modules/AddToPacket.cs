@@ -163,10 +163,7 @@ namespace BravaTro
 			}
 			catch (Exception ex)
 			{
-				Global.logger.AddErrorFormat("AddToPacket error: {0}", new object[]
-				{
-					ex
-				});
+				Global.logger.AddErrorFormat("AddToPacket error: {0}", ex);
 				Global.ErrorMessage = "Ошибка при добавлении в пакет!";
 			}
 		}

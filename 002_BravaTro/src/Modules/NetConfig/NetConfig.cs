@@ -255,10 +255,7 @@ namespace BravaTro
 			};
 			File.WriteAllLines("/etc/hostname", contents);
 			Process.Start("sh", string.Format("-c \"sudo {0}\"", "/etc/init.d/hostname.sh")).WaitForExit(2000);
-			Global.logger.AddInfoFormat("Changing host name to \"{0}\"", new object[]
-			{
-				Global.setting.ProtonName
-			});
+			Global.logger.AddInfoFormat("Changing host name to \"{0}\"", Global.setting.ProtonName);
 			return true;
 		}
 
