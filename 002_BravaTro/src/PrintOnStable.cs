@@ -67,16 +67,16 @@ namespace BravaTro
         private static double printStable(double weight, int isStableWeight, double last_weight_print, bool needToChangeWeight, out bool isPrint)
         {
             isPrint = false;
-            bool weightIsChane = true;
+            bool weightIsChanged = true;
             if (weight - last_weight_print != 0)
             {
                 if (last_weight_print != 0)
                 {
-                    weightIsChane = !(Math.Abs(weight - last_weight_print) < 0.01);
+                    weightIsChanged = !(Math.Abs(weight - last_weight_print) < 0.01);
                 }                
             }
 
-            if ((weight > 0) & weightIsChane && !needToChangeWeight && Print.TestWeight(weight))
+            if ((weight > 0) & weightIsChanged && !needToChangeWeight && Print.TestWeight(weight))
             {
                 Console.WriteLine("Print if printStable");
                 Print.PrintDetail(1, weight);
@@ -89,7 +89,7 @@ namespace BravaTro
                 isPrint = true;
                 return weight;
             }
-            else if (!weightIsChane && weight != 0)
+            else if (!weightIsChanged && weight != 0)
             {
                 if (DisplayTypes.GetLastType() == (int)screenType.changeWeight
                     || DisplayTypes.GetLastType() == (int)screenType.packageEnd
