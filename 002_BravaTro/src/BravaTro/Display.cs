@@ -182,20 +182,20 @@ namespace BravaTro
             SendCommand(PageBinaryStr);
         }
 
-        static void SetAdress(int Adress)
+        static void SetAddress(int Address)
         {
-            string BinaryAdress = Convert.ToString(Adress, 2);
-            bool[] AdressBool = new bool[8];
+            string BinaryAddress = Convert.ToString(Address, 2);
+            bool[] AddressBool = new bool[8];
             for (int i = 0; i < 8; i++)
             {
-                AdressBool[i] = false;
-                if (i < BinaryAdress.Length)
+                AddressBool[i] = false;
+                if (i < BinaryAddress.Length)
                 {
-                    if (BinaryAdress[BinaryAdress.Length - i - 1] == '1')
-                        AdressBool[i] = true;
+                    if (BinaryAddress[BinaryAddress.Length - i - 1] == '1')
+                        AddressBool[i] = true;
                 }
             }
-            SendCommand(AdressBool);
+            SendCommand(AddressBool);
         }
 
         static void SetColor_Set(bool red, bool blue, bool green)
@@ -419,7 +419,7 @@ namespace BravaTro
             string messageUp = messageIN.ToUpper();
 
             SetPage(page);
-            SetAdress(19);
+            SetAddress(19);
 
             int total_count = 0;
             bool[] new_data = new bool[8];

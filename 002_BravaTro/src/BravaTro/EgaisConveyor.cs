@@ -82,7 +82,7 @@ namespace BravaTro
                 string beepBackground = "BLUE";
                 string notcountScannerConnect = "Ожидаем подключения ";
                 string notcountScannerConnect2 = "сканера...";
-                string ipAdress = DisplayTypes.GetIpFromShow();
+                string ipAddress = DisplayTypes.GetIpFromShow();
                 string bottomLine = "";
                 if (MainClass.egaisConveyor.countScannerConnect > 0)
                 {
@@ -90,7 +90,7 @@ namespace BravaTro
                     notcountScannerConnect = "Подключено сканеров:" + MainClass.egaisConveyor.countScannerConnect;
                     notcountScannerConnect2 = "";
                 }
-                Display.UpdateData(setLine1: notcountScannerConnect, setLine2: notcountScannerConnect2, setLine3: ipAdress, setLine4: bottomLine, setColor: beepBackground, setbuzzer_count: 0);
+                Display.UpdateData(setLine1: notcountScannerConnect, setLine2: notcountScannerConnect2, setLine3: ipAddress, setLine4: bottomLine, setColor: beepBackground, setbuzzer_count: 0);
             }
         }
 

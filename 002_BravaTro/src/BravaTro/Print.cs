@@ -130,9 +130,9 @@ namespace BravaTro
 			return true;
 		}
 
-		public static bool PrintDetailPacket(out bool printPaket, bool noPrintIfControlAndNoRule = false)
+		public static bool PrintDetailPacket(out bool printPacket, bool noPrintIfControlAndNoRule = false)
 		{
-			printPaket = false;
+			printPacket = false;
 			Global.TotalCount++;
 			Global.packetDocHistoryRecord.Price += Global.singleDocHistoryRecord.Price;
 			Global.packetDocHistoryRecord.WeightBrutto += Global.singleDocHistoryRecord.WeightBrutto;
@@ -151,7 +151,7 @@ namespace BravaTro
 					return false;
 				}
 				Global.NeedRePrintPacket = false;
-				printPaket = true;
+				printPacket = true;
 			}
 			else
 			{
@@ -317,8 +317,8 @@ namespace BravaTro
 						DisplayTypes.UpdateScreen();
 					}
 				}
-				bool printPaket = false;
-				if (Global.state.Packet && !PrintDetailPacket(out printPaket, true))
+				bool printPacket = false;
+				if (Global.state.Packet && !PrintDetailPacket(out printPacket, true))
 				{
 					return;
 				}
@@ -343,7 +343,7 @@ namespace BravaTro
 					}
 					DisplayTypes.UpdateScreen();
 				}
-				if (printPaket)
+				if (printPacket)
 				{
 					if (Global.singleItem == null)
 					{

@@ -1434,31 +1434,31 @@ namespace BravaTro
         /// <summary>
         /// Получить имя поля
         /// </summary>
-        /// <param name="filedName"></param>
+        /// <param name="fieldName"></param>
         /// <returns></returns>
-        private static string GetFieldName(string filedName)
+        private static string GetFieldName(string fieldName)
         {
-            if (filedName.Contains("GlobalField"))
+            if (fieldName.Contains("GlobalField"))
             {
-                return Database.SelectGlobalFieldByExtId(filedName.Split('.')[1]).Name;
+                return Database.SelectGlobalFieldByExtId(fieldName.Split('.')[1]).Name;
             }
             else
             {
-                if (filedName.Contains("F"))
+                if (fieldName.Contains("F"))
                 {
                     UserFieldDescription.Table tableId = UserFieldDescription.Table.Document;
 
-                    if (filedName.Split('.')[0] == "Item") tableId = UserFieldDescription.Table.Item;
-                    else if (filedName.Split('.')[0] == "Doc") tableId = UserFieldDescription.Table.Document;
-                    else if (filedName.Split('.')[0] == "Barcode") tableId = UserFieldDescription.Table.Barcode;
+                    if (fieldName.Split('.')[0] == "Item") tableId = UserFieldDescription.Table.Item;
+                    else if (fieldName.Split('.')[0] == "Doc") tableId = UserFieldDescription.Table.Document;
+                    else if (fieldName.Split('.')[0] == "Barcode") tableId = UserFieldDescription.Table.Barcode;
 
-                    int fNum = Convert.ToInt32(filedName.Split('F')[1]);
+                    int fNum = Convert.ToInt32(fieldName.Split('F')[1]);
 
                     return Database.SelectUserFieldByTableAndNumber(tableId, fNum).Name;
                 }
                 else
                 {
-                    return filedName;
+                    return fieldName;
                 }
             }
         }
