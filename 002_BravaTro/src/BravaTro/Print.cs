@@ -86,7 +86,7 @@ namespace BravaTro
 				}
 				if (weightRule == Barcode.ValueRule.Rule && Global.packetBarcode.CountRule != Barcode.ValueRule.Ignore && valueRule != Barcode.ValueRule.Ignore)
 				{
-					if ((double)(Global.packetBarcode.MinPacketCount - (Global.TotalCount + 1)) * minWeight + weight + Global.packetDocHistoryRecord.WeightBrutto > Global.packetBarcode.MaxWeight)
+					if ((Global.packetBarcode.MinPacketCount - (Global.TotalCount + 1)) * minWeight + weight + Global.packetDocHistoryRecord.WeightBrutto > Global.packetBarcode.MaxWeight)
 					{
 						Global.ErrorMessage = "В упаковке останется слишком мало места!";
 						return false;
@@ -99,7 +99,7 @@ namespace BravaTro
 						Global.ErrorMessage = "Упаковка уже заполнена!";
 						return false;
 					}
-					if (valueRule == Barcode.ValueRule.Rule && (double)(Global.packetBarcode.MaxPacketCount - (Global.TotalCount + 1)) * Global.singleBarcode.MaxWeight + weight + Global.packetDocHistoryRecord.WeightBrutto < Global.packetBarcode.MinWeight)
+					if (valueRule == Barcode.ValueRule.Rule && (Global.packetBarcode.MaxPacketCount - (Global.TotalCount + 1)) * Global.singleBarcode.MaxWeight + weight + Global.packetDocHistoryRecord.WeightBrutto < Global.packetBarcode.MinWeight)
 					{
 						Global.ErrorMessage = "Упаковку не удастся заполнить до конца!";
 						return false;
@@ -130,9 +130,9 @@ namespace BravaTro
 			return true;
 		}
 
-		public static bool PrintDetailPacket(out bool printPaket, bool noPrintIfControlAndNoRule = false)
+		public static bool PrintDetailPacket(out bool printPacket, bool noPrintIfControlAndNoRule = false)
 		{
-			printPaket = false;
+			printPacket = false;
 			Global.TotalCount++;
 			Global.packetDocHistoryRecord.Price += Global.singleDocHistoryRecord.Price;
 			Global.packetDocHistoryRecord.WeightBrutto += Global.singleDocHistoryRecord.WeightBrutto;
@@ -151,7 +151,7 @@ namespace BravaTro
 					return false;
 				}
 				Global.NeedRePrintPacket = false;
-				printPaket = true;
+				printPacket = true;
 			}
 			else
 			{
@@ -162,9 +162,8 @@ namespace BravaTro
 
 		public static void PrintDetail(int copyCount, double weight = -1.0)
 		{
-			Global.logger.AddDebug(string.Format("Printing detail, current weight: {0}", (object)weight));
+			Global.logger.AddDebug(string.Format("Printing detail, current weight: {0}", weight));
 			Console.WriteLine("PrintDetail Start = " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
-			int fact;
 			if (!Global.setting.ProtonName.ToUpper().Contains("NO_PRINT"))
 			{
 				if (Global.printers.Count == 0 && !PrinterCheck.StartPrinterChecking())
@@ -172,11 +171,9 @@ namespace BravaTro
 					Global.ErrorMessage = "Не могу определить принтер";
 					return;
 				}
-				if (Global.printers.FindIndex((Global.PrinterInfo x) => x.USBPort == Global.singleTempalte.USBPort) == -1 && Global.singleTempalte.USBPort != 0)
+				if (Global.printers.FindIndex((Global.PrinterInfo x) => x.USBPort == Global.singleTemplate.USBPort) == -1 && Global.singleTemplate.USBPort != 0)
 				{
-					string errorMessage = "К USB-порту ";
-					fact = Global.singleTempalte.USBPort;
-					Global.ErrorMessage = errorMessage + fact.ToString() + " не подключен принтер!";
+					Global.ErrorMessage = "К USB-порту " + Global.singleTemplate.USBPort.ToString() + " не подключен принтер!";
 					return;
 				}
 			}
@@ -212,7 +209,7 @@ namespace BravaTro
 					}
 					Global.singleDocHistoryRecord.WeightBrutto = weight;
 					Global.MainBarcodeRequest = false;
-					if (Global.singleTempalte.Xml.Contains("DocHistory.WeightNetto=[") || (!Global.setting.PrintOnStable && Global.singleTempalte.Xml.Contains("DocHistory.WeightNetto")))
+					if (Global.singleTemplate.Xml.Contains("DocHistory.WeightNetto=[") || (!Global.setting.PrintOnStable && Global.singleTemplate.Xml.Contains("DocHistory.WeightNetto")))
 					{
 						Global.singleDocHistoryRecord.WeightNetto = Global.singleDocHistoryRecord.WeightBrutto;
 						DisplayTypes.ShowGetNetto();
@@ -293,7 +290,7 @@ namespace BravaTro
 					{
 						copyCount = 0;
 					}
-					if (!PrintLabel(Global.singleDocHistoryRecord, Global.singleTempalte, Global.singleItem, Global.singleBarcode, out printerBarcode, out printerLabel, copyCount, true))
+					if (!PrintLabel(Global.singleDocHistoryRecord, Global.singleTemplate, Global.singleItem, Global.singleBarcode, out printerBarcode, out printerLabel, copyCount, true))
 					{
 						return;
 					}
@@ -320,21 +317,19 @@ namespace BravaTro
 						DisplayTypes.UpdateScreen();
 					}
 				}
-				bool printPaket = false;
-				if (Global.state.Packet && !PrintDetailPacket(out printPaket, true))
+				bool printPacket = false;
+				if (Global.state.Packet && !PrintDetailPacket(out printPacket, true))
 				{
 					return;
 				}
-				DocDetail singleDocDetail = Global.singleDocDetail;
-				fact = singleDocDetail.Fact;
-				singleDocDetail.Fact = fact + 1;
+				Global.singleDocDetail.Fact++;
 				Database.UpdateDocDetail(Global.singleDocDetail);
 				if ((Global.singleDocDetail.Fact >= Global.singleDocDetail.Plan && !Global.setting.AllowToMakeMore && Global.singleDocDetail.Plan > 0) || !Global.setting.OneBarcode)
 				{
 					Global.state.DocDetail = false;
 					Global.singleItem = null;
 					Global.singleBarcode = null;
-					Global.singleTempalte = null;
+					Global.singleTemplate = null;
 					Global.singleDocDetail = null;
 					Global.singleDocHistoryRecord = null;
 					if (Global.state.Packet)
@@ -348,7 +343,7 @@ namespace BravaTro
 					}
 					DisplayTypes.UpdateScreen();
 				}
-				if (printPaket)
+				if (printPacket)
 				{
 					if (Global.singleItem == null)
 					{
@@ -572,12 +567,12 @@ namespace BravaTro
 			}
 		}
 
-		public static bool PrintLabel(DocHistory docHistoryRecord, Template tempalte, Item item, Barcode bar, out string scannedBarcode, out string printerXML, int copyCount, bool saveDB = true)
+		public static bool PrintLabel(DocHistory docHistoryRecord, Template template, Item item, Barcode bar, out string scannedBarcode, out string printerXML, int copyCount, bool saveDB = true)
 		{
 			byte[] labelBytes = new byte[0];
 			scannedBarcode = "";
 			printerXML = "";
-			string templateText = tempalte.Xml;
+			string templateText = template.Xml;
 			if (templateText.Contains("[BARCODEREPLACE]"))
 			{
 				templateText = templateText.Replace("[BARCODEREPLACE]", Global.currentCommand);
@@ -592,10 +587,10 @@ namespace BravaTro
 			}
 			string txtRow = DateTime.Now.ToString();
 
-			if (tempalte.Xml.Contains("xml version"))
+			if (template.Xml.Contains("xml version"))
 			{
 				XDocument xDocument = XDocument.Parse(templateText);
-				foreach (XElement textElement in xDocument.Element((XName)"Data").Element("Formatting").Elements("text"))
+				foreach (XElement textElement in xDocument.Element("Data").Element("Formatting").Elements("text"))
 				{
 					if (textElement.Attribute("static").Value == "false")
 					{
@@ -626,7 +621,7 @@ namespace BravaTro
 						}
 					}
 				}
-				foreach (XElement barcodeElement in xDocument.Element((XName)"Data").Element("Formatting").Elements("barcode"))
+				foreach (XElement barcodeElement in xDocument.Element("Data").Element("Formatting").Elements("barcode"))
 				{
 					if (barcodeElement.Attribute("static").Value == "false")
 					{
@@ -664,7 +659,7 @@ namespace BravaTro
 						}
 					}
 				}
-				xDocument.Element((XName)"Data").Element((XName)"Labels").Add((object)new XElement((XName)"Label", (object)new XAttribute((XName)"Quantity", (object)copyCount.ToString())));
+				xDocument.Element("Data").Element("Labels").Add(new XElement("Label", new XAttribute("Quantity", copyCount.ToString())));
 				if (string.IsNullOrEmpty(scannedBarcode))
 				{
 					scannedBarcode = docHistoryRecord.ItemBarcode;
@@ -680,7 +675,7 @@ namespace BravaTro
 				}
 				if (Global.setting.ProtonName.ToUpper().Contains("SAVEMA"))
 				{
-					return PrintFromSavema(printerXML, tempalte.Name);
+					return PrintFromSavema(printerXML, template.Name);
 				}
 				if (copyCount == 0)
 				{
@@ -688,9 +683,9 @@ namespace BravaTro
 				}
 				int returnCode = 0;
 				Global.PrinterInfo printerInfo = default(Global.PrinterInfo);
-				if (tempalte.USBPort != 0)
+				if (template.USBPort != 0)
 				{
-					printerInfo = Global.printers.Find((Global.PrinterInfo x) => x.USBPort == tempalte.USBPort && File.Exists("/dev/usb/" + x.FileName));
+					printerInfo = Global.printers.Find((Global.PrinterInfo x) => x.USBPort == template.USBPort && File.Exists("/dev/usb/" + x.FileName));
 				}
 				else
 				{
@@ -705,8 +700,8 @@ namespace BravaTro
 				}
 				if (string.IsNullOrEmpty(printerInfo.FileName))
 				{
-					Global.logger.AddRecord("No printer on USB" + tempalte.USBPort, Severity.Warning);
-					Global.ErrorMessage = ((tempalte.USBPort == 0) ? "Нет доступных принтеров" : ("К USB-порту " + tempalte.USBPort + " не подключен принтер!"));
+					Global.logger.AddRecord("No printer on USB" + template.USBPort, Severity.Warning);
+					Global.ErrorMessage = ((template.USBPort == 0) ? "Нет доступных принтеров" : ("К USB-порту " + template.USBPort + " не подключен принтер!"));
 					return false;
 				}
 				try
@@ -804,7 +799,7 @@ namespace BravaTro
 		/// <summary>
 		/// Печать на принтере Savema
 		/// </summary>
-		public static bool PrintFromSavema(string printerXML, string tempalteName)
+		public static bool PrintFromSavema(string printerXML, string templateName)
 		{
 			try
 			{
@@ -844,7 +839,7 @@ namespace BravaTro
 				//Подставляем имя шаблона, с которым будет печататься
 				if (savemaXML.Contains("psp_mType"))
 				{
-					savemaXML = savemaXML.Replace("psp_mType", tempalteName);
+					savemaXML = savemaXML.Replace("psp_mType", templateName);
 				}
 
 				//Иницализируем TCP/IP клиента
@@ -886,17 +881,17 @@ namespace BravaTro
 			}
 			catch (ArgumentNullException e)
 			{
-				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + (object)e, Severity.Error);
+				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + e, Severity.Error);
 				Global.ErrorMessage = "Не удалось подключиться к принтеру";
 			}
 			catch (SocketException e2)
 			{
-				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + (object)e2, Severity.Error);
+				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + e2, Severity.Error);
 				Global.ErrorMessage = "Не удалось подключиться к принтеру";
 			}
 			catch (Exception e3)
 			{
-				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + (object)e3, Severity.Error);
+				Global.logger.AddRecord("Error connect to printer ip " + savemaIp + " eror" + e3, Severity.Error);
 				Global.ErrorMessage = "Не удалось подключиться к принтеру";
 			}
 			return false;
@@ -919,10 +914,7 @@ namespace BravaTro
 			}
 			if (string.IsNullOrEmpty(printerInfo.FileName))
 			{
-				Global.logger.AddErrorFormat("No printer connected to USB{0}", new object[1]
-				{
-					printerInfo.USBPort
-				});
+				Global.logger.AddErrorFormat("No printer connected to USB{0}", printerInfo.USBPort);
 				Global.ErrorMessage = ((Global.printers.Count == 0) ? "Нет доступных принтеров" : $"К USB порту {printerInfo.USBPort} не подключен принтер!");
 				return false;
 			}
@@ -938,10 +930,7 @@ namespace BravaTro
 			}
 			catch (Exception ex)
 			{
-				Global.logger.AddErrorFormat("Render error: {0}", new object[1]
-				{
-					ex
-				});
+				Global.logger.AddErrorFormat("Render error: {0}", ex);
 				Global.ErrorMessage = "Ошибка рендера этикетки, печать отменена.";
 				return false;
 			}
@@ -959,7 +948,7 @@ namespace BravaTro
 			return true;
 		}
 
-		public static bool PrintPalletTeamplate()
+		public static bool PrintPalletTemplate()
 		{
 			if (Global.printers.Count == 0)
 			{
@@ -978,7 +967,7 @@ namespace BravaTro
 				Global.ErrorMessage = "Нет товаров в документе!";
 				return false;
 			}
-			Template tempalte = templates[0];
+			Template template = templates[0];
 			string printerBarcode = "";
 			string printerLabel = "";
 			DocHistory docHistory = Global.docHistoryRecords[Global.docHistoryRecords.Count - 1];
@@ -990,7 +979,7 @@ namespace BravaTro
 				return false;
 			}
 			Barcode barcode = Database.SelectBarcodeByBarcode(docHistory.ItemBarcode);
-			return PrintLabel(docHistory, tempalte, item, barcode, out printerBarcode, out printerLabel, 1);
+			return PrintLabel(docHistory, template, item, barcode, out printerBarcode, out printerLabel, 1);
 		}
 	}
 }

@@ -82,15 +82,15 @@ namespace BravaTro
                 string beepBackground = "BLUE";
                 string notcountScannerConnect = "Ожидаем подключения ";
                 string notcountScannerConnect2 = "сканера...";
-                string ipAdress = DisplayTypes.GetIpFromShow();
-                string mamm = "";
+                string ipAddress = DisplayTypes.GetIpFromShow();
+                string bottomLine = "";
                 if (MainClass.egaisConveyor.countScannerConnect > 0)
                 {
                     beepBackground = "GREEN";
                     notcountScannerConnect = "Подключено сканеров:" + MainClass.egaisConveyor.countScannerConnect;
                     notcountScannerConnect2 = "";
                 }
-                Display.UpdateData(setLine1: notcountScannerConnect, setLine2: notcountScannerConnect2, setLine3: ipAdress, setLine4: mamm, setColor: beepBackground, setbuzzer_count: 0);
+                Display.UpdateData(setLine1: notcountScannerConnect, setLine2: notcountScannerConnect2, setLine3: ipAddress, setLine4: bottomLine, setColor: beepBackground, setbuzzer_count: 0);
             }
         }
 
@@ -131,7 +131,7 @@ namespace BravaTro
 
         public void AddTotalBoxBarcode(string scannerString)
         {
-            dbController.UbdateCodeStateInBox(scannerString);
+            dbController.UpdateCodeStateInBox(scannerString);
         }
 
         public string GetWebData()

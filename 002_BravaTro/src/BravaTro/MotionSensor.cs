@@ -20,7 +20,7 @@ namespace BravaTro
             byte[] buff = new byte[1];
             fs.Read(buff, 0, 1);
             int val = 0;
-            if (buff[0] == (byte)49)
+            if (buff[0] == 49)
                 val = 1;
             fs.Close();
             return val;
@@ -32,10 +32,10 @@ namespace BravaTro
             int countOne = 0;
             while (true)
             {
-                int num = pinReadValue(numPin);
-                if (num == 1)
+                int pinValue = pinReadValue(numPin);
+                if (pinValue == 1)
                     countOne++;
-                else if (num == 0)
+                else if (pinValue == 0)
                 {
                     countOne = 0;
                     if (changeStatus == 0)

@@ -167,7 +167,7 @@ namespace BravaTro
             return "0";
         }
 
-        public static string BarcodeValue_NeddStrLen(string str, out int len)
+        public static string BarcodeValue_NeedStrLen(string str, out int len)
         {
             len = 0;
 
@@ -249,7 +249,7 @@ namespace BravaTro
                 try
                 {
                     int len = 0;
-                    Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out len);
+                    Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out len);
                     
                     string value;
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
@@ -449,7 +449,7 @@ namespace BravaTro
                     if (aiParts[0].value.Length != 6 || aiParts[0].value.Contains("."))
                     {
                         double temp = Convert.ToDouble(aiParts[0].value);
-                        temp = Math.Pow(10, (double)Global.weighter.Precision) * temp;
+                        temp = Math.Pow(10, Global.weighter.Precision) * temp;
                         string temp_s = temp.ToString().Split(new char[] { '.' })[0];
                         while (temp_s.Length < 6)
                         {
@@ -504,7 +504,7 @@ namespace BravaTro
                 }
 
                 int l = 0;
-                Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out l);
+                Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out l);
 
                 string value;
                 if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
@@ -588,7 +588,7 @@ namespace BravaTro
             for (int i = 1; i < Barcode_parts.Length; i++)
             {
                 int l = 0;
-                Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out l);
+                Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out l);
 
                 string value;
                 if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
@@ -642,7 +642,7 @@ namespace BravaTro
                 try
                 {
                     int len = 0;    
-                    Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out len);
+                    Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out len);
 
                     string value;
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
@@ -720,7 +720,7 @@ namespace BravaTro
                 {
                     string value;
                     int l = 0;
-                    Barcode_parts[i] = Values.BarcodeValue_NeddStrLen(Barcode_parts[i], out l);
+                    Barcode_parts[i] = Values.BarcodeValue_NeedStrLen(Barcode_parts[i], out l);
 
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
                     {
@@ -1434,31 +1434,31 @@ namespace BravaTro
         /// <summary>
         /// Получить имя поля
         /// </summary>
-        /// <param name="filedName"></param>
+        /// <param name="fieldName"></param>
         /// <returns></returns>
-        private static string GetFieldName(string filedName)
+        private static string GetFieldName(string fieldName)
         {
-            if (filedName.Contains("GlobalField"))
+            if (fieldName.Contains("GlobalField"))
             {
-                return Database.SelectGlobalFieldByExtId(filedName.Split('.')[1]).Name;
+                return Database.SelectGlobalFieldByExtId(fieldName.Split('.')[1]).Name;
             }
             else
             {
-                if (filedName.Contains("F"))
+                if (fieldName.Contains("F"))
                 {
                     UserFieldDescription.Table tableId = UserFieldDescription.Table.Document;
 
-                    if (filedName.Split('.')[0] == "Item") tableId = UserFieldDescription.Table.Item;
-                    else if (filedName.Split('.')[0] == "Doc") tableId = UserFieldDescription.Table.Document;
-                    else if (filedName.Split('.')[0] == "Barcode") tableId = UserFieldDescription.Table.Barcode;
+                    if (fieldName.Split('.')[0] == "Item") tableId = UserFieldDescription.Table.Item;
+                    else if (fieldName.Split('.')[0] == "Doc") tableId = UserFieldDescription.Table.Document;
+                    else if (fieldName.Split('.')[0] == "Barcode") tableId = UserFieldDescription.Table.Barcode;
 
-                    int fNum = Convert.ToInt32(filedName.Split('F')[1]);
+                    int fNum = Convert.ToInt32(fieldName.Split('F')[1]);
 
                     return Database.SelectUserFieldByTableAndNumber(tableId, fNum).Name;
                 }
                 else
                 {
-                    return filedName;
+                    return fieldName;
                 }
             }
         }
