@@ -476,7 +476,7 @@ namespace BravaTro.Tests
             pallet.Name = "PALLET";
             DatabaseAccess.Database.UpdateTemplate(pallet);
             OpenDocument(s => { s.UseScales = false; s.OneBarcode = true; });
-            Assert.True(GetObject.GetPacketIfAutoPacket("2000000000015"), Global.ErrorMessage); // AutoPackeges: упаковка товара, кроме PALLET
+            Assert.True(GetObject.GetPacketIfAutoPacket("2000000000015"), Global.ErrorMessage); // AutoPackages: упаковка товара, кроме PALLET
             PrintLabels("2000000000015", 3);
             Assert.True(Print.PrintPacket(true), Global.ErrorMessage); // PrintCurrentPacket, *4
             string packetLabel = Printed();

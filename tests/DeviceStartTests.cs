@@ -197,7 +197,7 @@ namespace BravaTro.Tests
             {
                 var net = db.SelectNetworkConfigs()[0];
                 net.EthernetType = "STATIC IP";
-                net.IpAdress = new byte[] { 10, 0, 0, 5 };
+                net.IpAddress = new byte[] { 10, 0, 0, 5 };
                 net.Mask = new byte[] { 255, 255, 0, 0 };
                 db.UpdateNetworkConfig(net);
             }))

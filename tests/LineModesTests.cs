@@ -115,7 +115,7 @@ namespace BravaTro.Tests
         {
             if (OnHost()) return;
             Item("Водка", "bottle", "BOX", 2);
-            Settings("EGAIS", s => { s.UseScales = false; s.AutoPackeges = true; s.PrintPacketControl = true; });
+            Settings("EGAIS", s => { s.UseScales = false; s.AutoPackages = true; s.PrintPacketControl = true; });
             Assert.True(SettingsTools.FillSettings(true, true));
             OpenDocument();
             // запуск EGAIS в MainClass.Main (документ открыт, АвтоУпаковка включена)

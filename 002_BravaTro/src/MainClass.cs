@@ -416,7 +416,7 @@ namespace BravaTro
 				} else if (Global.setting.ProtonName.ToUpper().Contains("EGAIS")) {
 
 					if (Global.document != null) {
-						if (Global.setting.AutoPackeges) {
+						if (Global.setting.AutoPackages) {
 							if (GetObject.GetPacketIfAutoPacket("bottle")) {
 								var result = DocDetailTools.FillSingle("bottle");
 								egaisConveyor = new EgaisConveyor();												//создание класса и инициализация скрипта
@@ -879,7 +879,7 @@ namespace BravaTro
 									}
 
 									Global.state.Packet = false;
-									if ( !Global.setting.OnlyPackeges )
+									if ( !Global.setting.OnlyPackages )
                                         Global.state.Parse = false;							//меняем состояние на печать	
 
 									
@@ -1138,7 +1138,7 @@ namespace BravaTro
 											{
                                                 GlobalFieldTool.ShowInputField_OnItemSelect();
 
-                                                if (Global.setting.AutoPackeges )
+                                                if (Global.setting.AutoPackages )
                                                 {
                                                     Global.state.DocDetail = false;
                                                     if (Global.state.Packet && Global.TotalCount == 0) //если отмена упаковки сработала, то удаляем пустые упаковки
@@ -1150,7 +1150,7 @@ namespace BravaTro
 
 
                                                     Global.state.Packet = false;
-													if ( !Global.setting.OnlyPackeges )
+													if ( !Global.setting.OnlyPackages )
 														Global.state.Parse = false;                          //меняем состояние на печать	
 
 

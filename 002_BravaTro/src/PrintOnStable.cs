@@ -135,7 +135,7 @@ namespace BravaTro
                 lock (locker)
                 {
                     readyToPrint = Global.document != null
-                        && !Global.setting.OnlyPackeges
+                        && !Global.setting.OnlyPackages
                         && Global.setting.PrintOnStable
                         && Global.state.DocDetail;
                 }
@@ -144,7 +144,7 @@ namespace BravaTro
                     lock (locker)
                     {
                         readyToPrint = Global.document != null
-                        && !Global.setting.OnlyPackeges
+                        && !Global.setting.OnlyPackages
                         && Global.setting.PrintOnStable
                         && Global.state.DocDetail;
                         if (!readyToPrint)

@@ -9,7 +9,7 @@ namespace ValroDor
 	public class NetworkConfig : DatabaseRecord
     {
         public string EthernetType {get;set;}
-        public byte[] IpAdress {get;set;}
+        public byte[] IpAddress {get;set;}
         public byte[] Mask {get;set;}
         public byte[] Network {get;set;}
         public byte[] Broadcast {get;set;}
@@ -101,7 +101,7 @@ namespace ValroDor
 		SqliteParameter [] SetNetworkConfig()
 		{
 			return new SqliteParameter []{new SqliteParameter("@"+Fields[0].Name,EthernetType),
-				new SqliteParameter("@"+Fields[1].Name,IpToString(IpAdress)),
+				new SqliteParameter("@"+Fields[1].Name,IpToString(IpAddress)),
 				new SqliteParameter("@"+Fields[2].Name,IpToString(Mask)),
 				new SqliteParameter("@"+Fields[3].Name,IpToString(Network)),
 				new SqliteParameter("@"+Fields[4].Name,IpToString(Broadcast)),
@@ -120,7 +120,7 @@ namespace ValroDor
         {
             NetworkConfig networkConfig = new NetworkConfig();
             networkConfig.EthernetType = reader[Fields[0].Name] as string;
-            networkConfig.IpAdress = StringToIp(reader[Fields[1].Name] as string);
+            networkConfig.IpAddress = StringToIp(reader[Fields[1].Name] as string);
             networkConfig.Mask = StringToIp(reader[Fields[2].Name] as string);
             networkConfig.Network = StringToIp(reader[Fields[3].Name] as string);
             networkConfig.Broadcast = StringToIp(reader[Fields[4].Name] as string);

@@ -145,8 +145,8 @@ namespace ValroDor
         public bool PrintPacketControl { get; set; }
         public bool PacketContentControl { get; set; }
         public bool UniqControl { get; set; }
-        public bool OnlyPackeges { get; set; }
-        public bool AutoPackeges { get; set; }
+        public bool OnlyPackages { get; set; }
+        public bool AutoPackages { get; set; }
         public bool PrintOnStableIfNull { get; set; }
         public bool UseScales { get; set; }
         public bool PrintLastLabel { get; set; }
@@ -302,8 +302,8 @@ namespace ValroDor
                     new SqliteParameter("@" + Fields[13].Name, PrintPacketControl),
                     new SqliteParameter("@" + Fields[14].Name, PacketContentControl),
                     new SqliteParameter("@" + Fields[15].Name, UniqControl),
-                    new SqliteParameter("@" + Fields[16].Name, OnlyPackeges),
-                    new SqliteParameter("@" + Fields[17].Name, AutoPackeges),
+                    new SqliteParameter("@" + Fields[16].Name, OnlyPackages),
+                    new SqliteParameter("@" + Fields[17].Name, AutoPackages),
                     new SqliteParameter("@" + Fields[18].Name, PrintOnStableIfNull),
                     new SqliteParameter("@" + Fields[19].Name, UseScales),
                     new SqliteParameter("@" + Fields[20].Name, PrintLastLabel),
@@ -365,8 +365,8 @@ namespace ValroDor
             result.PrintPacketControl = (bool)reader[Fields[13].Name];
             result.PacketContentControl = (bool)reader[Fields[14].Name];
             result.UniqControl = (bool)reader[Fields[15].Name];
-            result.OnlyPackeges = (bool)reader[Fields[16].Name];
-            result.AutoPackeges = (bool)reader[Fields[17].Name];
+            result.OnlyPackages = (bool)reader[Fields[16].Name];
+            result.AutoPackages = (bool)reader[Fields[17].Name];
             result.PrintOnStableIfNull = (bool)reader[Fields[18].Name];
             result.UseScales = (bool)reader[Fields[19].Name];
             result.PrintLastLabel = (bool)reader[Fields[20].Name];

@@ -390,7 +390,7 @@ namespace BravaTro
             Global.packetDocDetail = null;
             Global.docHistoryRecords = new System.Collections.Generic.List<DocHistory>();
 
-            if (!Global.setting.OnlyPackeges) // Устанавливаем начальное значения статуса только для упаковок
+            if (!Global.setting.OnlyPackages) // Устанавливаем начальное значения статуса только для упаковок
             {
                 Global.state.Parse = false;
             }

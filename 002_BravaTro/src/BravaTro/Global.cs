@@ -529,7 +529,7 @@ namespace BravaTro
                 return false;
             }
 
-            Global.state.Parse = Global.setting.OnlyPackeges;
+            Global.state.Parse = Global.setting.OnlyPackages;
 
             if (!Global.setting.UseScales)
             {

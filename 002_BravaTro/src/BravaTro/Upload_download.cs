@@ -141,9 +141,9 @@ namespace BravaTro
                                     configs[0].GateWay = dwnlConfigs[0].GateWay;
                                     changed = true;
                                 }
-                                if (NetworkConfig.IpToString(configs[0].IpAdress) != NetworkConfig.IpToString(dwnlConfigs[0].IpAdress))
+                                if (NetworkConfig.IpToString(configs[0].IpAddress) != NetworkConfig.IpToString(dwnlConfigs[0].IpAddress))
                                 {
-                                    configs[0].IpAdress = dwnlConfigs[0].IpAdress;
+                                    configs[0].IpAddress = dwnlConfigs[0].IpAddress;
                                     changed = true;
                                 }
                                 if (NetworkConfig.IpToString(configs[0].Mask) != NetworkConfig.IpToString(dwnlConfigs[0].Mask))

@@ -305,8 +305,8 @@ namespace NewControl
             _packetSettings.PacketContentControlCheckBox.Checked = settings.PacketContentControl;
             _packetSettings.PrintPacketControlCheckBox.Checked = settings.PrintPacketControl;
             _packetSettings.UniqControlCheckBox.Checked = settings.UniqControl;
-            _packetSettings.OnlyPackegesCheckBox.Checked = settings.OnlyPackeges;
-            _packetSettings.AutoPackegesCheckBox.Checked = settings.AutoPackeges;
+            _packetSettings.OnlyPackagesCheckBox.Checked = settings.OnlyPackages;
+            _packetSettings.AutoPackagesCheckBox.Checked = settings.AutoPackages;
 
             _userSettings.UseIdChangeCheckBox.Checked = settings.UseIdChange;
             _userSettings.FindUseridInBdCheckBox.Checked = settings.FindUseridInBd;
@@ -424,7 +424,7 @@ namespace NewControl
 
             _networkSettings.EthernetTypeComboBox.SelectedItem = network.
                     EthernetType.ToUpper();
-            _networkSettings.IpAdressMaskedTextBox.Text = IpToString(network.IpAdress);
+            _networkSettings.IpAddressMaskedTextBox.Text = IpToString(network.IpAddress);
             _networkSettings.MaskMaskedTextBox.Text = IpToString(network.Mask);
             _networkSettings.GateWayMaskedTextBox.Text = IpToString(network.GateWay);
             _networkSettings.SSIDTextBox.Text = network.SSID;
@@ -488,7 +488,7 @@ namespace NewControl
                     var tcpipParts = weighter.ComParity.Split('~');
                     if (tcpipParts.Length == 3)
                     {
-                        _weighterSettings.TCPIPIpAdressMaskedTextBox.Text = tcpipParts[1];
+                        _weighterSettings.TCPIPIpAddressMaskedTextBox.Text = tcpipParts[1];
                         _weighterSettings.PortmaskedTextBox.Text = tcpipParts[2];
                     }
                     _weighterSettings.TypeConnectionWeighterComboBox.SelectedItem = "TCP/IP";
@@ -615,8 +615,8 @@ namespace NewControl
                     settings.PrinterSettings[i].DisableBackfeed = _printerSettings.DisableForwardWaitCheckBox.Checked;
                 }
             }
-            settings.OnlyPackeges = _packetSettings.OnlyPackegesCheckBox.Checked;
-            settings.AutoPackeges = _packetSettings.AutoPackegesCheckBox.Checked;
+            settings.OnlyPackages = _packetSettings.OnlyPackagesCheckBox.Checked;
+            settings.AutoPackages = _packetSettings.AutoPackagesCheckBox.Checked;
             settings.PacketContentControl = _packetSettings.PacketContentControlCheckBox.Checked;
             settings.PrintPacketControl = _packetSettings.PrintPacketControlCheckBox.Checked;
             settings.UniqControl = _packetSettings.UniqControlCheckBox.Checked;
@@ -644,7 +644,7 @@ namespace NewControl
             weighter.ComParity = _weighterSettings.ComParityComboBox.SelectedItem.ToString();
             if (_weighterSettings.TypeConnectionWeighterComboBox.SelectedItem.ToString() == "TCP/IP")
             {
-                weighter.ComParity = "TCPIP~" + _weighterSettings.TCPIPIpAdressMaskedTextBox.Text + "~" +
+                weighter.ComParity = "TCPIP~" + _weighterSettings.TCPIPIpAddressMaskedTextBox.Text + "~" +
                                      _weighterSettings.PortmaskedTextBox.Text;
             }
             weighter.ComStopBits = Convert.ToDouble(_weighterSettings.ComStopBitsComboBox.SelectedItem.ToString());
@@ -653,13 +653,13 @@ namespace NewControl
             var networkConfig = _db.SelectNetworkConfigs()[0];
             networkConfig.EthernetType = _networkSettings.EthernetTypeComboBox.
                     SelectedItem.ToString();
-            networkConfig.IpAdress = StringToIp(_networkSettings.IpAdressMaskedTextBox.Text);
+            networkConfig.IpAddress = StringToIp(_networkSettings.IpAddressMaskedTextBox.Text);
             networkConfig.Mask = StringToIp(_networkSettings.MaskMaskedTextBox.Text);
             networkConfig.GateWay = StringToIp(_networkSettings.GateWayMaskedTextBox.Text);
-            networkConfig.Broadcast = StringToIp(_networkSettings.IpAdressMaskedTextBox.Text);
+            networkConfig.Broadcast = StringToIp(_networkSettings.IpAddressMaskedTextBox.Text);
             if (networkConfig.Broadcast.Length == 4)
                 networkConfig.Broadcast[3] = 255;
-            networkConfig.Network = StringToIp(_networkSettings.IpAdressMaskedTextBox.Text);
+            networkConfig.Network = StringToIp(_networkSettings.IpAddressMaskedTextBox.Text);
             if (networkConfig.Network.Length == 4)
                 networkConfig.Network[3] = 0;
             networkConfig.SSID = _networkSettings.SSID;
@@ -717,7 +717,7 @@ namespace NewControl
         private void CreateButton_Click(object sender, EventArgs e)
         {
             string NetworkType = _networkSettings.EthernetTypeComboBox.SelectedItem.ToString();
-            string IpAddress = _networkSettings.IpAdressMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
+            string IpAddress = _networkSettings.IpAddressMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             string Mask = _networkSettings.MaskMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             string Gateway = _networkSettings.GateWayMaskedTextBox.Text.Replace(" ", "").Replace("0", "").Replace(".", "");
             if (NetworkType == "STATIC IP")

@@ -65,7 +65,7 @@ namespace BravaTro
 						streamWriter.WriteLine("iface lo inet loopback");
 						streamWriter.WriteLine("");
 						streamWriter.WriteLine("iface eth0 inet static");
-						streamWriter.WriteLine("address " + NetConfig.IpToString(config.IpAdress));
+						streamWriter.WriteLine("address " + NetConfig.IpToString(config.IpAddress));
 						streamWriter.WriteLine("netmask " + NetConfig.IpToString(config.Mask));
 						streamWriter.WriteLine("network " + NetConfig.IpToString(config.Network));
 						streamWriter.WriteLine("broadcast " + NetConfig.IpToString(config.Broadcast));
@@ -118,7 +118,7 @@ namespace BravaTro
 						{
 							allLines[allLines.Length - 5] = "interface wlan0";
 						}
-						allLines[allLines.Length - 3] = "static ip_address=" + NetConfig.IpToString(networkConfig.IpAdress) + "/" + prefix;
+						allLines[allLines.Length - 3] = "static ip_address=" + NetConfig.IpToString(networkConfig.IpAddress) + "/" + prefix;
 						allLines[allLines.Length - 2] = "static routers=" + NetConfig.IpToString(networkConfig.GateWay);
 						allLines[allLines.Length - 1] = "static domain_name_servers=" + NetConfig.IpToString(networkConfig.GateWay);
 						File.WriteAllLines("/etc/dhcpcd.conf", allLines);
@@ -135,7 +135,7 @@ namespace BravaTro
 						list.Add("interface wlan0");
 					}
 					list.Add("");
-					list.Add("static ip_address=" + NetConfig.IpToString(networkConfig.IpAdress) + "/" + prefix);
+					list.Add("static ip_address=" + NetConfig.IpToString(networkConfig.IpAddress) + "/" + prefix);
 					list.Add("static routers=" + NetConfig.IpToString(networkConfig.GateWay));
 					list.Add("static domain_name_servers=" + NetConfig.IpToString(networkConfig.GateWay));
 					File.WriteAllLines("/etc/dhcpcd.conf", list.ToArray());
@@ -213,7 +213,7 @@ namespace BravaTro
 				configs[0].Broadcast = NetConfig.stringToIp("0.0.0.255");
 				configs[0].EthernetType = "DHCP";
 				configs[0].GateWay = NetConfig.stringToIp("0.0.0.0");
-				configs[0].IpAdress = NetConfig.stringToIp("0.0.0.0");
+				configs[0].IpAddress = NetConfig.stringToIp("0.0.0.0");
 				configs[0].Mask = NetConfig.stringToIp("0.0.0.0");
 				configs[0].Network = NetConfig.stringToIp("0.0.0.0");
 				configs[0].Pass = "";

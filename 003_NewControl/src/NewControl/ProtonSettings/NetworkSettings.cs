@@ -12,7 +12,7 @@ namespace NewControl.ProtonSettings
     {
         public TextBox HostNameTextBox;
         public ComboBox EthernetTypeComboBox;
-        public MaskedTextBox IpAdressMaskedTextBox;
+        public MaskedTextBox IpAddressMaskedTextBox;
         public MaskedTextBox MaskMaskedTextBox;
         public MaskedTextBox GateWayMaskedTextBox;
         public TextBox SSIDTextBox;
@@ -43,7 +43,7 @@ namespace NewControl.ProtonSettings
             FormLayout.Label(this, "Ethernet", 10, 46);
             EthernetTypeComboBox = FormLayout.ComboBox(this, 200, 46, 260, "DHCP", "STATIC IP");
             FormLayout.Label(this, "IP-адрес", 10, 82);
-            IpAdressMaskedTextBox = FormLayout.IpTextBox(this, 200, 82, 260);
+            IpAddressMaskedTextBox = FormLayout.IpTextBox(this, 200, 82, 260);
             FormLayout.Label(this, "Маска подсети", 10, 118);
             MaskMaskedTextBox = FormLayout.IpTextBox(this, 200, 118, 260);
             FormLayout.Label(this, "Шлюз", 10, 154);
@@ -63,7 +63,7 @@ namespace NewControl.ProtonSettings
         private void EthernetTypeComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             var staticIp = EthernetTypeComboBox.SelectedItem.ToString() == "STATIC IP";
-            IpAdressMaskedTextBox.Enabled = staticIp;
+            IpAddressMaskedTextBox.Enabled = staticIp;
             MaskMaskedTextBox.Enabled = staticIp;
             GateWayMaskedTextBox.Enabled = staticIp;
         }

@@ -12,8 +12,8 @@ namespace NewControl.ProtonSettings
         public CheckBox PacketContentControlCheckBox;
         public CheckBox PrintPacketControlCheckBox;
         public CheckBox UniqControlCheckBox;
-        public CheckBox OnlyPackegesCheckBox;
-        public CheckBox AutoPackegesCheckBox;
+        public CheckBox OnlyPackagesCheckBox;
+        public CheckBox AutoPackagesCheckBox;
 
         public PacketSettings()
         {
@@ -27,8 +27,8 @@ namespace NewControl.ProtonSettings
             PacketContentControlCheckBox = FormLayout.CheckBox(this, "Контроль содержимого упаковки", 10, 10, 455);
             PrintPacketControlCheckBox = FormLayout.CheckBox(this, "Контроль печати упаковки", 10, 46, 455);
             UniqControlCheckBox = FormLayout.CheckBox(this, "Контроль уникальности штрих-кодов", 10, 82, 455);
-            OnlyPackegesCheckBox = FormLayout.CheckBox(this, "Только упаковки", 10, 118, 455);
-            AutoPackegesCheckBox = FormLayout.CheckBox(this, "Автоматическое формирование упаковок", 10, 154, 455);
+            OnlyPackagesCheckBox = FormLayout.CheckBox(this, "Только упаковки", 10, 118, 455);
+            AutoPackagesCheckBox = FormLayout.CheckBox(this, "Автоматическое формирование упаковок", 10, 154, 455);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace NewControl.ProtonSettings
         public ComboBox ComDataBitsComboBox;
         public ComboBox ComParityComboBox;
         public ComboBox ComStopBitsComboBox;
-        public MaskedTextBox TCPIPIpAdressMaskedTextBox;
+        public MaskedTextBox TCPIPIpAddressMaskedTextBox;
         public MaskedTextBox PortmaskedTextBox;
         public MaskedTextBox PrecisionMaskedTextBox;
         public CheckBox UseCommonMinWeightCheckBox;
@@ -72,7 +72,7 @@ namespace NewControl.ProtonSettings
             _tcpControls = new Control[]
                 {
                     FormLayout.Label(this, "IP-адрес весов", 10, 118),
-                    TCPIPIpAdressMaskedTextBox = FormLayout.MaskedTextBox(this, "", 200, 118, 260),
+                    TCPIPIpAddressMaskedTextBox = FormLayout.MaskedTextBox(this, "", 200, 118, 260),
                     FormLayout.Label(this, "Порт весов", 10, 154),
                     PortmaskedTextBox = FormLayout.MaskedTextBox(this, "", 200, 154, 260)
                 };
@@ -131,7 +131,7 @@ namespace NewControl.ProtonSettings
                 var parts = weighter.ComParity.Split('~');
                 if (parts.Length == 3)
                 {
-                    TCPIPIpAdressMaskedTextBox.Text = parts[1];
+                    TCPIPIpAddressMaskedTextBox.Text = parts[1];
                     PortmaskedTextBox.Text = parts[2];
                 }
                 TypeConnectionWeighterComboBox.SelectedItem = "TCP/IP";
