@@ -1411,12 +1411,12 @@ namespace BravaTro
                 }
                 else
                 {
-                    int num = Convert.ToInt32(where2.Split('F')[1]) - 1;
+                    int fieldIndex = Convert.ToInt32(where2.Split('F')[1]) - 1;
 
                     DocHistory docHistory = docHistoryRecord.PacketId == docHistoryRecord.ExtId ?
                         Global.packetDocHistoryRecord : Global.singleDocHistoryRecord;
 
-                    docHistory.F[num] = Value;
+                    docHistory.F[fieldIndex] = Value;
                     Global.docHistoryRecords = Database.UpdateDocHistoryRecord(docHistory, Global.docHistoryRecords, Global.setting);
                 }
             }
