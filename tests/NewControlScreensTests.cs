@@ -261,6 +261,9 @@ namespace BravaTro.Tests
                 Assert.Empty(xml.Descendants("UserField"));
 
                 Cell(templates, template.ExtId, 1).Value = "Этикетка 60x80";
+                Edit(templates, template.ExtId, 1, "");
+                Grid(templates).CancelEdit();
+                Assert.Equal(new[] { "Заполните наименование!" }, messages);
                 CellClick(templates, template.ExtId, 2);
                 Get<ComboBox>(templates, "USBPortComboBox").SelectedIndex = 2;
                 Assert.Equal("USB2", Cell(templates, template.ExtId, 2).Value);
@@ -451,7 +454,7 @@ namespace BravaTro.Tests
                 var docs = MainForm.dbControl.docControl;
                 Click(docs, "CreateButton");
                 var doc = MainForm.DB.SelectDocuments().Single();
-                Cell(docs, doc.ExtId, 1).Value = "Д-15";
+                Cell(docs, doc.ExtId, 1).Value = "Д-15/2";
                 Select(docs, doc.ExtId);
 
                 // деталь плана документа: добавление, план и факт
@@ -497,14 +500,14 @@ namespace BravaTro.Tests
                 DetailsForm.detailsForm.Close();
 
                 // выгрузка в Excel в папку данных программы
-                var file = Path.Combine(MainForm.AppDataPath, "Д-15_" + DateTime.Today.ToString("yyMMdd") + ".xlsx");
+                var file = Path.Combine(MainForm.AppDataPath, "Д-15_2_" + DateTime.Today.ToString("yyMMdd") + ".xlsx");
                 File.Delete(file);
                 OnCommonDialog(d => ((FolderBrowserDialog)d).SelectedPath = MainForm.AppDataPath);
                 Click(docs, "ExportButton");
                 using (var package = new OfficeOpenXml.ExcelPackage(new FileInfo(file)))
                 {
                     var details = package.Workbook.Worksheets["Детали"];
-                    Assert.Equal(new object[] { "Д-15", "Сыр", "4600000000017", "6", "2" }, new[] { details.Cells[1, 2].Value, details.Cells[3, 1].Value, details.Cells[3, 2].Value, details.Cells[3, 3].Value, details.Cells[3, 4].Value });
+                    Assert.Equal(new object[] { "Д-15/2", "Сыр", "4600000000017", "6", "2" }, new[] { details.Cells[1, 2].Value, details.Cells[3, 1].Value, details.Cells[3, 2].Value, details.Cells[3, 3].Value, details.Cells[3, 4].Value });
                     var printed = package.Workbook.Worksheets["История"];
                     Assert.Equal(new object[] { "Сыр", "1.25", "1" }, new[] { printed.Cells[2, 1].Value, printed.Cells[2, 2].Value, printed.Cells[3, 2].Value });
                 }

@@ -371,7 +371,7 @@ namespace NewControl
       foreach (var extId in CurrentExtId)
       {
         var currentDoc = DBList.DocumentList().Find(x => x.ExtId == extId);
-        var filePath = Path.Combine(dialog.SelectedPath, currentDoc.Number + "_" + currentDoc.Date.ToString("yyMMdd"));
+        var filePath = Path.Combine(dialog.SelectedPath, string.Join("_", (currentDoc.Number + "_" + currentDoc.Date.ToString("yyMMdd")).Split(Path.GetInvalidFileNameChars()))); // знаки, недопустимые в имени файла ("/" в номере), - "_"
         var fileName = filePath + ".xlsx";
         var i = 0;
         while (File.Exists(fileName))

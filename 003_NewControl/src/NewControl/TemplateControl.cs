@@ -284,7 +284,7 @@ namespace NewControl
         {
             if ((e.RowIndex < 0) || (e.RowIndex >= MainDataGridView.RowCount))
                 return;
-            if (e.ColumnIndex == 2 && string.IsNullOrEmpty(e.FormattedValue.ToString()))
+            if (e.ColumnIndex == 1 && string.IsNullOrEmpty(e.FormattedValue.ToString()))
             {
                 e.Cancel = true;
                 MessageBox.Show("Заполните наименование!");
