@@ -247,5 +247,25 @@ namespace BravaTro.Tests
             Assert.ThrowsAny<Exception>(() => factory.GetStatus(Ip, port));
             Assert.Equal("Не удалось открыть соединение: 127.0.0.1:" + port, factory.GetError());
         }
+
+        [Fact]
+        public void RenameOfUnreachableDeviceShowsReason()
+        {
+            int port = FreePort();
+            NewControlScreensTests.Ui(() =>
+            {
+                var control = MainForm.controlControl;
+                var status = new Status { ID = "off", ProtonName = "Линия 2", IP = Ip, Port = port };
+                control.source.Add(status);
+                control.FillTable();
+                var grid = NewControlScreensTests.Grid(control);
+                grid.CurrentCell = NewControlScreensTests.Cell(control, "off", 1);
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "Линия 3";
+                grid.EndEdit();
+                control.source.Remove(status);
+                Assert.Equal(new[] { "Не удалось переименовать BravaTro:\r\nНе удалось открыть соединение: 127.0.0.1:" + port }, NewControlScreensTests.messages);
+            });
+        }
     }
 }

@@ -89,7 +89,7 @@ namespace NewControl.MainControls
             var dbf = new DatabaseFactory();
             try
             {
-                if(new DatabaseFactory().RenameProton(newStatus.IP, newStatus.Port, newStatus.ProtonName))
+                if(dbf.RenameProton(newStatus.IP, newStatus.Port, newStatus.ProtonName))
                 {
                     newStatus.ID =
                         MainDataGridView[0, MainDataGridView.CurrentCell.RowIndex].Value.ToString();
