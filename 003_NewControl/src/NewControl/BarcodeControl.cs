@@ -787,9 +787,7 @@ namespace NewControl
                 Barcode oldmain = DBList.BarcodeList()[index];
 
                 oldmain.MainBarcode = false;
-                updateBarcode = oldmain;
-                var updateThread = new Thread(UpdateBarcode);
-                updateThread.Start();
+                MainForm.DB.UpdateBarcode(oldmain); // в потоке окна, до отметки в таблице: запись именно этого Штрих-кода, ошибка базы не теряется
 
                 if (index >= startIndex && index < startIndex + elementsOnPage)
                 {
