@@ -132,7 +132,9 @@ namespace NewControl
         internal override void SetElementsEnable()
         {
             PrintButton.Enabled = CurrentExtId.Count != 0;
-            PrintButton.BackgroundImage = PrintButton.Enabled ? new Bitmap(Properties.Resources.Print) : new Bitmap(Properties.Resources.PrintGray);
+            var oldImage = PrintButton.BackgroundImage;
+            PrintButton.BackgroundImage = PrintButton.Enabled ? Properties.Resources.Print : Properties.Resources.PrintGray;
+            oldImage?.Dispose(); // прежний рисунок кнопки больше не нужен
         }
 
         internal override void AddButton_Click(object sender, EventArgs e)

@@ -441,7 +441,9 @@ namespace NewControl.AddForms
 
 		private void CreateButton_EnabledChanged(object sender, EventArgs e)
 		{
-			CreateButton.BackgroundImage = (CreateButton.Enabled ? new Bitmap(Resources.Accept) : new Bitmap(Resources.AcceptGray));
+			var oldImage = CreateButton.BackgroundImage;
+			CreateButton.BackgroundImage = (CreateButton.Enabled ? Resources.Accept : Resources.AcceptGray);
+			oldImage?.Dispose(); // прежний рисунок кнопки больше не нужен
 		}
 
 		private void Button_MouseDown(object sender, MouseEventArgs e)

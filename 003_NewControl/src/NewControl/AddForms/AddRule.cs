@@ -571,7 +571,9 @@ namespace NewControl.AddForms {
 		
 		void CreateButton_EnabledChanged(object sender, EventArgs e)
 		{		
-			CreateButton.BackgroundImage = CreateButton.Enabled ? new Bitmap(Resources.Accept) : new Bitmap(Resources.AcceptGray);
+			var oldImage = CreateButton.BackgroundImage;
+			CreateButton.BackgroundImage = CreateButton.Enabled ? Resources.Accept : Resources.AcceptGray;
+			oldImage?.Dispose(); // прежний рисунок кнопки больше не нужен
 		}
 		
 		void Button_MouseDown(object sender, MouseEventArgs e)
