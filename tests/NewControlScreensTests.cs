@@ -582,6 +582,11 @@ namespace BravaTro.Tests
                     other.ProtonNameTextBox.Text = "Линия 2";
                     document.AllowToCreateNewDocumentCheckBox.Checked = !defaults.AllowToCreateNewDocument;
                     weighter.MaxWeightTextBox.Text = "15";
+                    var network = Get<NewControl.ProtonSettings.NetworkSettings>(f, "_networkSettings");
+                    network.EthernetTypeComboBox.SelectedItem = "STATIC IP";
+                    network.IpAddressMaskedTextBox.Text = "192.168.  1. 10";
+                    network.MaskMaskedTextBox.Text = "255.255.  0.  0";
+                    network.GateWayMaskedTextBox.Text = "192.168.  0.  1";
                     OnCommonDialog(); // файл настроек не сохраняется: под Mono диалог файла, закрытый не кнопкой, - отмена
                     Call(f, "ProcessDialogKey", Keys.Enter); // Enter - сохранение
                 });
@@ -589,7 +594,8 @@ namespace BravaTro.Tests
                 var written = ProtonSettingsForm.UploadDb.SelectActiveSettings();
                 Assert.Equal(("Линия 2", !defaults.AllowToCreateNewDocument, defaults.AllowToMakeMore, 15.0), (written.ProtonName, written.AllowToCreateNewDocument, written.AllowToMakeMore, written.MaxWeight));
                 Assert.Equal(defaults.WeightersId, written.WeightersId);
-                Assert.NotEmpty(ProtonSettingsForm.UploadDb.SelectNetworkConfigs());
+                var net = ProtonSettingsForm.UploadDb.SelectNetworkConfigs()[0]; // адрес сети и широковещательный - по маске 255.255.0.0
+                Assert.Equal(("192.168.0.0", "192.168.255.255"), (string.Join(".", net.Network), string.Join(".", net.Broadcast)));
 
                 // настройки с устройства (как у "Настроить"), весов которых нет в списке: сохраняются с первыми весами списка
                 var device = new DatabaseFactory().CreateDatabase(true);

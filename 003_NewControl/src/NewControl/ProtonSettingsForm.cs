@@ -657,11 +657,11 @@ namespace NewControl
             networkConfig.Mask = StringToIp(_networkSettings.MaskMaskedTextBox.Text);
             networkConfig.GateWay = StringToIp(_networkSettings.GateWayMaskedTextBox.Text);
             networkConfig.Broadcast = StringToIp(_networkSettings.IpAddressMaskedTextBox.Text);
-            if (networkConfig.Broadcast.Length == 4)
-                networkConfig.Broadcast[3] = 255;
+            for (var i = 0; i < networkConfig.Broadcast.Length && i < networkConfig.Mask.Length; i++)
+                networkConfig.Broadcast[i] |= (byte)~networkConfig.Mask[i]; // по маске сети
             networkConfig.Network = StringToIp(_networkSettings.IpAddressMaskedTextBox.Text);
-            if (networkConfig.Network.Length == 4)
-                networkConfig.Network[3] = 0;
+            for (var i = 0; i < networkConfig.Network.Length && i < networkConfig.Mask.Length; i++)
+                networkConfig.Network[i] &= networkConfig.Mask[i];
             networkConfig.SSID = _networkSettings.SSID;
             networkConfig.WLanType = _networkSettings.WLanTypeComboBox.SelectedItem.ToString();
             networkConfig.Pass = _networkSettings.Password;
