@@ -75,6 +75,21 @@ namespace BravaTro.Tests
         }
 
         [Fact]
+        public void RemoteControlFormStaysEnabledOnWrongTimeout()
+        {
+            NewControlScreensTests.Ui(() =>
+            {
+                var form = new NewControl.Forms.RemoteControlForm("Линия 1", new IPEndPoint(IPAddress.Loopback, Port));
+                form.Show();
+                form.Controls.Find("pspTimeoutTextBox", true)[0].Text = "";
+                Assert.ThrowsAny<Exception>(() => NewControlScreensTests.Call(form, "sendCommandsButton_Click", null, EventArgs.Empty));
+                Assert.True(form.Enabled);
+                form.Close(); // и закрывается
+                Assert.True(form.IsDisposed);
+            });
+        }
+
+        [Fact]
         public void StatusComesFromDevice()
         {
             var status = factory.GetStatus(Ip, Port);

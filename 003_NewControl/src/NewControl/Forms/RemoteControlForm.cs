@@ -44,8 +44,8 @@ namespace NewControl.Forms
                 return true;
             #endregion
             #region подключаемся
-            Enabled = false;
             var timeout = Convert.ToInt32(pspTimeoutTextBox.Text)*1000;
+            Enabled = false;
             statusProgressBar.Visible = true;
             statusProgressBar.Value = 0;
             statusProgressBar.StartTimer(timeout/1000, true);
@@ -191,7 +191,7 @@ namespace NewControl.Forms
         private void RemoteControlForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             #region закрываем предварительно открытый сервисный порт
-            var timeout = Convert.ToInt32(pspTimeoutTextBox.Text)*1000;
+            var timeout = int.TryParse(pspTimeoutTextBox.Text, out var seconds) ? seconds*1000 : 0; // время ожидания не задано - без ожидания
             _pspConnection.Close(timeout);
             #endregion
         }
