@@ -32,6 +32,7 @@ namespace BravaTro.Tests
             var item = MainForm.DB.CreateItem("I1");
             item.PrinterName = "Сыр; твердый";
             item.Price = 12.5;
+            item.F1 = "молоко|соль\r\nГОСТ"; // разделитель и перевод строки в значении
             MainForm.DB.AddItem(item);
             var barcode = MainForm.DB.CreateBarcode("4600000000001");
             barcode.ItemId = "I1";
@@ -43,7 +44,7 @@ namespace BravaTro.Tests
             MainForm.DB.MarkObjectRemoval("I1", ObjectRemoval.Table.Item);
             Assert.Equal(2, new ImportExport { Separator = "|" }.Import(file));
             var read = MainForm.DB.SelectItemByExtId("I1");
-            Assert.Equal(("Сыр; твердый", 12.5), (read.PrinterName, read.Price));
+            Assert.Equal(("Сыр; твердый", 12.5, "молоко|соль\r\nГОСТ"), (read.PrinterName, read.Price, read.F1));
             Assert.True(MainForm.DB.SelectBarcodeByBarcode("4600000000001").Packet);
             // снова загруженная номенклатура больше не отмечена удаленной
             using (var command = MainForm.DB.Connection.CreateCommand())

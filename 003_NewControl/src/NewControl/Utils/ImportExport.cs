@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
 using ValroDor;
@@ -14,7 +15,8 @@ namespace NewControl.Utils
     /// Импорт и экспорт справочников текущей БД (номенклатура, штрих-коды, пользователи) в текстовый файл.
     /// Формат файла (UTF-8): для каждой таблицы строка с именем таблицы (ITEMS, ITEM_BARCODES, USERS_ID),
     /// строка с именами полей таблицы через разделитель, затем строки записей через тот же разделитель;
-    /// пустая строка завершает таблицу. Разделитель - Separator (SeparatorFromTxt в settings.xml).
+    /// пустая строка завершает таблицу. Разделитель - Separator (SeparatorFromTxt в settings.xml);
+    /// \, перевод строки и разделитель в значении пишутся как \\, \r, \n, \s.
     /// При импорте записи с тем же ext_id заменяются.
     /// </summary>
     public class ImportExport
@@ -84,7 +86,7 @@ namespace NewControl.Utils
                             {
                                 var values = new string[fields.Length];
                                 for (int i = 0; i < fields.Length; i++)
-                                    values[i] = ValueToString(reader.GetValue(i), fields[i].Type);
+                                    values[i] = Escape(ValueToString(reader.GetValue(i), fields[i].Type));
                                 writer.WriteLine(String.Join(Separator, values));
                             }
                         }
@@ -124,7 +126,7 @@ namespace NewControl.Utils
                         throw new Exception(String.Format("В таблице {0} нет поля \"ext_id\"", Tables[t]));
                     for (l += 2; l < lines.Length && lines[l].Length > 0; l++)
                     {
-                        var values = lines[l].Split(separator, StringSplitOptions.None);
+                        var values = lines[l].Split(separator, StringSplitOptions.None).Select(Unescape).ToArray();
                         if (values.Length != fields.Length)
                             throw new Exception(String.Format("Строка {0}: полей {1} вместо {2}", l + 1, values.Length, fields.Length));
                         using (var command = MainForm.DB.Connection.CreateCommand())
@@ -148,6 +150,16 @@ namespace NewControl.Utils
                 throw;
             }
             return count;
+        }
+
+        private string Escape(string value)
+        {
+            return value.Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n").Replace(Separator, "\\s");
+        }
+
+        private string Unescape(string value)
+        {
+            return Regex.Replace(value, @"\\[\\rns]", m => m.Value == "\\r" ? "\r" : m.Value == "\\n" ? "\n" : m.Value == "\\s" ? Separator : "\\");
         }
 
         private static string ValueToString(object value, RequestBuilder.DBType type)
