@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using ValroDor;
 using Xunit;
 
@@ -11,6 +13,16 @@ namespace BravaTro.Tests
     public class ValroDorTests
     {
         static Database NewDb() => new DatabaseFactory().CreateDatabase(true);
+
+        [DllImport("libc")] static extern int readlink(string path, byte[] buffer, int size);
+
+        // файл открыт процессом теста (ссылка в /proc/self/fd)
+        internal static bool IsOpen(string file) => Directory.GetFileSystemEntries("/proc/self/fd").Any(fd =>
+        {
+            var buffer = new byte[4096];
+            int length = readlink(fd, buffer, buffer.Length);
+            return length > 0 && Encoding.UTF8.GetString(buffer, 0, length) == file;
+        });
 
         [Fact]
         public void DefaultDatabaseHasActiveSettingWeightersAndNetwork()
@@ -185,6 +197,9 @@ namespace BravaTro.Tests
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "не база");
             Assert.False(new DatabaseFactory().CheckTheDataBase(file, out _));
+            file = Path.GetTempFileName(); // пустая база: нет таблиц
+            Assert.False(new DatabaseFactory().CheckTheDataBase(file, out _));
+            Assert.False(IsOpen(file));
         }
     }
 }

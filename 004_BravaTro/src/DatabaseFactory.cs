@@ -119,7 +119,7 @@ namespace ValroDor
             try
             {
                 var conn = new SqliteConnectionStringBuilder { DataSource = fileName };
-                var connection = new SqliteConnection(conn.ConnectionString);
+                using var connection = new SqliteConnection(conn.ConnectionString);
                 connection.Open();
                 string[] tableNames = new[]
                                           {
