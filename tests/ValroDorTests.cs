@@ -201,5 +201,13 @@ namespace BravaTro.Tests
             Assert.False(new DatabaseFactory().CheckTheDataBase(file, out _));
             Assert.False(IsOpen(file));
         }
+
+        [Fact]
+        public void OpenFromFileWithFailedUpgradeClosesFile()
+        {
+            string file = Path.GetTempFileName(); // пустая база: нет таблиц для перехода схемы
+            Assert.ThrowsAny<Exception>(() => new DatabaseFactory().OpenFromFile(file));
+            Assert.False(IsOpen(file));
+        }
     }
 }

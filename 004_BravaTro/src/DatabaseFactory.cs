@@ -178,6 +178,7 @@ namespace ValroDor
                 catch (Exception error)
                 {
                     transaction.Rollback();
+                    connection.Close();
                     throw error;
                 }
             }
