@@ -209,5 +209,15 @@ namespace BravaTro.Tests
             Assert.ThrowsAny<Exception>(() => new DatabaseFactory().OpenFromFile(file));
             Assert.False(IsOpen(file));
         }
+
+        [Fact]
+        public void DeleteGlobalFieldFailureIsThrown()
+        {
+            var db = NewDb();
+            var field = db.CreateGlobalField("G1");
+            db.AddGlobalField(field);
+            db.Close();
+            Assert.ThrowsAny<Exception>(() => db.DeleteGlobalField(field));
+        }
     }
 }

@@ -73,7 +73,7 @@ namespace ValroDor
 			}
 			catch (Exception )
 			{
-				//nothing
+				throw;
 			}
 		}
 		#endregion
