@@ -108,6 +108,12 @@ namespace BravaTro.Tests
         }
 
         [Fact]
+        public void SettingsFileIsNotLockedWhileServiceRuns()
+        {
+            Assert.False(ValroDorTests.IsOpen(Path.Combine(fixture.appPath, "1CSettings.xml")));
+        }
+
+        [Fact]
         public void StopWhileConnectorWaitsFor1CEndsThread()
         {
             var settings = new SettingsServer();

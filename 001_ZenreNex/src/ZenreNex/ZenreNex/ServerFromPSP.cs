@@ -137,8 +137,10 @@ namespace ZenreNex
             System.Xml.XmlDocument doc = new XmlDocument();
             try
             {
-                XmlReader reader = XmlReader.Create(appPath + "\\" + fileParameterFile, settings);
-                doc.Load(reader);
+                using (XmlReader reader = XmlReader.Create(appPath + "\\" + fileParameterFile, settings))
+                {
+                    doc.Load(reader);
+                }
             }
             catch (Exception e)
             {
