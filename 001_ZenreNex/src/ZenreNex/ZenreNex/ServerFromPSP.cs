@@ -256,15 +256,15 @@ namespace ZenreNex
             //Settings1C
             settingsServer.settings1C = new Settings1C();
             settingsServer.settings1C.doc1CPSPList = new List<Doc1CPSP>();
-            //Запустим поток для приема подключений 
-            run = true;
-            listenerThread = new Thread(new ThreadStart(this.RunServer));
-            listenerThread.Start();
 
             if (ParseParameterFile(settingsServer.appPath))
             {
                 connector1c = new ConnectorTo1c(settingsServer);
             }
+            //Запустим поток для приема подключений 
+            run = true;
+            listenerThread = new Thread(new ThreadStart(this.RunServer));
+            listenerThread.Start();
         }
 
         void ClientThread(Object client)
