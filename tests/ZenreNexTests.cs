@@ -114,6 +114,19 @@ namespace BravaTro.Tests
         }
 
         [Fact]
+        public void SendBarcodeTo1CWithoutDocIdIsError()
+        {
+            var settings = new SettingsServer();
+            settings.settings1C.doc1CPSPList = new List<Doc1CPSP> { new Doc1CPSP { nameDoc = "ВыпускПродукции", namePSP = "PSP1", createOnOpen = true } };
+            var connector = new ConnectorTo1c(settings);
+            connector.stop();
+            // запрос без поля ИД документа при соединении с 1С (connection задан): отказ, а не IndexOutOfRangeException в потоке очереди
+            typeof(ConnectorTo1c).GetField("connection", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, new object());
+            var args = new object[] { new[] { "{sendBarcodeTo1C}", "PSP1", "4600000000001" }, null };
+            Assert.False((bool)typeof(ConnectorTo1c).GetMethod("sendBarcodeTo1C", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(connector, args));
+        }
+
+        [Fact]
         public void StopWhileConnectorWaitsFor1CEndsThread()
         {
             var settings = new SettingsServer();

@@ -848,7 +848,7 @@ namespace ZenreNex
         private bool sendBarcodeTo1C(string[] data, out string docID)
         {
             docID = "";
-            if (data.Length < 3)
+            if (data.Length < 4)
             {
                 Logger.AddLog("sendBarcodeTo1C: не верный размер string[] data", 1);
                 return false;
