@@ -232,6 +232,20 @@ namespace BravaTro.Tests
             using (var device = new DeviceStartTests.Device(db => Settings(db, "COGNEX"), $"\"{root}/stubs/line_net.sh\" mono BravaTro.exe"))
                 device.Finish();
         }
+
+        // ZenreNex не запущен: запрос к нему не проходит, и его сокет закрывается
+        [Fact]
+        public void FailedRequestToZenreNexClosesSocket()
+        {
+            if (OnHost()) return;
+            Settings("PSP1", s => s.IpToControl = "127.0.0.1");
+            Assert.True(SettingsTools.FillSettings(true, true));
+            int Sockets() => int.Parse(Process.Start(new ProcessStartInfo("sh", $"-c \"ls -l /proc/{Process.GetCurrentProcess().Id}/fd | grep -c socket:\"")
+                { UseShellExecute = false, RedirectStandardOutput = true }).StandardOutput.ReadToEnd());
+            int sockets = Sockets();
+            Assert.Null(Global.connectorToControl.getTime());
+            Assert.Equal(sockets, Sockets());
+        }
     }
 
     // СТРОНГ с UseConnectionTo1C: ZenreNex (ServerFromPSP, порт 6011) идёт в том же процессе на заглушке, в сети линии

@@ -135,9 +135,10 @@ namespace BravaTro
 
         bool SendRequest(string request, ref string response)
         {
+            TcpClient client = null;
             try
             {
-                TcpClient client = new TcpClient();
+                client = new TcpClient();
                 if (!client.BeginConnect(Global.setting.IpToControl, 6011, null, null).AsyncWaitHandle.WaitOne(20 * 1000, true) || !client.Connected)
                 {
                     lastError = "Не удалось открыть соединение: " 
@@ -189,6 +190,11 @@ namespace BravaTro
                 lastError = "Не удалось открыть соединение: "
                         + Global.setting.IpToControl + ":6011 " + Environment.NewLine + e.Message; 
                 return false;
+            }
+            finally
+            {
+                if (client != null)
+                    client.Close(); //закрываем соединение и на путях ошибки
             }
             return true;
         }
