@@ -233,17 +233,19 @@ namespace BravaTro.Tests
                 device.Finish();
         }
 
-        // ZenreNex не запущен: запрос к нему не проходит, и его сокет закрывается
+        // ZenreNex и получатель веса не запущены: запросы к ним не проходят, и их сокеты закрываются
         [Fact]
-        public void FailedRequestToZenreNexClosesSocket()
+        public void FailedRequestsToZenreNexAndWeightReceiverCloseSockets()
         {
             if (OnHost()) return;
-            Settings("PSP1", s => s.IpToControl = "127.0.0.1");
+            Settings("PSP1", s => { s.IpToControl = "127.0.0.1"; s.WeightReceiverIp = "127.0.0.1"; });
             Assert.True(SettingsTools.FillSettings(true, true));
             int Sockets() => int.Parse(Process.Start(new ProcessStartInfo("sh", $"-c \"ls -l /proc/{Process.GetCurrentProcess().Id}/fd | grep -c socket:\"")
                 { UseShellExecute = false, RedirectStandardOutput = true }).StandardOutput.ReadToEnd());
             int sockets = Sockets();
             Assert.Null(Global.connectorToControl.getTime());
+            Global.WeightSender.Send(1.5);
+            Assert.Equal("Не удалось отправить вес!", Global.ErrorMessage);
             Assert.Equal(sockets, Sockets());
         }
     }

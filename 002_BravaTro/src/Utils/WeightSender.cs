@@ -14,11 +14,12 @@ namespace BravaTro.Utils
 
         public void Send(double weight)
         {
+            Socket weightSenderSocket = null;
             try
             {
                 IPAddress receiverIpAddress = IPAddress.Parse(Global.setting.WeightReceiverIp);
                 _receiverEndPoint = new IPEndPoint(receiverIpAddress, 6012);
-                Socket weightSenderSocket = new Socket(
+                weightSenderSocket = new Socket(
                     _receiverEndPoint.AddressFamily,
                     SocketType.Stream,
                     ProtocolType.Tcp);
@@ -56,6 +57,8 @@ namespace BravaTro.Utils
             catch (Exception ex)
             {
                 LogError(ex);
+                if (weightSenderSocket != null)
+                    weightSenderSocket.Close();
                 return;
             }
 
@@ -127,6 +130,10 @@ namespace BravaTro.Utils
             catch (Exception ex)
             {
                 LogError(ex);
+            }
+            finally
+            {
+                ((ExchangeState)ar.AsyncState).WorkSocket.Close();
             }
         }
 
