@@ -43,12 +43,17 @@ namespace BravaTro.Utils
                     0,
                     exchangeState.Buffer.Length,
                     SocketFlags.None,
-                    SendCallback,
+                    null,
                     exchangeState);
 
                 if (!sendResult.AsyncWaitHandle.WaitOne(5000))
                 {
                     throw new Exception("Send timeout.");
+                }
+                SendCallback(sendResult); //завершаем отправку здесь же: её ошибка не даёт сообщить об успехе
+                if (exchangeState.Error != null)
+                {
+                    throw exchangeState.Error;
                 }
                 sendResult.AsyncWaitHandle.Close();
 
@@ -116,7 +121,7 @@ namespace BravaTro.Utils
             }
             catch (Exception ex)
             {
-                LogError(ex);
+                ((ExchangeState)ar.AsyncState).Error = ex;
             }
         }
 
@@ -156,6 +161,7 @@ namespace BravaTro.Utils
         {
             public Socket WorkSocket { get; set; }
             public byte[] Buffer { get; set; }
+            public Exception Error { get; set; }
         }
     }
 }
