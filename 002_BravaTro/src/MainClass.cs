@@ -74,13 +74,13 @@ namespace BravaTro
 
             lock (_lock)
             {
+                _commandExecutedEvent = handles[0]; //события назначаем до команды: главный цикл может выполнить её сразу
+                _commandFailedEvent = handles[1];
+                
 				if ( DisplayTypes.needValueInsert )
 					DisplayTypes.valueInsert = rc.Command;
 				else
 					scannedString = rc.Command;
-                
-                _commandExecutedEvent = handles[0];
-                _commandFailedEvent = handles[1];
             }
         }
 
