@@ -452,7 +452,7 @@ namespace BravaTro
 						inputString = scannedString; //ждем пока появятся данные
 					}
 					
-					scannedString = ""; 						//очищаем буфер
+					Interlocked.CompareExchange(ref scannedString, "", inputString); //очищаем буфер, если в нём ещё не новая строка
                     
 					inputString = inputString.Replace(Convert.ToChar(0).ToString(), ""); //в сообщениях принтера приходит код 0х0000, удаляем его
                     

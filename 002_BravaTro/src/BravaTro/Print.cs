@@ -218,7 +218,7 @@ namespace BravaTro
 						{
 							command = MainClass.scannedString;
 						}
-						MainClass.scannedString = "";
+						System.Threading.Interlocked.CompareExchange(ref MainClass.scannedString, "", command); //очищаем, если ещё не пришла новая строка
 						while (command != "Print" && command != "+" && command != "Cancel" && command != "*5")
 						{
 							if (DisplayTypes.GetLastType() != 53)
@@ -230,7 +230,7 @@ namespace BravaTro
 							{
 								command = MainClass.scannedString;
 							}
-							MainClass.scannedString = "";
+							System.Threading.Interlocked.CompareExchange(ref MainClass.scannedString, "", command); //очищаем, если ещё не пришла новая строка
 						}
 						if (command == "Print" || command == "+")
 						{

@@ -92,7 +92,7 @@ namespace BravaTro
 				barcode = MainClass.scannedString;
 			}
 
-			MainClass.scannedString = "";
+			System.Threading.Interlocked.CompareExchange(ref MainClass.scannedString, "", barcode); //очищаем, если ещё не пришла новая строка
 
 			barcode = barcode.Replace(Convert.ToChar(0).ToString(),"");
 

@@ -12,7 +12,7 @@ namespace BravaTro
 			while (string.IsNullOrEmpty(barcode))
 				barcode = MainClass.scannedString;
 
-			MainClass.scannedString = "";
+			System.Threading.Interlocked.CompareExchange(ref MainClass.scannedString, "", barcode); //очищаем, если ещё не пришла новая строка
 			barcode = barcode.Replace(
 				System.Convert.ToChar(0).ToString(), "");
 			try
@@ -45,7 +45,7 @@ namespace BravaTro
 				while (string.IsNullOrEmpty(barcode))
 					barcode = MainClass.scannedString;
 
-				MainClass.scannedString = "";
+				System.Threading.Interlocked.CompareExchange(ref MainClass.scannedString, "", barcode); //очищаем, если ещё не пришла новая строка
 				barcode = barcode.Replace(
 					System.Convert.ToChar(0).ToString(), "");
 				if (barcode == "CloseDocument" || barcode == "*2")
