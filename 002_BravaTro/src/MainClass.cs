@@ -74,13 +74,13 @@ namespace BravaTro
 
             lock (_lock)
             {
+                _commandExecutedEvent = handles[0]; //события назначаем до команды: главный цикл может выполнить её сразу
+                _commandFailedEvent = handles[1];
+                
 				if ( DisplayTypes.needValueInsert )
 					DisplayTypes.valueInsert = rc.Command;
 				else
 					scannedString = rc.Command;
-                
-                _commandExecutedEvent = handles[0];
-                _commandFailedEvent = handles[1];
             }
         }
 
@@ -452,7 +452,7 @@ namespace BravaTro
 						inputString = scannedString; //ждем пока появятся данные
 					}
 					
-					scannedString = ""; 						//очищаем буфер
+					Interlocked.CompareExchange(ref scannedString, "", inputString); //очищаем буфер, если в нём ещё не новая строка
                     
 					inputString = inputString.Replace(Convert.ToChar(0).ToString(), ""); //в сообщениях принтера приходит код 0х0000, удаляем его
                     

@@ -14,11 +14,12 @@ namespace BravaTro.Utils
 
         public void Send(double weight)
         {
+            Socket weightSenderSocket = null;
             try
             {
                 IPAddress receiverIpAddress = IPAddress.Parse(Global.setting.WeightReceiverIp);
                 _receiverEndPoint = new IPEndPoint(receiverIpAddress, 6012);
-                Socket weightSenderSocket = new Socket(
+                weightSenderSocket = new Socket(
                     _receiverEndPoint.AddressFamily,
                     SocketType.Stream,
                     ProtocolType.Tcp);
@@ -42,12 +43,17 @@ namespace BravaTro.Utils
                     0,
                     exchangeState.Buffer.Length,
                     SocketFlags.None,
-                    SendCallback,
+                    null,
                     exchangeState);
 
                 if (!sendResult.AsyncWaitHandle.WaitOne(5000))
                 {
                     throw new Exception("Send timeout.");
+                }
+                SendCallback(sendResult); //завершаем отправку здесь же: её ошибка не даёт сообщить об успехе
+                if (exchangeState.Error != null)
+                {
+                    throw exchangeState.Error;
                 }
                 sendResult.AsyncWaitHandle.Close();
 
@@ -56,6 +62,8 @@ namespace BravaTro.Utils
             catch (Exception ex)
             {
                 LogError(ex);
+                if (weightSenderSocket != null)
+                    weightSenderSocket.Close();
                 return;
             }
 
@@ -113,7 +121,7 @@ namespace BravaTro.Utils
             }
             catch (Exception ex)
             {
-                LogError(ex);
+                ((ExchangeState)ar.AsyncState).Error = ex;
             }
         }
 
@@ -127,6 +135,10 @@ namespace BravaTro.Utils
             catch (Exception ex)
             {
                 LogError(ex);
+            }
+            finally
+            {
+                ((ExchangeState)ar.AsyncState).WorkSocket.Close();
             }
         }
 
@@ -149,6 +161,7 @@ namespace BravaTro.Utils
         {
             public Socket WorkSocket { get; set; }
             public byte[] Buffer { get; set; }
+            public Exception Error { get; set; }
         }
     }
 }
