@@ -211,6 +211,22 @@ namespace BravaTro.Tests
             Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
         }
 
+        // часть штрихкода без значения (пустое поле товара, нет общего поля): ошибка называет поле
+        [Fact]
+        public void BarcodePartWithoutValueNamesTheField()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000022", xml: Label.Replace("Code128:DocHistory.ItemBarcode", "EAN 13:Item.F1"));
+            AddBarcode("Сыр", "2000000000039", xml: Label.Replace("Code128:DocHistory.ItemBarcode", "GS1-128:GlobalField.G9"));
+            OpenDocument(s => s.UseScales = false);
+            foreach (var (code, error) in new[] { ("2000000000022", "Поле 1 не содержит значения."), ("2000000000039", "GlobalField.G9 не содержит значения.") })
+            {
+                Assert.True(DocDetailTools.FillSingle(code), Global.ErrorMessage);
+                Print.PrintDetail(1);
+                Assert.Equal(error, Global.ErrorMessage);
+            }
+        }
+
         const string WeightLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
             "value=\"Item.PrinterName\"/><text fieldname=\"Weight\" static=\"false\" value=\"DocHistory.WeightBrutto\"/></Formatting><Labels/></Data>";
 

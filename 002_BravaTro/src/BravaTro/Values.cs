@@ -254,7 +254,7 @@ namespace BravaTro
                     string value;
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
                     {
-                        if ((value.ToLower()) != "cancel" && (value.ToLower()) != "*5")
+                        if ((value?.ToLower()) != "cancel" && (value?.ToLower()) != "*5")
                         {
                             Global.ErrorMessage = GetFieldName(Barcode_parts[i]) + " не содержит значения."; 
                         }
@@ -509,7 +509,7 @@ namespace BravaTro
                 string value;
                 if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
                 {
-                    if ((value.ToLower()) != "cancel" && (value.ToLower()) != "*5")
+                    if ((value?.ToLower()) != "cancel" && (value?.ToLower()) != "*5")
                     {
                         Global.ErrorMessage = GetFieldName(Barcode_parts[i]) + " не содержит значения.";
                     }
@@ -593,7 +593,7 @@ namespace BravaTro
                 string value;
                 if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
                 {
-                    if ((value.ToUpper()) != "CANCEL" && (value.ToUpper()) != "*5")
+                    if ((value?.ToUpper()) != "CANCEL" && (value?.ToUpper()) != "*5")
                     {
                         Global.ErrorMessage = GetFieldName(Barcode_parts[i]) + " не содержит значения."; 
                     }
@@ -647,7 +647,7 @@ namespace BravaTro
                     string value;
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
                     {
-                        if ((value.ToLower()) != "cancel" && (value.ToLower()) != "*5")
+                        if ((value?.ToLower()) != "cancel" && (value?.ToLower()) != "*5")
                         {
                             Global.ErrorMessage = GetFieldName(Barcode_parts[i]) + " не содержит значения."; 
                         }
@@ -724,7 +724,7 @@ namespace BravaTro
 
                     if (!Value(Barcode_parts[i], item, bar, docHistoryRecord, out value, xmlFieldName))
                     {
-                        if ((value.ToLower()) != "cancel" && (value.ToLower()) != "*5")
+                        if ((value?.ToLower()) != "cancel" && (value?.ToLower()) != "*5")
                         {
                             Global.ErrorMessage = GetFieldName(Barcode_parts[i]) + " не содержит значения."; 
                         }
@@ -1440,7 +1440,7 @@ namespace BravaTro
         {
             if (fieldName.Contains("GlobalField"))
             {
-                return Database.SelectGlobalFieldByExtId(fieldName.Split('.')[1]).Name;
+                return Database.SelectGlobalFieldByExtId(fieldName.Split('.')[1])?.Name ?? fieldName;
             }
             else
             {
