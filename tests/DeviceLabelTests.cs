@@ -178,6 +178,23 @@ namespace BravaTro.Tests
             Assert.Equal(error, Screen(d => d.line3 + d.line4, error));
         }
 
+        // цвет упаковки на дисплее (WHITE: красный gpio10 тоже горит) и эхо экрана очистки базы: после 80 знаков снова ":" во второй строке
+        [Fact]
+        public void DisplayShowsPacketWhiteAndRestartsClearEcho()
+        {
+            if (LineModesTests.OnHost()) return;
+            new Thread(Display.Job).Start();
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            OpenDocument(s => s.UseScales = false);
+            Assert.True(DocDetailTools.FillPacket("4600000000008"));
+            Assert.Equal("WHITE", Screen(d => d.Color, "WHITE"));
+            Assert.Equal((byte)'1', File.ReadAllBytes("/sys/class/gpio/gpio10/value")[0]);
+            DisplayTypes.ShowDBClear();
+            LineModesTests.Until(() => Display.CurrentState.line4 != "");
+            LineModesTests.Until(() => Display.CurrentState.line4 == "");
+            Assert.Equal("", Display.CurrentState.line3);
+        }
+
         [Fact]
         public void PrintFillsTheLabelFromScannedItemAndWritesHistory()
         {

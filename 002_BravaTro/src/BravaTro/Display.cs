@@ -228,7 +228,7 @@ namespace BravaTro
                     SetColor_Set(false, true, true);
                     break;
                 case "WHITE":
-                    SetColor_Set(false, true, true);
+                    SetColor_Set(true, true, true);
                     break;
                 default:
                     SetColor_Set(false, true, false);
@@ -623,9 +623,9 @@ namespace BravaTro
                         else
                         {
                             cmd_echo = ":";
-                            SendStrInDisplayHelp(2, ":");
+                            SendStrInDisplayHelp(1, ":");
+                            SendStrInDisplayHelp(2, "");
                             SendStrInDisplayHelp(3, "");
-                            SendStrInDisplayHelp(4, "");
                         }
                     }
                     else
