@@ -199,14 +199,16 @@ namespace BravaTro.Tests
                 net.EthernetType = "STATIC IP";
                 net.IpAddress = new byte[] { 10, 0, 0, 5 };
                 net.Mask = new byte[] { 255, 255, 0, 0 };
+                net.SSID = "Цех"; net.WLanType = "WEP"; net.Pass = "12345";
                 db.UpdateNetworkConfig(net);
-            }))
+            }, "mkdir /etc/wpa_supplicant; mono BravaTro.exe; cp /etc/wpa_supplicant/wpa_supplicant.conf /home/pi/Flash/"))
             {
                 device.Type("*13");
                 device.Finish();
                 Assert.Equal("DHCP", device.Read(db => db.SelectNetworkConfigs()[0].EthernetType));
                 Assert.Contains("iface eth0 inet dhcp", device.File("interfaces"));
                 Assert.Contains("static ip_address=10.0.0.5/16", device.File("dhcpcd.conf")); // статический адрес при запуске (есть /dev/ttyS0), маска из настроек
+                Assert.Contains("wep_key0=\"12345\"\nkey_mgmt=NONE", File.ReadAllText(Path.Combine(device.Flash, "wpa_supplicant.conf"))); // ключ WEP, не WPA
             }
         }
 

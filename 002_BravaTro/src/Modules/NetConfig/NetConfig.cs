@@ -284,7 +284,7 @@ namespace BravaTro
 						streamWriter.WriteLine("ssid=\"" + networkConfig.SSID + "\"");
 						if (networkConfig.WLanType.ToUpper() != "NONE")
 						{
-							streamWriter.WriteLine("psk=\"" + networkConfig.Pass + "\"");
+							streamWriter.WriteLine((networkConfig.WLanType == "WEP" ? "wep_key0=\"" : "psk=\"") + networkConfig.Pass + "\"");
 							if (networkConfig.WLanType == "WEP")
 							{
 								streamWriter.WriteLine("key_mgmt=NONE");
