@@ -239,6 +239,14 @@ namespace BravaTro.Tests
                 var item = flashDb.CreateItem("I77");
                 item.PrinterName = "Сыр";
                 flashDb.AddItem(item);
+                var net = flashDb.SelectNetworkConfigs()[0];
+                net.SSID = "Цех"; // Wi-Fi, а папки /etc/wpa_supplicant на заглушке нет: настройка сети падает, следующая загрузка идёт
+                flashDb.UpdateNetworkConfig(net);
+                factory.SaveToFile(flashDb, Path.Combine(device.Flash, "sw_database.sqlite"));
+                device.Type("*15");
+                device.Expect("DirectoryNotFoundException", 240);
+                net.SSID = null;
+                flashDb.UpdateNetworkConfig(net);
                 factory.SaveToFile(flashDb, Path.Combine(device.Flash, "sw_database.sqlite"));
                 flashDb.Close();
                 device.Type("*15");

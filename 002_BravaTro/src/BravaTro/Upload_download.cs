@@ -122,6 +122,7 @@ namespace BravaTro
                             {
                                 dwnlConfigs.Add(NetworkConfig.GetNetworkConfig(reader));
                             }
+                            reader.Close();
                             NetworkConfig[] configs = DatabaseAccess.Database.SelectNetworkConfigs();
                             if (dwnlConfigs.Count > 0 && configs.Length > 0)
                             {
@@ -180,7 +181,6 @@ namespace BravaTro
                                     Global.logger.AddDebug(answer.Substring(0, answer.Length - 2));
                                 }
                             }
-                            reader.Close();
                             int reply_cnt;
                             for (int i = 0; i < Upload_download.tables.Length; i++)
                             {
