@@ -178,6 +178,23 @@ namespace BravaTro.Tests
             Assert.Equal(error, Screen(d => d.line3 + d.line4, error));
         }
 
+        // цвет упаковки на дисплее (WHITE: красный gpio10 тоже горит) и эхо экрана очистки базы: после 80 знаков снова ":" во второй строке
+        [Fact]
+        public void DisplayShowsPacketWhiteAndRestartsClearEcho()
+        {
+            if (LineModesTests.OnHost()) return;
+            new Thread(Display.Job).Start();
+            AddPacket("Сыр", "4600000000008", 0, 5);
+            OpenDocument(s => s.UseScales = false);
+            Assert.True(DocDetailTools.FillPacket("4600000000008"));
+            Assert.Equal("WHITE", Screen(d => d.Color, "WHITE"));
+            Assert.Equal((byte)'1', File.ReadAllBytes("/sys/class/gpio/gpio10/value")[0]);
+            DisplayTypes.ShowDBClear();
+            LineModesTests.Until(() => Display.CurrentState.line4 != "");
+            LineModesTests.Until(() => Display.CurrentState.line4 == "");
+            Assert.Equal("", Display.CurrentState.line3);
+        }
+
         [Fact]
         public void PrintFillsTheLabelFromScannedItemAndWritesHistory()
         {
@@ -209,6 +226,22 @@ namespace BravaTro.Tests
             Print.PrintDetail(1);
             Assert.Equal("Не удалось подключиться к принтеру", Global.ErrorMessage);
             Assert.Equal(2, History().Count(h => h.ItemBarcode == "2000000000015"));
+        }
+
+        // часть штрихкода без значения (пустое поле товара, нет общего поля): ошибка называет поле
+        [Fact]
+        public void BarcodePartWithoutValueNamesTheField()
+        {
+            if (OnHost()) return;
+            AddBarcode("Сыр", "2000000000022", xml: Label.Replace("Code128:DocHistory.ItemBarcode", "EAN 13:Item.F1"));
+            AddBarcode("Сыр", "2000000000039", xml: Label.Replace("Code128:DocHistory.ItemBarcode", "GS1-128:GlobalField.G9"));
+            OpenDocument(s => s.UseScales = false);
+            foreach (var (code, error) in new[] { ("2000000000022", "Поле 1 не содержит значения."), ("2000000000039", "GlobalField.G9 не содержит значения.") })
+            {
+                Assert.True(DocDetailTools.FillSingle(code), Global.ErrorMessage);
+                Print.PrintDetail(1);
+                Assert.Equal(error, Global.ErrorMessage);
+            }
         }
 
         const string WeightLabel = "<?xml version=\"1.0\"?><Data><Formatting Height=\"40\" Width=\"60\"><text fieldname=\"Name\" static=\"false\" " +
