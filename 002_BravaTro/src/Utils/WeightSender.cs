@@ -51,10 +51,6 @@ namespace BravaTro.Utils
                     throw new Exception("Send timeout.");
                 }
                 SendCallback(sendResult); //завершаем отправку здесь же: её ошибка не даёт сообщить об успехе
-                if (exchangeState.Error != null)
-                {
-                    throw exchangeState.Error;
-                }
                 sendResult.AsyncWaitHandle.Close();
 
                 exchangeState.WorkSocket.BeginDisconnect(true, DisconnectCallback, exchangeState);
@@ -108,20 +104,13 @@ namespace BravaTro.Utils
 
         private void SendCallback(IAsyncResult ar)
         {
-            try
-            {
-                var exchangeState = (ExchangeState)ar.AsyncState;
-                SocketError socketError;
-                int bytesSent = exchangeState.WorkSocket.EndSend(ar, out socketError);
+            var exchangeState = (ExchangeState)ar.AsyncState;
+            SocketError socketError;
+            int bytesSent = exchangeState.WorkSocket.EndSend(ar, out socketError);
 
-                if (bytesSent == 0 || socketError != SocketError.Success)
-                {
-                    throw new SocketException((int)socketError);
-                }
-            }
-            catch (Exception ex)
+            if (bytesSent == 0 || socketError != SocketError.Success)
             {
-                ((ExchangeState)ar.AsyncState).Error = ex;
+                throw new SocketException((int)socketError);
             }
         }
 
@@ -161,7 +150,6 @@ namespace BravaTro.Utils
         {
             public Socket WorkSocket { get; set; }
             public byte[] Buffer { get; set; }
-            public Exception Error { get; set; }
         }
     }
 }
