@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using NewControl.AddForms;
 using NewControl.Properties;
@@ -759,20 +758,6 @@ namespace NewControl
             }
             MainForm.DB.UpdateBarcode(barcode);
             MainForm.mainForm.Enabled = true;
-        }
-
-        /// <summary>
-        /// обновление Штрих-кода в другом потоке
-        /// </summary>
-        private static void UpdateBarcode()
-        {
-            try
-            {
-                MainForm.DB.UpdateBarcode(updateBarcode);
-            }
-            catch (Exception)
-            {
-            }
         }
 
         /// <summary>
