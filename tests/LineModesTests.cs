@@ -240,8 +240,7 @@ namespace BravaTro.Tests
             if (OnHost()) return;
             Settings("PSP1", s => { s.IpToControl = "127.0.0.1"; s.WeightReceiverIp = "127.0.0.1"; });
             Assert.True(SettingsTools.FillSettings(true, true));
-            int Sockets() => int.Parse(Process.Start(new ProcessStartInfo("sh", $"-c \"ls -l /proc/{Process.GetCurrentProcess().Id}/fd | grep -c socket:\"")
-                { UseShellExecute = false, RedirectStandardOutput = true }).StandardOutput.ReadToEnd());
+            int Sockets() => ValroDorTests.OpenFiles().Count(f => f.StartsWith("socket:"));
             int sockets = Sockets();
             Assert.Null(Global.connectorToControl.getTime());
             Global.WeightSender.Send(1.5);

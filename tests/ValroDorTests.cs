@@ -16,13 +16,15 @@ namespace BravaTro.Tests
 
         [DllImport("libc")] static extern int readlink(string path, byte[] buffer, int size);
 
-        // файл открыт процессом теста (ссылка в /proc/self/fd)
-        internal static bool IsOpen(string file) => Directory.GetFileSystemEntries("/proc/self/fd").Any(fd =>
+        // что открыто процессом теста (ссылки в /proc/self/fd: пути файлов, "socket:[...]")
+        internal static IEnumerable<string> OpenFiles() => Directory.GetFileSystemEntries("/proc/self/fd").Select(fd =>
         {
             var buffer = new byte[4096];
             int length = readlink(fd, buffer, buffer.Length);
-            return length > 0 && Encoding.UTF8.GetString(buffer, 0, length) == file;
+            return length > 0 ? Encoding.UTF8.GetString(buffer, 0, length) : "";
         });
+
+        internal static bool IsOpen(string file) => OpenFiles().Contains(file);
 
         [Fact]
         public void DefaultDatabaseHasActiveSettingWeightersAndNetwork()
